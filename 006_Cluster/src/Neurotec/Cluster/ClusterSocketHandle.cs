@@ -1,0 +1,23 @@
+namespace Neurotec.Cluster
+{
+	/// <summary>
+	/// Wraps a native socket pointer; copies share it, and SetNull clears only this copy.
+	/// </summary>
+	internal struct ClusterSocketHandle
+	{
+		public System.IntPtr pointer;
+
+		public bool IsNull
+		{
+			get
+			{
+				return (pointer == System.IntPtr.Zero);
+			}
+		}
+
+		public void SetNull()
+		{
+			pointer = System.IntPtr.Zero;
+		}
+	}
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Neurotec.IO
+{
+	/// <summary>
+	/// Exception raised for native error code -14, the general I/O failure. The message is used as
+	/// given.
+	/// </summary>
+	[Serializable]
+	internal sealed class NIOException : System.IO.IOException, INeurotecException
+	{
+		private readonly string _callStack;
+
+		private NIOException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
+		{
+			_callStack = info.GetString("CallStack");
+		}
+
+		internal NIOException(string message, string callStack, Exception innerException)
+			: base(message, innerException)
+		{
+			_callStack = callStack;
+		}
+
+		public override void GetObjectData(SerializationInfo info, StreamingContext context)
+		{
+			base.GetObjectData(info, context);
+			info.AddValue("CallStack", _callStack, typeof(string));
+		}
+
+		public override string StackTrace
+		{
+			get
+			{
+				// The native call stack is placed in front of the managed trace.
+				return _callStack + base.StackTrace;
+			}
+		}
+
+		public int Code
+		{
+			get
+			{
+				return -14;
+			}
+		}
+	}
+}

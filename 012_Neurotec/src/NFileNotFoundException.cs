@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+
+namespace Neurotec
+{
+    /// <summary>
+    /// The exception that is thrown when an attempt to access a file that does not exist on disk fails.
+    /// </summary>
+    [Serializable]
+    internal sealed class NFileNotFoundException : FileNotFoundException, INeurotecException
+    {
+        /// <summary>
+        /// The native call stack, which StackTrace puts before the managed trace.
+        /// </summary>
+        private string callStack;
+
+        private NFileNotFoundException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+            // Restores the native call stack that GetObjectData stored under "CallStack".
+            callStack = info.GetString("CallStack");
+        }
+
+        /// <summary>
+        /// The file name is passed to the base, which stores it in FileName.
+        /// </summary>
+        internal NFileNotFoundException(string message, string fileName, string callStack, Exception innerException)
+            : base(message, fileName, innerException)
+        {
+            this.callStack = callStack;
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+
+            // Stores the native call stack under the same key the serialization constructor reads
+            // back.
+            info.AddValue("CallStack", callStack, typeof(String));
+        }
+        
+        public override string StackTrace
+        {
+            get
+            {
+                // Puts the native frames before the managed trace. A null callStack adds nothing.
+                return callStack + base.StackTrace;
+            }
+        }
+
+        /// <summary>
+        /// Native error code.
+        /// </summary>
+        public int Code
+        {
+            get
+            {
+                // This native code is fixed for this exception type.
+                return -21;
+            }
+        }
+
+        /// <summary>
+        /// Stack trace of the native code.
+        /// </summary>
+        public string UnmanagedStackTrace
+        {
+            get
+            {
+                return callStack;
+            }
+        }
+
+        /// <summary>
+        /// Stack trace of the managed code.
+        /// </summary>
+        public string ManagedStackTrace
+        {
+            get
+            {
+                return base.StackTrace;
+            }
+        }
+    }
+}
