@@ -16,7 +16,9 @@ namespace RestClients
         public static void Main(string[] args)
         {
             GrantBioExample().GetAwaiter().GetResult();
-            // The admin REST example (AdminExample.cs beside this file) is called here, one line.
+            var admin = new AdminServer(0);
+            admin.Start();
+            try { AdminExample.Run(admin.BaseUrl); } finally { admin.Stop(); }
         }
 
         /// <summary>
