@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using Neurotec.Runtime.InteropServices;
 
 namespace Neurotec
 {
@@ -8,7 +9,7 @@ namespace Neurotec
     /// The exception that is thrown when an error occurs during call to the native library.
     /// </summary>
     [Serializable]
-    public class ClrException : ExternalException, INeurotecException
+    public class ClrException : NeurotecExternalException, INeurotecException
     {
         /// <summary>
         /// Gets native error code.
@@ -89,11 +90,13 @@ namespace Neurotec
         }
 
         /// <summary>
-        /// Used for errors raised by the runtime itself, which get the fixed code -93.
+        /// Used for errors raised by the runtime itself, which get the fixed code -93; the CLR's
+        /// own error (an HRESULT) goes to ErrorCode.
         /// </summary>
-        internal ClrException(string message, string callStack, Exception innerException)
+        internal ClrException(string message, int externalError, string callStack, Exception innerException)
             : this(-93, message, callStack, innerException)
         {
+            HResult = externalError;
         }
 
         /// <summary>

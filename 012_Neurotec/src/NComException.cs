@@ -24,9 +24,10 @@ namespace Neurotec
         /// <summary>
         /// errorCode is the HRESULT, kept in ErrorCode and separate from Code.
         /// </summary>
-        internal NComException(string message, string callStack, int errorCode)
-            : base(message, errorCode)
+        internal NComException(string message, int errorCode, string callStack, Exception innerException)
+            : base(message, innerException)
         {
+            HResult = errorCode;
             this.callStack = callStack;
         }
 

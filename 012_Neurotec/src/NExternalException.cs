@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
+using Neurotec.Runtime.InteropServices;
 
 namespace Neurotec
 {
@@ -8,7 +9,7 @@ namespace Neurotec
     /// The exception that is thrown when a call to a native source returns a value indicating an error.
     /// </summary>
     [Serializable]
-    internal sealed class NExternalException : ExternalException, INeurotecException
+    internal sealed class NExternalException : NeurotecExternalException, INeurotecException
     {
         /// <summary>
         /// The native call stack, which StackTrace puts before the managed trace.
@@ -25,8 +26,8 @@ namespace Neurotec
         /// errorCode goes to ErrorCode on the base, while Code always returns the fixed value
         /// below.
         /// </summary>
-        internal NExternalException(string message, string callStack, int errorCode)
-            : base(message, errorCode)
+        internal NExternalException(string message, int errorCode, string callStack, Exception innerException)
+            : base(message, errorCode, innerException)
         {
             this.callStack = callStack;
         }

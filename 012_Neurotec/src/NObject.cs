@@ -281,7 +281,7 @@ namespace Neurotec
 			try
 			{
 				NTypes.CallbackParam param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				NObject instance = param.GetTarget<NObject>(hObject);
+				NObject instance = (NObject)param.GetTarget<NObject>(hObject);
 				EventArgs e = EventArgs.Empty;
 				((EventHandler<EventArgs>)param.Delegate)(instance, e);
 
@@ -298,7 +298,7 @@ namespace Neurotec
 			try
 			{
 				NTypes.CallbackParam param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				NObject instance = param.GetTarget<NObject>(hObject);
+				NObject instance = (NObject)param.GetTarget<NObject>(hObject);
 				EventArgs e = EventArgs.Empty;
 				((EventHandler)param.Delegate)(instance, e);
 
@@ -319,7 +319,7 @@ namespace Neurotec
 			try
 			{
 				NTypes.CallbackParam param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				NObject instance = param.GetTarget<NObject>(hObject);
+				NObject instance = (NObject)param.GetTarget<NObject>(hObject);
 				PropertyChangedEventArgs e = new PropertyChangedEventArgs(new HNString(hPropertyName, false).ToString());
 				((PropertyChangedEventHandler)param.Delegate)(instance, e);
 

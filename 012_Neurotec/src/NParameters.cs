@@ -130,7 +130,7 @@ namespace Neurotec
 		/// <summary>
 		/// With no type given, the native type is queried first, which costs one extra native call.
 		/// </summary>
-		private static object GetValueRaw(NType nativeType, INObject obj, UInt16 partId, byte parameterCode, byte parameterIndex, UInt16 parameterId, Type parameterType)
+		private static object GetValueRaw(NType nativeType, NObject obj, UInt16 partId, byte parameterCode, byte parameterIndex, UInt16 parameterId, Type parameterType)
 		{
 			if (parameterType == null)
 			{
@@ -169,7 +169,7 @@ namespace Neurotec
 		/// exactly equals the parameter type, so boxing an int where a long is expected is
 		/// rejected.
 		/// </summary>
-		private static void SetValueRaw(NType nativeType, INObject obj, UInt16 partId, byte parameterCode, byte parameterIndex, UInt16 parameterId, Type parameterType, object value)
+		private static void SetValueRaw(NType nativeType, NObject obj, UInt16 partId, byte parameterCode, byte parameterIndex, UInt16 parameterId, Type parameterType, object value)
 		{
 			if (parameterType == null)
 			{
@@ -300,22 +300,22 @@ namespace Neurotec
 		/// <summary>
 		/// Code 0 with index 0 addresses the parameter value itself.
 		/// </summary>
-		public static object GetValue(NType nativeType, INObject obj, UInt16 partId, UInt16 parameterId)
+		public static object GetValue(NType nativeType, NObject obj, UInt16 partId, UInt16 parameterId)
 		{
 			return GetValueRaw(nativeType, obj, partId, 0, 0, parameterId, null);
 		}
 
-		public static T GetValue<T>(NType nativeType, INObject obj, UInt16 partId, UInt16 parameterId)
+		public static T GetValue<T>(NType nativeType, NObject obj, UInt16 partId, UInt16 parameterId)
 		{			
 			return (T)GetValueRaw(nativeType, obj, partId, 0, 0, parameterId, typeof(T));
 		}
 
-		public static void SetValue(NType nativeType, INObject obj, UInt16 partId, UInt16 parameterId, object value)
+		public static void SetValue(NType nativeType, NObject obj, UInt16 partId, UInt16 parameterId, object value)
 		{
 			SetValueRaw(nativeType, obj, partId, 0, 0, parameterId, null, value);
 		}
 
-		public static void SetValue<T>(NType nativeType, INObject obj, UInt16 partId, UInt16 parameterId, T value)
+		public static void SetValue<T>(NType nativeType, NObject obj, UInt16 partId, UInt16 parameterId, T value)
 		{			
 			SetValueRaw(nativeType, obj, partId, 0, 0, parameterId, typeof(T), value);
 		}

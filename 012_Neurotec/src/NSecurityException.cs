@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Security;
 
-namespace Neurotec
+namespace Neurotec.Security
 {
     /// <summary>
     /// The exception that is thrown when a security error is detected.

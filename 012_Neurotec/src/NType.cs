@@ -767,6 +767,25 @@ namespace Neurotec
 			}
 		}
 
+		/// <summary>
+		/// Old-style typed parameters of a part of this type (of obj, or of the type itself when
+		/// obj is null), read and written through NParameters.
+		/// </summary>
+		public object GetParameter(NObject obj, ushort partId, ushort parameterId)
+		{
+			return NParameters.GetValue(this, obj, partId, parameterId);
+		}
+
+		public T GetParameter<T>(NObject obj, ushort partId, ushort parameterId)
+		{
+			return NParameters.GetValue<T>(this, obj, partId, parameterId);
+		}
+
+		public void SetParameter(NObject obj, ushort partId, ushort parameterId, object value)
+		{
+			NParameters.SetValue(this, obj, partId, parameterId, value);
+		}
+
 		public void ResetPropertyValue(NObject obj, string name)
 		{
 			using (var nName = new NStringWrapper(name))

@@ -100,6 +100,10 @@ namespace Neurotec
 
         public static readonly bool WCharApi;
         public static readonly NEncoding StringEncoding;
+        /// <summary>
+        /// Calling convention of the imports that name it: the platform default, as for every other import.
+        /// </summary>
+        public const CallingConvention CallingConvention = System.Runtime.InteropServices.CallingConvention.Winapi;
 
         static NTypes()
         {

@@ -25,9 +25,22 @@ namespace Neurotec
         /// The base takes the error code first and the message second, the reverse of this
         /// constructor's order.
         /// </summary>
-        internal NWin32Exception(string message, string callStack, int errorCode)
+        internal NWin32Exception(string message, int errorCode, string callStack)
             : base(errorCode, message)
         {
+            // ErrorCode reads HResult, so it holds the error too (NSocketException reads it).
+            HResult = errorCode;
+            this.callStack = callStack;
+        }
+
+        /// <summary>
+        /// The base has no constructor that takes both the error and an inner exception, so the
+        /// error goes to HResult, which ErrorCode reads.
+        /// </summary>
+        internal NWin32Exception(string message, int errorCode, string callStack, Exception innerException)
+            : base(message, innerException)
+        {
+            HResult = errorCode;
             this.callStack = callStack;
         }
 

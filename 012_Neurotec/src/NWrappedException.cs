@@ -4,7 +4,7 @@ namespace Neurotec
 	using System.Runtime.Serialization;
 
 	[Serializable]
-	public sealed class NWrappedException : NeurotecException
+	public sealed class NWrappedException : NeurotecExceptionBase
 	{
 		/// <summary>
 		/// Internal so only the wrapper raises it, passing through the native error code and call

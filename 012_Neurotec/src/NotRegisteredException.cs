@@ -4,7 +4,7 @@ namespace Neurotec
 	using System.Runtime.Serialization;
 
 	[Serializable]
-	public sealed class NotRegisteredException : NeurotecException
+	public sealed class NotRegisteredException : NeurotecExceptionBase
 	{
 		#region Serialization
 

@@ -50,7 +50,7 @@ namespace Neurotec.IO
 		/// </summary>
 		private static Neurotec.Interop.HNObject Create(byte[] buffer, System.IO.FileAccess access, bool bufferExposable)
 		{
-			using (var s = Neurotec.NBuffer.FromArray(buffer))
+			using (var s = Neurotec.IO.NBuffer.FromArray(buffer))
 			{
 				return Create(s, access, bufferExposable);
 			}

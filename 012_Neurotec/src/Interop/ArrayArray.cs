@@ -108,9 +108,9 @@ namespace Neurotec.Interop
 				{
 					// The handle is borrowed: the wrapper is created without taking ownership, so
 					// disposing it leaves the slot's reference intact.
-					using (var value = Neurotec.NObject.FromHandle<NArray>(valuePtr, false, false))
+					using (var value = Neurotec.NObject.FromHandle<Neurotec.NArray>(valuePtr, false, false))
 					{
-						array.SetValue(NArray.ToArray(value), checked((arrayIndex + i)));
+						array.SetValue(Neurotec.NArray.ToArray(value), checked((arrayIndex + i)));
 					}
 				}
 				ptr = (System.IntPtr)((long)(System.IntPtr)ptr + System.IntPtr.Size);
@@ -140,9 +140,9 @@ namespace Neurotec.Interop
 				}
 				else
 				{
-					using (var value = Neurotec.NObject.FromHandle<NArray>(valuePtr, false, false))
+					using (var value = Neurotec.NObject.FromHandle<Neurotec.NArray>(valuePtr, false, false))
 					{
-						array[checked((arrayIndex + i))] = NArray.ToArray(value);
+						array[checked((arrayIndex + i))] = Neurotec.NArray.ToArray(value);
 					}
 				}
 				ptr = (System.IntPtr)((long)(System.IntPtr)ptr + System.IntPtr.Size);
@@ -178,9 +178,9 @@ namespace Neurotec.Interop
 			var valuePtr = System.Runtime.InteropServices.Marshal.ReadIntPtr(_ptr);
 			if (valuePtr == System.IntPtr.Zero)
 				return null;
-			using (var value = Neurotec.NObject.FromHandle<NArray>(valuePtr, false, false))
+			using (var value = Neurotec.NObject.FromHandle<Neurotec.NArray>(valuePtr, false, false))
 			{
-				return NArray.ToArray(value);
+				return Neurotec.NArray.ToArray(value);
 			}
 		}
 		#endregion

@@ -10,6 +10,14 @@ namespace Neurotec.Interop
 		internal static readonly Dictionary<IntPtr, WeakReference> _objectMap = new Dictionary<IntPtr, WeakReference>();
 		internal static readonly HNObject Empty = new HNObject(IntPtr.Zero, false);
 
+		/// <summary>
+		/// A new zero handle that owns nothing, to start an out variable from.
+		/// </summary>
+		public static HNObject Zero
+		{
+			get { return new HNObject(IntPtr.Zero, false); }
+		}
+
 		#region Native methods
 
 		[DllImport("NCore")]

@@ -96,6 +96,17 @@ namespace Neurotec.Interop
 		}
 
 		/// <summary>
+		/// Same as Handle.
+		/// </summary>
+		public HNString Value
+		{
+			get
+			{
+				return _hValue;
+			}
+		}
+
+		/// <summary>
 		/// The handle stays owned by the wrapper and is only valid until the wrapper is disposed.
 		/// </summary>
 		public static implicit operator HNString(NStringWrapper value)

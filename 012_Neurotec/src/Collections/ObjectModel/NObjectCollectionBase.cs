@@ -11,19 +11,34 @@ namespace Neurotec.Collections.ObjectModel
 	{
 		protected abstract int GetNative(HNObject handle, int index, out HNObject hValue);
 
-		protected abstract int GetAllNative(HNObject handle, System.IntPtr arhValues, int valuesLength);
+		protected virtual int GetAllNative(HNObject handle, System.IntPtr arhValues, int valuesLength)
+		{
+			throw new System.NotSupportedException();
+		}
 
-		protected abstract int GetAllOutNative(HNObject handle, out System.IntPtr arhValues, out int valueCount);
+		protected virtual int GetAllOutNative(HNObject handle, out System.IntPtr arhValues, out int valueCount)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected abstract int SetNative(HNObject handle, int index, HNObject hValue);
 
-		protected abstract int AddNative(HNObject handle, HNObject hValue);
+		protected virtual int AddNative(HNObject handle, HNObject hValue)
+		{
+			throw new System.NotSupportedException();
+		}
 
-		protected abstract int AddWithOutIndexNative(HNObject handle, HNObject hValue, out int index);
+		protected virtual int AddWithOutIndexNative(HNObject handle, HNObject hValue, out int index)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected abstract int InsertNative(HNObject handle, int index, HNObject hValue);
 
-		protected abstract int RemoveWithOutIndexNative(HNObject handle, HNObject hValue, out int index);
+		protected virtual int RemoveWithOutIndexNative(HNObject handle, HNObject hValue, out int index)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected NObjectCollectionBase(NObject owner)
 			: base(owner)

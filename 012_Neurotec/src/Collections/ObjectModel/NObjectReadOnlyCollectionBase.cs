@@ -11,9 +11,15 @@ namespace Neurotec.Collections.ObjectModel
 	{
 		protected abstract int GetNative(HNObject handle, int index, out HNObject hValue);
 
-		protected abstract int GetAllNative(HNObject handle, System.IntPtr arhValues, int valuesLength);
+		protected virtual int GetAllNative(HNObject handle, System.IntPtr arhValues, int valuesLength)
+		{
+			throw new System.NotSupportedException();
+		}
 
-		protected abstract int GetAllOutNative(HNObject handle, out System.IntPtr arhValues, out int valueCount);
+		protected virtual int GetAllOutNative(HNObject handle, out System.IntPtr arhValues, out int valueCount)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected NObjectReadOnlyCollectionBase(NObject owner)
 			: base(owner)

@@ -27,23 +27,41 @@ namespace Neurotec.Collections.ObjectModel
 
 		protected abstract Func<IntPtr, int, IList> GetItemsToList();
 
-		protected abstract Func<NObject, object> GetObjectToCollection();
+		protected virtual Func<NObject, object> GetObjectToCollection()
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected abstract int GetCountNative(HNObject handle, out int value);
 
-		protected abstract int GetCapacityNative(HNObject handle, out int value);
+		protected virtual int GetCapacityNative(HNObject handle, out int value)
+		{
+			throw new System.NotSupportedException();
+		}
 
-		protected abstract int SetCapacityNative(HNObject handle, int value);
+		protected virtual int SetCapacityNative(HNObject handle, int value)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected abstract int RemoveAtNative(HNObject handle, int index);
 
-		protected abstract int RemoveRangeNative(HNObject handle, int index, int count);
+		protected virtual int RemoveRangeNative(HNObject handle, int index, int count)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected abstract int ClearNative(HNObject handle);
 
-		protected abstract int AddCollectionChangedNative(HNObject hObject, HNCallback hCallback);
+		protected virtual int AddCollectionChangedNative(HNObject hObject, HNCallback hCallback)
+		{
+			throw new System.NotSupportedException();
+		}
 
-		protected abstract int RemoveCollectionChangedNative(HNObject hObject, HNCallback hCallback);
+		protected virtual int RemoveCollectionChangedNative(HNObject hObject, HNCallback hCallback)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		protected sealed override int AddInternal(T value)
 		{

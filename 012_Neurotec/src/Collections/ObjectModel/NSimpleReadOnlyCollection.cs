@@ -48,7 +48,10 @@ namespace Neurotec.Collections.ObjectModel
 		/// When overridden in derived type gets method that returns the collection of the specified owner.
 		/// </summary>
 		/// <returns>Method used to get the collection.</returns>
-		protected abstract Func<NObject, object> GetObjectToCollection();
+		protected virtual Func<NObject, object> GetObjectToCollection()
+		{
+			throw new System.NotSupportedException();
+		}
 
 		/// <summary>
 		/// When overridden in derived type gets the number of elements in the collection.
@@ -68,7 +71,10 @@ namespace Neurotec.Collections.ObjectModel
 		/// <returns>
 		/// Zero(<see cref="NResult.Success"/>) if operation is successful or other error code in case of error.
 		/// </returns>
-		protected abstract int AddCollectionChangedNative(Interop.HNObject hObject, Interop.HNCallback hCallback);
+		protected virtual int AddCollectionChangedNative(Interop.HNObject hObject, Interop.HNCallback hCallback)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		/// <summary>
 		/// When overridden in derived type removes a collection changed callback.
@@ -78,7 +84,10 @@ namespace Neurotec.Collections.ObjectModel
 		/// <returns>
 		/// Zero(<see cref="NResult.Success"/>) if operation is successful or other error code in case of error.
 		/// </returns>
-		protected abstract int RemoveCollectionChangedNative(Interop.HNObject hObject, Interop.HNCallback hCallback);
+		protected virtual int RemoveCollectionChangedNative(Interop.HNObject hObject, Interop.HNCallback hCallback)
+		{
+			throw new System.NotSupportedException();
+		}
 
 		#endregion
 

@@ -58,11 +58,11 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
 					// The ValueTypeArray now owns the buffer and will free it. Zeroing the local
 					// stops the finally block from freeing it a second time. If the constructor
 					// throws, the local still holds the pointer and finally frees it.
-					arValues = nint.Zero;
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					((NativeArray)valueTypeArray).CopyTo(array, index);
 				}
@@ -92,8 +92,8 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-					arValues = nint.Zero;
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					valueTypeArray.CopyTo(array, arrayIndex);
 				}
@@ -124,8 +124,8 @@ namespace Neurotec.Collections.ObjectModel
 			NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 			try
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-				arValues = nint.Zero;
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+				arValues = IntPtr.Zero;
 				valueCount = 0;
 				return valueTypeArray.ToArray();
 			}
@@ -184,11 +184,11 @@ namespace Neurotec.Collections.ObjectModel
 
 		protected sealed override Func<nint, int, System.Collections.IList> GetItemsToList()
 		{
-			// Converts a native block handed over by the base class. ownsNativeArray is false
+			// Converts a native block handed over by the base class. ownsPtr is false
 			// because the caller keeps ownership of arItems.
 			return (nint arItems, int itemCount) =>
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsNativeArray: false);
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsPtr: false);
 				return valueTypeArray.ToArray();
 			};
 		}

@@ -39,11 +39,11 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
 					// Ownership has moved to valueTypeArray. Clearing the pointer keeps finally
 					// from freeing it again, while a throwing constructor still leaves it to be
 					// freed.
-					arValues = nint.Zero;
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					((NativeArray)valueTypeArray).CopyTo(array, index);
 				}
@@ -73,8 +73,8 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-					arValues = nint.Zero;
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					valueTypeArray.CopyTo(array, arrayIndex);
 				}
@@ -100,8 +100,8 @@ namespace Neurotec.Collections.ObjectModel
 			NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 			try
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-				arValues = nint.Zero;
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+				arValues = IntPtr.Zero;
 				valueCount = 0;
 				return valueTypeArray.ToArray();
 			}
@@ -116,7 +116,7 @@ namespace Neurotec.Collections.ObjectModel
 			// The block belongs to the caller, so it is only copied here and never freed.
 			return (nint arItems, int itemCount) =>
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsNativeArray: false);
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsPtr: false);
 				return valueTypeArray.ToArray();
 			};
 		}

@@ -51,10 +51,10 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), baseIndex, out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
 					// The array now frees the native buffer. Resetting the local prevents a double
 					// free in finally, while a failure before this point still frees it there.
-					arValues = nint.Zero;
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					((NativeArray)valueTypeArray).CopyTo(array, arrayIndex);
 				}
@@ -88,8 +88,8 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), baseIndex, out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-					arValues = nint.Zero;
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					valueTypeArray.CopyTo(array, arrayIndex);
 				}
@@ -130,8 +130,8 @@ namespace Neurotec.Collections.ObjectModel
 			NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), baseIndex, out var arValues, out var valueCount));
 			try
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-				arValues = nint.Zero;
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+				arValues = IntPtr.Zero;
 				valueCount = 0;
 				return valueTypeArray.ToArray();
 			}

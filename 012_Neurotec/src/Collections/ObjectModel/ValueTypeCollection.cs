@@ -51,10 +51,10 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
 					// Hands the buffer to the array, which frees it. The zeroed local makes
 					// finally a no-op unless construction failed.
-					arValues = nint.Zero;
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					((NativeArray)valueTypeArray).CopyTo(array, index);
 				}
@@ -87,8 +87,8 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-					arValues = nint.Zero;
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					valueTypeArray.CopyTo(array, arrayIndex);
 				}
@@ -128,8 +128,8 @@ namespace Neurotec.Collections.ObjectModel
 			NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 			try
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-				arValues = nint.Zero;
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+				arValues = IntPtr.Zero;
 				valueCount = 0;
 				return valueTypeArray.ToArray();
 			}
@@ -191,7 +191,7 @@ namespace Neurotec.Collections.ObjectModel
 			// Does not take ownership of arItems, so the caller must free it.
 			return (nint arItems, int itemCount) =>
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsNativeArray: false);
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsPtr: false);
 				return valueTypeArray.ToArray();
 			};
 		}

@@ -40,10 +40,10 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
 					// The array is now responsible for the buffer. Clearing the local avoids
 					// freeing it twice in finally.
-					arValues = nint.Zero;
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					((NativeArray)valueTypeArray).CopyTo(array, index);
 				}
@@ -72,8 +72,8 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 				try
 				{
-					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-					arValues = nint.Zero;
+					using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+					arValues = IntPtr.Zero;
 					valueCount = 0;
 					valueTypeArray.CopyTo(array, arrayIndex);
 				}
@@ -109,8 +109,8 @@ namespace Neurotec.Collections.ObjectModel
 			NResult.Check(GetAllOutNative(NObject.ToHandle(_owner), out var arValues, out var valueCount));
 			try
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsNativeArray: true);
-				arValues = nint.Zero;
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arValues, valueCount, ownsPtr: true);
+				arValues = IntPtr.Zero;
 				valueCount = 0;
 				return valueTypeArray.ToArray();
 			}
@@ -125,7 +125,7 @@ namespace Neurotec.Collections.ObjectModel
 			// The caller keeps ownership of the native block, so it is copied but not freed.
 			return (nint arItems, int itemCount) =>
 			{
-				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsNativeArray: false);
+				using ValueTypeArray<T> valueTypeArray = new ValueTypeArray<T>(arItems, itemCount, ownsPtr: false);
 				return valueTypeArray.ToArray();
 			};
 		}

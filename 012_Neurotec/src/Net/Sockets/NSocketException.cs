@@ -39,7 +39,7 @@ namespace Neurotec.Net.Sockets
 			{
 				_externalError = win32Exception.ErrorCode;
 				// The inner error's call stack comes first, followed by the call stack passed in.
-				_callStack = win32Exception._callStack + callStack;
+				_callStack = win32Exception.UnmanagedStackTrace + callStack;
 			}
 			else
 			{
