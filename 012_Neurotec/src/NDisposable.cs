@@ -20,7 +20,7 @@ namespace Neurotec
 
 		public virtual void Dispose()
 		{
-			if (!_isDisposed)
+			if (!_isDisposed && !IsOwned)
 			{
 				Dispose(true);
 				_isDisposed = true;
@@ -37,6 +37,14 @@ namespace Neurotec
 			{
 				throw new ObjectDisposedException(GetType().FullName);
 			}
+		}
+
+		/// <summary>
+		/// True while another object (a collection or a manager) owns this one: Dispose leaves it alone.
+		/// </summary>
+		protected virtual bool IsOwned
+		{
+			get { return false; }
 		}
 
 		public virtual bool IsDisposed

@@ -1048,6 +1048,37 @@ namespace Neurotec
 		}
 		#endregion
 
+		#region Legacy members
+		/// <summary>
+		/// Raises an event through the context when one is given (synchronously), else on the calling thread.
+		/// </summary>
+		public static void Invoke<TEventArgs>(EventInvoker<TEventArgs> invoker, TEventArgs ea, System.Threading.SynchronizationContext synchronizationContext) where TEventArgs : EventArgs
+		{
+			if (synchronizationContext == null) invoker(ea);
+			else synchronizationContext.Send(state => invoker((TEventArgs)state), ea);
+		}
+
+		protected T GetParameter<T>(ushort parameterId)
+		{
+			return GetParameter<T>(0, parameterId);
+		}
+
+		protected T GetParameter<T>(ushort partId, ushort parameterId)
+		{
+			return GetNativeType().GetParameter<T>(this, partId, parameterId);
+		}
+
+		protected void SetParameter<T>(ushort parameterId, T value)
+		{
+			SetParameter(0, parameterId, value);
+		}
+
+		protected void SetParameter<T>(ushort partId, ushort parameterId, T value)
+		{
+			GetNativeType().SetParameter(this, partId, parameterId, value);
+		}
+		#endregion
+
 		#region GetNativeType
 		public NType GetNativeType()
 		{

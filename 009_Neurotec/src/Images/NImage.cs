@@ -1094,6 +1094,41 @@ namespace Neurotec.Images
 		}
 
 		/// <summary>
+		/// Converts the image to a new System.Drawing bitmap (see GdiExtensions.WriteTo).
+		/// </summary>
+		public System.Drawing.Bitmap ToBitmap()
+		{
+			return this.WriteTo(null);
+		}
+
+		/// <summary>
+		/// A GDI bitmap handle of a new bitmap holding this image; the caller frees it.
+		/// </summary>
+		public IntPtr ToHBitmap()
+		{
+			using (System.Drawing.Bitmap bitmap = ToBitmap())
+			{
+				return bitmap.GetHbitmap();
+			}
+		}
+
+		public static NImage FromBitmap(System.Drawing.Bitmap bitmap)
+		{
+			return GdiExtensions.FromBitmap(bitmap);
+		}
+
+		/// <summary>
+		/// The handle stays the caller's; the pixels are copied into a new image.
+		/// </summary>
+		public static NImage FromHBitmap(IntPtr hBitmap)
+		{
+			using (System.Drawing.Bitmap bitmap = System.Drawing.Image.FromHbitmap(hBitmap))
+			{
+				return FromBitmap(bitmap);
+			}
+		}
+
+		/// <summary>
 		/// Returns a new image. The caller owns it and should dispose it.
 		/// </summary>
 		public NImage RotateFlip(NImageRotateFlipType rotateFlipType)

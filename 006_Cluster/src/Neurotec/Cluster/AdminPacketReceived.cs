@@ -1,10 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Neurotec.IO;
-using Neurotec.Fingers;
-using Neurotec.Palms;
-using Neurotec.Irises;
-using Neurotec.Images;
 
 namespace Neurotec.Cluster
 {

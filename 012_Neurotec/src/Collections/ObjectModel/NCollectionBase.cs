@@ -125,6 +125,11 @@ namespace Neurotec.Collections.ObjectModel
 
 		bool IList.IsFixedSize
 		{
+			get { return IsFixedSize; }
+		}
+
+		protected virtual bool IsFixedSize
+		{
 			get { return false; }
 		}
 	}

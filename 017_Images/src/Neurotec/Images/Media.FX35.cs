@@ -272,7 +272,8 @@ namespace Neurotec.Images
 		/// </summary>
 		public static BitmapSource ToBitmapSource(this NImage image)
 		{
-			return image.WriteTo(null);
+			// Typed null: the GDI twin WriteTo(this NImage, Bitmap) in 009 also takes a null.
+			return image.WriteTo((WriteableBitmap)null);
 		}
 	}
 }

@@ -40,14 +40,14 @@ namespace Neurotec.Images.Processing
 			try
 			{
 				// NResult.Check turns a failing native result code into an exception.
-				NResult.Check(NrgbipInvert(image.GetHandle(), out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				NResult.Check(NrgbipInvert(image.SafeHandle, out hResultImage));
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
 				// Releases the native handle if the call or the wrapping throws, so a half-made
 				// result does not leak; the exception is then rethrown unchanged.
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -60,7 +60,7 @@ namespace Neurotec.Images.Processing
 			if (image == null) throw new ArgumentNullException("image");
 			if (dstImage == null) throw new ArgumentNullException("dstImage");
 
-			NResult.Check(NrgbipInvertDst(image.GetHandle(), dstImage.GetHandle()));
+			NResult.Check(NrgbipInvertDst(image.SafeHandle, dstImage.SafeHandle));
 		}
 
 		/// <summary>
@@ -70,7 +70,7 @@ namespace Neurotec.Images.Processing
 		{
 			if (image == null) throw new ArgumentNullException("image");
 
-			NResult.Check(NrgbipInvertSame(image.GetHandle()));
+			NResult.Check(NrgbipInvertSame(image.SafeHandle));
 		}
 
 		/// <summary>
@@ -82,12 +82,12 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipAdjustBrightnessContrast(image.GetHandle(), brightness, contrast, out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				NResult.Check(NrgbipAdjustBrightnessContrast(image.SafeHandle, brightness, contrast, out hResultImage));
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -97,14 +97,14 @@ namespace Neurotec.Images.Processing
 			if (image == null) throw new ArgumentNullException("image");
 			if (dstImage == null) throw new ArgumentNullException("dstImage");
 
-			NResult.Check(NrgbipAdjustBrightnessContrastDst(image.GetHandle(), dstImage.GetHandle(), brightness, contrast));
+			NResult.Check(NrgbipAdjustBrightnessContrastDst(image.SafeHandle, dstImage.SafeHandle, brightness, contrast));
 		}
 
 		public static void AdjustBrightnessContrastSame(NImage image, double brightness, double contrast)
 		{
 			if (image == null) throw new ArgumentNullException("image");
 
-			NResult.Check(NrgbipAdjustBrightnessContrastSame(image.GetHandle(), brightness, contrast));
+			NResult.Check(NrgbipAdjustBrightnessContrastSame(image.SafeHandle, brightness, contrast));
 		}
 
 		/// <summary>
@@ -120,15 +120,15 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipAdjustChannelsBrightnessContrast(image.GetHandle(),
+				NResult.Check(NrgbipAdjustChannelsBrightnessContrast(image.SafeHandle,
 					redBrightness, redContrast,
 					greenBrightness, greenContrast,
 					blueBrightness, blueContrast, out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -141,7 +141,7 @@ namespace Neurotec.Images.Processing
 			if (image == null) throw new ArgumentNullException("image");
 			if (dstImage == null) throw new ArgumentNullException("dstImage");
 
-			NResult.Check(NrgbipAdjustChannelsBrightnessContrastDst(image.GetHandle(), dstImage.GetHandle(),
+			NResult.Check(NrgbipAdjustChannelsBrightnessContrastDst(image.SafeHandle, dstImage.SafeHandle,
 				redBrightness, redContrast,
 				greenBrightness, greenContrast,
 				blueBrightness, blueContrast));
@@ -154,7 +154,7 @@ namespace Neurotec.Images.Processing
 		{
 			if (image == null) throw new ArgumentNullException("image");
 
-			NResult.Check(NrgbipAdjustChannelsBrightnessContrastSame(image.GetHandle(),
+			NResult.Check(NrgbipAdjustChannelsBrightnessContrastSame(image.SafeHandle,
 				redBrightness, redContrast,
 				greenBrightness, greenContrast,
 				blueBrightness, blueContrast));
@@ -170,12 +170,12 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipColorMatrixTransform(image.GetHandle(), colorMatrix, out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				NResult.Check(NrgbipColorMatrixTransform(image.SafeHandle, colorMatrix, out hResultImage));
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -189,14 +189,14 @@ namespace Neurotec.Images.Processing
 			if (image == null) throw new ArgumentNullException("image");
 			if (resultImage == null) throw new ArgumentNullException("resultImage");
 
-			NResult.Check(NrgbipColorMatrixTransformDst(image.GetHandle(), resultImage.GetHandle(), colorMatrix));
+			NResult.Check(NrgbipColorMatrixTransformDst(image.SafeHandle, resultImage.SafeHandle, colorMatrix));
 		}
 
 		public static void ColorMatrixTransformSame(NImage image, double[] colorMatrix)
 		{
 			if (image == null) throw new ArgumentNullException("image");
 
-			NResult.Check(NrgbipColorMatrixTransformSame(image.GetHandle(), colorMatrix));
+			NResult.Check(NrgbipColorMatrixTransformSame(image.SafeHandle, colorMatrix));
 		}
 
 		/// <summary>
@@ -209,12 +209,12 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipAlphaBlend(imageA.GetHandle(), imageB.GetHandle(), alpha, out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				NResult.Check(NrgbipAlphaBlend(imageA.SafeHandle, imageB.SafeHandle, alpha, out hResultImage));
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -225,7 +225,7 @@ namespace Neurotec.Images.Processing
 			if (imageB == null) throw new ArgumentNullException("imageB");
 			if (resultImage == null) throw new ArgumentNullException("resultImage");
 
-			NResult.Check(NrgbipAlphaBlendDst(imageA.GetHandle(), imageB.GetHandle(), resultImage.GetHandle(), alpha));
+			NResult.Check(NrgbipAlphaBlendDst(imageA.SafeHandle, imageB.SafeHandle, resultImage.SafeHandle, alpha));
 		}
 
 		/// <summary>
@@ -236,7 +236,7 @@ namespace Neurotec.Images.Processing
 			if (imageA == null) throw new ArgumentNullException("imageA");
 			if (imageB == null) throw new ArgumentNullException("imageB");
 
-			NResult.Check(NrgbipAlphaBlendSame(imageA.GetHandle(), imageB.GetHandle(), alpha));
+			NResult.Check(NrgbipAlphaBlendSame(imageA.SafeHandle, imageB.SafeHandle, alpha));
 		}
 
 		/// <summary>
@@ -250,12 +250,12 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipAlphaBlendColor(imageA.GetHandle(), imageB.GetHandle(), r, g, b, a, out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				NResult.Check(NrgbipAlphaBlendColor(imageA.SafeHandle, imageB.SafeHandle, r, g, b, a, out hResultImage));
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -267,7 +267,7 @@ namespace Neurotec.Images.Processing
 			if (imageB == null) throw new ArgumentNullException("imageB");
 			if (resultImage == null) throw new ArgumentNullException("resultImage");
 
-			NResult.Check(NrgbipAlphaBlendColorDst(imageA.GetHandle(), imageB.GetHandle(), resultImage.GetHandle(), r, g, b, a));
+			NResult.Check(NrgbipAlphaBlendColorDst(imageA.SafeHandle, imageB.SafeHandle, resultImage.SafeHandle, r, g, b, a));
 		}
 
 		public static void AlphaBlendSame(NImage imageA, NImage imageB,
@@ -276,7 +276,7 @@ namespace Neurotec.Images.Processing
 			if (imageA == null) throw new ArgumentNullException("imageA");
 			if (imageB == null) throw new ArgumentNullException("imageB");
 
-			NResult.Check(NrgbipAlphaBlendColorSame(imageA.GetHandle(), imageB.GetHandle(), r, g, b, a));
+			NResult.Check(NrgbipAlphaBlendColorSame(imageA.SafeHandle, imageB.SafeHandle, r, g, b, a));
 		}
 
 		/// <summary>
@@ -290,12 +290,12 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipAlphaBlendColorMatrix(imageA.GetHandle(), imageB.GetHandle(), colorMatrix, out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				NResult.Check(NrgbipAlphaBlendColorMatrix(imageA.SafeHandle, imageB.SafeHandle, colorMatrix, out hResultImage));
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -306,7 +306,7 @@ namespace Neurotec.Images.Processing
 			if (imageB == null) throw new ArgumentNullException("imageB");
 			if (resultImage == null) throw new ArgumentNullException("resultImage");
 
-			NResult.Check(NrgbipAlphaBlendColorMatrixDst(imageA.GetHandle(), imageB.GetHandle(), resultImage.GetHandle(), colorMatrix));
+			NResult.Check(NrgbipAlphaBlendColorMatrixDst(imageA.SafeHandle, imageB.SafeHandle, resultImage.SafeHandle, colorMatrix));
 		}
 
 		public static void AlphaBlendSame(NImage imageA, NImage imageB, double[] colorMatrix)
@@ -314,7 +314,7 @@ namespace Neurotec.Images.Processing
 			if (imageA == null) throw new ArgumentNullException("imageA");
 			if (imageB == null) throw new ArgumentNullException("imageB");
 
-			NResult.Check(NrgbipAlphaBlendColorMatrixSame(imageA.GetHandle(), imageB.GetHandle(), colorMatrix));
+			NResult.Check(NrgbipAlphaBlendColorMatrixSame(imageA.SafeHandle, imageB.SafeHandle, colorMatrix));
 		}
 
 		/// <summary>
@@ -332,16 +332,16 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipRotatedCopy(image.GetHandle(), centerX, centerY, angle, radiusX, radiusY,
+				NResult.Check(NrgbipRotatedCopy(image.SafeHandle, centerX, centerY, angle, radiusX, radiusY,
 					interpolateBackground, backgroundColor, resultWidth, resultHeight, new UIntPtr(checked((uint)resultStride)),
 					out hResultImage));
 				// If the cast above throws, hResultImage is still Zero, so the catch block has
 				// nothing to dispose.
-				return (NImage)NObject.FromHandle(hResultImage);
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -357,13 +357,13 @@ namespace Neurotec.Images.Processing
 			HNObject hResultImage = HNObject.Zero;
 			try
 			{
-				NResult.Check(NrgbipScale(image.GetHandle(), srcLeft, srcTop, srcWidth, srcHeight, resultWidth, resultHeight, interpolationMode,
+				NResult.Check(NrgbipScale(image.SafeHandle, srcLeft, srcTop, srcWidth, srcHeight, resultWidth, resultHeight, interpolationMode,
 					out hResultImage));
-				return (NImage)NObject.FromHandle(hResultImage);
+				return NObject.FromHandle<NImage>(hResultImage);
 			}
 			catch
 			{
-				Safe.Dispose(ref hResultImage);
+				hResultImage.Dispose();
 				throw;
 			}
 		}
@@ -379,7 +379,7 @@ namespace Neurotec.Images.Processing
 			if (image == null) throw new ArgumentNullException("image");
 			if (dstImage == null) throw new ArgumentNullException("dstImage");
 
-			NResult.Check(NrgbipScaleDst(image.GetHandle(), srcLeft, srcTop, srcWidth, srcHeight, dstImage.GetHandle(), dstLeft, dstTop, dstWidth, dstHeight, interpolationMode));
+			NResult.Check(NrgbipScaleDst(image.SafeHandle, srcLeft, srcTop, srcWidth, srcHeight, dstImage.SafeHandle, dstLeft, dstTop, dstWidth, dstHeight, interpolationMode));
 		}
 
 		#endregion

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Neurotec;
+using Neurotec.Gui;
+using Neurotec.Plugins;
+using Xunit;
+
+namespace Gui.Tests
+{
+	public class PluginManagerTests
+	{
+		// The device plugin manager that NDeviceManager.PluginManager hands out: the NCore stand-in's
+		// manager of the "NDevices" interface, which finds the virtual devices plugin beside it.
+		[DllImport("NCore")]
+		private static extern IntPtr NStubPluginManagerGet(string interfaceType, uint interfaceVersionRange);
+
+		private static IEnumerable<Control> All(Control parent)
+		{
+			return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+		}
+
+		// U2: the dialog lists the manager's plugins with module title, file name and state, titles
+		// itself from the interface type and preselects the given plugin.
+		[Fact]
+		public void PluginManagerBoxListsPlugins()
+		{
+			NPluginManager manager = NObject.FromHandle<NPluginManager>(NStubPluginManagerGet("NDevices", 0x01000100));
+			NPlugin plugin = manager.Plugins.ToArray().Single(p => p.FileName == "libNdmVirtual.so");
+			string[] row = null;
+			string text = null;
+			bool selected = false;
+			Application.Idle += ReadDialog;
+			try
+			{
+				PluginManagerBox.Show(manager, plugin);
+			}
+			finally
+			{
+				Application.Idle -= ReadDialog;
+			}
+			Assert.Equal("NDevices Plugin Manager", text);
+			Assert.StartsWith(plugin.Module.Title + " (", row[0]);
+			Assert.Contains("libNdmVirtual.so", row);
+			Assert.Contains(plugin.State.ToString(), row);
+			Assert.True(selected);
+
+			void ReadDialog(object sender, EventArgs e)
+			{
+				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
+				if (form == null) return;
+				Application.Idle -= ReadDialog;
+				ListView list = All(form).OfType<ListView>().First(l => l.Items.Cast<ListViewItem>().Any(i => i.Tag == plugin));
+				Assert.Equal(string.Join(",", manager.Plugins.Select(p => p.FileName).OrderBy(n => n)), string.Join(",", list.Items.Cast<ListViewItem>().Select(i => ((NPlugin)i.Tag).FileName).OrderBy(n => n)));
+				ListViewItem item = list.Items.Cast<ListViewItem>().Single(i => i.Tag == plugin);
+				row = item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
+				selected = item.Selected;
+				text = form.Text;
+				form.Close();
+			}
+		}
+
+		// A null manager is refused before any window opens.
+		[Fact]
+		public void PluginManagerBoxRejectsNullManager()
+		{
+			Assert.Throws<ArgumentNullException>(() => PluginManagerBox.Show(null));
+		}
+	}
+}

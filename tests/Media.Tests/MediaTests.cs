@@ -1,0 +1,324 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using Neurotec;
+using Neurotec.Images;
+using Neurotec.IO;
+using Neurotec.Media;
+using Neurotec.SmartCards;
+using Neurotec.Sound;
+using Neurotec.Video;
+using System.Threading;
+using Xunit;
+
+namespace Media.Tests
+{
+	public class MediaTests
+	{
+		// A 4 x 3 RGB image: every pixel (x, y) is (10 x, 20 y, 200), pixel (1, 2) is pure red.
+		private static NImage CreateRgbImage()
+		{
+			var pixels = new byte[4 * 3 * 3];
+			for (int y = 0; y < 3; y++)
+				for (int x = 0; x < 4; x++)
+				{
+					pixels[(y * 4 + x) * 3] = (byte)(10 * x);
+					pixels[(y * 4 + x) * 3 + 1] = (byte)(20 * y);
+					pixels[(y * 4 + x) * 3 + 2] = 200;
+				}
+			pixels[(2 * 4 + 1) * 3] = 255;
+			pixels[(2 * 4 + 1) * 3 + 1] = 0;
+			pixels[(2 * 4 + 1) * 3 + 2] = 0;
+			using (var buffer = new NBuffer(pixels))
+			{
+				return NImage.FromData(NPixelFormat.Rgb8U, 4, 3, 0, 4 * 3, buffer);
+			}
+		}
+
+		private static string TempFile(string extension)
+		{
+			return Path.Combine(Path.GetTempPath(), "media-test-" + Guid.NewGuid().ToString("N") + extension);
+		}
+
+		// M1: an RGB image converted to grayscale keeps its size and turns red into its luminance.
+		[Fact]
+		public void RgbImageConvertsToGrayscale()
+		{
+			using (NImage rgb = CreateRgbImage())
+			using (NImage gray = NImage.FromImage(NPixelFormat.Grayscale8U, 0, rgb))
+			{
+				Assert.Equal(NPixelFormat.Grayscale8U, gray.PixelFormat);
+				Assert.Equal(4u, gray.Width);
+				Assert.Equal(3u, gray.Height);
+				Assert.Equal(new byte[] { 76 }, gray.GetPixel(1, 2));
+				Assert.Equal(new byte[] { 255, 0, 0 }, rgb.GetPixel(1, 2));
+			}
+		}
+
+		// M1: a quarter turn clockwise moves the bottom-left area to the top-left; a crop keeps the chosen area.
+		[Fact]
+		public void RotateAndCropMovePixels()
+		{
+			using (NImage rgb = CreateRgbImage())
+			using (NImage rotated = rgb.RotateFlip(NImageRotateFlipType.Rotate90))
+			using (NImage cropped = rgb.Crop(1, 1, 2, 2))
+			{
+				Assert.Equal(3u, rotated.Width);
+				Assert.Equal(4u, rotated.Height);
+				Assert.Equal(new byte[] { 255, 0, 0 }, rotated.GetPixel(0, 1));
+				Assert.Equal(2u, cropped.Width);
+				Assert.Equal(new byte[] { 255, 0, 0 }, cropped.GetPixel(0, 1));
+			}
+		}
+
+		// M2: each format, chosen by the file name, keeps the size and (grayscale ones as gray) the format; the
+		// lossless ones every pixel.
+		[Theory]
+		[InlineData(".png", true, false)]
+		[InlineData(".jpg", false, false)]
+		[InlineData(".bmp", true, false)]
+		[InlineData(".tif", true, false)]
+		[InlineData(".webp", false, false)]
+		[InlineData(".jp2", false, false)]
+		[InlineData(".ihead", true, true)]
+		[InlineData(".wsq", true, true)]
+		public void ImageFileRoundTrips(string extension, bool lossless, bool grayscale)
+		{
+			string fileName = TempFile(extension);
+			try
+			{
+				using (NImage rgb = CreateRgbImage())
+				{
+					rgb.Save(fileName);
+					using (NImage loaded = NImage.FromFile(fileName))
+					{
+						Assert.Equal(grayscale ? NPixelFormat.Grayscale8U : NPixelFormat.Rgb8U, loaded.PixelFormat);
+						Assert.Equal(4u, loaded.Width);
+						Assert.Equal(3u, loaded.Height);
+						if (lossless) Assert.Equal(grayscale ? new byte[] { 76 } : new byte[] { 255, 0, 0 }, loaded.GetPixel(1, 2));
+					}
+				}
+			}
+			finally
+			{
+				File.Delete(fileName);
+			}
+		}
+
+		// M2: a format's writer gives the encoded image, and the reader chosen from those bytes reads it once.
+		[Fact]
+		public void FormatWriterAndReaderRoundTrip()
+		{
+			using (NImage rgb = CreateRgbImage())
+			using (NImageWriter writer = NImageFormat.Png.OpenWriter())
+			{
+				writer.Write(rgb, null, 0);
+				using (NBuffer png = writer.GetBuffer())
+				using (NImageReader reader = NImageFormat.SelectReader(png))
+				using (NImage read = reader.Read())
+				{
+					Assert.Equal("PNG", reader.Format.Name);
+					Assert.Equal(new byte[] { 255, 0, 0 }, read.GetPixel(1, 2));
+					Assert.Null(reader.Read());
+				}
+			}
+		}
+
+		// M2: a NIST comment saved to a file reads back with its values and the line count in NIST_COM.
+		[Fact]
+		public void NistComRoundTrips()
+		{
+			string fileName = TempFile(".ncm");
+			try
+			{
+				using (var nistCom = new NistCom())
+				{
+					nistCom.Items.Add("NIST_COM", "0");
+					nistCom.Items.Add("PIX_WIDTH", "4");
+					nistCom.Items["PPI"] = "500";
+					nistCom.Save(fileName);
+				}
+				using (var loaded = new NistCom(fileName))
+				{
+					Assert.Equal(3, loaded.Items.Count);
+					Assert.Equal("3", loaded.Items["NIST_COM"]);
+					Assert.Equal("500", loaded.Items["PPI"]);
+				}
+			}
+			finally
+			{
+				File.Delete(fileName);
+			}
+		}
+
+		// M2 errors: a missing file and bytes in no image format are refused.
+		[Fact]
+		public void LoadingMissingOrUnknownDataFails()
+		{
+			Assert.ThrowsAny<FileNotFoundException>(() => NImage.FromFile(TempFile(".png")));
+			Assert.ThrowsAny<FormatException>(() => NImage.FromMemory(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }));
+		}
+
+		// M3: NImage to System.Drawing.Bitmap and back keeps the size and the colours.
+		[Fact]
+		public void ImageConvertsToBitmapAndBack()
+		{
+			using (NImage rgb = CreateRgbImage())
+			using (Bitmap bitmap = rgb.ToBitmap())
+			{
+				Assert.Equal(4, bitmap.Width);
+				Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), bitmap.GetPixel(1, 2).ToArgb());
+				Assert.Equal(Color.FromArgb(30, 40, 200).ToArgb(), bitmap.GetPixel(3, 2).ToArgb());
+				using (NImage back = NImage.FromBitmap(bitmap))
+				{
+					Assert.Equal(NPixelFormat.Rgb8U, back.PixelFormat);
+					Assert.Equal(new byte[] { 30, 40, 200 }, back.GetPixel(3, 2));
+				}
+			}
+		}
+
+		// M4: a stereo 16-bit buffer saved as WAV loads back with the same format, rate and samples.
+		[Fact]
+		public void SoundBufferWavRoundTrips()
+		{
+			var samples = new short[] { 0, 1000, -1000, 32767, -32768, 5 };
+			var bytes = new byte[samples.Length * 2];
+			Buffer.BlockCopy(samples, 0, bytes, 0, bytes.Length);
+			using (var data = new NBuffer(bytes))
+			using (NSoundBuffer sound = NSoundBuffer.FromData(NSoundFormat.Stereo16S, 8000, 3, data))
+			using (NBuffer wav = sound.Save((NObject)null))
+			using (NSoundBuffer loaded = NSoundBuffer.FromMemory(wav))
+			{
+				Assert.Equal(NSoundFormat.Stereo16S, loaded.SoundFormat);
+				Assert.Equal(8000, loaded.SampleRate);
+				Assert.Equal(3, loaded.Length);
+				Assert.Equal(new short[] { -1000, 32767 }, loaded.GetSample(1));
+			}
+		}
+
+		// A second of 8 kHz mono sound: silent in its first half, a full-scale square wave in its second.
+		private static NSoundBuffer CreateHalfLoudSound()
+		{
+			var samples = new short[8000];
+			for (int i = 4000; i < samples.Length; i++) samples[i] = (short)(i % 2 == 0 ? 32767 : -32767);
+			var bytes = new byte[samples.Length * 2];
+			Buffer.BlockCopy(samples, 0, bytes, 0, bytes.Length);
+			using (var data = new NBuffer(bytes))
+			{
+				return NSoundBuffer.FromData(NSoundFormat.Mono16S, 8000, samples.Length, data);
+			}
+		}
+
+		// M5: the waveform covers the whole height where the sound is loud and only the middle row where it is silent;
+		// the player (no device) pauses at its position and stops at zero.
+		[Fact]
+		public void WaveformRendersAndPlayerKeepsPosition()
+		{
+			using (NSoundBuffer sound = CreateHalfLoudSound())
+			using (var renderer = new NWaveformRenderer())
+			using (NImage image = NImage.Create(NPixelFormat.Grayscale8U, 10, 9, 0))
+			using (var player = new NAudioPlayer())
+			{
+				renderer.SoundBuffer = sound;
+				renderer.Render(0, 1, image);
+				Assert.Equal(new byte[] { 255 }, image.GetPixel(2, 0));
+				Assert.Equal(new byte[] { 0 }, image.GetPixel(2, 4));
+				Assert.Equal(new byte[] { 0 }, image.GetPixel(7, 0));
+				Assert.Equal(new byte[] { 0 }, image.GetPixel(7, 8));
+
+				player.SoundBuffer = sound;
+				player.Play();
+				Assert.True(player.IsPlaying);
+				player.Pause();
+				player.PositionSeconds = 0.5;
+				Thread.Sleep(20);
+				Assert.False(player.IsPlaying);
+				Assert.Equal(0.5, player.PositionSeconds);
+				player.Stop();
+				Assert.Equal(0.0, player.PositionSeconds);
+			}
+		}
+
+		// M7: a class byte is built from and read back into its ISO 7816-4 parts; channel 20 does not exist.
+		[Fact]
+		public void ApduClassEncodesAndDecodes()
+		{
+			var cls = new ApduClass(false, ApduClassSecureMessaging.HeaderNotProcessed, 5);
+			Assert.Equal(0x71, (byte)cls);
+			Assert.True(cls.IsInterindustryFurther);
+			Assert.False(cls.IsLastOrTheOnly);
+			Assert.Equal(5, cls.ChannelNumber);
+			Assert.Equal(ApduClassSecureMessaging.HeaderNotProcessed, cls.SecureMessaging);
+			Assert.True(ApduInstruction.ReadBinaryBerTlv.IsDataBerTlvEncoded);
+			Assert.ThrowsAny<ArgumentException>(() => new ApduClass(true, ApduClassSecureMessaging.None, 20));
+		}
+
+		// M6: frames written by the legacy video writer read back in order, by the legacy reader and the media reader.
+		[Fact]
+		public void VideoWritesAndReadsFrames()
+		{
+			string fileName = TempFile(".video");
+			try
+			{
+				using (NImage first = CreateRgbImage())
+				using (NImage second = first.RotateFlip(NImageRotateFlipType.Rotate180))
+				{
+					using (var writer = new NVideoWriter(fileName, 4, 3, 25, null))
+					{
+						writer.WriteFrame(first);
+						writer.WriteFrame(second);
+					}
+					using (var reader = new NVideoReader(fileName))
+					using (NImage frame = reader.GetFrame(1))
+					{
+						Assert.Equal(2, reader.FrameCount);
+						Assert.Equal(4u, reader.FrameWidth);
+						Assert.Equal(25.0, reader.FrameRate);
+						Assert.Equal(new byte[] { 255, 0, 0 }, frame.GetPixel(2, 0));
+					}
+					using (var reader = new NMediaReader(fileName, NMediaType.Video, false))
+					{
+						TimeSpan timeStamp, duration;
+						reader.Start();
+						reader.ReadVideoSample().Dispose();
+						using (NImage frame = reader.ReadVideoSample(out timeStamp, out duration))
+						{
+							Assert.Equal(TimeSpan.FromMilliseconds(40), timeStamp);
+							Assert.Equal(new byte[] { 255, 0, 0 }, frame.GetPixel(2, 0));
+						}
+						Assert.Null(reader.ReadVideoSample());
+					}
+				}
+			}
+			finally
+			{
+				File.Delete(fileName);
+			}
+		}
+
+		// M7 over PC/SC: with the resource manager running (pcscd, with the vsmartcard virtual reader), the readers are
+		// listed and a status change reports the first one's state; without it, the context fails with "no service".
+		[Fact]
+		public void SmartCardReadersAreListed()
+		{
+			SCardManager manager;
+			try
+			{
+				manager = new SCardManager(SCardScope.System);
+			}
+			catch (Win32Exception e) when (e.NativeErrorCode == unchecked((int)0x8010001D))
+			{
+				return;
+			}
+			using (manager)
+			{
+				string[] readers = manager.ListReaders();
+				Assert.NotEmpty(readers);
+				var states = new[] { new SCardReaderState(readers[0]) };
+				manager.GetStatusChange(states, 0);
+				Assert.NotEqual(0, (int)(states[0].EventState & (SCardStates.Empty | SCardStates.Present)));
+			}
+		}
+	}
+}
