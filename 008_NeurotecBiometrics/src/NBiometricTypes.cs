@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using Neurotec.IO;
-using Neurotec.Licensing;
 using Neurotec.Media;
 using Neurotec.Interop;
 

@@ -288,6 +288,21 @@ namespace Neurotec.Biometrics
 				return NSignatureSetVector(handle, index, ref value);
 			}
 
+			protected override int GetAllNative(HNObject handle, IntPtr arValues, int valuesLength)
+			{
+				throw new NotSupportedException();
+			}
+
+			protected override int AddNative(HNObject handle, ref NPenVector value)
+			{
+				throw new NotSupportedException();
+			}
+
+			protected override int RemoveWithOutIndexNative(HNObject handle, ref NPenVector value, out int index)
+			{
+				throw new NotSupportedException();
+			}
+
 			protected override int AddWithOutIndexNative(HNObject handle, ref NPenVector value, out int index)
 			{
 				return NSignatureAddVector(handle, ref value, out index);

@@ -248,6 +248,37 @@ namespace Core.Tests
 		}
 
 		[Fact]
+		public void C14_PluginManagerListsAndPlugsTheStandInModules()
+		{
+			NPluginManager manager = Neurotec.Devices.NDeviceManager.PluginManager;
+			manager.Refresh();
+			NPlugin plugin = manager.Plugins.Single(p => p.FileName == "libNdmVirtual.so");
+			Assert.Equal("NdmVirtual", plugin.Module.PluginName);
+			plugin.Unplug();
+			Assert.Equal(NPluginState.Unplugged, plugin.State);
+			plugin.Plug();
+			Assert.Equal(NPluginState.Plugged, plugin.State);
+			Assert.DoesNotContain(manager.Plugins, p => p.FileName == "libNMedia.so");
+		}
+
+		[Fact]
+		public void C15_AsyncOperationsRunToTheirResult()
+		{
+			using (var engine = new Neurotec.Biometrics.NBiometricEngine())
+			using (var subject = new Neurotec.Biometrics.NSubject())
+			{
+				NAsyncOperation init = engine.InitializeAsync();
+				init.Wait();
+				Assert.Equal(NAsyncStatus.Completed, init.Status);
+				Assert.Null(init.Error);
+				NAsyncOperation<Neurotec.Biometrics.NBiometricStatus> create = engine.CreateTemplateAsync(subject);
+				Neurotec.Biometrics.NBiometricStatus status = create.Result;
+				Assert.Equal(NAsyncStatus.Completed, create.Status);
+				Assert.NotEqual(Neurotec.Biometrics.NBiometricStatus.Ok, status);
+			}
+		}
+
+		[Fact]
 		public void C16_TypedParametersRoundTrip()
 		{
 			using (var bag = new NPropertyBag())

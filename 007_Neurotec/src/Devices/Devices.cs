@@ -306,6 +306,15 @@ namespace Neurotec.Devices
 
 		#endregion
 
+		#region Nested types and static fields
+
+		private delegate int NDeviceManagerDeviceCallback(IntPtr hDeviceManager, IntPtr hDevice, IntPtr pParam);
+
+		// Kept in a static field so the delegate stays reachable while native code holds it.
+		private static readonly NDeviceManagerDeviceCallback deviceCallback = DeviceCallback;
+
+		#endregion
+
 		#region Static constructor
 
 		static NDeviceManager()
@@ -314,6 +323,7 @@ namespace Neurotec.Devices
 			// NBiometricEngine are listed as dependencies of this type.
 			NTypeMap.Add(new GetObjectPlain(NDeviceManagerTypeOf), typeof(NDeviceManager), new FromHandlePlain(h => new NDeviceManager(h)),
 				new Type[] { typeof(NDevice), typeof(NPluginManager), typeof(NBiometricEngine) });
+			NTypeMap.Add(NDeviceManagerDeviceCallbackTypeOf, typeof(EventHandler<NDeviceManagerDeviceEventArgs>), deviceCallback);
 		}
 
 		#endregion
@@ -430,7 +440,7 @@ namespace Neurotec.Devices
 				// pParam carries the managed target and delegate registered with the callback; the
 				// manager instance is resolved from the native handle through that parameter.
 				NTypes.CallbackParam p = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				NDeviceManager instance = p.GetTarget<NDeviceManager>(hDeviceManager);
+				NDeviceManager instance = (NDeviceManager)p.GetTarget<NDeviceManager>(hDeviceManager);
 				// The device handle is borrowed from the native caller, so the wrapper is made
 				// without taking ownership of it.
 				NDeviceManagerDeviceEventArgs e = new NDeviceManagerDeviceEventArgs(FromHandle<NDevice>(hDevice, false, true));
@@ -786,6 +796,15 @@ namespace Neurotec.Devices
 		[DllImport(NDevices.DllName)]
 		private static extern
 		int NDevicesModuleOf(out HNObject hValue);
+
+		[DllImport(NDevices.DllName, CharSet = CharSet.Auto)]
+		private static extern
+		int NDevicesGetInfo(IntPtr pValue);
+
+		public static NLibraryInfo GetInfo()
+		{
+			return NLibraryInfo.Retrieve(NDevicesGetInfo);
+		}
 
 		public static NModule NativeModule
 		{

@@ -19,6 +19,13 @@ namespace Neurotec.Devices
 
 		#endregion
 
+		#region Static fields
+
+		// Kept in a static field so the delegate stays reachable while native code holds it.
+		private static readonly NFScannerPreviewCallback previewCallback;
+
+		#endregion
+
 		#region Private fields
 
 		[DllImport("NDevices", CallingConvention = Settings.LibraryCallingConvention, CharSet = Settings.LibraryCharSet)]
@@ -117,7 +124,9 @@ namespace Neurotec.Devices
 		{
 			// Besides NImage, both NFingerScanner and NPalmScanner are listed here, so scanner
 			// subclasses are registered together with their base.
+			previewCallback = PreviewCallback;
 			NTypeMap.Add(NFScannerTypeOf, typeof(NFScanner), h => new NFScanner(h), typeof(NFingerScanner), typeof(NPalmScanner), typeof(NImage));
+			NTypeMap.Add(NFScannerPreviewCallbackTypeOf, typeof(EventHandler<NFScannerPreviewEventArgs>), previewCallback);
 		}
 
 		/// <summary>
@@ -195,6 +204,12 @@ namespace Neurotec.Devices
 		#region Nested types
 
 		private delegate int NIrisScannerPreviewCallback(IntPtr hDevice, IntPtr hImage, ref NBiometricStatus status, IntPtr arHObjects, int objectCount, IntPtr pParam);
+
+		#endregion
+
+		#region Static fields
+
+		private static readonly NIrisScannerPreviewCallback previewCallback;
 
 		#endregion
 
@@ -281,7 +296,9 @@ namespace Neurotec.Devices
 		{
 			// Registers NIrisScanner together with NImage, the image type its captures and
 			// previews produce.
+			previewCallback = PreviewCallback;
 			NTypeMap.Add(NIrisScannerTypeOf, typeof(NIrisScanner), h => new NIrisScanner(h), typeof(NImage));
+			NTypeMap.Add(NIrisScannerPreviewCallbackTypeOf, typeof(EventHandler<NIrisScannerPreviewEventArgs>), previewCallback);
 		}
 
 		private NIrisScanner(HNObject handle)
@@ -466,7 +483,13 @@ namespace Neurotec.Devices
 	{
 		#region Nested types
 
-		private delegate int NSignatureScannerPreviewCallback(IntPtr hDevice, IntPtr hImage, ref NBiometricStatus status, IntPtr arHObjects, int objectCount, IntPtr pParam);
+		private delegate int NSignatureScannerPreviewCallback(IntPtr hDevice, IntPtr hImage, ref NBiometricStatus status, IntPtr pParam);
+
+		#endregion
+
+		#region Static fields
+
+		private static readonly NSignatureScannerPreviewCallback previewCallback;
 
 		#endregion
 
@@ -545,7 +568,9 @@ namespace Neurotec.Devices
 
 		static NSignatureScanner()
 		{
+			previewCallback = PreviewCallback;
 			NTypeMap.Add(NSignatureScannerTypeOf, typeof(NSignatureScanner), h => new NSignatureScanner(h), typeof(NImage));
+			NTypeMap.Add(NSignatureScannerPreviewCallbackTypeOf, typeof(EventHandler<NSignatureScannerPreviewEventArgs>), previewCallback);
 		}
 
 		private NSignatureScanner(HNObject handle)

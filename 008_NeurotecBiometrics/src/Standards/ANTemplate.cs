@@ -73,7 +73,10 @@ namespace Neurotec.Biometrics.Standards
 			// ANTemplate. The type list names the other wrapper types this one depends on; their
 			// registrations are expected to be available too.
 			NTypeMap.Add(ANTemplateTypeOf, typeof(ANTemplate), h => new ANTemplate(h),
-				new Type[] { typeof(ANRecord), typeof(NTemplate), typeof(NImage) });
+				new Type[] { typeof(ANRecord), typeof(NTemplate), typeof(NImage), typeof(ANType1Record), typeof(ANType2Record), typeof(ANType3Record),
+					typeof(ANType4Record), typeof(ANType5Record), typeof(ANType6Record), typeof(ANType7Record), typeof(ANType8Record), typeof(ANType9Record),
+					typeof(ANType10Record), typeof(ANType11Record), typeof(ANType13Record), typeof(ANType14Record), typeof(ANType15Record),
+					typeof(ANType16Record), typeof(ANType17Record), typeof(ANType20Record), typeof(ANType21Record), typeof(ANType99Record) });
 		}
 
 		#endregion

@@ -1116,7 +1116,7 @@ namespace Neurotec.Biometrics.Standards
 				// so it is not left without an owner.
 				try
 				{
-					var array = NObject.FromHandle<NArray>(hValue);
+					var array = NObject.FromHandle<Neurotec.NArray>(hValue);
 					// A null array from the native side is returned as null rather than an empty
 					// array.
 					return (array == null) ? null : array.ToUInt32Array();
@@ -1131,7 +1131,7 @@ namespace Neurotec.Biometrics.Standards
 			{
 				// The identifiers are copied into a native array before being handed to the
 				// record.
-				NArray array = NArray.FromArray(value);
+				Neurotec.NArray array = Neurotec.NArray.FromArray(value);
 				NResult.Check(ANType11RecordSetVocalCollisionIdentifiers(SafeHandle, NObject.ToHandle(array)));
 			}
 		}

@@ -63,7 +63,7 @@ namespace Neurotec.Biometrics.Standards
 		{
 			get { return NObject.GetObject<NType>(FMCardTypeOf, true); }
 		}
-		public static int WriteNormalSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer)
+		public static int WriteNormalSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer)
 		{
 			return WriteNormalSizeMinutiae(nfRecord, order, buffer, 0);
 		}
@@ -71,7 +71,7 @@ namespace Neurotec.Biometrics.Standards
 		/// Writes into a buffer the caller supplies and returns the number of bytes written. A null
 		/// buffer is passed on to native code as it is.
 		/// </summary>
-		public static int WriteNormalSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer, uint flags)
+		public static int WriteNormalSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer, uint flags)
 		{
 			if (nfRecord == null) throw new ArgumentNullException("nfRecord");
 			nuint size;
@@ -80,14 +80,14 @@ namespace Neurotec.Biometrics.Standards
 			// int.MaxValue throws OverflowException.
 			return checked((int)(uint)(UIntPtr)size);
 		}
-		public static Neurotec.IO.NBuffer WriteNormalSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
+		public static Neurotec.IO.NBuffer WriteNormalSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
 		{
 			return WriteNormalSizeMinutiae(nfRecord, order, 0);
 		}
 		/// <summary>
 		/// The native code allocates the returned buffer; the caller owns it.
 		/// </summary>
-		public static Neurotec.IO.NBuffer WriteNormalSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
+		public static Neurotec.IO.NBuffer WriteNormalSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
 		{
 			if (nfRecord == null) throw new ArgumentNullException("nfRecord");
 			Neurotec.Interop.HNObject hBuffer;
@@ -104,7 +104,7 @@ namespace Neurotec.Biometrics.Standards
 				throw;
 			}
 		}
-		public static int WriteCompactSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer)
+		public static int WriteCompactSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer)
 		{
 			return WriteCompactSizeMinutiae(nfRecord, order, buffer, 0);
 		}
@@ -112,18 +112,18 @@ namespace Neurotec.Biometrics.Standards
 		/// Same as the normal-size write but in the compact minutiae format; the order and flags
 		/// have the same meaning.
 		/// </summary>
-		public static int WriteCompactSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer, uint flags)
+		public static int WriteCompactSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, Neurotec.IO.NBuffer buffer, uint flags)
 		{
 			if (nfRecord == null) throw new ArgumentNullException("nfRecord");
 			nuint size;
 			NResult.Check(FMCardWriteCompactSizeMinutiaeN(nfRecord.SafeHandle, order, NObject.ToHandle(buffer), flags, out size));
 			return checked((int)(uint)(UIntPtr)size);
 		}
-		public static Neurotec.IO.NBuffer WriteCompactSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
+		public static Neurotec.IO.NBuffer WriteCompactSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
 		{
 			return WriteCompactSizeMinutiae(nfRecord, order, 0);
 		}
-		public static Neurotec.IO.NBuffer WriteCompactSizeMinutiae(Neurotec.Biometrics.Standards.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
+		public static Neurotec.IO.NBuffer WriteCompactSizeMinutiae(Neurotec.Biometrics.NFRecord nfRecord, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
 		{
 			if (nfRecord == null) throw new ArgumentNullException("nfRecord");
 			Neurotec.Interop.HNObject hBuffer;
@@ -138,11 +138,11 @@ namespace Neurotec.Biometrics.Standards
 				throw;
 			}
 		}
-		public static Neurotec.Biometrics.Standards.NFRecord ReadNormalSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
+		public static Neurotec.Biometrics.NFRecord ReadNormalSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
 		{
 			return ReadNormalSizeMinutiae(buffer, order, 0);
 		}
-		public static Neurotec.Biometrics.Standards.NFRecord ReadNormalSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
+		public static Neurotec.Biometrics.NFRecord ReadNormalSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
 		{
 			int size;
 			return ReadNormalSizeMinutiae(buffer, order, flags, out size);
@@ -151,7 +151,7 @@ namespace Neurotec.Biometrics.Standards
 		/// The size out parameter gets the number of bytes consumed from the buffer, which may be
 		/// less than the buffer length.
 		/// </summary>
-		public static Neurotec.Biometrics.Standards.NFRecord ReadNormalSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags, out int size)
+		public static Neurotec.Biometrics.NFRecord ReadNormalSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags, out int size)
 		{
 			if (buffer == null) throw new ArgumentNullException("buffer");
 			Neurotec.Interop.HNObject hRecord;
@@ -162,7 +162,7 @@ namespace Neurotec.Biometrics.Standards
 				// The size is converted inside the try so that an overflow also releases the
 				// native record.
 				size = checked((int)(uint)(UIntPtr)size_);
-				return NObject.FromHandle<Neurotec.Biometrics.Standards.NFRecord>(hRecord);
+				return NObject.FromHandle<Neurotec.Biometrics.NFRecord>(hRecord);
 			}
 			catch
 			{
@@ -174,7 +174,7 @@ namespace Neurotec.Biometrics.Standards
 		/// No null check here: a null array is sent to native code with length 0, and any error
 		/// comes back through NResult.Check. Flags are always 0 on this overload.
 		/// </summary>
-		public static Neurotec.Biometrics.Standards.NFRecord ReadNormalSizeMinutiae(byte[] buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
+		public static Neurotec.Biometrics.NFRecord ReadNormalSizeMinutiae(byte[] buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
 		{
 			Neurotec.Interop.HNObject hRecord;
 			nuint size;
@@ -182,7 +182,7 @@ namespace Neurotec.Biometrics.Standards
 			NResult.Check(FMCardReadNormalSizeMinutiaeEx(buffer, new UIntPtr((buffer == null) ? 0 : (uint)buffer.Length), order, 0, out size, out hRecord));
 			try
 			{
-				return NObject.FromHandle<Neurotec.Biometrics.Standards.NFRecord>(hRecord);
+				return NObject.FromHandle<Neurotec.Biometrics.NFRecord>(hRecord);
 			}
 			catch
 			{
@@ -190,16 +190,16 @@ namespace Neurotec.Biometrics.Standards
 				throw;
 			}
 		}
-		public static Neurotec.Biometrics.Standards.NFRecord ReadCompactSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
+		public static Neurotec.Biometrics.NFRecord ReadCompactSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
 		{
 			return ReadCompactSizeMinutiae(buffer, order, 0);
 		}
-		public static Neurotec.Biometrics.Standards.NFRecord ReadCompactSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
+		public static Neurotec.Biometrics.NFRecord ReadCompactSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags)
 		{
 			int size;
 			return ReadCompactSizeMinutiae(buffer, order, flags, out size);
 		}
-		public static Neurotec.Biometrics.Standards.NFRecord ReadCompactSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags, out int size)
+		public static Neurotec.Biometrics.NFRecord ReadCompactSizeMinutiae(Neurotec.IO.NBuffer buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order, uint flags, out int size)
 		{
 			if (buffer == null) throw new ArgumentNullException("buffer");
 			Neurotec.Interop.HNObject hRecord;
@@ -208,7 +208,7 @@ namespace Neurotec.Biometrics.Standards
 			try
 			{
 				size = checked((int)(uint)(UIntPtr)size_);
-				return NObject.FromHandle<Neurotec.Biometrics.Standards.NFRecord>(hRecord);
+				return NObject.FromHandle<Neurotec.Biometrics.NFRecord>(hRecord);
 			}
 			catch
 			{
@@ -220,14 +220,14 @@ namespace Neurotec.Biometrics.Standards
 		/// Same as the byte-array normal-size read but for the compact format; again flags are 0
 		/// and a null array goes in with length 0.
 		/// </summary>
-		public static Neurotec.Biometrics.Standards.NFRecord ReadCompactSizeMinutiae(byte[] buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
+		public static Neurotec.Biometrics.NFRecord ReadCompactSizeMinutiae(byte[] buffer, Neurotec.Biometrics.Standards.FmcMinutiaOrder order)
 		{
 			Neurotec.Interop.HNObject hRecord;
 			nuint size;
 			NResult.Check(FMCardReadCompactSizeMinutiaeEx(buffer, new UIntPtr((buffer == null) ? 0 : (uint)buffer.Length), order, 0, out size, out hRecord));
 			try
 			{
-				return NObject.FromHandle<Neurotec.Biometrics.Standards.NFRecord>(hRecord);
+				return NObject.FromHandle<Neurotec.Biometrics.NFRecord>(hRecord);
 			}
 			catch
 			{

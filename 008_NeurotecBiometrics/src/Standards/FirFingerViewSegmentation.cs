@@ -21,10 +21,10 @@ namespace Neurotec.Biometrics.Standards
 		static FirFingerViewSegmentation()
 		{
 			// Registers the type with the type map so a native handle of this type is wrapped as a
-			// FirFingerViewSegmentation, with FirFingerView as the owner type. This runs once,
-			// before first use of the class, so handles handed back by the native library can be
-			// turned into this wrapper.
-			NTypeMap.Add(FirFingerViewSegmentationTypeOf, typeof(FirFingerView), h => new FirFingerViewSegmentation(h), new Type[] { typeof(FirFingerView) });
+			// FirFingerViewSegmentation; FirFingerView, its owner type, is registered with it. This
+			// runs once, before first use of the class, so handles handed back by the native
+			// library can be turned into this wrapper.
+			NTypeMap.Add(FirFingerViewSegmentationTypeOf, typeof(FirFingerViewSegmentation), h => new FirFingerViewSegmentation(h), new Type[] { typeof(FirFingerView) });
 		}
 
 		#endregion

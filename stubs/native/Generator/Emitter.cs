@@ -16,6 +16,7 @@ namespace NativeStandInGenerator
 		private readonly StringBuilder _out = new StringBuilder();
 		private readonly Dictionary<string, HashSet<string>> _collections = new Dictionary<string, HashSet<string>>(); // owner prefix -> item nouns
 		private readonly Dictionary<string, CType> _elements = new Dictionary<string, CType>(); // owner + "." + noun -> element type
+		private readonly Dictionary<string, List<string>> _changeEvents = new Dictionary<string, List<string>>(); // owner prefix -> <Items>CollectionChanged
 
 		public Emitter(Model model, string lib)
 		{
@@ -51,20 +52,24 @@ namespace NativeStandInGenerator
 			_out.AppendLine("#include <string>");
 			_out.AppendLine("#include <vector>");
 			_out.AppendLine();
-			_out.AppendLine("// Calls the change callbacks of an owner's list (event \"CollectionChanged:<list>\", as NCore's collection parts do).");
+			_out.AppendLine("// Calls the change callbacks of an owner's list: those of its <Items>CollectionChanged export (event ev) and of the");
+			_out.AppendLine("// NCore collection parts over the list (event \"CollectionChanged:<list>\").");
 			_out.AppendLine("typedef NResult (*GenChangedProc)(HNObject, int32_t, int32_t, const void *, int32_t, int32_t, const void *, int32_t, void *);");
-			_out.AppendLine("static NResult GenFire(HNObject h, const char *list, int32_t action, int32_t newIndex, const void *arNew, int32_t oldIndex, const void *arOld)");
+			_out.AppendLine("static NResult GenFire(HNObject h, const char *list, const char *ev, int32_t action, int32_t newIndex, const void *arNew, int32_t oldIndex, const void *arOld)");
 			_out.AppendLine("{");
-			_out.AppendLine("\tstd::string ev = std::string(\"CollectionChanged:\") + list;");
-			_out.AppendLine("\tint32_t n = NStubEventGetAll(h, ev.c_str(), NULL, 0);");
-			_out.AppendLine("\tif (n <= 0) return N_OK;");
-			_out.AppendLine("\tstd::vector<HNCallback> cbs(n);");
-			_out.AppendLine("\tn = NStubEventGetAll(h, ev.c_str(), cbs.data(), n);");
+			_out.AppendLine("\tstd::string events[2] = { std::string(\"CollectionChanged:\") + list, ev ? ev : \"\" };");
 			_out.AppendLine("\tNResult r = N_OK;");
-			_out.AppendLine("\tfor (int32_t i = 0; i < n; i++)");
+			_out.AppendLine("\tfor (const std::string &e : events)");
 			_out.AppendLine("\t{");
-			_out.AppendLine("\t\tif (r >= 0) r = ((GenChangedProc)NStubCallbackProc(cbs[i]))(h, action, newIndex, arNew, arNew ? 1 : 0, oldIndex, arOld, arOld ? 1 : 0, NStubCallbackParam(cbs[i]));");
-			_out.AppendLine("\t\tNCallbackFree(cbs[i]);");
+			_out.AppendLine("\t\tint32_t n = e.empty() ? 0 : NStubEventGetAll(h, e.c_str(), NULL, 0);");
+			_out.AppendLine("\t\tif (n <= 0) continue;");
+			_out.AppendLine("\t\tstd::vector<HNCallback> cbs(n);");
+			_out.AppendLine("\t\tn = NStubEventGetAll(h, e.c_str(), cbs.data(), n);");
+			_out.AppendLine("\t\tfor (int32_t i = 0; i < n; i++)");
+			_out.AppendLine("\t\t{");
+			_out.AppendLine("\t\t\tif (r >= 0) r = ((GenChangedProc)NStubCallbackProc(cbs[i]))(h, action, newIndex, arNew, arNew ? 1 : 0, oldIndex, arOld, arOld ? 1 : 0, NStubCallbackParam(cbs[i]));");
+			_out.AppendLine("\t\t\tNCallbackFree(cbs[i]);");
+			_out.AppendLine("\t\t}");
 			_out.AppendLine("\t}");
 			_out.AppendLine("\treturn r;");
 			_out.AppendLine("}");
@@ -173,6 +178,14 @@ namespace NativeStandInGenerator
 			{
 				noun = rest.Substring(6, rest.Length - 8);
 			}
+			if (rest.StartsWith("Add") && rest.EndsWith("CollectionChanged") && ps.Count == 2 && ps[1].Type.Kind == Kind.Callback)
+			{
+				if (!_changeEvents.TryGetValue(split.Item1, out var events))
+				{
+					_changeEvents[split.Item1] = events = new List<string>();
+				}
+				events.Add(rest.Substring(3));
+			}
 			if (string.IsNullOrEmpty(noun) || noun.EndsWith("CollectionChanged"))
 			{
 				return;
@@ -186,6 +199,14 @@ namespace NativeStandInGenerator
 			{
 				_elements[split.Item1 + "." + noun] = element;
 			}
+		}
+
+		// The <Items>CollectionChanged event that the owner's export subscribes to for the list of noun, as a C literal or NULL.
+		private string Event(string owner, string noun)
+		{
+			_changeEvents.TryGetValue(owner, out var events);
+			string ev = events?.FirstOrDefault(e => Singular(owner, e.Substring(0, e.Length - 17)) == noun);
+			return ev == null ? "NULL" : Lit(ev);
 		}
 
 		private bool IsCollection(string owner, string noun) => _collections.TryGetValue(owner, out var nouns) && nouns.Contains(noun);
@@ -389,10 +410,6 @@ namespace NativeStandInGenerator
 				{
 					return null;
 				}
-				if (ev.EndsWith("CollectionChanged") && ev.Length > 17)
-				{
-					ev = "CollectionChanged:" + Singular(owner, ev.Substring(0, ev.Length - 17));
-				}
 				return check + "\treturn NStubEvent" + (add ? "Add" : "Remove") + "(a0, " + Lit(ev) + ", a1);\n";
 			}
 
@@ -415,7 +432,7 @@ namespace NativeStandInGenerator
 				string noun = rest.Substring(3);
 				string item = ps[2].Type.ByRef ? "a2" : "&a2";
 				return check + ReadOld(owner, noun, 1) + "\tr = NStubListSet(a0, " + Lit(noun) + ", a1, " + ps[2].Type.StoreKind + ", " + item + ", " + Size(ps[2]) + ");\n"
-					+ "\tif (r >= 0) r = GenFire(a0, " + Lit(noun) + ", 2, a1, " + item + ", a1, pOld);\n" + ReleaseOld(owner, noun) + "\treturn r < 0 ? r : N_OK;\n";
+					+ "\tif (r >= 0) r = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 2, a1, " + item + ", a1, pOld);\n" + ReleaseOld(owner, noun) + "\treturn r < 0 ? r : N_OK;\n";
 			}
 			if (rest.StartsWith("Get") && n == 3 && ps[1].Type.ByRef && ps[1].Type.Elem.Kind == Kind.IntPtr && ps[2].Type.ByRef && IsInt(ps[2].Type.Elem))
 			{
@@ -456,7 +473,7 @@ namespace NativeStandInGenerator
 					{
 						b.Append("\tif (a" + (v + 1) + ") *a" + (v + 1) + " = r;\n");
 					}
-					b.Append("\tr = GenFire(a0, " + Lit(noun) + ", 0, r, " + (ps[v].Type.ByRef ? "a" + v : "&a" + v) + ", -1, NULL);\n");
+					b.Append("\tr = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 0, r, " + (ps[v].Type.ByRef ? "a" + v : "&a" + v) + ", -1, NULL);\n");
 					b.Append("\treturn r < 0 ? r : N_OK;\n");
 					return b.ToString();
 				}
@@ -465,18 +482,18 @@ namespace NativeStandInGenerator
 			if (rest.StartsWith("Remove") && rest.EndsWith("At") && n == 2 && IsIndex(ps[1]))
 			{
 				string noun = rest.Substring(6, rest.Length - 8);
-				return check + ReadOld(owner, noun, 1) + "\tr = NStubListRemoveAt(a0, " + Lit(noun) + ", a1);\n\tif (r >= 0) r = GenFire(a0, " + Lit(noun) + ", 1, -1, NULL, a1, pOld);\n"
+				return check + ReadOld(owner, noun, 1) + "\tr = NStubListRemoveAt(a0, " + Lit(noun) + ", a1);\n\tif (r >= 0) r = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 1, -1, NULL, a1, pOld);\n"
 					+ ReleaseOld(owner, noun) + "\treturn r < 0 ? r : N_OK;\n";
 			}
 			if (rest.StartsWith("Remove") && rest.EndsWith("Range") && n == 3 && IsIndex(ps[1]) && IsIndex(ps[2]))
 			{
 				string noun = rest.Substring(6, rest.Length - 11);
-				return check + "\tr = NStubListRemoveRange(a0, " + Lit(noun) + ", a1, a2);\n\tif (r < 0) return r;\n\tr = GenFire(a0, " + Lit(noun) + ", 4, -1, NULL, -1, NULL);\n\treturn r < 0 ? r : N_OK;\n";
+				return check + "\tr = NStubListRemoveRange(a0, " + Lit(noun) + ", a1, a2);\n\tif (r < 0) return r;\n\tr = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 4, -1, NULL, -1, NULL);\n\treturn r < 0 ? r : N_OK;\n";
 			}
 			if (rest.StartsWith("Clear") && rest.Length > 5 && n == 1)
 			{
 				string noun = Singular(owner, rest.Substring(5));
-				return noun == null ? null : check + "\tr = NStubListClear(a0, " + Lit(noun) + ");\n\tif (r < 0) return r;\n\tr = GenFire(a0, " + Lit(noun) + ", 4, -1, NULL, -1, NULL);\n\treturn r < 0 ? r : N_OK;\n";
+				return noun == null ? null : check + "\tr = NStubListClear(a0, " + Lit(noun) + ");\n\tif (r < 0) return r;\n\tr = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 4, -1, NULL, -1, NULL);\n\treturn r < 0 ? r : N_OK;\n";
 			}
 
 			// Properties: Get<P>[N]/Is<P>(h, out v[, out hasValue]) and Set<P>[N](h, v | ref v (NULL resets)).
@@ -546,7 +563,7 @@ namespace NativeStandInGenerator
 			b.Append(StoreArguments(ps, 1, n - 1));
 			b.Append("\tr = NStubListInsert(a0, " + Lit(list) + ", -1, NSK_OBJ, &o, sizeof(o));\n\tif (r < 0) { NObjectUnref(o); return r; }\n");
 			b.Append("\tNStubObjectSetOwner(o, a0);\n\t*a" + (n - 1) + " = o;\n");
-			b.Append("\tr = GenFire(a0, " + Lit(list) + ", 0, r, &o, -1, NULL);\n\treturn r < 0 ? r : N_OK;\n");
+			b.Append("\tr = GenFire(a0, " + Lit(list) + ", " + Event(owner, list) + ", 0, r, &o, -1, NULL);\n\treturn r < 0 ? r : N_OK;\n");
 			return b.ToString();
 		}
 

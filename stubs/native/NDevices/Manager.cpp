@@ -341,6 +341,10 @@ ND_API NResult NDeviceManagerInitialize(HNObject hDeviceManager)
 	return N_OK;
 }
 
+/* Subscribed under the name FireChanged calls, not left to the generated default's naming. */
+ND_API NResult NDeviceManagerAddDevicesCollectionChanged(HNObject hDeviceManager, HNCallback hCallback) { return NStubEventAdd(hDeviceManager, "DevicesCollectionChanged", hCallback); }
+ND_API NResult NDeviceManagerRemoveDevicesCollectionChanged(HNObject hDeviceManager, HNCallback hCallback) { return NStubEventRemove(hDeviceManager, "DevicesCollectionChanged", hCallback); }
+
 ND_API NResult NDeviceManagerGetPluginManager(HNObject *phValue)
 {
 	if (!phValue) return NStubErrorNull("hValue");

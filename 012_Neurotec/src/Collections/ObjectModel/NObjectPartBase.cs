@@ -21,7 +21,7 @@ namespace Neurotec.Collections.ObjectModel
 		/// The owner as a plain object; collections keep it alive with GC.KeepAlive until a native
 		/// call on its handle has returned.
 		/// </summary>
-		protected object PlainOwner
+		protected virtual object PlainOwner
 		{
 			get { return _owner; }
 		}

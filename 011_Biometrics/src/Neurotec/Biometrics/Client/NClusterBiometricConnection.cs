@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using Neurotec.Biometrics.Client.Interop;
 using Neurotec.Collections.ObjectModel;
 using Neurotec.Interop;
-using Neurotec.NTypes;
+using static Neurotec.NTypes;
 
 namespace Neurotec.Biometrics.Client
 {
@@ -352,6 +352,21 @@ namespace Neurotec.Biometrics.Client
 			protected override int InsertNative(HNObject handle, int index, ref NClusterAddress_ value)
 			{
 				return NClusterBiometricConnectionInsertAddress(handle, index, ref value);
+			}
+
+			protected override int GetAllNative(HNObject handle, nint arValues, int valuesLength)
+			{
+				throw new NotSupportedException();
+			}
+
+			protected override int AddNative(HNObject handle, ref NClusterAddress_ value)
+			{
+				throw new NotSupportedException();
+			}
+
+			protected override int RemoveWithOutIndexNative(HNObject handle, ref NClusterAddress_ value, out int index)
+			{
+				throw new NotSupportedException();
 			}
 
 			protected override bool SupportsAddWithOutIndex

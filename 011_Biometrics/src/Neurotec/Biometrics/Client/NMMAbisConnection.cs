@@ -3,7 +3,7 @@ using Neurotec.Biometrics.Client.Interop;
 using Neurotec.Interop;
 using Neurotec.IO;
 using Neurotec.Media;
-using Neurotec.NTypes;
+using static Neurotec.NTypes;
 
 namespace Neurotec.Biometrics.Client
 {

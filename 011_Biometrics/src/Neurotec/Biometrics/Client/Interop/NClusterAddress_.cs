@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using Neurotec.Interop;
 using Neurotec.Media;
-using Neurotec.NTypes;
+using static Neurotec.NTypes;
 
 namespace Neurotec.Biometrics.Client.Interop
 {

@@ -1,0 +1,733 @@
+/*
+ * Stand-in for the product's libNBiometrics.so (hand-written part): ANSI/NIST-ITL transactions
+ * (ANTemplate, ANRecord, ANField, ANSubField, the ANType*Record factories) written from the
+ * managed callers in 008_NeurotecBiometrics/src/Standards. A template holds its records in the
+ * list "Record", a Type-1 record first; a record holds its fields in "Field", a field its
+ * subfields in "SubField". Which record types a transaction may hold follows the version of the
+ * standard that introduced or retired them. Save and load use the NCore save format (not the
+ * traditional .an2 layout). Also the shared helpers of Standards.h and the conversions between
+ * Type-9 records and NFRecord/FMRecord/NTemplate.
+ */
+#include "Standards.h"
+#include <cmath>
+#include <cstdio>
+#include <cstring>
+
+// ---- shared helpers (Standards.h) ----
+
+HNObject StdNew(StdTypeOfProc typeOf)
+{
+	HNObject type = NULL;
+	if (typeOf(&type) < 0 || !type) return NULL;
+	return NStubObjectCreate(type);
+}
+
+std::vector<HNObject> StdItems(HNObject h, const char *name)
+{
+	std::vector<HNObject> out;
+	int32_t n = h ? NStubListCount(h, name) : 0;
+	for (int32_t i = 0; i < n; i++)
+	{
+		HNObject o = NULL;
+		if (NStubListGet(h, name, i, NSK_OBJ, &o, sizeof(o)) >= 0 && o) out.push_back(o);
+	}
+	return out;
+}
+
+void StdRelease(std::vector<HNObject> &items)
+{
+	for (HNObject o : items) NObjectUnref(o);
+	items.clear();
+}
+
+NResult StdAppend(HNObject owner, const char *name, HNObject item)
+{
+	NResult r = NStubListInsert(owner, name, -1, NSK_OBJ, &item, sizeof(item));
+	if (r >= 0) NStubObjectSetOwner(item, owner);
+	return r;
+}
+
+void StdSetVersion(HNObject h, uint16_t version) { NStubSet(h, "Version", NSK_BLOB, &version, sizeof(version)); }
+
+uint16_t StdGetVersion(HNObject h)
+{
+	uint16_t v = 0;
+	NStubGet(h, "Version", NSK_BLOB, &v, sizeof(v));
+	return v;
+}
+
+NResult StdSaveToBuffer(HNObject h, HNObject *phBuffer)
+{
+	void *data;
+	size_t size;
+	NResult r = NStubObjectSave(h, &data, &size);
+	if (r < 0) return r;
+	*phBuffer = NStubBufferCreate(data, size);
+	NFree(data);
+	return *phBuffer ? N_OK : NStubError(N_E_OUT_OF_MEMORY, NULL);
+}
+
+void StdFixOwners(HNObject h)
+{
+	static const char *lists[] = { "Record", "Field", "SubField", "FingerView", "FaceImage", "IrisImage" };
+	for (const char *name : lists)
+	{
+		std::vector<HNObject> items = StdItems(h, name);
+		for (HNObject o : items)
+		{
+			NStubObjectSetOwner(o, h);
+			StdFixOwners(o);
+		}
+		StdRelease(items);
+	}
+}
+
+NResult StdLoad(StdTypeOfProc typeOf, const void *data, size_t size, size_t *pRead, HNObject *ph)
+{
+	if (!ph) return NStubErrorNull("phObject");
+	if (!data) return NStubErrorNull("buffer");
+	HNObject type = NULL;
+	typeOf(&type);
+	NResult r = NStubObjectCreateFromMemory(type, data, size, 0, pRead, ph);
+	if (r >= 0) StdFixOwners(*ph);
+	return r;
+}
+
+std::vector<HNObject> StdTemplateFingers(HNObject hNTemplate)
+{
+	std::vector<HNObject> out;
+	HNObject fingers = hNTemplate ? NStubGetObj(hNTemplate, "Fingers") : NULL;
+	return fingers ? StdItems(fingers, "Record") : out;
+}
+
+namespace
+{
+	const uint16_t V20 = 0x0200, V21 = 0x0201, V30 = 0x0300, V40 = 0x0400, V50 = 0x0500, V51 = 0x0501, V52 = 0x0502;
+	const uint16_t Versions[] = { V20, V21, V30, V40, V50, V51, V52 };
+
+	// The record types and the versions that hold them (first version, last version).
+	struct Kind
+	{
+		int number;
+		StdTypeOfProc typeOf;
+		uint16_t first, last;
+	};
+	const Kind Kinds[] = {
+		{ 1, ANType1RecordTypeOf, V20, V52 }, { 2, ANType2RecordTypeOf, V20, V52 }, { 3, ANType3RecordTypeOf, V20, V40 },
+		{ 4, ANType4RecordTypeOf, V20, V52 }, { 5, ANType5RecordTypeOf, V20, V40 }, { 6, ANType6RecordTypeOf, V20, V40 },
+		{ 7, ANType7RecordTypeOf, V20, V52 }, { 8, ANType8RecordTypeOf, V20, V52 }, { 9, ANType9RecordTypeOf, V20, V52 },
+		{ 10, ANType10RecordTypeOf, V21, V52 }, { 11, ANType11RecordTypeOf, V51, V52 }, { 13, ANType13RecordTypeOf, V30, V52 },
+		{ 14, ANType14RecordTypeOf, V30, V52 }, { 15, ANType15RecordTypeOf, V30, V52 }, { 16, ANType16RecordTypeOf, V30, V52 },
+		{ 17, ANType17RecordTypeOf, V40, V52 }, { 20, ANType20RecordTypeOf, V50, V52 }, { 21, ANType21RecordTypeOf, V50, V52 },
+		{ 99, ANType99RecordTypeOf, V40, V52 } };
+
+	bool IsVersion(uint16_t v)
+	{
+		for (uint16_t k : Versions)
+			if (k == v) return true;
+		return false;
+	}
+
+	const Kind *KindOf(int number)
+	{
+		for (const Kind &k : Kinds)
+			if (k.number == number) return &k;
+		return NULL;
+	}
+
+	std::string Str(HNString h)
+	{
+		const char *s = NStubStringUtf8(h, NULL);
+		return s ? s : "";
+	}
+
+	// A new record of type `number` appended to the template (the Type-1 record only first).
+	NResult AddRecord(HNObject hTemplate, int number, HNObject *phRecord)
+	{
+		NResult r = NStubCheckObject(hTemplate, NULL, "hTemplate");
+		if (r < 0) return r;
+		if (!phRecord) return NStubErrorNull("hRecord");
+		const Kind *k = KindOf(number);
+		uint16_t v = StdGetVersion(hTemplate);
+		if (!k || v < k->first || v > k->last)
+			return NStubError(N_E_INVALID_OPERATION, "A Type-%d record is not allowed in an ANSI/NIST-ITL %d.%d transaction", number, v >> 8, v & 0xFF);
+		int32_t count = NStubListCount(hTemplate, "Record");
+		if ((number == 1) != (count == 0))
+			return NStubError(N_E_INVALID_OPERATION, number == 1 ? "The transaction already has its Type-1 record" : "The transaction has no Type-1 record");
+		HNObject o = StdNew(k->typeOf);
+		if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		NStubSet(o, "RecordType", NSK_I32, &number, sizeof(number));
+		int32_t idc = number == 1 ? 0 : count;
+		NStubSet(o, "Idc", NSK_I32, &idc, sizeof(idc));
+		StdSetVersion(o, v);
+		r = StdAppend(hTemplate, "Record", o);
+		if (r < 0)
+		{
+			NObjectUnref(o);
+			return r;
+		}
+		*phRecord = o;
+		return N_OK;
+	}
+
+	void SetStr(HNObject h, const char *name, HNString value)
+	{
+		if (value) NStubSet(h, name, NSK_HSTR, &value, sizeof(value));
+	}
+
+	NResult NewTemplate(uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, uint32_t flags, HNObject *ph)
+	{
+		if (!ph) return NStubErrorNull("hTemplate");
+		if (!IsVersion(version)) return NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+		HNObject o = StdNew(ANTemplateTypeOf), type1 = NULL;
+		if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		StdSetVersion(o, version);
+		NStubSet(o, "Flags", NSK_U32, &flags, sizeof(flags));
+		NResult r = AddRecord(o, 1, &type1);
+		if (r < 0)
+		{
+			NObjectUnref(o);
+			return r;
+		}
+		SetStr(type1, "TransactionType", tot);
+		SetStr(type1, "DestinationAgency", dai);
+		SetStr(type1, "OriginatingAgency", ori);
+		SetStr(type1, "TransactionControl", tcn);
+		NObjectUnref(type1);
+		*ph = o;
+		return N_OK;
+	}
+
+	// A Type-9 record in the standard format from an NFRecord (theta in degrees from the raw angle).
+	NResult AddType9FromNF(HNObject hTemplate, NBool fmtStd, HNObject hNF, HNObject *phRecord)
+	{
+		NResult r = NStubCheckObject(hNF, NULL, "hNFRecord");
+		if (r < 0) return r;
+		HNObject rec = NULL;
+		r = AddRecord(hTemplate, 9, &rec);
+		if (r < 0) return r;
+		NBool std = fmtStd ? 1 : 0;
+		NStubSet(rec, "MinutiaeFormat", NSK_BOOL, &std, sizeof(std));
+		static const char *copied[] = { "Position", "ImpressionType", "PatternClass", "Quality" };
+		for (const char *name : copied)
+		{
+			int32_t v = NStubGetI32(hNF, name);
+			NStubSet(rec, name, NSK_I32, &v, sizeof(v));
+		}
+		static const char *sizes[] = { "Width", "Height", "HorzResolution", "VertResolution" };
+		for (const char *name : sizes)
+		{
+			uint16_t v = (uint16_t)NStubGetI32(hNF, name);
+			NStubSet(rec, name, NSK_U16, &v, sizeof(v));
+		}
+		if (std)
+		{
+			for (const StdNFMinutia &m : StdStructs<StdNFMinutia>(hNF, "Minutia"))
+				StdAddStruct(rec, "Minutia", StdANFPMinutia{ m.x, m.y, m.rawAngle * 360.0 / 256.0, m.type });
+			for (const StdNFCore &c : StdStructs<StdNFCore>(hNF, "Core")) StdAddStruct(rec, "Core", StdANFPoint{ c.x, c.y });
+			for (const StdNFDelta &d : StdStructs<StdNFDelta>(hNF, "Delta")) StdAddStruct(rec, "Delta", StdANFPoint{ d.x, d.y });
+		}
+		else
+		{
+			// Not the standard format: the minutiae travel as an ISO finger minutiae record.
+			std::vector<HNObject> one(1, hNF);
+			HNObject fm = StdNewFMRecord(StdBdifIso, 0x0200, one), buffer = NULL;
+			if (fm && StdSaveToBuffer(fm, &buffer) >= 0)
+			{
+				NStubSet(rec, "FMRecordBuffer", NSK_OBJ, &buffer, sizeof(buffer));
+				NObjectUnref(buffer);
+			}
+			NObjectUnref(fm);
+		}
+		*phRecord = rec;
+		return N_OK;
+	}
+
+	// The NFRecord of a Type-9 record (its standard minutiae, or those of its FMRecordBuffer).
+	HNObject Type9ToNF(HNObject rec)
+	{
+		uint16_t w = (uint16_t)NStubGetI32(rec, "Width"), h = (uint16_t)NStubGetI32(rec, "Height");
+		uint16_t hr = (uint16_t)NStubGetI32(rec, "HorzResolution"), vr = (uint16_t)NStubGetI32(rec, "VertResolution");
+		HNObject nf = StdNewNFRecord(w, h, hr ? hr : 500, vr ? vr : 500);
+		if (!nf) return NULL;
+		static const char *copied[] = { "Position", "ImpressionType", "PatternClass", "Quality" };
+		for (const char *name : copied)
+		{
+			int32_t v = NStubGetI32(rec, name);
+			NStubSet(nf, name, name[0] == 'Q' ? NSK_U8 : NSK_I32, &v, name[0] == 'Q' ? 1 : sizeof(v));
+		}
+		HNObject buffer = NStubGetObj(rec, "FMRecordBuffer");
+		if (!NStubGetI32(rec, "MinutiaeFormat") && buffer)
+		{
+			size_t size;
+			const void *data = NStubBufferPtr(buffer, &size);
+			HNObject fm = NULL;
+			if (StdLoad(FMRecordTypeOf, data, size, NULL, &fm) >= 0)
+			{
+				std::vector<HNObject> views = StdItems(fm, "FingerView");
+				if (!views.empty()) StdFmrToNF(views[0], NStubGetI32(fm, "Standard"), nf);
+				StdRelease(views);
+				NObjectUnref(fm);
+			}
+			return nf;
+		}
+		for (const StdANFPMinutia &m : StdStructs<StdANFPMinutia>(rec, "Minutia"))
+		{
+			int raw = (int)lround(m.theta * 256.0 / 360.0) & 0xFF;
+			StdAddStruct(nf, "Minutia", StdNFMinutia{ (uint16_t)m.x, (uint16_t)m.y, m.type, (uint8_t)raw, 0, 255, 255 });
+		}
+		for (const StdANFPoint &c : StdStructs<StdANFPoint>(rec, "Core")) StdAddStruct(nf, "Core", StdNFCore{ (uint16_t)c.x, (uint16_t)c.y, -1 });
+		for (const StdANFPoint &d : StdStructs<StdANFPoint>(rec, "Delta")) StdAddStruct(nf, "Delta", StdNFDelta{ (uint16_t)d.x, (uint16_t)d.y, -1, -1, -1 });
+		return nf;
+	}
+
+	NResult ReadAll(const char *fileName, std::string &data)
+	{
+		FILE *f = fopen(fileName, "rb");
+		if (!f) return NStubError(N_E_FILE_NOT_FOUND, "Could not find file '%s'", fileName);
+		char chunk[65536];
+		size_t got;
+		while ((got = fread(chunk, 1, sizeof(chunk), f)) > 0) data.append(chunk, got);
+		fclose(f);
+		return N_OK;
+	}
+
+	NResult GetListItem(HNObject h, const char *param, const char *name, int32_t index, HNObject *ph)
+	{
+		NResult r = NStubCheckObject(h, NULL, param);
+		if (r < 0) return r;
+		if (!ph) return NStubErrorNull("value");
+		return NStubListGet(h, name, index, NSK_OBJ, ph, sizeof(HNObject));
+	}
+
+	// A new field or subfield (type of typeOf) with its number, name and value, inserted at index (-1 appends).
+	NResult InsertPart(HNObject h, const char *param, const char *list, StdTypeOfProc typeOf, int32_t index, int32_t number, HNString name, HNString value, int32_t *pIndex, HNObject *ph)
+	{
+		NResult r = NStubCheckObject(h, NULL, param);
+		if (r < 0) return r;
+		if (!ph) return NStubErrorNull(list[0] == 'F' ? "hField" : "hSubField");
+		int32_t count = NStubListCount(h, list);
+		if (index < -1 || index > count) return NStubErrorIndex("index", index, count);
+		HNObject o = StdNew(typeOf);
+		if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		if (number >= 0)
+		{
+			NStubSet(o, "Number", NSK_I32, &number, sizeof(number));
+			char header[32];
+			snprintf(header, sizeof(header), "%d.%03d", NStubGetI32(h, "RecordType"), number);
+			NStubSet(o, "Header", NSK_STR, header, 0);
+		}
+		SetStr(o, "Name", name);
+		SetStr(o, "Value", value);
+		r = NStubListInsert(h, list, index, NSK_OBJ, &o, sizeof(o));
+		if (r < 0)
+		{
+			NObjectUnref(o);
+			return r;
+		}
+		NStubObjectSetOwner(o, h);
+		if (pIndex) *pIndex = r;
+		*ph = o;
+		return N_OK;
+	}
+
+	int32_t FieldIndex(HNObject hRecord, int32_t number)
+	{
+		std::vector<HNObject> fields = StdItems(hRecord, "Field");
+		int32_t found = -1;
+		for (size_t i = 0; i < fields.size() && found < 0; i++)
+			if (NStubGetI32(fields[i], "Number") == number) found = (int32_t)i;
+		StdRelease(fields);
+		return found;
+	}
+}
+
+NResult StdANAddRecord(HNObject hTemplate, int number, HNObject *phRecord) { return AddRecord(hTemplate, number, phRecord); }
+
+// ---- versions ----
+
+BIO_API NResult ANTemplateGetVersionsEx(uint16_t *arValue, int32_t valueLength)
+{
+	int32_t n = (int32_t)(sizeof(Versions) / sizeof(Versions[0]));
+	if (!arValue) return n;
+	if (valueLength < n) return NStubErrorParam(N_E_ARGUMENT, "valueLength", "valueLength is less than %d", n);
+	memcpy(arValue, Versions, sizeof(Versions));
+	return n;
+}
+
+BIO_API NResult ANTemplateIsVersionSupported(uint16_t version, NBool *pValue)
+{
+	if (!pValue) return NStubErrorNull("value");
+	*pValue = IsVersion(version);
+	return N_OK;
+}
+
+BIO_API NResult ANTemplateGetVersionNameN(uint16_t version, HNString *phValue)
+{
+	if (!phValue) return NStubErrorNull("hValue");
+	static const char *names[] = { "ANSI/NIST-CSL 1-1993", "ANSI/NIST-ITL 1a-1997", "ANSI/NIST-ITL 1-2000", "ANSI/NIST-ITL 1-2007",
+		"ANSI/NIST-ITL 1-2011", "ANSI/NIST-ITL 1-2011 Update:2013", "ANSI/NIST-ITL 1-2011 Update:2015" };
+	for (size_t i = 0; i < sizeof(Versions) / sizeof(Versions[0]); i++)
+		if (Versions[i] == version)
+		{
+			*phValue = NStubStringFromUtf8(names[i], -1);
+			return N_OK;
+		}
+	return NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+}
+
+// ---- templates: create, load, save ----
+
+BIO_API NResult ANTemplateCreate(uint32_t flags, HNObject *ph) { return NewTemplate(V52, NULL, NULL, NULL, NULL, flags, ph); }
+BIO_API NResult ANTemplateCreateEx2(uint16_t version, uint32_t flags, HNObject *ph) { return NewTemplate(version, NULL, NULL, NULL, NULL, flags, ph); }
+BIO_API NResult ANTemplateCreateWithTransactionInformationN(uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, uint32_t flags, HNObject *ph)
+{
+	return NewTemplate(version, tot, dai, ori, tcn, flags, ph);
+}
+BIO_API NResult ANTemplateCreateWithTransactionInformationExN(HNString tot, HNString dai, HNString ori, HNString tcn, uint32_t flags, HNObject *ph)
+{
+	return NewTemplate(V52, tot, dai, ori, tcn, flags, ph);
+}
+
+BIO_API NResult ANTemplateCreateFromMemoryEx2N(HNObject hBuffer, uint32_t, size_t *pSize, HNObject *ph)
+{
+	if (!hBuffer) return NStubErrorNull("hBuffer");
+	size_t size;
+	const void *data = NStubBufferPtr(hBuffer, &size);
+	return StdLoad(ANTemplateTypeOf, data ? data : "", size, pSize, ph);
+}
+
+BIO_API NResult ANTemplateCreateFromMemoryEx2(const void *buffer, size_t bufferSize, uint32_t, size_t *pSize, HNObject *ph)
+{
+	return StdLoad(ANTemplateTypeOf, buffer, bufferSize, pSize, ph);
+}
+
+BIO_API NResult ANTemplateCreateFromFileEx2N(HNString hFileName, uint32_t, HNObject *ph)
+{
+	if (!hFileName) return NStubErrorNull("hFileName");
+	std::string data;
+	NResult r = ReadAll(Str(hFileName).c_str(), data);
+	return r < 0 ? r : StdLoad(ANTemplateTypeOf, data.data(), data.size(), NULL, ph);
+}
+
+BIO_API NResult ANTemplateCreateFromStreamEx2(HNObject hStream, uint32_t, HNObject *ph)
+{
+	if (!hStream) return NStubErrorNull("hStream");
+	std::string data;
+	char chunk[4096];
+	size_t got = 0;
+	do
+	{
+		NResult r = NStubStreamRead(hStream, chunk, sizeof(chunk), &got);
+		if (r < 0) return r;
+		data.append(chunk, got);
+	} while (got > 0);
+	return StdLoad(ANTemplateTypeOf, data.data(), data.size(), NULL, ph);
+}
+
+BIO_API NResult ANTemplateSaveToMemoryN(HNObject h, int32_t, uint32_t, HNObject *phBuffer)
+{
+	NResult r = NStubCheckObject(h, NULL, "hTemplate");
+	if (r < 0) return r;
+	if (!phBuffer) return NStubErrorNull("hBuffer");
+	return StdSaveToBuffer(h, phBuffer);
+}
+
+BIO_API NResult ANTemplateSaveToFileExN(HNObject h, HNString hFileName, int32_t, uint32_t)
+{
+	NResult r = NStubCheckObject(h, NULL, "hTemplate");
+	if (r < 0) return r;
+	if (!hFileName) return NStubErrorNull("hFileName");
+	void *data;
+	size_t size;
+	r = NStubObjectSave(h, &data, &size);
+	if (r < 0) return r;
+	std::string name = Str(hFileName);
+	FILE *f = fopen(name.c_str(), "wb");
+	bool ok = f && fwrite(data, 1, size, f) == size;
+	if (f) ok = fclose(f) == 0 && ok;
+	NFree(data);
+	return ok ? N_OK : NStubError(N_E_IO, "Could not write file '%s'", name.c_str());
+}
+
+// A copy of a template in another version; every record must be allowed there.
+BIO_API NResult ANTemplateCreateFromANTemplate(HNObject hSrc, uint16_t version, uint32_t, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hSrc, NULL, "hSrcTemplate");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hTemplate");
+	if (!IsVersion(version)) return NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+	HNObject o = NULL;
+	r = NStubObjectClone(hSrc, &o);
+	if (r < 0) return r;
+	StdFixOwners(o);
+	StdSetVersion(o, version);
+	std::vector<HNObject> records = StdItems(o, "Record");
+	for (HNObject rec : records)
+	{
+		const Kind *k = KindOf(NStubGetI32(rec, "RecordType"));
+		if (r >= 0 && k && (version < k->first || version > k->last))
+			r = NStubError(N_E_INVALID_OPERATION, "A Type-%d record is not allowed in an ANSI/NIST-ITL %d.%d transaction", k->number, version >> 8, version & 0xFF);
+		StdSetVersion(rec, version);
+	}
+	StdRelease(records);
+	if (r < 0)
+	{
+		NObjectUnref(o);
+		return r;
+	}
+	*ph = o;
+	return N_OK;
+}
+
+BIO_API NResult ANTemplateIsValidated(HNObject h, NBool *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hTemplate");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	*pValue = NStubGetI32(h, "Validated") != 0;
+	return N_OK;
+}
+
+// Valid: a Type-1 record first and only, every record of a type the version holds.
+BIO_API NResult ANTemplateCheckValidity(HNObject h, NBool *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hTemplate");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	uint16_t v = StdGetVersion(h);
+	std::vector<HNObject> records = StdItems(h, "Record");
+	bool ok = !records.empty();
+	for (size_t i = 0; i < records.size(); i++)
+	{
+		int number = NStubGetI32(records[i], "RecordType");
+		const Kind *k = KindOf(number);
+		ok = ok && k && v >= k->first && v <= k->last && ((number == 1) == (i == 0));
+	}
+	StdRelease(records);
+	*pValue = ok;
+	NBool validated = 1;
+	NStubSet(h, "Validated", NSK_BOOL, &validated, sizeof(validated));
+	return N_OK;
+}
+
+BIO_API NResult ANTemplateGetRecordEx(HNObject h, int32_t index, HNObject *ph) { return GetListItem(h, "hTemplate", "Record", index, ph); }
+
+// ---- adding records ----
+
+#define ADD_TYPE(N) \
+	BIO_API NResult ANTemplateAddType##N##Record(HNObject h, HNObject *ph) { return AddRecord(h, N, ph); }
+#define ADD_TYPE_FLAGS(N) \
+	BIO_API NResult ANTemplateAddType##N##Record(HNObject h, uint32_t, HNObject *ph) { return AddRecord(h, N, ph); }
+ADD_TYPE(2) ADD_TYPE(3) ADD_TYPE(4) ADD_TYPE(5) ADD_TYPE(6) ADD_TYPE(7) ADD_TYPE(8) ADD_TYPE_FLAGS(9) ADD_TYPE_FLAGS(10) ADD_TYPE_FLAGS(11)
+ADD_TYPE(13) ADD_TYPE(14) ADD_TYPE(15) ADD_TYPE(16) ADD_TYPE(17) ADD_TYPE(20) ADD_TYPE(21) ADD_TYPE(99)
+
+BIO_API NResult ANTemplateAddType9RecordFromNFRecordEx(HNObject h, NBool fmtStd, HNObject hNF, uint32_t, HNObject *ph) { return AddType9FromNF(h, fmtStd, hNF, ph); }
+BIO_API NResult ANTemplateAddType9RecordFromNFRecord(HNObject h, HNObject hNF, uint32_t, HNObject *ph) { return AddType9FromNF(h, 1, hNF, ph); }
+
+// A Type-9 record in the standard format from one finger view of an FMRecord (the view is also kept as FMRecordBuffer).
+BIO_API NResult ANTemplateAddType9RecordFromFMRecord(HNObject h, HNObject hFM, uint8_t fingerViewIndex, uint32_t, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hFM, NULL, "hFMRecord");
+	if (r < 0) return r;
+	int32_t count = NStubListCount(hFM, "FingerView");
+	if (fingerViewIndex >= count) return NStubErrorIndex("fingerViewIndex", fingerViewIndex, count);
+	HNObject view = NULL;
+	NStubListGet(hFM, "FingerView", fingerViewIndex, NSK_OBJ, &view, sizeof(view));
+	HNObject nf = StdNewNFRecord(NStubGetI32(hFM, "SizeX"), NStubGetI32(hFM, "SizeY"), 500, 500);
+	StdFmrToNF(view, NStubGetI32(hFM, "Standard"), nf);
+	NObjectUnref(view);
+	r = AddType9FromNF(h, 1, nf, ph);
+	NObjectUnref(nf);
+	HNObject buffer = NULL;
+	if (r >= 0 && StdSaveToBuffer(hFM, &buffer) >= 0)
+	{
+		NStubSet(*ph, "FMRecordBuffer", NSK_OBJ, &buffer, sizeof(buffer));
+		NObjectUnref(buffer);
+	}
+	return r;
+}
+
+// ---- conversions ----
+
+BIO_API NResult ANTemplateToNTemplate(HNObject h, uint32_t, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, "hTemplate");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hNTemplate");
+	HNObject t = StdNew(NTemplateTypeOf), fingers = NULL;
+	if (!t) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+	std::vector<HNObject> records = StdItems(h, "Record");
+	for (HNObject rec : records)
+	{
+		if (NStubGetI32(rec, "RecordType") != 9) continue;
+		if (!fingers) fingers = StdNew(NFTemplateTypeOf);
+		HNObject nf = Type9ToNF(rec);
+		if (nf) StdAppend(fingers, "Record", nf);
+		NObjectUnref(nf);
+	}
+	StdRelease(records);
+	if (fingers)
+	{
+		NStubSet(t, "Fingers", NSK_OBJ, &fingers, sizeof(fingers));
+		NStubObjectSetOwner(fingers, t);
+		NObjectUnref(fingers);
+	}
+	*ph = t;
+	return N_OK;
+}
+
+BIO_API NResult ANTemplateCreateFromNTemplateExN(uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, NBool fmtStd, HNObject hNTemplate, uint32_t flags, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hNTemplate, NULL, "hNTemplate");
+	if (r < 0) return r;
+	r = NewTemplate(version, tot, dai, ori, tcn, flags, ph);
+	std::vector<HNObject> fingers = StdTemplateFingers(hNTemplate);
+	for (size_t i = 0; r >= 0 && i < fingers.size(); i++)
+	{
+		HNObject rec = NULL;
+		r = AddType9FromNF(*ph, fmtStd, fingers[i], &rec);
+		NObjectUnref(rec);
+	}
+	StdRelease(fingers);
+	if (r < 0 && *ph)
+	{
+		NObjectUnref(*ph);
+		*ph = NULL;
+	}
+	return r;
+}
+
+BIO_API NResult ANTemplateCreateFromFMRecordN(uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, HNObject hFM, uint32_t flags, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hFM, NULL, "hFMRecord");
+	if (r < 0) return r;
+	r = NewTemplate(version, tot, dai, ori, tcn, flags, ph);
+	int32_t views = NStubListCount(hFM, "FingerView");
+	for (int32_t i = 0; r >= 0 && i < views; i++)
+	{
+		HNObject rec = NULL;
+		r = ANTemplateAddType9RecordFromFMRecord(*ph, hFM, (uint8_t)i, 0, &rec);
+		NObjectUnref(rec);
+	}
+	if (r < 0 && *ph)
+	{
+		NObjectUnref(*ph);
+		*ph = NULL;
+	}
+	return r;
+}
+
+BIO_API NResult NSubjectToANTemplateN(HNObject hSubject, uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hSubject, NULL, "hSubject");
+	if (r < 0) return r;
+	HNObject t = NStubGetObj(hSubject, "Template");
+	if (!t) return NStubError(N_E_INVALID_OPERATION, "The subject has no template");
+	return ANTemplateCreateFromNTemplateExN(version, tot, dai, ori, tcn, 1, t, 0, ph);
+}
+
+// ---- records, fields, subfields ----
+
+BIO_API NResult ANRecordGetRecordTypeEx(HNObject h, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("value");
+	HNObject o = StdNew(ANRecordTypeTypeOf);
+	if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+	int32_t number = NStubGetI32(h, "RecordType");
+	NStubSet(o, "Number", NSK_I32, &number, sizeof(number));
+	*ph = o;
+	return N_OK;
+}
+
+BIO_API NResult ANRecordGetLength(HNObject h, size_t *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	void *data;
+	r = NStubObjectSave(h, &data, pValue);
+	if (r >= 0) NFree(data);
+	return r;
+}
+
+BIO_API NResult ANRecordBeginUpdate(HNObject h) { return NStubCheckObject(h, NULL, "hRecord"); }
+BIO_API NResult ANRecordEndUpdate(HNObject h) { return NStubCheckObject(h, NULL, "hRecord"); }
+
+BIO_API NResult ANRecordValidate(HNObject h)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	NBool v = 1;
+	return NStubSet(h, "Validated", NSK_BOOL, &v, sizeof(v));
+}
+
+BIO_API NResult ANRecordCheckValidity(HNObject h, NBool *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	const Kind *k = KindOf(NStubGetI32(h, "RecordType"));
+	uint16_t v = StdGetVersion(h);
+	*pValue = k && v >= k->first && v <= k->last;
+	return N_OK;
+}
+
+BIO_API NResult ANRecordGetFieldEx(HNObject h, int32_t index, HNObject *ph) { return GetListItem(h, "hRecord", "Field", index, ph); }
+
+BIO_API NResult ANRecordAddFieldN(HNObject h, int32_t number, HNString value, int32_t *pIndex, HNObject *ph)
+{
+	return InsertPart(h, "hRecord", "Field", ANFieldTypeOf, -1, number, NULL, value, pIndex, ph);
+}
+BIO_API NResult ANRecordAddFieldExN(HNObject h, int32_t number, HNString name, HNString value, int32_t *pIndex, HNObject *ph)
+{
+	return InsertPart(h, "hRecord", "Field", ANFieldTypeOf, -1, number, name, value, pIndex, ph);
+}
+BIO_API NResult ANRecordInsertFieldN(HNObject h, int32_t index, int32_t number, HNString value, HNObject *ph)
+{
+	return InsertPart(h, "hRecord", "Field", ANFieldTypeOf, index, number, NULL, value, NULL, ph);
+}
+BIO_API NResult ANRecordInsertFieldExN(HNObject h, int32_t index, int32_t number, HNString name, HNString value, HNObject *ph)
+{
+	return InsertPart(h, "hRecord", "Field", ANFieldTypeOf, index, number, name, value, NULL, ph);
+}
+
+BIO_API NResult ANRecordGetFieldIndexByNumber(HNObject h, int32_t number, int32_t *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	*pValue = FieldIndex(h, number);
+	return N_OK;
+}
+
+BIO_API NResult ANRecordGetFieldByNumberEx(HNObject h, int32_t number, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hField");
+	int32_t i = FieldIndex(h, number);
+	*ph = NULL;
+	return i < 0 ? N_OK : NStubListGet(h, "Field", i, NSK_OBJ, ph, sizeof(HNObject));
+}
+
+BIO_API NResult ANFieldGetSubFieldEx(HNObject h, int32_t index, HNObject *ph) { return GetListItem(h, "hField", "SubField", index, ph); }
+
+BIO_API NResult ANFieldAddSubFieldN(HNObject h, HNString value, int32_t *pIndex, HNObject *ph)
+{
+	return InsertPart(h, "hField", "SubField", ANSubFieldTypeOf, -1, -1, NULL, value, pIndex, ph);
+}
+BIO_API NResult ANFieldAddSubFieldExN(HNObject h, HNString name, HNString value, int32_t *pIndex, HNObject *ph)
+{
+	return InsertPart(h, "hField", "SubField", ANSubFieldTypeOf, -1, -1, name, value, pIndex, ph);
+}
+BIO_API NResult ANFieldInsertSubFieldN(HNObject h, int32_t index, HNString value, HNObject *ph)
+{
+	return InsertPart(h, "hField", "SubField", ANSubFieldTypeOf, index, -1, NULL, value, NULL, ph);
+}
+BIO_API NResult ANFieldInsertSubFieldExN(HNObject h, int32_t index, HNString name, HNString value, HNObject *ph)
+{
+	return InsertPart(h, "hField", "SubField", ANSubFieldTypeOf, index, -1, name, value, NULL, ph);
+}

@@ -1,0 +1,293 @@
+/*
+ * Stand-in for the product's libNBiometrics.so (hand-written part): the images of the standards
+ * records, written from the managed callers in 008_NeurotecBiometrics/src/Standards: ANSI/NIST
+ * image records made from an NImage or from encoded image data (AddType*RecordFrom*) and read back
+ * (ToNImage), the face images of FCRecord (FcrFaceImage SetImage/ToNImage) and the iris images of
+ * IIRecord. A record keeps its image encoded (Data, ImageData) by the NMedia stand-in, whose
+ * exports are looked up in libNMedia.so beside this library: WSQ, JPEG and JPEG 2000 as the
+ * compression asks, PNG (lossless) for no compression and the rest.
+ */
+#include "Standards.h"
+#include <dlfcn.h>
+
+namespace
+{
+	void *MediaSymbol(const char *name)
+	{
+		static void *lib = [] {
+			Dl_info info;
+			std::string path = "libNMedia.so";
+			if (dladdr((void *)&MediaSymbol, &info) && info.dli_fname)
+			{
+				std::string self = info.dli_fname;
+				size_t slash = self.rfind('/');
+				if (slash != std::string::npos) path = self.substr(0, slash + 1) + path;
+			}
+			return dlopen(path.c_str(), RTLD_NOW);
+		}();
+		return lib ? dlsym(lib, name) : NULL;
+	}
+
+	template <typename F> F Media(const char *name) { return (F)MediaSymbol(name); }
+
+	NResult NoMedia(const char *name) { return NStubError(N_E_DLL_NOT_FOUND, "The NMedia library (%s) is not available", name); }
+
+	void SizeOf(HNObject hImage, HNObject rec, const char *widthName, const char *heightName, int kind, size_t size)
+	{
+		typedef NResult (*Getter)(HNObject, uint32_t *);
+		Getter w = Media<Getter>("NImageGetWidth"), h = Media<Getter>("NImageGetHeight");
+		uint32_t width = 0, height = 0;
+		if (w && h && w(hImage, &width) >= 0 && h(hImage, &height) >= 0)
+		{
+			NStubSet(rec, widthName, kind, &width, size);
+			NStubSet(rec, heightName, kind, &height, size);
+		}
+	}
+
+	void SetStr(HNObject h, const char *name, HNString value)
+	{
+		if (value) NStubSet(h, name, NSK_HSTR, &value, sizeof(value));
+	}
+
+	// The image data in the record's property `name` with the size of the image it holds.
+	NResult SetImageData(HNObject rec, const char *name, HNObject hBuffer, const char *widthName, const char *heightName, int kind, size_t size)
+	{
+		HNObject image = NULL;
+		NResult r = StdDecodeImage(hBuffer, &image);
+		if (r < 0) return r;
+		SizeOf(image, rec, widthName, heightName, kind, size);
+		NObjectUnref(image);
+		return NStubSet(rec, name, NSK_OBJ, &hBuffer, sizeof(hBuffer));
+	}
+
+	NResult SetImage(HNObject rec, const char *name, HNObject hImage, int32_t compression, const char *widthName, const char *heightName, int kind, size_t size)
+	{
+		if (!hImage) return NStubErrorNull("hImage");
+		HNObject buffer = NULL;
+		NResult r = StdEncodeImage(hImage, compression, &buffer);
+		if (r < 0) return r;
+		SizeOf(hImage, rec, widthName, heightName, kind, size);
+		NStubSet(rec, "CompressionAlgorithm", NSK_I32, &compression, sizeof(compression));
+		r = NStubSet(rec, name, NSK_OBJ, &buffer, sizeof(buffer));
+		NObjectUnref(buffer);
+		return r;
+	}
+
+	NResult ToImage(HNObject h, const char *param, const char *name, HNObject *ph)
+	{
+		NResult r = NStubCheckObject(h, NULL, param);
+		if (r < 0) return r;
+		if (!ph) return NStubErrorNull("hImage");
+		HNObject data = NStubGetObj(h, name);
+		if (!data) return NStubError(N_E_INVALID_OPERATION, "The record holds no image");
+		return StdDecodeImage(data, ph);
+	}
+
+	// An ANSI/NIST image record of type `number` from an NImage (hImage) or from image data (hBuffer).
+	NResult AddImageRecord(HNObject hTemplate, int number, HNObject hImage, int32_t compression, HNObject hBuffer, HNObject *ph)
+	{
+		if (!hImage && !hBuffer) return NStubErrorNull(hImage ? "hImageBuffer" : "hImage");
+		HNObject rec = NULL;
+		NResult r = StdANAddRecord(hTemplate, number, &rec);
+		if (r < 0) return r;
+		r = hImage ? SetImage(rec, "Data", hImage, compression, "HorzLineLength", "VertLineLength", NSK_I32, 4)
+			: SetImageData(rec, "Data", hBuffer, "HorzLineLength", "VertLineLength", NSK_I32, 4);
+		if (r < 0)
+		{
+			int32_t last = NStubListCount(hTemplate, "Record") - 1;
+			NStubListRemoveAt(hTemplate, "Record", last);
+			NObjectUnref(rec);
+			return r;
+		}
+		*ph = rec;
+		return N_OK;
+	}
+
+	// A new IirIrisImage of the record with its position, kind and image.
+	NResult AddIris(HNObject hRecord, int32_t format, int32_t position, int32_t kind, HNObject hImage, HNObject hBuffer, HNObject *ph)
+	{
+		NResult r = NStubCheckObject(hRecord, NULL, "hRecord");
+		if (r < 0) return r;
+		if (!ph) return NStubErrorNull("hIrisImage");
+		if (!hImage && !hBuffer) return NStubErrorNull("hImage");
+		HNObject iris = StdNew(IirIrisImageTypeOf);
+		if (!iris) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		NStubSet(iris, "Position", NSK_I32, &position, 4);
+		NStubSet(iris, "ImageKind", NSK_I32, &kind, 4);
+		NStubSet(hRecord, "ImageFormat", NSK_I32, &format, 4);
+		r = hImage ? SetImage(iris, "ImageData", hImage, 6, "Width", "Height", NSK_U16, 2) : SetImageData(iris, "ImageData", hBuffer, "Width", "Height", NSK_U16, 2);
+		if (r >= 0) r = StdAppend(hRecord, "IrisImage", iris);
+		if (r < 0)
+		{
+			NObjectUnref(iris);
+			return r;
+		}
+		*ph = iris;
+		return N_OK;
+	}
+
+	NResult NewIIRecord(int32_t standard, uint16_t version, int32_t format, int32_t position, int32_t kind, HNObject hImage, HNObject hBuffer, HNObject *ph)
+	{
+		if (!ph) return NStubErrorNull("hRecord");
+		HNObject rec = StdNew(IIRecordTypeOf), iris = NULL;
+		if (!rec) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		NStubSet(rec, "Standard", NSK_I32, &standard, 4);
+		StdSetVersion(rec, version);
+		NResult r = AddIris(rec, format, position, kind, hImage, hBuffer, &iris);
+		NObjectUnref(iris);
+		if (r < 0)
+		{
+			NObjectUnref(rec);
+			return r;
+		}
+		*ph = rec;
+		return N_OK;
+	}
+}
+
+NResult StdEncodeImage(HNObject hImage, int32_t compression, HNObject *phBuffer)
+{
+	typedef NResult (*FormatGetter)(HNObject *);
+	typedef NResult (*Saver)(HNObject, HNObject, HNObject, uint32_t, HNObject *);
+	const char *getter = compression == 1 ? "NImageFormatGetWsqEx" : compression == 2 ? "NImageFormatGetJpegEx"
+		: compression == 4 || compression == 5 ? "NImageFormatGetJpeg2KEx" : "NImageFormatGetPngEx";
+	FormatGetter get = Media<FormatGetter>(getter);
+	Saver save = Media<Saver>("NImageSaveToMemoryN");
+	if (!get || !save) return NoMedia(getter);
+	HNObject format = NULL;
+	NResult r = get(&format);
+	if (r < 0) return r;
+	r = save(hImage, format, NULL, 0, phBuffer);
+	NObjectUnref(format);
+	return r;
+}
+
+NResult StdDecodeImage(HNObject hBuffer, HNObject *phImage)
+{
+	typedef NResult (*Loader)(HNObject, HNObject, uint32_t, size_t *, HNObject *, HNObject *);
+	Loader load = Media<Loader>("NImageCreateFromMemoryN");
+	if (!load) return NoMedia("NImageCreateFromMemoryN");
+	if (!hBuffer) return NStubErrorNull("hImageBuffer");
+	return load(hBuffer, NULL, 0, NULL, NULL, phImage);
+}
+
+// ---- ANSI/NIST image records ----
+
+BIO_API NResult ANTemplateAddType3RecordFromNImage(HNObject h, NBool, int32_t ca, HNObject hImage, HNObject *ph) { return AddImageRecord(h, 3, hImage, ca, NULL, ph); }
+BIO_API NResult ANTemplateAddType4RecordFromNImage(HNObject h, NBool, int32_t ca, HNObject hImage, HNObject *ph) { return AddImageRecord(h, 4, hImage, ca, NULL, ph); }
+BIO_API NResult ANTemplateAddType5RecordFromNImage(HNObject h, NBool, int32_t, HNObject hImage, HNObject *ph) { return AddImageRecord(h, 5, hImage, 6, NULL, ph); }
+BIO_API NResult ANTemplateAddType6RecordFromNImage(HNObject h, NBool, int32_t, HNObject hImage, HNObject *ph) { return AddImageRecord(h, 6, hImage, 6, NULL, ph); }
+BIO_API NResult ANTemplateAddType3RecordFromImageDataN(HNObject h, NBool, HNObject hBuffer, HNObject *ph) { return AddImageRecord(h, 3, NULL, 0, hBuffer, ph); }
+BIO_API NResult ANTemplateAddType4RecordFromImageDataN(HNObject h, NBool, HNObject hBuffer, HNObject *ph) { return AddImageRecord(h, 4, NULL, 0, hBuffer, ph); }
+
+BIO_API NResult ANTemplateAddType8RecordFromNImage(HNObject h, int32_t st, int32_t srt, NBool, HNObject hImage, HNObject *ph)
+{
+	NResult r = AddImageRecord(h, 8, hImage, 6, NULL, ph);
+	if (r >= 0)
+	{
+		NStubSet(*ph, "SignatureType", NSK_I32, &st, 4);
+		NStubSet(*ph, "SignatureRepresentationType", NSK_I32, &srt, 4);
+	}
+	return r;
+}
+
+BIO_API NResult ANTemplateAddType10RecordFromNImageN(HNObject h, int32_t imt, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, uint32_t, HNObject *ph)
+{
+	NResult r = AddImageRecord(h, 10, hImage, cga, NULL, ph);
+	if (r >= 0)
+	{
+		NStubSet(*ph, "ImageType", NSK_I32, &imt, 4);
+		NStubSet(*ph, "ScaleUnits", NSK_I32, &slc, 4);
+		SetStr(*ph, "SourceAgency", hSrc);
+	}
+	return r;
+}
+
+BIO_API NResult ANTemplateAddType10RecordFromImageDataN(HNObject h, int32_t imt, HNString hSrc, HNObject hBuffer, uint32_t, HNObject *ph)
+{
+	NResult r = AddImageRecord(h, 10, NULL, 0, hBuffer, ph);
+	if (r >= 0)
+	{
+		NStubSet(*ph, "ImageType", NSK_I32, &imt, 4);
+		SetStr(*ph, "SourceAgency", hSrc);
+	}
+	return r;
+}
+
+// Types 13-17 and 20: source agency, scale units and compression.
+static NResult AddSourced(HNObject h, int number, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, HNObject hBuffer, HNObject *ph)
+{
+	NResult r = AddImageRecord(h, number, hImage, cga, hBuffer, ph);
+	if (r >= 0)
+	{
+		if (hImage) NStubSet(*ph, "ScaleUnits", NSK_I32, &slc, 4);
+		SetStr(*ph, "SourceAgency", hSrc);
+	}
+	return r;
+}
+
+BIO_API NResult ANTemplateAddType13RecordFromNImageN(HNObject h, int32_t imp, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, HNObject *ph)
+{
+	NResult r = AddSourced(h, 13, hSrc, slc, cga, hImage, NULL, ph);
+	if (r >= 0) NStubSet(*ph, "ImpressionType", NSK_I32, &imp, 4);
+	return r;
+}
+BIO_API NResult ANTemplateAddType13RecordFromImageDataN(HNObject h, int32_t imp, HNString hSrc, HNObject hBuffer, HNObject *ph)
+{
+	NResult r = AddSourced(h, 13, hSrc, 0, 0, NULL, hBuffer, ph);
+	if (r >= 0) NStubSet(*ph, "ImpressionType", NSK_I32, &imp, 4);
+	return r;
+}
+
+#define SOURCED(N) \
+	BIO_API NResult ANTemplateAddType##N##RecordFromNImageN(HNObject h, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, HNObject *ph) { return AddSourced(h, N, hSrc, slc, cga, hImage, NULL, ph); } \
+	BIO_API NResult ANTemplateAddType##N##RecordFromImageDataN(HNObject h, HNString hSrc, HNObject hBuffer, HNObject *ph) { return AddSourced(h, N, hSrc, 0, 0, NULL, hBuffer, ph); }
+SOURCED(14) SOURCED(15) SOURCED(17) SOURCED(20)
+
+BIO_API NResult ANTemplateAddType16RecordFromNImageN(HNObject h, HNString hUdi, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, HNObject *ph)
+{
+	NResult r = AddSourced(h, 16, hSrc, slc, cga, hImage, NULL, ph);
+	if (r >= 0) SetStr(*ph, "UserDefinedImage", hUdi);
+	return r;
+}
+BIO_API NResult ANTemplateAddType16RecordFromImageDataN(HNObject h, HNString hUdi, HNString hSrc, HNObject hBuffer, HNObject *ph)
+{
+	NResult r = AddSourced(h, 16, hSrc, 0, 0, NULL, hBuffer, ph);
+	if (r >= 0) SetStr(*ph, "UserDefinedImage", hUdi);
+	return r;
+}
+
+BIO_API NResult ANImageAsciiBinaryRecordToNImage(HNObject h, uint32_t, HNObject *ph) { return ToImage(h, "hRecord", "Data", ph); }
+BIO_API NResult ANImageBinaryRecordToNImage(HNObject h, uint32_t, HNObject *ph) { return ToImage(h, "hRecord", "Data", ph); }
+
+// ---- BDIF face, finger and iris images ----
+
+BIO_API NResult FcrFaceImageSetImage(HNObject h, uint32_t, HNObject hImage)
+{
+	NResult r = NStubCheckObject(h, NULL, "hFaceImage");
+	return r < 0 ? r : SetImage(h, "ImageData", hImage, 6, "Width", "Height", NSK_U16, 2);
+}
+BIO_API NResult FcrFaceImageToNImage(HNObject h, uint32_t, HNObject *ph) { return ToImage(h, "hFaceImage", "ImageData", ph); }
+BIO_API NResult FirFingerViewToNImage(HNObject h, uint32_t, HNObject *ph) { return ToImage(h, "hFingerView", "ImageData", ph); }
+
+BIO_API NResult IIRecordAddIrisImageFromNImage(HNObject h, int32_t format, int32_t position, HNObject hImage, HNObject *ph) { return AddIris(h, format, position, 0, hImage, NULL, ph); }
+BIO_API NResult IIRecordAddIrisImageFromNImageEx(HNObject h, int32_t format, int32_t position, int32_t kind, HNObject hImage, HNObject *ph) { return AddIris(h, format, position, kind, hImage, NULL, ph); }
+BIO_API NResult IIRecordAddIrisImageFromImageDataN(HNObject h, int32_t position, HNObject hBuffer, HNObject *ph) { return AddIris(h, 0, position, 0, NULL, hBuffer, ph); }
+BIO_API NResult IIRecordAddIrisImageFromImageDataExN(HNObject h, int32_t position, int32_t kind, HNObject hBuffer, HNObject *ph) { return AddIris(h, 0, position, kind, NULL, hBuffer, ph); }
+
+BIO_API NResult IIRecordCreateFromNImage(HNObject hImage, int32_t format, int32_t position, int32_t kind, uint32_t, int32_t standard, uint16_t version, HNObject *ph)
+{
+	return NewIIRecord(standard, version, format, position, kind, hImage, NULL, ph);
+}
+BIO_API NResult IIRecordCreateFromNImageEx(HNObject hImage, int32_t format, int32_t position, uint32_t, int32_t standard, uint16_t version, HNObject *ph)
+{
+	return NewIIRecord(standard, version, format, position, 0, hImage, NULL, ph);
+}
+BIO_API NResult IIRecordCreateFromImageDataN(int32_t standard, uint16_t version, int32_t position, HNObject hBuffer, HNObject *ph)
+{
+	return NewIIRecord(standard, version, 0, position, 0, NULL, hBuffer, ph);
+}
+BIO_API NResult IIRecordCreateFromImageDataExN(int32_t standard, uint16_t version, int32_t position, int32_t kind, HNObject hBuffer, HNObject *ph)
+{
+	return NewIIRecord(standard, version, 0, position, kind, NULL, hBuffer, ph);
+}

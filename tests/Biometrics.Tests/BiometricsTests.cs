@@ -1,0 +1,151 @@
+using System;
+using System.IO;
+using System.Linq;
+using Neurotec.Biometrics;
+using Neurotec.IO;
+using Xunit;
+
+namespace Biometrics.Tests
+{
+	public class BiometricsTests
+	{
+		private static NFRecord NewRecord(ushort shift)
+		{
+			var record = new NFRecord(400, 500, 500, 500);
+			record.Minutiae.Add(new NFMinutia((ushort)(40 + shift), 60, NFMinutiaType.End, 32));
+			record.Minutiae.Add(new NFMinutia(120, (ushort)(80 + shift), NFMinutiaType.Bifurcation, 200));
+			record.Minutiae.Add(new NFMinutia((ushort)(200 + shift), (ushort)(300 + shift), NFMinutiaType.End, 100));
+			record.Cores.Add(new NFCore(150, 150, 64));
+			record.Deltas.Add(new NFDelta(90, 400, 10, 100, 180));
+			return record;
+		}
+
+		// B1
+		[Fact]
+		public void RecordIsSavedAndLoadedBackWithItsFeatures()
+		{
+			using (NFRecord record = NewRecord(0))
+			using (NBuffer buffer = record.Save())
+			using (var loaded = new NFRecord(buffer))
+			{
+				Assert.Equal(record.Minutiae.ToArray(), loaded.Minutiae.ToArray());
+				Assert.Equal(record.Cores.ToArray(), loaded.Cores.ToArray());
+				Assert.Equal(record.Deltas.ToArray(), loaded.Deltas.ToArray());
+				Assert.Equal(Math.PI / 2, loaded.Cores[0].Angle, 6);
+				Assert.Equal(400, NFRecord.GetWidth(buffer));
+				Assert.Equal(buffer.Size, NFRecord.GetSize(buffer));
+			}
+		}
+
+		[Fact]
+		public void BadBufferAndBadIndexAreRefused()
+		{
+			Assert.ThrowsAny<FormatException>(() => new NFRecord(new byte[] { 1, 2, 3, 4, 5 }));
+			using (NFRecord record = NewRecord(0))
+			{
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => record.Minutiae[3]);
+			}
+		}
+
+		// B2
+		[Fact]
+		public void TemplateOfTwoRecordsIsSavedAndLoadedBack()
+		{
+			using (var fingers = new NFTemplate())
+			using (var template = new NTemplate())
+			{
+				fingers.Records.Add(NewRecord(0));
+				fingers.Records.Add(NewRecord(50));
+				template.Fingers = fingers;
+				using (NBuffer buffer = template.Save())
+				using (var loaded = new NTemplate(buffer))
+				{
+					NFTemplate loadedFingers = loaded.Fingers;
+					Assert.Equal(2, loadedFingers.Records.Count);
+					Assert.Equal(2, NFTemplate.GetRecordCount(fingers.Save()));
+					Assert.Equal(fingers.Records[1].Minutiae.ToArray(), loadedFingers.Records[1].Minutiae.ToArray());
+					Assert.Null(loaded.Faces);
+				}
+			}
+		}
+
+		// B9
+		[Fact]
+		public void MatcherScoresTheSameTemplateAboveADifferentOne()
+		{
+			using (NFRecord a = NewRecord(0))
+			using (NFRecord b = NewRecord(60))
+			using (var matcher = new NFMatcher())
+			{
+				byte[] probe = a.Save().ToArray(), other = b.Save().ToArray();
+				NfmMatchDetails details;
+				int same = matcher.Verify(probe, probe, out details);
+				int different = matcher.Verify(probe, other);
+				Assert.True(same > different, same + " <= " + different);
+				Assert.Equal(3, details.MatedMinutiae.Length);
+				using (details)
+				using (NBuffer saved = details.Serialize())
+				using (NfmMatchDetails loaded = NfmMatchDetails.Deserialize(saved))
+				{
+					Assert.Equal(same, loaded.Score);
+					Assert.Equal(details.MatedMinutiae, loaded.MatedMinutiae);
+				}
+			}
+		}
+
+		[Fact]
+		public void IdentificationNeedsAStartAndRanksCandidates()
+		{
+			using (NFRecord a = NewRecord(0))
+			using (NFRecord b = NewRecord(60))
+			using (var matcher = new NFMatcher())
+			{
+				byte[] probe = a.Save().ToArray(), other = b.Save().ToArray();
+				Assert.ThrowsAny<InvalidOperationException>(() => matcher.IdentifyNext(probe));
+				matcher.IdentifyStart(probe);
+				Assert.True(matcher.IdentifyNext(probe) > matcher.IdentifyNext(other));
+				matcher.IdentifyEnd();
+				Assert.ThrowsAny<FormatException>(() => matcher.Verify(probe, new byte[] { 9, 9, 9 }));
+			}
+		}
+
+		// B12
+		[Fact]
+		public void QualityBlocksAndAttributeNamesAreReadBack()
+		{
+			using (NFRecord record = NewRecord(0))
+			{
+				record.QualityBlocks.Add(new NBiometricQualityBlock(80, 0x0031, 2));
+				using (NBuffer buffer = record.Save())
+				using (var loaded = new NFRecord(buffer))
+				{
+					NBiometricQualityBlock block = loaded.QualityBlocks.Single();
+					Assert.Equal(80, block.QualityScore);
+					Assert.Equal(0x0031, block.QualityAlgorithmVendorId);
+					Assert.Equal(2, block.QualityAlgorithmId);
+				}
+			}
+			Assert.Equal("Sharpness", new NBiometricAttributes.Attribute(NBiometricAttributeId.Sharpness, 70, 50).Name);
+			Assert.ThrowsAny<ArgumentException>(() => new NBiometricAttributes.Attribute((NBiometricAttributeId)7777, 1, 50).Name);
+		}
+
+		// B13
+		[Fact]
+		public void PositionsAreValidatedFromTheirDefinitions()
+		{
+			Assert.True(NBiometricTypes.IsPositionValid(NFPosition.LeftThumb));
+			Assert.False(NBiometricTypes.IsPositionValid((NFPosition)99));
+			Assert.True(NBiometricTypes.IsPositionFinger(NFPosition.PlainRightFourFingers));
+			Assert.False(NBiometricTypes.IsPositionPalm(NFPosition.PlainRightFourFingers));
+			Assert.True(NBiometricTypes.IsPositionPalm(NFPosition.LeftUpperPalm));
+			Assert.True(NBiometricTypes.IsPositionLeft(NFPosition.LeftUpperPalm));
+			Assert.True(NBiometricTypes.IsPositionCompatibleWith(NFPosition.Unknown, NFPosition.RightRing));
+			Assert.False(NBiometricTypes.IsPositionCompatibleWith(NFPosition.LeftUpperPalm, NFImpressionType.LiveScanPlain));
+			Assert.Equal(new[] { NFPosition.RightIndex, NFPosition.RightRing, NFPosition.RightLittle },
+				NBiometricTypes.GetPositionAvailableParts(NFPosition.PlainRightFourFingers, new[] { NFPosition.RightMiddle }));
+			Assert.True(NBiometricTypes.IsBiometricStatusFinal(NBiometricStatus.Ok));
+			Assert.False(NBiometricTypes.IsBiometricStatusFinal(NBiometricStatus.None));
+			Assert.Equal(90f, NBiometricTypes.AngleToDegrees(64));
+		}
+	}
+}

@@ -1,0 +1,219 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Neurotec.Biometrics;
+using Neurotec.Biometrics.Standards;
+using Neurotec.Images;
+using Neurotec.IO;
+using Neurotec.SmartCards;
+using Xunit;
+
+namespace Standards.Tests
+{
+	public class StandardsTests
+	{
+		private static NFRecord NewFinger()
+		{
+			var record = new NFRecord(400, 500, 500, 500);
+			record.Position = NFPosition.LeftIndex;
+			record.Minutiae.Add(new NFMinutia(40, 60, NFMinutiaType.End, 32));
+			record.Minutiae.Add(new NFMinutia(120, 80, NFMinutiaType.Bifurcation, 200));
+			record.Minutiae.Add(new NFMinutia(200, 300, NFMinutiaType.End, 100));
+			return record;
+		}
+
+		private static NFMinutia[] Minutiae(NFRecord record)
+		{
+			return record.Minutiae.ToArray();
+		}
+
+		// B3
+		[Fact]
+		public void TransactionWithType1AndType9RecordsIsSavedAndLoadedBack()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "standards-" + Guid.NewGuid().ToString("N") + ".an2");
+			using (NFRecord finger = NewFinger())
+			using (var template = new ANTemplate(ANTemplate.Version52, "CAR", "DAI000000", "ORI000000", "TCN-1"))
+			{
+				((ANType1Record)template.Records[0]).Priority = 3;
+				ANType9Record type9 = template.Records.AddType9(finger);
+				type9.Fields.Add(20, "U");
+				template.Save(file);
+				try
+				{
+					using (var loaded = new ANTemplate(file))
+					{
+						var type1 = (ANType1Record)loaded.Records[0];
+						var loaded9 = (ANType9Record)loaded.Records[1];
+						Assert.Equal(2, loaded.Records.Count);
+						Assert.Equal(ANTemplate.Version52, loaded.Version);
+						Assert.Equal("CAR", type1.TransactionType);
+						Assert.Equal("TCN-1", type1.TransactionControl);
+						Assert.Equal(3, type1.Priority);
+						Assert.Equal(9, loaded9.RecordType.Number);
+						Assert.Equal(loaded, loaded9.Owner);
+						Assert.Equal("U", loaded9.Fields.GetByNumber(20).Value);
+						Assert.True(loaded9.MinutiaeFormat);
+						Assert.Equal(new[] { 40u, 120u, 200u }, loaded9.Minutiae.Select(m => m.X).ToArray());
+						Assert.Equal(45.0, loaded9.Minutiae[0].Theta, 6);
+						Assert.Equal(BdifFPMinutiaType.Bifurcation, loaded9.Minutiae[1].Type);
+					}
+				}
+				finally
+				{
+					File.Delete(file);
+				}
+			}
+		}
+
+		[Fact]
+		public void TruncatedTransactionAndRecordTypeOfAnotherVersionAreRefused()
+		{
+			using (var template = new ANTemplate(ANTemplate.Version40))
+			{
+				template.Records.AddType14();
+				Assert.ThrowsAny<InvalidOperationException>(() => template.Records.AddType20());
+				Assert.Equal(2, template.Records.Count);
+				Assert.ThrowsAny<InvalidOperationException>(() => new ANTemplate(template, ANTemplate.Version20));
+				byte[] saved = template.Save(BdifEncodingType.Traditional).ToArray();
+				Assert.ThrowsAny<FormatException>(() => new ANTemplate(saved.Take(saved.Length - 5).ToArray()));
+			}
+		}
+
+		[Fact]
+		public void ImageRecordKeepsItsImageThroughSaveAndLoad()
+		{
+			byte[] pixels = Enumerable.Range(0, 8 * 5).Select(i => (byte)(i * 6)).ToArray();
+			using (var data = new NBuffer(pixels))
+			using (NImage image = NImage.FromData(NPixelFormat.Grayscale8U, 8, 5, 0, 8, data))
+			using (var template = new ANTemplate(ANTemplate.Version52, "CAR", "D", "O", "T"))
+			{
+				template.Records.AddType14("SRC", BdifScaleUnits.PixelsPerInch, ANImageCompressionAlgorithm.None, image);
+				using (var loaded = new ANTemplate(template.Save(BdifEncodingType.Traditional)))
+				{
+					var type14 = (ANType14Record)loaded.Records[1];
+					Assert.Equal(8, type14.HorzLineLength);
+					using (NImage back = type14.ToNImage())
+					{
+						Assert.Equal(5u, back.Height);
+						Assert.Equal(pixels, back.GetPixels().ToArray());
+					}
+				}
+			}
+		}
+
+		// B4
+		[Fact]
+		public void FingerMinutiaeRecordOfOneViewConvertsToNFRecordAndBack()
+		{
+			using (NFRecord finger = NewFinger())
+			using (var fingers = new NFTemplate())
+			using (var template = new NTemplate())
+			using (var subject = new NSubject())
+			{
+				fingers.Records.Add(finger);
+				template.Fingers = fingers;
+				subject.SetTemplate(template);
+				using (FMRecord fm = subject.ToFMRecord(BdifStandard.Iso, (Neurotec.NVersion)(ushort)0x0200))
+				using (NBuffer saved = fm.Save())
+				using (var loaded = new FMRecord(saved, BdifStandard.Iso))
+				{
+					FmrFingerView view = loaded.FingerViews.Single();
+					Assert.Equal(400, loaded.SizeX);
+					Assert.Equal(new byte[] { 32, 200, 100 }, view.Minutiae.Select(m => m.Angle).ToArray());
+					using (var an = new ANTemplate(ANTemplate.Version52, "CAR", "D", "O", "T", loaded))
+					using (NTemplate back = an.ToNTemplate())
+					{
+						Assert.Equal(Minutiae(finger), Minutiae(back.Fingers.Records[0]));
+					}
+				}
+				using (var fmc = new FMCRecord(finger, BdifStandard.Iso, FMCRecord.VersionIsoCurrent, FmcrMinutiaFormat.NormalSize, FmcrMinutiaOrder.Descending | FmcrMinutiaOrder.CartesianXY))
+				using (NFRecord back = fmc.ToNFRecord())
+				{
+					Assert.Equal(new ushort[] { 200, 120, 40 }, fmc.Minutiae.Select(m => m.X).ToArray());
+					Assert.Equal(Minutiae(finger).OrderByDescending(m => m.X).ToArray(), Minutiae(back));
+				}
+				using (NBuffer card = FMCard.WriteNormalSizeMinutiae(finger, FmcMinutiaOrder.None))
+				using (NFRecord read = FMCard.ReadNormalSizeMinutiae(card, FmcMinutiaOrder.None))
+				{
+					Assert.Equal(15, card.Size);
+					Assert.Equal(Minutiae(finger), Minutiae(read));
+				}
+			}
+		}
+
+		// B5
+		[Fact]
+		public void CbeffRecordExportsBerTlvThatDecodesToItsParts()
+		{
+			using (NFRecord finger = NewFinger())
+			using (var fmc = new FMCRecord(finger, BdifStandard.Iso, FMCRecord.VersionIsoCurrent, FmcrMinutiaFormat.NormalSize, FmcrMinutiaOrder.None))
+			using (var cbeff = new CbeffRecord(fmc, CbeffRecord.PatronFormatIsoIecJtc1SC37BiometricsTlvEncoded))
+			using (BerTlv tlv = cbeff.ToBerTlv())
+			using (NBuffer data = tlv.GetProperty<NBuffer>("Data"))
+			{
+				byte[] bytes = data.ToArray();
+				var bit = Parse(bytes, 0);
+				Assert.Equal(0x7F60, bit.Item1);
+				Assert.Equal(bytes.Length, bit.Item3);
+				var header = Parse(bit.Item2, 0);
+				var bdb = Parse(bit.Item2, header.Item3);
+				Assert.Equal(0xA1, header.Item1);
+				Assert.Equal(0x5F2E, bdb.Item1);
+				Assert.Equal(cbeff.BdbBuffer.ToArray(), bdb.Item2);
+				var fields = new Dictionary<int, byte[]>();
+				for (int at = 0; at < header.Item2.Length; at = Parse(header.Item2, at).Item3)
+				{
+					fields[Parse(header.Item2, at).Item1] = Parse(header.Item2, at).Item2;
+				}
+				Assert.Equal(new byte[] { (byte)CbeffBiometricType.Finger }, fields[0x81]);
+				Assert.Equal(new byte[] { 0x01, 0x01 }, fields[0x87]);
+				Assert.Equal(new byte[] { 0x00, 0x04 }, fields[0x88]);
+				using (var decoded = new CbeffRecord(data, CbeffRecord.PatronFormatIsoIecJtc1SC37BiometricsTlvEncoded))
+				using (var record = new FMCRecord(decoded.BdbBuffer, BdifStandard.Iso, FMCRecord.VersionIsoCurrent, FmcrMinutiaFormat.NormalSize))
+				{
+					Assert.Equal(cbeff.BdbFormat, decoded.BdbFormat);
+					Assert.Equal(fmc.Minutiae.ToArray(), record.Minutiae.ToArray());
+				}
+				Assert.ThrowsAny<FormatException>(() => new CbeffRecord(new NBuffer(bytes.Take(bytes.Length - 3).ToArray()), CbeffRecord.PatronFormatIsoIecJtc1SC37BiometricsTlvEncoded));
+			}
+		}
+
+		// One BER-TLV object at offset: its tag, value and the offset after it.
+		private static Tuple<int, byte[], int> Parse(byte[] data, int at)
+		{
+			int tag = data[at++];
+			if ((tag & 0x1F) == 0x1F)
+			{
+				do tag = (tag << 8) | data[at]; while ((data[at++] & 0x80) != 0);
+			}
+			int length = data[at++];
+			if ((length & 0x80) != 0)
+			{
+				int n = length & 0x7F;
+				for (length = 0; n > 0; n--) length = (length << 8) | data[at++];
+			}
+			return Tuple.Create(tag, data.Skip(at).Take(length).ToArray(), at + length);
+		}
+
+		// B6
+		[Fact]
+		public void TransactionConvertsToNTemplateWithItsFingers()
+		{
+			using (NFRecord finger = NewFinger())
+			using (var template = new ANTemplate(ANTemplate.Version51, "CAR", "D", "O", "T"))
+			{
+				template.Records.AddType2();
+				template.Records.AddType9(finger);
+				using (NTemplate converted = template.ToNTemplate())
+				{
+					NFRecord back = converted.Fingers.Records.Single();
+					Assert.Equal(Minutiae(finger), Minutiae(back));
+					Assert.Equal(NFPosition.LeftIndex, back.Position);
+					Assert.Equal(400, back.Width);
+				}
+			}
+		}
+	}
+}
