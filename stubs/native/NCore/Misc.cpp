@@ -338,7 +338,7 @@ static void LoadPlugin(HNObject mgr, HNObject plugin, const std::string &path, c
 			NStubSet(plugin, "Module", NSK_OBJ, &m, 0);
 			const char *it = NStubGetStr(m, "InterfaceType");
 			if (!TypeIs(AsType(m->type), Type("NPluginModule"))) state = PS_InvalidModule;
-			else if (!it || std::string(it) != NStubGetStr(mgr, "InterfaceType")) state = PS_InterfaceTypeMismatch;
+			else if (!it || !NStubGetStr(mgr, "InterfaceType") || std::string(it) != NStubGetStr(mgr, "InterfaceType")) state = PS_InterfaceTypeMismatch;
 			else
 			{
 				state = PS_Unplugged;
