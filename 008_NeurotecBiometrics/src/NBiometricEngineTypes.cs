@@ -5,7 +5,7 @@ namespace Neurotec.Biometrics
 {
 	/// <summary>
 	/// The native type of the biometric engine module, which the engine and record types register
-	/// alongside their own.
+	/// alongside their own; the enums of NBiometricTypes (the statuses the engine's operations give) come with it.
 	/// </summary>
 	public static class NBiometricEngineTypes
 	{

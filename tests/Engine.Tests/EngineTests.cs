@@ -14,13 +14,6 @@ namespace Engine.Tests
 #pragma warning disable 618 // the obsolete image tools (NFSegmenter, Nfiq) are the job
 	public class EngineTests
 	{
-		// NImage's type map names none of its subclasses, so a grayscale image comes back as an NGrayscaleImage only once
-		// that class has registered itself (reported to the media owner).
-		static EngineTests()
-		{
-			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(NGrayscaleImage).TypeHandle);
-		}
-
 		// A w x h grayscale image whose pixel (x, y) is pixel(x, y).
 		private static NImage CreateImage(int w, int h, Func<int, int, byte> pixel)
 		{

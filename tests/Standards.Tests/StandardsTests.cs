@@ -55,8 +55,8 @@ namespace Standards.Tests
 						Assert.Equal(loaded, loaded9.Owner);
 						Assert.Equal("U", loaded9.Fields.GetByNumber(20).Value);
 						Assert.True(loaded9.MinutiaeFormat);
-						Assert.Equal(new[] { 40u, 120u, 200u }, loaded9.Minutiae.Select(m => m.X).ToArray());
-						Assert.Equal(45.0, loaded9.Minutiae[0].Theta, 6);
+						Assert.Equal(new[] { 203u, 610u, 1016u }, loaded9.Minutiae.Select(m => m.X).ToArray());
+						Assert.Equal(Math.PI / 4, loaded9.Minutiae[0].Theta, 6);
 						Assert.Equal(BdifFPMinutiaType.Bifurcation, loaded9.Minutiae[1].Type);
 					}
 				}

@@ -328,7 +328,7 @@ namespace Neurotec.Images
 			// Registers the native type with the managed class. This is what lets
 			// FromHandle<NImage> build an NImage from a raw handle. The listed types are
 			// registered as dependencies of this type.
-			NTypeMap.Add(NImageTypeOf, typeof(NImage), handle => new NImage(handle), new Type[] { typeof(NPixelFormat), typeof(NImageFormat), typeof(NImageInfo), typeof(NGeometry) });
+			NTypeMap.Add(NImageTypeOf, typeof(NImage), handle => new NImage(handle), new Type[] { typeof(NPixelFormat), typeof(NImageFormat), typeof(NImageInfo), typeof(NGeometry), typeof(NGrayscaleImage), typeof(NRgbImage), typeof(NMonochromeImage) });
 		}
 
 		#endregion

@@ -1,8 +1,9 @@
 /*
  * Stand-in for the product's libNBiometrics.so (hand-written part): the biometric engine
  * (NBiometricEngine*: create template, enroll, identify, verify, verify offline, get, update,
- * delete, clear, count, list, detect faces, tasks and their async forms) and the subject's template
- * buffer, written from the managed callers in 008_NeurotecBiometrics/src and 011_Biometrics/src.
+ * delete, clear, count, list, detect faces, tasks and their async forms), the subject's template
+ * buffer and the attribute values by id of the attributes it fills, written from the managed
+ * callers in 008_NeurotecBiometrics/src and 011_Biometrics/src.
  * Not the product's algorithms: a plain, deterministic engine. An image is read on a 16 x 16 grid of
  * cells; each cell gives its mean, its gradient orientation and whether it is textured. A template
  * (NTemplate) holds one record per sample (NFRecord for fingers and palms, with a minutia at each
@@ -657,7 +658,7 @@ namespace nbe
 	// status is the first that is not Ok.
 	NResult PerformTask(HNObject hEngine, HNObject hTask)
 	{
-		int32_t ops = NStubGetI32(hTask, "Operations"), status = BsOk, s = BsOk;
+		int32_t ops = NStubGetI32(hTask, "Operations"), status = BsOk;
 		HNObject subject = NStubGetObj(hTask, "Subject"), other = NStubGetObj(hTask, "OtherSubject");
 		NResult r = N_OK;
 		std::lock_guard<std::recursive_mutex> g(lock);
@@ -684,7 +685,6 @@ namespace nbe
 				NObjectUnref(x);
 			}
 		}
-		(void)s;
 		if (r >= 0) SetI32(hTask, "Status", status);
 		return r;
 	}
@@ -696,7 +696,7 @@ namespace nbe
 		std::string id;
 		int kind;
 	};
-	enum { WCreate, WEnroll, WEnrollChecked, WIdentify, WVerify, WVerifyOffline, WGet, WUpdate, WDelete, WClear, WCount, WTask, WInitialize, WDetect };
+	enum { WCreate, WEnroll, WEnrollChecked, WIdentify, WVerify, WVerifyOffline, WGet, WUpdate, WDelete, WClear, WCount, WTask, WInitialize, WDetect, WList, WListIds, WListGalleries };
 
 	NResult RunWork(void *ctx, HNObject hOperation, HNObject *phResult)
 	{
@@ -721,6 +721,30 @@ namespace nbe
 			case WCount: status = NStubListCount(w->engine, "Gallery.Id"); break;
 			case WTask: r = PerformTask(w->engine, w->task); break;
 			case WInitialize: break;
+			case WList:
+			{
+				std::vector<HNObject> subjects;
+				List(w->engine, subjects);
+				*phResult = NStubArrayCreate(Type("NSubject", "NExpandableObject"), subjects.data(), (int32_t)subjects.size(), sizeof(HNObject));
+				for (HNObject x : subjects) NObjectUnref(x);
+				break;
+			}
+			case WListIds:
+			case WListGalleries:
+			{
+				std::vector<HNString> strings;
+				const char *selected = NStubGetStr(w->engine, "SelectedGalleryId");
+				for (int32_t i = 0, n = w->kind == WListIds ? NStubListCount(w->engine, "Gallery.Id") : 0; i < n; i++)
+				{
+					const char *id = nullptr;
+					NStubListGet(w->engine, "Gallery.Id", i, NSK_STR, &id, 0);
+					strings.push_back(NStubStringFromUtf8(id ? id : "", -1));
+				}
+				if (w->kind == WListGalleries && selected && *selected) strings.push_back(NStubStringFromUtf8(selected, -1));
+				*phResult = NStubArrayCreate(NStubTypeFind("NString"), strings.data(), (int32_t)strings.size(), sizeof(HNString));
+				for (HNString x : strings) NStringFree(x);
+				break;
+			}
 			case WDetect:
 			{
 				HNObject face = nullptr;
@@ -732,7 +756,7 @@ namespace nbe
 		}
 		if (r >= 0 && w->kind == WTask) r = NValueCreateFromObject(NStubObjectType(w->task), w->task, 0, phResult);
 		else if (r >= 0 && w->kind == WCount) r = NValueCreateFromInt32(status, 0, phResult);
-		else if (r >= 0 && w->kind != WInitialize && w->kind != WDetect)
+		else if (r >= 0 && w->kind < WTask)
 		{
 			HNObject type = nullptr; // a value of the NBiometricStatus enum
 			if ((r = NBiometricStatusTypeOf(&type)) >= 0) *phResult = NStubValueCreate(type, &status, sizeof(status));
@@ -941,6 +965,9 @@ BIO_API NResult NBiometricEngineDeleteAsync(HNObject hEngine, HNString hId, HNOb
 }
 BIO_API NResult NBiometricEngineClearAsync(HNObject hEngine, HNObject *phOperation) { return StartWork(WClear, hEngine, nullptr, nullptr, nullptr, nullptr, phOperation); }
 BIO_API NResult NBiometricEngineGetCountAsync(HNObject hEngine, HNObject *phOperation) { return StartWork(WCount, hEngine, nullptr, nullptr, nullptr, nullptr, phOperation); }
+BIO_API NResult NBiometricEngineListAsync(HNObject hEngine, HNObject *phOperation) { return StartWork(WList, hEngine, nullptr, nullptr, nullptr, nullptr, phOperation); }
+BIO_API NResult NBiometricEngineListIdsAsync(HNObject hEngine, HNObject *phOperation) { return StartWork(WListIds, hEngine, nullptr, nullptr, nullptr, nullptr, phOperation); }
+BIO_API NResult NBiometricEngineListGalleriesAsync(HNObject hEngine, HNObject *phOperation) { return StartWork(WListGalleries, hEngine, nullptr, nullptr, nullptr, nullptr, phOperation); }
 BIO_API NResult NBiometricEngineDetectFacesAsync(HNObject hEngine, HNObject hImage, HNObject *phOperation)
 {
 	NResult r = NStubCheckObject(hImage, nullptr, "hImage");

@@ -23,7 +23,7 @@ struct StdNFDelta { uint16_t x, y; int32_t rawAngle1, rawAngle2, rawAngle3; };  
 struct StdFmrMinutia { uint16_t x, y; int32_t type; uint8_t angle, quality; };                     // FmrMinutia
 struct StdFmrCore { uint16_t x, y; int32_t angle; };                                               // FmrCore
 struct StdFmrDelta { uint16_t x, y; int32_t angle1, angle2, angle3; };                             // FmrDelta
-struct StdANFPMinutia { uint32_t x, y; double theta; int32_t type; };                             // ANFPMinutia (theta in degrees)
+struct StdANFPMinutia { uint32_t x, y; double theta; int32_t type; };                             // ANFPMinutia (x, y in 0.01 mm, theta in radians)
 struct StdANFPoint { uint32_t x, y; };                                                             // ANFCore, ANFDelta
 
 enum { StdBdifIso = 0, StdBdifAnsi = 1 };

@@ -159,6 +159,8 @@ namespace
 		NStubSet(o, "RecordType", NSK_I32, &number, sizeof(number));
 		int32_t idc = number == 1 ? 0 : count;
 		NStubSet(o, "Idc", NSK_I32, &idc, sizeof(idc));
+		NBool validated = 1; // built by the library, so valid
+		NStubSet(o, "Validated", NSK_BOOL, &validated, sizeof(validated));
 		StdSetVersion(o, v);
 		r = StdAppend(hTemplate, "Record", o);
 		if (r < 0)
@@ -183,6 +185,8 @@ namespace
 		if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
 		StdSetVersion(o, version);
 		NStubSet(o, "Flags", NSK_U32, &flags, sizeof(flags));
+		NBool validated = 1;
+		NStubSet(o, "Validated", NSK_BOOL, &validated, sizeof(validated));
 		NResult r = AddRecord(o, 1, &type1);
 		if (r < 0)
 		{
@@ -198,7 +202,8 @@ namespace
 		return N_OK;
 	}
 
-	// A Type-9 record in the standard format from an NFRecord (theta in degrees from the raw angle).
+	// A Type-9 record in the standard format from an NFRecord: positions in 0.01 mm (2540 an inch) at the record's
+	// resolution (pixels per inch), theta in radians.
 	NResult AddType9FromNF(HNObject hTemplate, NBool fmtStd, HNObject hNF, HNObject *phRecord)
 	{
 		NResult r = NStubCheckObject(hNF, NULL, "hNFRecord");
@@ -222,10 +227,13 @@ namespace
 		}
 		if (std)
 		{
+			double hr = NStubGetI32(hNF, "HorzResolution"), vr = NStubGetI32(hNF, "VertResolution");
+			auto ux = [&](uint16_t x) { return (uint32_t)lround(x * 2540.0 / (hr > 0 ? hr : 500)); };
+			auto uy = [&](uint16_t y) { return (uint32_t)lround(y * 2540.0 / (vr > 0 ? vr : 500)); };
 			for (const StdNFMinutia &m : StdStructs<StdNFMinutia>(hNF, "Minutia"))
-				StdAddStruct(rec, "Minutia", StdANFPMinutia{ m.x, m.y, m.rawAngle * 360.0 / 256.0, m.type });
-			for (const StdNFCore &c : StdStructs<StdNFCore>(hNF, "Core")) StdAddStruct(rec, "Core", StdANFPoint{ c.x, c.y });
-			for (const StdNFDelta &d : StdStructs<StdNFDelta>(hNF, "Delta")) StdAddStruct(rec, "Delta", StdANFPoint{ d.x, d.y });
+				StdAddStruct(rec, "Minutia", StdANFPMinutia{ ux(m.x), uy(m.y), m.rawAngle * 2 * M_PI / 256.0, m.type });
+			for (const StdNFCore &c : StdStructs<StdNFCore>(hNF, "Core")) StdAddStruct(rec, "Core", StdANFPoint{ ux(c.x), uy(c.y) });
+			for (const StdNFDelta &d : StdStructs<StdNFDelta>(hNF, "Delta")) StdAddStruct(rec, "Delta", StdANFPoint{ ux(d.x), uy(d.y) });
 		}
 		else
 		{
@@ -271,13 +279,15 @@ namespace
 			}
 			return nf;
 		}
+		auto px = [&](uint32_t x) { return (uint16_t)lround(x * (hr ? hr : 500) / 2540.0); };
+		auto py = [&](uint32_t y) { return (uint16_t)lround(y * (vr ? vr : 500) / 2540.0); };
 		for (const StdANFPMinutia &m : StdStructs<StdANFPMinutia>(rec, "Minutia"))
 		{
-			int raw = (int)lround(m.theta * 256.0 / 360.0) & 0xFF;
-			StdAddStruct(nf, "Minutia", StdNFMinutia{ (uint16_t)m.x, (uint16_t)m.y, m.type, (uint8_t)raw, 0, 255, 255 });
+			int raw = (int)lround(m.theta * 256.0 / (2 * M_PI)) & 0xFF;
+			StdAddStruct(nf, "Minutia", StdNFMinutia{ px(m.x), py(m.y), m.type, (uint8_t)raw, 0, 255, 255 });
 		}
-		for (const StdANFPoint &c : StdStructs<StdANFPoint>(rec, "Core")) StdAddStruct(nf, "Core", StdNFCore{ (uint16_t)c.x, (uint16_t)c.y, -1 });
-		for (const StdANFPoint &d : StdStructs<StdANFPoint>(rec, "Delta")) StdAddStruct(nf, "Delta", StdNFDelta{ (uint16_t)d.x, (uint16_t)d.y, -1, -1, -1 });
+		for (const StdANFPoint &c : StdStructs<StdANFPoint>(rec, "Core")) StdAddStruct(nf, "Core", StdNFCore{ px(c.x), py(c.y), -1 });
+		for (const StdANFPoint &d : StdStructs<StdANFPoint>(rec, "Delta")) StdAddStruct(nf, "Delta", StdNFDelta{ px(d.x), py(d.y), -1, -1, -1 });
 		return nf;
 	}
 
@@ -730,4 +740,78 @@ BIO_API NResult ANFieldInsertSubFieldN(HNObject h, int32_t index, HNString value
 BIO_API NResult ANFieldInsertSubFieldExN(HNObject h, int32_t index, HNString name, HNString value, HNObject *ph)
 {
 	return InsertPart(h, "hField", "SubField", ANSubFieldTypeOf, index, -1, name, value, NULL, ph);
+}
+
+// ---- Type-1 domain and agency names: two strings a pair (the ANDomain_/ANAgencyNames_ structs hold owned strings) ----
+
+namespace
+{
+	struct StringPair
+	{
+		HNString first, second;
+	};
+
+	HNString Copy(HNString h) { return h ? NStubStringFromUtf8(NStubStringUtf8(h, NULL), -1) : NULL; }
+
+	NResult CreatePair(HNString first, HNString second, StringPair *p)
+	{
+		if (!p) return NStubErrorNull("value");
+		p->first = Copy(first);
+		p->second = Copy(second);
+		return N_OK;
+	}
+
+	NResult DisposePair(StringPair *p)
+	{
+		if (!p) return NStubErrorNull("value");
+		NStringFree(p->first);
+		NStringFree(p->second);
+		p->first = p->second = NULL;
+		return N_OK;
+	}
+
+	NResult SetPair(HNObject h, const char *first, const char *second, HNString a, HNString b, bool remove)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hRecord");
+		if (r < 0) return r;
+		if (remove)
+		{
+			NStubRemove(h, first);
+			return NStubRemove(h, second);
+		}
+		NStubSet(h, first, NSK_HSTR, &a, sizeof(a));
+		return NStubSet(h, second, NSK_HSTR, &b, sizeof(b));
+	}
+
+	NResult GetPair(HNObject h, const char *first, const char *second, StringPair *p, NBool *pHasValue)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hRecord");
+		if (r < 0) return r;
+		if (!p || !pHasValue) return NStubErrorNull("value");
+		*pHasValue = NStubHas(h, first) || NStubHas(h, second);
+		p->first = p->second = NULL;
+		NStubGet(h, first, NSK_HSTR, &p->first, sizeof(HNString));
+		return NStubGet(h, second, NSK_HSTR, &p->second, sizeof(HNString));
+	}
+}
+
+BIO_API NResult ANDomainCreateN(HNString hName, HNString hVersion, StringPair *p) { return CreatePair(hName, hVersion, p); }
+BIO_API NResult ANDomainDispose(StringPair *p) { return DisposePair(p); }
+BIO_API NResult ANAgencyNamesCreateN(HNString hDestination, HNString hOriginating, StringPair *p) { return CreatePair(hDestination, hOriginating, p); }
+BIO_API NResult ANAgencyNamesDispose(StringPair *p) { return DisposePair(p); }
+
+BIO_API NResult ANType1RecordSetDomainN(HNObject h, HNString hName, HNString hVersion) { return SetPair(h, "DomainName", "DomainVersion", hName, hVersion, false); }
+BIO_API NResult ANType1RecordSetDomainEx(HNObject h, const StringPair *p) { return SetPair(h, "DomainName", "DomainVersion", p ? p->first : NULL, p ? p->second : NULL, !p); }
+BIO_API NResult ANType1RecordGetDomain(HNObject h, StringPair *p, NBool *pHasValue) { return GetPair(h, "DomainName", "DomainVersion", p, pHasValue); }
+BIO_API NResult ANType1RecordSetAgencyNamesN(HNObject h, HNString hDestination, HNString hOriginating)
+{
+	return SetPair(h, "AgencyNamesDestinationAgency", "AgencyNamesOriginatingAgency", hDestination, hOriginating, false);
+}
+BIO_API NResult ANType1RecordSetAgencyNamesEx(HNObject h, const StringPair *p)
+{
+	return SetPair(h, "AgencyNamesDestinationAgency", "AgencyNamesOriginatingAgency", p ? p->first : NULL, p ? p->second : NULL, !p);
+}
+BIO_API NResult ANType1RecordGetAgencyNames(HNObject h, StringPair *p, NBool *pHasValue)
+{
+	return GetPair(h, "AgencyNamesDestinationAgency", "AgencyNamesOriginatingAgency", p, pHasValue);
 }

@@ -8,6 +8,7 @@
  * compression asks, PNG (lossless) for no compression and the rest.
  */
 #include "Standards.h"
+#include <cmath>
 #include <dlfcn.h>
 
 namespace
@@ -42,6 +43,25 @@ namespace
 			NStubSet(rec, widthName, kind, &width, size);
 			NStubSet(rec, heightName, kind, &height, size);
 		}
+		// ANSI/NIST records: the image resolution (pixels per metre) or the pixel scales in the record's scale units.
+		int32_t number = NStubGetI32(rec, "RecordType");
+		if (!number) return;
+		typedef NResult (*Resolution)(HNObject, float *);
+		Resolution hr = Media<Resolution>("NImageGetHorzResolution"), vr = Media<Resolution>("NImageGetVertResolution");
+		float horz = 0, vert = 0;
+		if (hr) hr(hImage, &horz);
+		if (vr) vr(hImage, &vert);
+		double ppiH = horz > 0 ? horz : 500, ppiV = vert > 0 ? vert : ppiH;
+		if (number <= 8)
+		{
+			uint32_t perMetre = (uint32_t)lround(ppiH / 0.0254);
+			NStubSet(rec, "ImageResolution", NSK_U32, &perMetre, 4);
+			return;
+		}
+		double unit = NStubGetI32(rec, "ScaleUnits") == 2 ? 2.54 : 1; // pixels per centimetre or per inch
+		int32_t scaleH = (int32_t)lround(ppiH / unit), scaleV = (int32_t)lround(ppiV / unit);
+		NStubSet(rec, "HorzPixelScale", NSK_I32, &scaleH, 4);
+		NStubSet(rec, "VertPixelScale", NSK_I32, &scaleV, 4);
 	}
 
 	void SetStr(HNObject h, const char *name, HNString value)
@@ -84,12 +104,13 @@ namespace
 	}
 
 	// An ANSI/NIST image record of type `number` from an NImage (hImage) or from image data (hBuffer).
-	NResult AddImageRecord(HNObject hTemplate, int number, HNObject hImage, int32_t compression, HNObject hBuffer, HNObject *ph)
+	NResult AddImageRecord(HNObject hTemplate, int number, HNObject hImage, int32_t compression, HNObject hBuffer, HNObject *ph, int32_t slc = 1)
 	{
 		if (!hImage && !hBuffer) return NStubErrorNull(hImage ? "hImageBuffer" : "hImage");
 		HNObject rec = NULL;
 		NResult r = StdANAddRecord(hTemplate, number, &rec);
 		if (r < 0) return r;
+		if (number >= 10) NStubSet(rec, "ScaleUnits", NSK_I32, &slc, 4);
 		r = hImage ? SetImage(rec, "Data", hImage, compression, "HorzLineLength", "VertLineLength", NSK_I32, 4)
 			: SetImageData(rec, "Data", hBuffer, "HorzLineLength", "VertLineLength", NSK_I32, 4);
 		if (r < 0)
@@ -193,11 +214,10 @@ BIO_API NResult ANTemplateAddType8RecordFromNImage(HNObject h, int32_t st, int32
 
 BIO_API NResult ANTemplateAddType10RecordFromNImageN(HNObject h, int32_t imt, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, uint32_t, HNObject *ph)
 {
-	NResult r = AddImageRecord(h, 10, hImage, cga, NULL, ph);
+	NResult r = AddImageRecord(h, 10, hImage, cga, NULL, ph, slc);
 	if (r >= 0)
 	{
 		NStubSet(*ph, "ImageType", NSK_I32, &imt, 4);
-		NStubSet(*ph, "ScaleUnits", NSK_I32, &slc, 4);
 		SetStr(*ph, "SourceAgency", hSrc);
 	}
 	return r;
@@ -217,12 +237,8 @@ BIO_API NResult ANTemplateAddType10RecordFromImageDataN(HNObject h, int32_t imt,
 // Types 13-17 and 20: source agency, scale units and compression.
 static NResult AddSourced(HNObject h, int number, HNString hSrc, int32_t slc, int32_t cga, HNObject hImage, HNObject hBuffer, HNObject *ph)
 {
-	NResult r = AddImageRecord(h, number, hImage, cga, hBuffer, ph);
-	if (r >= 0)
-	{
-		if (hImage) NStubSet(*ph, "ScaleUnits", NSK_I32, &slc, 4);
-		SetStr(*ph, "SourceAgency", hSrc);
-	}
+	NResult r = AddImageRecord(h, number, hImage, cga, hBuffer, ph, hImage ? slc : 1);
+	if (r >= 0) SetStr(*ph, "SourceAgency", hSrc);
 	return r;
 }
 
@@ -291,3 +307,25 @@ BIO_API NResult IIRecordCreateFromImageDataExN(int32_t standard, uint16_t versio
 {
 	return NewIIRecord(standard, version, 0, position, kind, NULL, hBuffer, ph);
 }
+
+// The image data of records and face images under the names the image functions above use (the generic exports
+// would keep them under "DataN" and "ImageDataN").
+static NResult GetData(HNObject h, const char *param, const char *name, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, param);
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hValue");
+	return NStubGet(h, name, NSK_OBJ, ph, sizeof(HNObject));
+}
+
+static NResult SetData(HNObject h, const char *param, const char *name, HNObject hValue)
+{
+	NResult r = NStubCheckObject(h, NULL, param);
+	if (r < 0) return r;
+	return hValue ? NStubSet(h, name, NSK_OBJ, &hValue, sizeof(hValue)) : NStubRemove(h, name);
+}
+
+BIO_API NResult ANRecordGetDataN(HNObject h, HNObject *ph) { return GetData(h, "hRecord", "Data", ph); }
+BIO_API NResult ANRecordSetDataN(HNObject h, HNObject hValue) { return SetData(h, "hRecord", "Data", hValue); }
+BIO_API NResult FcrFaceImageGetImageDataN(HNObject h, HNObject *ph) { return GetData(h, "hFaceImage", "ImageData", ph); }
+BIO_API NResult FcrFaceImageSetImageDataN(HNObject h, HNObject hValue) { return SetData(h, "hFaceImage", "ImageData", hValue); }
