@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Neurotec;
+using Neurotec.Devices;
 using Neurotec.Gui;
 using Neurotec.Plugins;
 using Xunit;
@@ -12,22 +11,18 @@ namespace Gui.Tests
 {
 	public class PluginManagerTests
 	{
-		// The device plugin manager that NDeviceManager.PluginManager hands out: the NCore stand-in's
-		// manager of the "NDevices" interface, which finds the virtual devices plugin beside it.
-		[DllImport("NCore")]
-		private static extern IntPtr NStubPluginManagerGet(string interfaceType, uint interfaceVersionRange);
-
 		private static IEnumerable<Control> All(Control parent)
 		{
 			return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 		}
 
-		// U2: the dialog lists the manager's plugins with module title, file name and state, titles
+		// U2: the dialog on the device manager's plugin manager (which finds the virtual devices
+		// plugin beside it) lists the manager's plugins with module title, file name and state, titles
 		// itself from the interface type and preselects the given plugin.
 		[Fact]
 		public void PluginManagerBoxListsPlugins()
 		{
-			NPluginManager manager = NObject.FromHandle<NPluginManager>(NStubPluginManagerGet("NDevices", 0x01000100));
+			NPluginManager manager = NDeviceManager.PluginManager;
 			NPlugin plugin = manager.Plugins.ToArray().Single(p => p.FileName == "libNdmVirtual.so");
 			string[] row = null;
 			string text = null;

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Gui;
@@ -189,8 +190,10 @@ namespace Gui.Tests
 				using (ANView view = new ANView { Size = new Size(300, 300), Record = record })
 				using (Bitmap shot = Paint(view))
 				{
-					// The 100 x 120 canvas is centred at (100, 90); the cross passes its centre.
+					// The 100 x 120 canvas is centred at (100, 90); the cross passes its centre and the
+					// error text starts at its top left corner.
 					Assert.True(RedNear(shot, 150, 150), "no red cross");
+					Assert.Contains(Enumerable.Range(100, 40).SelectMany(x => Enumerable.Range(90, 15).Select(y => shot.GetPixel(x, y))), c => c.R < 80 && c.G < 80 && c.B < 80);
 				}
 			}
 		}

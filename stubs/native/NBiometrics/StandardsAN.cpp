@@ -203,7 +203,7 @@ namespace
 	}
 
 	// A Type-9 record in the standard format from an NFRecord: positions in 0.01 mm (2540 an inch) at the record's
-	// resolution (pixels per inch), theta in radians.
+	// resolution (pixels per inch), Y counted from the bottom row (as ANView draws it), theta in radians.
 	NResult AddType9FromNF(HNObject hTemplate, NBool fmtStd, HNObject hNF, HNObject *phRecord)
 	{
 		NResult r = NStubCheckObject(hNF, NULL, "hNFRecord");
@@ -229,7 +229,8 @@ namespace
 		{
 			double hr = NStubGetI32(hNF, "HorzResolution"), vr = NStubGetI32(hNF, "VertResolution");
 			auto ux = [&](uint16_t x) { return (uint32_t)lround(x * 2540.0 / (hr > 0 ? hr : 500)); };
-			auto uy = [&](uint16_t y) { return (uint32_t)lround(y * 2540.0 / (vr > 0 ? vr : 500)); };
+			double height = NStubGetI32(hNF, "Height") * 2540.0 / (vr > 0 ? vr : 500);
+			auto uy = [&](uint16_t y) { return (uint32_t)lround(height - 1 - y * 2540.0 / (vr > 0 ? vr : 500)); };
 			for (const StdNFMinutia &m : StdStructs<StdNFMinutia>(hNF, "Minutia"))
 				StdAddStruct(rec, "Minutia", StdANFPMinutia{ ux(m.x), uy(m.y), m.rawAngle * 2 * M_PI / 256.0, m.type });
 			for (const StdNFCore &c : StdStructs<StdNFCore>(hNF, "Core")) StdAddStruct(rec, "Core", StdANFPoint{ ux(c.x), uy(c.y) });
@@ -280,7 +281,8 @@ namespace
 			return nf;
 		}
 		auto px = [&](uint32_t x) { return (uint16_t)lround(x * (hr ? hr : 500) / 2540.0); };
-		auto py = [&](uint32_t y) { return (uint16_t)lround(y * (vr ? vr : 500) / 2540.0); };
+		double height = h * 2540.0 / (vr ? vr : 500);
+		auto py = [&](uint32_t y) { return (uint16_t)lround((height - 1 - y) * (vr ? vr : 500) / 2540.0); };
 		for (const StdANFPMinutia &m : StdStructs<StdANFPMinutia>(rec, "Minutia"))
 		{
 			int raw = (int)lround(m.theta * 256.0 / (2 * M_PI)) & 0xFF;

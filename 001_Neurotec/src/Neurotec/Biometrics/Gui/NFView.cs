@@ -10,13 +10,13 @@ using Neurotec.Biometrics.Gui;
 
 namespace Neurotec.Biometrics.Gui
 {
-    public class NFView : NFingerView
+    public class NFView : NFingerViewBase
     {
         /// <summary>
         /// Adds selecting and dragging of double cores to the pointer tool; base features always
         /// get the first chance.
         /// </summary>
-        public class PointerTool : NFingerView.PointerTool
+        public class PointerTool : NFingerViewBase.PointerTool
         {
             public override bool OnMouseDown(object sender, MouseEventArgs e)
             {
@@ -90,7 +90,7 @@ namespace Neurotec.Biometrics.Gui
 
             }
 
-            protected override bool SelectFeature(NFingerView fview, Point pt)
+            protected override bool SelectFeature(NFingerViewBase fview, Point pt)
             {
                 NFView view = (NFView)fview;
 
@@ -101,7 +101,7 @@ namespace Neurotec.Biometrics.Gui
                     return true;
                 }
 
-                if (fview.Template != null)
+                if (fview.Finger != null)
                 {
                     // Going through the property clears the core, delta and minutia selections
                     // too.
@@ -198,14 +198,14 @@ namespace Neurotec.Biometrics.Gui
         {
             NFCore c = ((NFCore)o);
 
-            return new NFingerView.Core(c.X, c.Y, c.Angle, c.RawAngle);
+            return new NFingerViewBase.Core(c.X, c.Y, c.Angle, c.RawAngle);
         }
 
-        protected override NFingerView.Delta ConvertToDelta(object o)
+        protected override NFingerViewBase.Delta ConvertToDelta(object o)
         {
             NFDelta d = ((NFDelta)o);
 
-            return new NFingerView.Delta(d.X, d.Y, d.Angle1, d.Angle2, d.Angle3, d.RawAngle1, d.RawAngle2, d.RawAngle3);
+            return new NFingerViewBase.Delta(d.X, d.Y, d.Angle1, d.Angle2, d.Angle3, d.RawAngle1, d.RawAngle2, d.RawAngle3);
         }
 
         protected override Minutia ConvertToMinutiae(object o)
@@ -213,25 +213,25 @@ namespace Neurotec.Biometrics.Gui
             NFMinutia n = ((NFMinutia)o);
 
             // Only Bifurcation maps to true; every other minutia type is passed as false.
-            return new NFingerView.Minutia(n.X, n.Y, n.Angle, n.RawAngle, n.Type == NFMinutiaType.Bifurcation);
+            return new NFingerViewBase.Minutia(n.X, n.Y, n.Angle, n.RawAngle, n.Type == NFMinutiaType.Bifurcation);
         }
 
-        protected override NFingerView.MinutiaNeighbor ConvertMinutiaeNeighbor(object o)
+        protected override NFingerViewBase.MinutiaNeighbor ConvertMinutiaeNeighbor(object o)
         {
             NFMinutiaNeighbor mn = ((NFMinutiaNeighbor)o);
 
-            return new NFingerView.MinutiaNeighbor(mn.Index, mn.RidgeCount);
+            return new NFingerViewBase.MinutiaNeighbor(mn.Index, mn.RidgeCount);
         }
 
-        protected override NFingerView.MinutiaNeighbor[] ConvertMinutiaNeighbors(object o)
+        protected override NFingerViewBase.MinutiaNeighbor[] ConvertMinutiaNeighbors(object o)
         {
             NFMinutiaNeighbor[] ns = ((NFMinutiaNeighbor[])o);
-            NFingerView.MinutiaNeighbor[] nw = new NFingerView.MinutiaNeighbor[ns.Length];
+            NFingerViewBase.MinutiaNeighbor[] nw = new NFingerViewBase.MinutiaNeighbor[ns.Length];
 
             int i = 0;
             foreach (NFMinutiaNeighbor n in ns)
             {
-                nw[i++] = new NFingerView.MinutiaNeighbor(n.Index, n.RidgeCount);
+                nw[i++] = new NFingerViewBase.MinutiaNeighbor(n.Index, n.RidgeCount);
             }
 
             return nw;
@@ -240,7 +240,7 @@ namespace Neurotec.Biometrics.Gui
         /// <summary>
         /// The entry is read, updated and written back by index.
         /// </summary>
-        protected override void SetCore(int index, NFingerView.Core core)
+        protected override void SetCore(int index, NFingerViewBase.Core core)
         {
             NFCore c = _template.Cores[index];
             c.RawAngle = core.RawAngle;
@@ -250,7 +250,7 @@ namespace Neurotec.Biometrics.Gui
             _template.Cores[index] = c;
         }
 
-        protected override void SetDelta(int index, NFingerView.Delta delta)
+        protected override void SetDelta(int index, NFingerViewBase.Delta delta)
         {
             NFDelta d = _template.Deltas[index];
             d.X = delta.X;
@@ -264,7 +264,7 @@ namespace Neurotec.Biometrics.Gui
             _template.Deltas[index] = d;
         }
 
-        protected override void SetMinutia(int index, NFingerView.Minutia minutia)
+        protected override void SetMinutia(int index, NFingerViewBase.Minutia minutia)
         {
             NFMinutia m = _template.Minutiae[index];
             m.X = minutia.X;
@@ -294,7 +294,7 @@ namespace Neurotec.Biometrics.Gui
                 Monitor.Exit(LockPaint);
                 // The field is set first so the overridden accessors already return the new record
                 // when the base setter runs.
-                base.Template = value;
+                base.Finger = value;
             }
         }
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -1670,7 +1670,7 @@ namespace Neurotec.Biometrics.Gui
 					g.DrawRectangle(new Pen(SystemColors.Control), imageRectangle);
 					// Compares with ==, not flags. A combined action that merely contains one of
 					// these bits shows the inactive colour.
-					bool isActiveOval = (action == NLivenessAction.StaticObject || action == NLivenessAction.EyesCloseOpen);
+					bool isActiveOval = (action == NLivenessAction.KeepStill || action == NLivenessAction.Blink);
 					g.DrawEllipse(isActiveOval ? activeFaceOvalBrush : inactiveFaceOvalBrush, faceOvalRectangle);
 				}
 			}
@@ -1886,15 +1886,15 @@ namespace Neurotec.Biometrics.Gui
 					}
 					// CheckFlag needs every bit of the flag, so a combined enum value counts only
 					// when all its bits are present.
-					bool noLiveness = CheckFlag(liveness, NLivenessAction.UserNotLooking);
-					bool blink = CheckFlag(liveness, NLivenessAction.EyesCloseOpen);
-					bool staticObject = CheckFlag(liveness, NLivenessAction.StaticObject);
-					bool horizontalTurn = CheckFlag(liveness, NLivenessAction.HorizontalTurn);
-					bool lookAtCenter = CheckFlag(liveness, NLivenessAction.LookStraight);
-					bool lookLeft = CheckFlag(liveness, NLivenessAction.LookLeft);
-					bool lookRight = CheckFlag(liveness, NLivenessAction.LookRight);
-					bool lookUp = CheckFlag(liveness, NLivenessAction.LookUp);
-					bool lookDown = CheckFlag(liveness, NLivenessAction.LookDown);
+					bool noLiveness = CheckFlag(liveness, NLivenessAction.KeepRotatingYaw);
+					bool blink = CheckFlag(liveness, NLivenessAction.Blink);
+					bool staticObject = CheckFlag(liveness, NLivenessAction.KeepStill);
+					bool horizontalTurn = CheckFlag(liveness, NLivenessAction.RotateYaw);
+					bool lookAtCenter = CheckFlag(liveness, NLivenessAction.TurnToCenter);
+					bool lookLeft = CheckFlag(liveness, NLivenessAction.TurnLeft);
+					bool lookRight = CheckFlag(liveness, NLivenessAction.TurnRight);
+					bool lookUp = CheckFlag(liveness, NLivenessAction.TurnUp);
+					bool lookDown = CheckFlag(liveness, NLivenessAction.TurnDown);
 					bool moveCloser = CheckFlag(liveness, NLivenessAction.MoveCloser);
 					bool moveBack = CheckFlag(liveness, NLivenessAction.MoveBack);
 
@@ -2107,7 +2107,7 @@ namespace Neurotec.Biometrics.Gui
 									SizeF statusvalue = g.MeasureString(statusString, faceInfoFont);
 									float leftText = 0;
 									float topText = 0;
-									// The strip is drawn only for the UserNotLooking action. The
+									// The strip is drawn only for the KeepRotatingYaw action. The
 									// arrow points from current yaw toward target yaw and is
 									// flipped when the target is below the current value.
 									if (noLiveness)
@@ -2222,7 +2222,7 @@ namespace Neurotec.Biometrics.Gui
 					builder.Append(GetString(KeyAgeFormat, value));
 				}
 
-				value = attributes.GetAttributeValue(NBiometricAttributeId.Expression);
+				value = attributes.GetAttributeValue(NBiometricAttributeId.Smile);
 				if (_showExpression && IsConfidenceOk(value))
 				{
 					if (builder.Length > 0) builder.Append(separator);
@@ -2236,7 +2236,7 @@ namespace Neurotec.Biometrics.Gui
 
 				if (_showProperties)
 				{
-					value = attributes.GetAttributeValue(NBiometricAttributeId.GlassesStatus);
+					value = attributes.GetAttributeValue(NBiometricAttributeId.Glasses);
 					// Each trait is listed only when its value is 1..100, and the value also
 					// serves as the percentage shown.
 					if (IsConfidenceOk(value))
@@ -2262,7 +2262,7 @@ namespace Neurotec.Biometrics.Gui
 						if (_showPropertiesConfidence) builder.AppendFormat(percentFormat, value);
 					}
 
-					value = attributes.GetAttributeValue(NBiometricAttributeId.DarkGlassesPresent);
+					value = attributes.GetAttributeValue(NBiometricAttributeId.DarkGlasses);
 					if (IsConfidenceOk(value))
 					{
 						if (builder.Length > 0) builder.Append(separator);
@@ -2278,7 +2278,7 @@ namespace Neurotec.Biometrics.Gui
 						if (_showPropertiesConfidence) builder.AppendFormat(percentFormat, value);
 					}
 
-					value = attributes.GetAttributeValue(NBiometricAttributeId.Moustache);
+					value = attributes.GetAttributeValue(NBiometricAttributeId.Mustache);
 					if (IsConfidenceOk(value))
 					{
 						if (builder.Length > 0) builder.Append(separator);

@@ -84,6 +84,7 @@ namespace Neurotec.Biometrics.Gui
 
 		private NViewImage _image;
 		private NViewImage _resultImage;
+		private bool _oddQuadrantRotate;
 
 		private NIndexPair[] _tree;
 		private NIndexPair[] _matedMinutia;
@@ -708,7 +709,7 @@ namespace Neurotec.Biometrics.Gui
 			}
 		}
 
-		MinutiaNumberDiplayFormat _treeMinutiaDiplayFormat = MinutiaNumberDiplayFormat.None;
+		MinutiaNumberDiplayFormat _treeMinutiaDiplayFormat = MinutiaNumberDiplayFormat.DontDisplay;
 		/// <summary>
 		/// Gets or sets the minutia number display format.
 		/// </summary>
@@ -1500,7 +1501,7 @@ namespace Neurotec.Biometrics.Gui
 						DrawMinutia((currentMinutia), tPen, g, false);
 					}
 				}
-				if (!_treeMinutiaDiplayFormat.Equals(MinutiaNumberDiplayFormat.None) && !ignoreDrawingVertexNum)
+				if (!_treeMinutiaDiplayFormat.Equals(MinutiaNumberDiplayFormat.DontDisplay) && !ignoreDrawingVertexNum)
 				{
 					if (_treeMinutiaDiplayFormat == MinutiaNumberDiplayFormat.CloseToMinutia || _treeMinutiaDiplayFormat == MinutiaNumberDiplayFormat.Both)
 					{
@@ -3258,6 +3259,32 @@ namespace Neurotec.Biometrics.Gui
 		protected NViewImage NViewResultImage
 		{
 			get { return _resultImage; }
+		}
+
+		/// <summary>
+		/// Sets the original image, drawn under the features when ShownImage is Original.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Neurotec.Images.NImage Image
+		{
+			set
+			{
+				_image.Image = value;
+				DataChanged();
+			}
+		}
+
+		/// <summary>
+		/// Sets the result (processed) image, drawn under the features when ShownImage is Result.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Neurotec.Images.NImage ResultImage
+		{
+			set
+			{
+				_resultImage.Image = value;
+				DataChanged();
+			}
 		}
 
 		/// <summary>

@@ -58,7 +58,7 @@ namespace Neurotec.Biometrics.Standards.Gui
 					{
 						// Feature points of other types are skipped. Coordinates are used as
 						// pixels with no scaling.
-						if (featurePoint.Type == BdifFaceFeaturePointType.Mpeg4)
+						if (featurePoint.Type == BdifFaceFeaturePointType.Point2D)
 						{
 							float x = (float)featurePoint.X;
 							float y = (float)featurePoint.Y;
