@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Neurotec;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Gui;
 using Neurotec.Biometrics.Standards;
@@ -174,6 +175,44 @@ namespace Gui.Tests
 				using (Bitmap shot = Paint(view))
 				{
 					Assert.Equal(Color.Gray.ToArgb(), shot.GetPixel(150, 150).ToArgb());
+				}
+			}
+		}
+
+		// U5: the face image and finger view that a subject's images convert to are drawn as those
+		// images; once their image data does not decode, as a red cross with the error text.
+		[Fact]
+		public void FCViewAndFIViewPaintSubjectRecords()
+		{
+			using (NSubject subject = new NSubject())
+			{
+				NFace face = (NFace)NFace.NativeType.CreateInstance();
+				NFinger finger = (NFinger)NFinger.NativeType.CreateInstance();
+				face.Image = Image(100, 120, g => { });
+				finger.SetProperty("Image", Image(100, 120, g => { }));
+				subject.Faces.Add(face);
+				subject.Fingers.Add(finger);
+				using (FCRecord fc = subject.ToFCRecord(BdifStandard.Iso, new NVersion(3, 0)))
+				using (FIRecord fi = subject.ToFIRecord(BdifStandard.Iso, new NVersion(2, 0)))
+				{
+					FcrFaceImage faceImage = fc.FaceImages[0];
+					FirFingerView fingerView = fi.FingerViews[0];
+					foreach (bool broken in new[] { false, true })
+					{
+						if (broken)
+						{
+							faceImage.ImageData = new NBuffer(new byte[] { 1, 2, 3, 4 });
+							fingerView.SetProperty("ImageData", new NBuffer(new byte[] { 1, 2, 3, 4 }));
+						}
+						foreach (Control view in new Control[] { new FCView { Size = new Size(300, 300), Record = faceImage }, new FIView { Size = new Size(300, 300), Record = fingerView } })
+							using (view)
+							using (Bitmap shot = Paint(view))
+							{
+								Assert.True(broken == RedNear(shot, 150, 150), view + (broken ? ": no red cross" : ": red over the image"));
+								Assert.Equal(!broken, shot.GetPixel(150, 150).ToArgb() == Color.Gray.ToArgb());
+								Assert.Equal(broken, Enumerable.Range(100, 40).SelectMany(x => Enumerable.Range(90, 15).Select(y => shot.GetPixel(x, y))).Any(c => c.R < 80 && c.G < 80 && c.B < 80));
+							}
+					}
 				}
 			}
 		}

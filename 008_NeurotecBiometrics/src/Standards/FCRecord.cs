@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Neurotec.Collections.ObjectModel;
 using Neurotec.Interop;
 
 namespace Neurotec.Biometrics.Standards
@@ -9,6 +10,35 @@ namespace Neurotec.Biometrics.Standards
 	/// </summary>
 	public sealed class FCRecord : NObject
 	{
+		/// <summary>
+		/// Read-only view of the record's face images, backed by the native list.
+		/// </summary>
+		public sealed class FaceImageCollection : NObjectReadOnlyCollection<FcrFaceImage>
+		{
+			[DllImport("NBiometrics")]
+			private static extern int FCRecordGetFaceImageCount(HNObject hRecord, out int value);
+
+			[DllImport("NBiometrics")]
+			private static extern int FCRecordGetFaceImage(HNObject hRecord, int index, out HNObject hValue);
+
+			internal FaceImageCollection(FCRecord owner)
+				: base(owner)
+			{
+			}
+
+			protected override int GetNative(HNObject handle, int index, out HNObject hValue)
+			{
+				return FCRecordGetFaceImage(handle, index, out hValue);
+			}
+
+			protected override int GetCountNative(HNObject handle, out int value)
+			{
+				return FCRecordGetFaceImageCount(handle, out value);
+			}
+		}
+
+		private readonly FaceImageCollection _faceImages;
+
 		[DllImport("NBiometrics")]
 		private static extern int FCRecordTypeOf(out HNObject hValue);
 
@@ -22,6 +52,9 @@ namespace Neurotec.Biometrics.Standards
 		private FCRecord(HNObject handle)
 			: base(handle)
 		{
+			_faceImages = new FaceImageCollection(this);
 		}
+
+		public FaceImageCollection FaceImages { get { return _faceImages; } }
 	}
 }

@@ -97,6 +97,8 @@ extern "C"
 	NResult FMCRecordTypeOf(HNObject *);
 	NResult FIRecordTypeOf(HNObject *);
 	NResult FCRecordTypeOf(HNObject *);
+	NResult FcrFaceImageTypeOf(HNObject *);
+	NResult FirFingerViewTypeOf(HNObject *);
 	NResult IIRecordTypeOf(HNObject *);
 	NResult IirIrisImageTypeOf(HNObject *);
 	NResult CbeffRecordTypeOf(HNObject *);

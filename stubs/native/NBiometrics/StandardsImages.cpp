@@ -3,9 +3,10 @@
  * records, written from the managed callers in 008_NeurotecBiometrics/src/Standards: ANSI/NIST
  * image records made from an NImage or from encoded image data (AddType*RecordFrom*) and read back
  * (ToNImage), the face images of FCRecord (FcrFaceImage SetImage/ToNImage) and the iris images of
- * IIRecord. A record keeps its image encoded (Data, ImageData) by the NMedia stand-in, whose
- * exports are looked up in libNMedia.so beside this library: WSQ, JPEG and JPEG 2000 as the
- * compression asks, PNG (lossless) for no compression and the rest.
+ * IIRecord, and those records made from a subject's face, finger and iris images (NSubjectTo*Record).
+ * A record keeps its image encoded (Data, ImageData) by the NMedia stand-in, whose exports are
+ * looked up in libNMedia.so beside this library: WSQ, JPEG and JPEG 2000 as the compression asks,
+ * PNG (lossless) for no compression and the rest.
  */
 #include "Standards.h"
 #include <cmath>
@@ -281,7 +282,7 @@ BIO_API NResult ANImageBinaryRecordToNImage(HNObject h, uint32_t, HNObject *ph) 
 BIO_API NResult FcrFaceImageSetImage(HNObject h, uint32_t, HNObject hImage)
 {
 	NResult r = NStubCheckObject(h, NULL, "hFaceImage");
-	return r < 0 ? r : SetImage(h, "ImageData", hImage, 6, "Width", "Height", NSK_U16, 2);
+	return r < 0 ? r : SetImage(h, "ImageData", hImage, 6, "WidthEx", "HeightEx", NSK_U16, 2);
 }
 BIO_API NResult FcrFaceImageToNImage(HNObject h, uint32_t, HNObject *ph) { return ToImage(h, "hFaceImage", "ImageData", ph); }
 BIO_API NResult FirFingerViewToNImage(HNObject h, uint32_t, HNObject *ph) { return ToImage(h, "hFingerView", "ImageData", ph); }
@@ -307,6 +308,50 @@ BIO_API NResult IIRecordCreateFromImageDataExN(int32_t standard, uint16_t versio
 {
 	return NewIIRecord(standard, version, 0, position, kind, NULL, hBuffer, ph);
 }
+
+// ---- BDIF image records of a subject: one face image, finger view or iris image a sample image ----
+
+static NResult SubjectRecord(HNObject hSubject, const char *samples, StdTypeOfProc recordType, int32_t standard, uint16_t version, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hSubject, NULL, "hSubject");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hValue");
+	std::vector<HNObject> items = StdItems(hSubject, samples);
+	HNObject rec = StdNew(recordType);
+	if (!rec) r = NStubError(N_E_OUT_OF_MEMORY, NULL);
+	else
+	{
+		NStubSet(rec, "Standard", NSK_I32, &standard, 4);
+		StdSetVersion(rec, version);
+	}
+	int32_t images = 0;
+	for (size_t i = 0; i < items.size() && r >= 0; i++)
+	{
+		HNObject image = NStubGetObj(items[i], "Image"), item = NULL;
+		if (!image) continue;
+		images++;
+		if (recordType == IIRecordTypeOf) r = AddIris(rec, 0, 0, 0, image, NULL, &item);
+		else if (!(item = StdNew(recordType == FCRecordTypeOf ? FcrFaceImageTypeOf : FirFingerViewTypeOf))) r = NStubError(N_E_OUT_OF_MEMORY, NULL);
+		else
+		{
+			NStubSet(item, "Standard", NSK_I32, &standard, 4);
+			StdSetVersion(item, version);
+			r = recordType == FCRecordTypeOf ? SetImage(item, "ImageData", image, 6, "WidthEx", "HeightEx", NSK_U16, 2)
+				: SetImage(item, "ImageData", image, 6, "HorzLineLength", "VertLineLength", NSK_U16, 2);
+			if (r >= 0) r = StdAppend(rec, recordType == FCRecordTypeOf ? "FaceImage" : "FingerView", item);
+		}
+		NObjectUnref(item);
+	}
+	StdRelease(items);
+	if (r >= 0 && !images) r = NStubError(N_E_INVALID_OPERATION, "The subject has no %s image", samples);
+	if (r < 0) NObjectUnref(rec);
+	else *ph = rec;
+	return r;
+}
+
+BIO_API NResult NSubjectToFCRecord(HNObject h, int32_t standard, uint16_t version, HNObject *ph) { return SubjectRecord(h, "Face", FCRecordTypeOf, standard, version, ph); }
+BIO_API NResult NSubjectToFIRecord(HNObject h, int32_t standard, uint16_t version, HNObject *ph) { return SubjectRecord(h, "Finger", FIRecordTypeOf, standard, version, ph); }
+BIO_API NResult NSubjectToIIRecord(HNObject h, int32_t standard, uint16_t version, HNObject *ph) { return SubjectRecord(h, "Iris", IIRecordTypeOf, standard, version, ph); }
 
 // The image data of records and face images under the names the image functions above use (the generic exports
 // would keep them under "DataN" and "ImageDataN").
