@@ -214,32 +214,11 @@ N_API NResult NCoreModuleOf(HNObject *ph)
 #define MODULE_ARG(h) \
 	if (!IsObject(h) || !TypeIs(AsType(h->type), Type("NModule"))) return h ? Err(N_E_ARGUMENT, "hModule is not a module", "hModule") : Err(N_E_ARGUMENT_NULL, "hModule is null", "hModule")
 
-N_API NResult NModuleGetTitleN(HNObject h, HNString *ph)
-{
-	MODULE_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "Title", NSK_HSTR, ph, 0);
-}
-
-N_API NResult NModuleGetCopyrightN(HNObject h, HNString *ph)
-{
-	MODULE_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "Copyright", NSK_HSTR, ph, 0);
-}
-
 N_API NResult NModuleGetVersion(HNObject h, uint16_t *pValue)
 {
 	MODULE_ARG(h);
 	OUT_ARG(pValue);
 	return NStubGet(h, "Version", NSK_U16, pValue, 2);
-}
-
-N_API NResult NModuleGetOptions(HNObject h, int32_t *pValue)
-{
-	MODULE_ARG(h);
-	OUT_ARG(pValue);
-	return NStubGet(h, "Options", NSK_I32, pValue, 4);
 }
 
 // ---- plugins: a plugin module is a stand-in library exporting <Name>ModuleOf whose module was made
@@ -276,13 +255,6 @@ PMODULE_STR(NPluginModuleGetActivatedN, "Activated")
 PMODULE_STR(NPluginModuleGetIncompatiblePluginsN, "IncompatiblePlugins")
 PMODULE_STR(NPluginModuleGetInterfaceTypeN, "InterfaceType")
 PMODULE_STR(NPluginModuleGetPluginNameN, "PluginName")
-
-N_API NResult NPluginModuleGetPriority(HNObject h, int32_t *pValue)
-{
-	PMODULE_ARG(h);
-	OUT_ARG(pValue);
-	return NStubGet(h, "Priority", NSK_I32, pValue, 4);
-}
 
 N_API NResult NPluginModuleGetInterfaceVersions(HNObject h, void **par, int32_t *pCount)
 {
@@ -469,25 +441,11 @@ N_API HNObject NStubPluginManagerGet(const char *interfaceType, uint32_t interfa
 #define PLUGIN_ARG(h) \
 	if (!IsObject(h) || !TypeIs(AsType(h->type), Type("NPlugin"))) return h ? Err(N_E_ARGUMENT, "hPlugin is not a plugin", "hPlugin") : Err(N_E_ARGUMENT_NULL, "hPlugin is null", "hPlugin")
 
-N_API NResult NPluginManagerGetInterfaceTypeN(HNObject h, HNString *ph)
-{
-	MGR_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "InterfaceType", NSK_HSTR, ph, 0);
-}
-
 N_API NResult NPluginManagerGetInterfaceVersions(HNObject h, void **par, int32_t *pCount)
 {
 	MGR_ARG(h);
 	NResult r = NStubListGetAll(h, "InterfaceVersions", NSK_U32, 4, par, pCount);
 	return r < 0 ? r : N_OK;
-}
-
-N_API NResult NPluginManagerGetAllowsUnplug(HNObject h, NBool *pValue)
-{
-	MGR_ARG(h);
-	OUT_ARG(pValue);
-	return NStubGet(h, "AllowsUnplug", NSK_BOOL, pValue, 4);
 }
 
 N_API NResult NPluginManagerGetPluginSearchPathN(HNObject h, HNString *ph)
@@ -497,12 +455,6 @@ N_API NResult NPluginManagerGetPluginSearchPathN(HNObject h, HNString *ph)
 	const char *s = NStubGetStr(h, "PluginSearchPath");
 	*ph = Str(s && *s ? s : LibraryDir());
 	return N_OK;
-}
-
-N_API NResult NPluginManagerSetPluginSearchPathN(HNObject h, HNString hValue)
-{
-	MGR_ARG(h);
-	return NStubSet(h, "PluginSearchPath", NSK_HSTR, &hValue, 0);
 }
 
 N_API NResult NPluginManagerGetPluginCount(HNObject h, int32_t *pValue)
@@ -682,48 +634,6 @@ N_API NResult NPluginDisable(HNObject h)
 		delete hs;
 	}
 	return SetState(h, PS_Disabled);
-}
-
-N_API NResult NPluginGetState(HNObject h, int32_t *pValue)
-{
-	PLUGIN_ARG(h);
-	OUT_ARG(pValue);
-	return NStubGet(h, "State", NSK_I32, pValue, 4);
-}
-
-N_API NResult NPluginGetModule(HNObject h, HNObject *ph)
-{
-	PLUGIN_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "Module", NSK_OBJ, ph, 0);
-}
-
-N_API NResult NPluginGetError(HNObject h, HNObject *ph)
-{
-	PLUGIN_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "Error", NSK_OBJ, ph, 0);
-}
-
-N_API NResult NPluginGetFileNameN(HNObject h, HNString *ph)
-{
-	PLUGIN_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "FileName", NSK_HSTR, ph, 0);
-}
-
-N_API NResult NPluginGetLoadTime(HNObject h, int64_t *pValue)
-{
-	PLUGIN_ARG(h);
-	OUT_ARG(pValue);
-	return NStubGet(h, "LoadTime", NSK_I64, pValue, 8);
-}
-
-N_API NResult NPluginGetPlugTime(HNObject h, int64_t *pValue)
-{
-	PLUGIN_ARG(h);
-	OUT_ARG(pValue);
-	return NStubGet(h, "PlugTime", NSK_I64, pValue, 8);
 }
 
 N_API NResult NPluginGetSelectedInterfaceVersion(HNObject h, uint16_t *pValue)
@@ -1241,20 +1151,6 @@ N_API NResult NPropertyDescriptorRemoveValueChanged(HNObject h, HNObject hCompon
 {
 	OBJ_ARG(h);
 	return NStubEventRemove(hComponent, (std::string("ValueChanged:") + NStubGetStr(h, "Name")).c_str(), cb);
-}
-
-N_API NResult NPropertyDescriptorGetPropertyType(HNObject h, HNObject *ph)
-{
-	OBJ_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "PropertyType", NSK_OBJ, ph, 0);
-}
-
-N_API NResult NPropertyDescriptorGetFormat(HNObject h, HNString *ph)
-{
-	OBJ_ARG(h);
-	OUT_ARG(ph);
-	return NStubGet(h, "Format", NSK_HSTR, ph, 0);
 }
 
 #define DESC_OBJ(fn, name) \
