@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Neurotec;
 using Neurotec.Biometrics;
 using Neurotec.IO;
 using Xunit;
@@ -25,15 +26,46 @@ namespace Biometrics.Tests
 		public void RecordIsSavedAndLoadedBackWithItsFeatures()
 		{
 			using (NFRecord record = NewRecord(0))
-			using (NBuffer buffer = record.Save())
-			using (var loaded = new NFRecord(buffer))
 			{
-				Assert.Equal(record.Minutiae.ToArray(), loaded.Minutiae.ToArray());
-				Assert.Equal(record.Cores.ToArray(), loaded.Cores.ToArray());
-				Assert.Equal(record.Deltas.ToArray(), loaded.Deltas.ToArray());
-				Assert.Equal(Math.PI / 2, loaded.Cores[0].Angle, 6);
-				Assert.Equal(400, NFRecord.GetWidth(buffer));
-				Assert.Equal(buffer.Size, NFRecord.GetSize(buffer));
+				record.RidgeCountsType = NFRidgeCountsType.EightNeighbors;
+				record.MinutiaeNeighbors[0, 1] = new NFMinutiaNeighbor(2, 5);
+				record.SetNfiq(new NVersion(2, 0), 77);
+				using (NBuffer buffer = record.Save())
+				using (var loaded = new NFRecord(buffer))
+				{
+					Assert.Equal(record.Minutiae.ToArray(), loaded.Minutiae.ToArray());
+					Assert.Equal(record.Cores.ToArray(), loaded.Cores.ToArray());
+					Assert.Equal(record.Deltas.ToArray(), loaded.Deltas.ToArray());
+					Assert.Equal(Math.PI / 2, loaded.Cores[0].Angle, 6);
+					Assert.Equal(400, NFRecord.GetWidth(buffer));
+					Assert.Equal(buffer.Size, NFRecord.GetSize(buffer));
+					Assert.Equal(new[] { -1, 2, -1, -1, -1, -1, -1, -1 }, loaded.MinutiaeNeighbors.ToArray(0).Select(n => n.Index));
+					Assert.Equal(77, loaded.GetNfiq(new NVersion(2, 0)));
+					Assert.InRange(buffer.Size, 1, NFRecord.GetMaxSize(NFMinutiaFormat.None, 3, NFRidgeCountsType.EightNeighbors, 1, 1, 0));
+				}
+
+				// Sorted by Y downwards, the first minutia's neighbour slot follows its minutia to index 0.
+				record.SortMinutiae(NFMinutiaOrder.CartesianYX | NFMinutiaOrder.Descending);
+				Assert.Equal(new ushort[] { 300, 80, 60 }, record.Minutiae.Select(m => m.Y));
+				Assert.Equal(0, record.MinutiaeNeighbors[2, 1].Index);
+				// The two nearest the centre of mass stay; the neighbour that went leaves an empty slot.
+				record.TruncateMinutiae(NFMinutiaTruncationAlgorithm.CenterOfMass, 2);
+				Assert.Equal(new ushort[] { 80, 60 }, record.Minutiae.Select(m => m.Y));
+				Assert.Equal(-1, record.MinutiaeNeighbors[1, 1].Index);
+				record.CropArea(20, 50, 200, 100);
+				Assert.Equal(new ushort[] { 100, 20 }, record.Minutiae.Select(m => m.X));
+				Assert.Equal(200, record.Width);
+				Assert.Empty(record.Cores);
+			}
+			using (var many = new NFRecord(400, 400, 500, 500))
+			{
+				for (int i = 0; i < 40; i++) many.Minutiae.Add(new NFMinutia((ushort)(10 * i), (ushort)(i * i % 97), NFMinutiaType.End, 0, (byte)(2 * i), 0, 0));
+				using (var compact = new NFRecord(many, NTemplateSize.Compact))
+					Assert.Equal(32, compact.Minutiae.Count);
+				many.TruncateMinutiaeByQuality(60, 5);
+				Assert.Equal(new byte[] { 70, 72, 74, 76, 78 }, many.Minutiae.Select(m => m.Quality));
+				many.TruncateMinutiae(2);
+				Assert.Equal(new ushort[] { 61, 35 }, many.Minutiae.Select(m => m.Y));
 			}
 		}
 
@@ -44,6 +76,10 @@ namespace Biometrics.Tests
 			using (NFRecord record = NewRecord(0))
 			{
 				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => record.Minutiae[3]);
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => record.MinutiaeNeighbors.GetCount(3));
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => record.MinutiaeNeighbors[0, 0]);
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => record.CropArea(300, 0, 200, 100));
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => record.SetNfiq(new NVersion(1, 0), 6));
 			}
 		}
 

@@ -3,7 +3,9 @@
  * (NFMatcher, the Nfm* exports) and its match details (NfmMatchDetails), the iris and face
  * matchers (NEMatcher, NLMatcher: Nem*, Nlm*) and the multi-record finger, iris and face
  * matchers (NfsMatcher, NesMatcher, NlsMatcher: Nfsm*, Nesm*, Nlsm*, which pair each probe record
- * with its best gallery record and give the mean of those scores). Not the product's algorithms:
+ * with its best gallery record and give the mean of those scores), and the multi-modal match
+ * details (NMMatchDetails: the saved details of each modality, one after the other; its score is
+ * the mean of their per-record scores, as the engine scores a subject). Not the product's algorithms:
  * plain, deterministic comparisons of the two templates. For fingers each minutia of the probe is paired with the
  * nearest unpaired gallery minutia of the same type within a fixed distance and angle, and the
  * score is the share of paired minutiae. Iris and face templates hold no features here, so their
@@ -13,6 +15,7 @@
  */
 #include "NCoreStub.h"
 #include <cstdlib>
+#include <algorithm>
 #include <cstring>
 #include <string>
 #include <vector>
@@ -534,7 +537,14 @@ BIO_API NResult NlmIdentifyEnd(HNObject hMatcher) { return IdentifyEndRecords(hM
 /* ---- multi-record matchers (Nfsm, Nesm, Nlsm): each probe record against its best gallery record ---- */
 namespace
 {
-	enum Modality { Finger, Iris, Face };
+	enum Modality { Finger, Iris, Face, Multi };
+
+	// NMMatchDetails.MatchDetailsData (008_NeurotecBiometrics/src/NMMatchDetails.cs): the details of each modality or NULL.
+	struct NMDetails { int32_t score; void *fingers, *faces, *irises, *palms; };
+	static_assert(sizeof(NMDetails) == 40, "NMMatchDetails");
+	void FreeNM(NMDetails *d);
+	std::string SaveNM(const NMDetails *d);
+	NResult LoadNM(const uint8_t *data, size_t size, void **pp);
 
 	// One record: its minutiae (fingers) or its saved state (irises, faces).
 	struct Record
@@ -640,6 +650,7 @@ namespace
 	void FreeMulti(Modality m, void *p)
 	{
 		if (!p) return;
+		if (m == Multi) return FreeNM((NMDetails *)p);
 		if (m == Finger)
 		{
 			NfsmDetails *d = (NfsmDetails *)p;
@@ -797,6 +808,7 @@ namespace
 	// Saved multi-record details: a tag, the score, the matched index and each item's score and index.
 	std::string SaveMulti(Modality m, const void *p)
 	{
+		if (m == Multi) return SaveNM((const NMDetails *)p);
 		std::string s(m == Finger ? "NFSD" : m == Iris ? "NESD" : "NLSD", 4);
 		int32_t head[4] = {0, 0, -1, 0};
 		std::vector<int32_t> items;
@@ -825,6 +837,7 @@ namespace
 
 	NResult LoadMulti(Modality m, const uint8_t *data, size_t size, void **pp)
 	{
+		if (m == Multi) return LoadNM(data, size, pp);
 		int32_t head[4];
 		const char *tag = m == Finger ? "NFSD" : m == Iris ? "NESD" : "NLSD";
 		if (size < 4 + sizeof(head) || memcmp(data, tag, 4) != 0) return NStubError(N_E_FORMAT, "The buffer does not hold match details of this matcher");
@@ -895,18 +908,80 @@ namespace
 	}
 }
 
-#define MULTI_DETAILS(P, M) \
+namespace
+{
+	void FreeNM(NMDetails *d)
+	{
+		if (!d) return;
+		FreeMulti(Finger, d->fingers);
+		FreeMulti(Face, d->faces);
+		FreeMulti(Iris, d->irises);
+		FreeMulti(Finger, d->palms);
+		free(d);
+	}
+
+	std::string SaveNM(const NMDetails *d)
+	{
+		std::string s;
+		if (d->fingers) s += SaveMulti(Finger, d->fingers);
+		if (d->faces) s += SaveMulti(Face, d->faces);
+		if (d->irises) s += SaveMulti(Iris, d->irises);
+		if (d->palms) s += SaveMulti(Finger, d->palms);
+		return s;
+	}
+
+	// Each part: its tag, then isPalm, score, matched index and item count, then (score, index) per item.
+	NResult LoadNM(const uint8_t *data, size_t size, void **pp)
+	{
+		NMDetails *d = (NMDetails *)calloc(1, sizeof(NMDetails));
+		if (!d) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		NResult r = size ? N_OK : NStubError(N_E_FORMAT, "The buffer holds no match details");
+		long sum = 0, count = 0;
+		for (size_t at = 0; r >= 0 && at < size;)
+		{
+			const uint8_t *p = data + at;
+			size_t left = size - at;
+			int32_t head[4] = { 0, 0, 0, 0 };
+			if (left >= 4 + sizeof(head)) memcpy(head, p + 4, sizeof(head));
+			Modality m = left >= 4 && memcmp(p, "NESD", 4) == 0 ? Iris : left >= 4 && memcmp(p, "NLSD", 4) == 0 ? Face : Finger;
+			void **part = m == Iris ? &d->irises : m == Face ? &d->faces : head[0] ? &d->palms : &d->fingers;
+			size_t partSize = head[3] >= 0 ? 4 + sizeof(head) + (size_t)head[3] * 8 : 0;
+			r = *part ? NStubError(N_E_FORMAT, "The match details hold a modality twice") : LoadMulti(m, p, std::min(partSize, left), part);
+			for (int32_t i = 0; r >= 0 && i < head[3]; i++, count++)
+			{
+				int32_t item;
+				memcpy(&item, p + 4 + sizeof(head) + i * 8, sizeof(item));
+				sum += item;
+			}
+			at += partSize;
+		}
+		if (r < 0)
+		{
+			FreeNM(d);
+			return r;
+		}
+		d->score = count ? (int32_t)(sum / count) : 0;
+		*pp = d;
+		return N_OK;
+	}
+}
+
+#define DETAILS(P, M) \
 	BIO_API void P##MatchDetailsFree(void *p) { FreeMulti(M, p); } \
 	BIO_API NResult P##MatchDetailsSerializeN(void *p, HNObject *phBuffer) { return SerializeMulti(M, p, phBuffer); } \
 	BIO_API NResult P##MatchDetailsSerializeToStream(void *p, HNObject hStream) { return SerializeMultiToStream(M, p, hStream); } \
 	BIO_API NResult P##MatchDetailsDeserializeN(HNObject hBuffer, void **pp) { return DeserializeMulti(M, hBuffer, pp); } \
-	BIO_API NResult P##MatchDetailsDeserializeFromStream(HNObject hStream, void **pp) { return DeserializeMultiFromStream(M, hStream, pp); } \
+	BIO_API NResult P##MatchDetailsDeserializeFromStream(HNObject hStream, void **pp) { return DeserializeMultiFromStream(M, hStream, pp); }
+
+#define MULTI_DETAILS(P, M) \
+	DETAILS(P, M) \
 	BIO_API NResult P##IdentifyStartN(HNObject hMatcher, HNObject hTemplate, void **pp) { return StartMulti(hMatcher, hTemplate, pp); } \
 	BIO_API NResult P##IdentifyEnd(HNObject hMatcher) { return EndMulti(hMatcher); }
 
 MULTI_DETAILS(Nfsm, Finger)
 MULTI_DETAILS(Nesm, Iris)
 MULTI_DETAILS(Nlsm, Face)
+DETAILS(NM, Multi)
 
 BIO_API NResult NfsmCreateEx(NBool isPalm, HNObject *phMatcher) { return CreateMulti("NfsMatcher", Finger, isPalm, phMatcher); }
 BIO_API NResult NfsmIsPalm(HNObject hMatcher, NBool *pValue) { return NfmIsPalm(hMatcher, pValue); }
