@@ -17,6 +17,17 @@ namespace NativeStandInGenerator
 		private readonly Dictionary<string, HashSet<string>> _collections = new Dictionary<string, HashSet<string>>(); // owner prefix -> item nouns
 		private readonly Dictionary<string, CType> _elements = new Dictionary<string, CType>(); // owner + "." + noun -> element type
 		private readonly Dictionary<string, List<string>> _changeEvents = new Dictionary<string, List<string>>(); // owner prefix -> <Items>CollectionChanged
+		private Dictionary<Type, Disposable> _disposables;
+
+		// A struct that holds handles: <T>Create* gives it its arguments (strings copied, objects +1, data as an NBuffer)
+		// and <T>Dispose frees them; a store keeps it as an object of type "<T>_" (GenCodec_<C>).
+		private sealed class Disposable
+		{
+			public string C, TypeName;
+			public Export Create, Dispose;
+			public List<Tuple<string, string, Kind>> Handles = new List<Tuple<string, string, Kind>>(); // C field, key, String or Object
+			public List<string> Assign = new List<string>(); // Create: the statements that fill v
+		}
 
 		public Emitter(Model model, string lib)
 		{
@@ -74,9 +85,15 @@ namespace NativeStandInGenerator
 			_out.AppendLine("\treturn r;");
 			_out.AppendLine("}");
 			_out.AppendLine();
+			_out.Append(CodecHelpers);
 			foreach (var s in _model.Structs.Definitions)
 			{
 				_out.Append(s.Value);
+			}
+			_out.AppendLine();
+			foreach (Disposable d in Disposables.Values)
+			{
+				_out.Append(Codec(d));
 			}
 			_out.AppendLine();
 			_out.Append(body);
@@ -263,13 +280,17 @@ namespace NativeStandInGenerator
 			{
 				return "\tconst void *pOld = NULL;\n";
 			}
-			string kind = new CType { Kind = e.Kind, Size = e.Size, Signed = e.Signed, Decl = e.Decl }.StoreKind;
-			return "\t" + e.Decl + " old = {};\n\tr = NStubListGet(a0, " + Lit(noun) + ", a" + index + ", " + kind + ", &old, sizeof(old));\n\tif (r < 0) return r;\n\tconst void *pOld = &old;\n";
+			string kind = DisposableOf(e) != null ? KindOf(e) : new CType { Kind = e.Kind, Size = e.Size, Signed = e.Signed, Decl = e.Decl }.StoreKind;
+			return "\t" + e.Decl + " old = {};\n\tr = " + Fn(e, "ListGet") + "(a0, " + Lit(noun) + ", a" + index + ", " + kind + ", &old, sizeof(old));\n\tif (r < 0) return r;\n\tconst void *pOld = &old;\n";
 		}
 
 		private string ReleaseOld(string owner, string noun)
 		{
 			_elements.TryGetValue(owner + "." + noun, out CType e);
+			if (e != null && DisposableOf(e) != null)
+			{
+				return "\tGenCodec_" + DisposableOf(e).C + ".release(&old);\n";
+			}
 			switch (e?.Kind)
 			{
 				case Kind.Object: return "\tNObjectUnref(old);\n";
@@ -300,6 +321,11 @@ namespace NativeStandInGenerator
 			if (!result)
 			{
 				return null;
+			}
+			string structBody = StructExport(e);
+			if (structBody != null)
+			{
+				return structBody;
 			}
 			if (e.Name.EndsWith("TypeOf") && ps.Count == 1 && IsOutHandle(ps[0]))
 			{
@@ -425,13 +451,13 @@ namespace NativeStandInGenerator
 			}
 			if (rest.StartsWith("Get") && n == 3 && IsIndex(ps[1]) && IsOut(ps[2]))
 			{
-				return check + CheckOut(2, ps[2]) + "\treturn NStubListGet(a0, " + Lit(rest.Substring(3)) + ", a1, " + ps[2].Type.StoreKind + ", a2, " + Size(ps[2]) + ");\n";
+				return check + CheckOut(2, ps[2]) + "\treturn " + Fn(ps[2].Type, "ListGet") + "(a0, " + Lit(rest.Substring(3)) + ", a1, " + KindOf(ps[2].Type) + ", a2, " + Size(ps[2]) + ");\n";
 			}
 			if (rest.StartsWith("Set") && n == 3 && IsIndex(ps[1]) && (IsValue(ps[2]) || IsNullableIn(ps[2])) && IsCollection(owner, rest.Substring(3)))
 			{
 				string noun = rest.Substring(3);
 				string item = ps[2].Type.ByRef ? "a2" : "&a2";
-				return check + ReadOld(owner, noun, 1) + "\tr = NStubListSet(a0, " + Lit(noun) + ", a1, " + ps[2].Type.StoreKind + ", " + item + ", " + Size(ps[2]) + ");\n"
+				return check + ReadOld(owner, noun, 1) + "\tr = " + Fn(ps[2].Type, "ListSet") + "(a0, " + Lit(noun) + ", a1, " + KindOf(ps[2].Type) + ", " + item + ", " + Size(ps[2]) + ");\n"
 					+ "\tif (r >= 0) r = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 2, a1, " + item + ", a1, pOld);\n" + ReleaseOld(owner, noun) + "\treturn r < 0 ? r : N_OK;\n";
 			}
 			if (rest.StartsWith("Get") && n == 3 && ps[1].Type.ByRef && ps[1].Type.Elem.Kind == Kind.IntPtr && ps[2].Type.ByRef && IsInt(ps[2].Type.Elem))
@@ -441,7 +467,7 @@ namespace NativeStandInGenerator
 				{
 					return null;
 				}
-				return check + "\tr = NStubListGetAll(a0, " + Lit(noun) + ", " + new CType { Kind = element.Kind, Size = element.Size, Signed = element.Signed, Decl = element.Decl }.StoreKind + ", sizeof(" + element.Decl + "), a1, a2);\n\treturn r < 0 ? r : N_OK;\n";
+				return check + "\tr = " + Fn(element, "ListGetAll") + "(a0, " + Lit(noun) + ", " + (DisposableOf(element) != null ? KindOf(element) : new CType { Kind = element.Kind, Size = element.Size, Signed = element.Signed, Decl = element.Decl }.StoreKind) + ", sizeof(" + element.Decl + "), a1, a2);\n\treturn r < 0 ? r : N_OK;\n";
 			}
 			if (rest.StartsWith("Add") && n >= 2 && IsOutHandle(last) && ps.Skip(1).Take(n - 2).All(p => !p.Type.ByRef || IsNullableIn(p)))
 			{
@@ -467,7 +493,7 @@ namespace NativeStandInGenerator
 					{
 						b.Append("\tif (!a" + v + ") return NStubErrorNull(" + Lit(ps[v].Name) + ");\n");
 					}
-					b.Append("\tr = NStubListInsert(a0, " + Lit(noun) + ", " + (add ? "-1" : "a1") + ", " + ps[v].Type.StoreKind + ", " + (ps[v].Type.ByRef ? "a" + v : "&a" + v) + ", " + Size(ps[v]) + ");\n");
+					b.Append("\tr = " + Fn(ps[v].Type, "ListInsert") + "(a0, " + Lit(noun) + ", " + (add ? "-1" : "a1") + ", " + KindOf(ps[v].Type) + ", " + (ps[v].Type.ByRef ? "a" + v : "&a" + v) + ", " + Size(ps[v]) + ");\n");
 					b.Append("\tif (r < 0) return r;\n");
 					if (n == v + 2)
 					{
@@ -519,19 +545,19 @@ namespace NativeStandInGenerator
 			string k = Lit(Key(prop));
 			if (getter && n == 2 && IsOut(value))
 			{
-				return check + CheckOut(1, value) + "\treturn NStubGet(a0, " + k + ", " + value.Type.StoreKind + ", a1, " + Size(value) + ");\n";
+				return check + CheckOut(1, value) + "\treturn " + Fn(value.Type, "Get") + "(a0, " + k + ", " + KindOf(value.Type) + ", a1, " + Size(value) + ");\n";
 			}
 			if (getter && n == 3 && IsOut(value) && ps[2].Type.ByRef && ps[2].Type.Elem.Kind == Kind.Bool)
 			{
-				return check + CheckOut(1, value) + CheckOut(2, ps[2]) + "\t*a2 = NStubHas(a0, " + k + ") ? 1 : 0;\n\treturn NStubGet(a0, " + k + ", " + value.Type.StoreKind + ", a1, " + Size(value) + ");\n";
+				return check + CheckOut(1, value) + CheckOut(2, ps[2]) + "\t*a2 = NStubHas(a0, " + k + ") ? 1 : 0;\n\treturn " + Fn(value.Type, "Get") + "(a0, " + k + ", " + KindOf(value.Type) + ", a1, " + Size(value) + ");\n";
 			}
 			if (!getter && n == 2 && IsValue(value))
 			{
-				return check + "\treturn NStubSet(a0, " + k + ", " + value.Type.StoreKind + ", &a1, " + Size(value) + ");\n";
+				return check + "\treturn " + Fn(value.Type, "Set") + "(a0, " + k + ", " + KindOf(value.Type) + ", &a1, " + Size(value) + ");\n";
 			}
 			if (!getter && n == 2 && IsNullableIn(value))
 			{
-				return check + "\tif (!a1) return NStubRemove(a0, " + k + ");\n\treturn NStubSet(a0, " + k + ", " + value.Type.StoreKind + ", a1, " + Size(value) + ");\n";
+				return check + "\tif (!a1) return NStubRemove(a0, " + k + ");\n\treturn " + Fn(value.Type, "Set") + "(a0, " + k + ", " + KindOf(value.Type) + ", a1, " + Size(value) + ");\n";
 			}
 			return null;
 		}
@@ -568,7 +594,7 @@ namespace NativeStandInGenerator
 		}
 
 		// NStubSet of each storable argument a<from>..a<to - 1> under its parameter name (NULL handles and pointers skipped).
-		private static string StoreArguments(List<Param> ps, int from, int to)
+		private string StoreArguments(List<Param> ps, int from, int to)
 		{
 			var b = new StringBuilder();
 			for (int i = from; i < to; i++)
@@ -582,7 +608,7 @@ namespace NativeStandInGenerator
 				string key = Lit(Key(p.Name));
 				if (p.Type.ByRef)
 				{
-					b.Append("\tif (a" + i + ") NStubSet(o, " + key + ", " + kind + ", a" + i + ", " + Size(p) + ");\n");
+					b.Append("\tif (a" + i + ") " + Fn(p.Type, "Set") + "(o, " + key + ", " + KindOf(p.Type) + ", a" + i + ", " + Size(p) + ");\n");
 				}
 				else if (p.Type.Kind == Kind.Object || p.Type.Kind == Kind.String || p.Type.Kind == Kind.Callback)
 				{
@@ -595,6 +621,215 @@ namespace NativeStandInGenerator
 			}
 			return b.ToString();
 		}
+
+		// Disposable structs by their managed type: those with a <T>Dispose(ref T_) and a <T>Create*(args..., out T_) whose
+		// arguments fill the fields in order (a byte[] with its size fills one NBuffer field).
+		private Dictionary<Type, Disposable> Disposables
+		{
+			get
+			{
+				if (_disposables != null)
+				{
+					return _disposables;
+				}
+				_disposables = new Dictionary<Type, Disposable>();
+				foreach (Export dispose in _model.ByName.Values.Where(e => e.Name.EndsWith("Dispose", StringComparison.Ordinal) && e.Sig.Params.Count == 1
+					&& e.Sig.Params[0].Type.ByRef && e.Sig.Params[0].Type.Elem.Kind == Kind.Struct).OrderBy(e => e.Name, StringComparer.Ordinal))
+				{
+					Type t = dispose.Sig.Params[0].Type.Elem.Managed;
+					string prefix = dispose.Name.Substring(0, dispose.Name.Length - 7);
+					if (t.Name != prefix + "_" || _model.Structs.Opaque.Contains(t))
+					{
+						continue;
+					}
+					var d = new Disposable { C = _model.Structs.Define(t), TypeName = t.Name, Dispose = dispose };
+					foreach (Export create in _model.ByName.Values.Where(e => e.Name.StartsWith(prefix + "Create", StringComparison.Ordinal) && e.Sig.Params.Count > 0
+						&& e.Sig.Params.Last().Type.ByRef && e.Sig.Params.Last().Type.Elem.Managed == t).OrderBy(e => e.Name, StringComparer.Ordinal))
+					{
+						if (d.Create == null && Describe(t, create, d))
+						{
+							d.Create = create;
+							_disposables[t] = d;
+						}
+					}
+				}
+				return _disposables;
+			}
+		}
+
+		private bool Describe(Type t, Export create, Disposable d)
+		{
+			var fields = t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+				.OrderBy(f => (long)System.Runtime.InteropServices.Marshal.OffsetOf(t, f.Name)).ToList();
+			List<Param> ps = create.Sig.Params;
+			int j = 0;
+			d.Assign.Clear();
+			d.Handles.Clear();
+			for (int i = 0; i < ps.Count - 1; i++, j++)
+			{
+				if (j >= fields.Count)
+				{
+					return false;
+				}
+				CType p = ps[i].Type;
+				string f = "v->f" + j, key = Key(fields[j].Name);
+				bool handle = fields[j].FieldType == typeof(IntPtr);
+				if (handle && p.Managed == typeof(byte[]) && i + 2 < ps.Count && (ps[i + 1].Type.Kind == Kind.SizeT || IsInt(ps[i + 1].Type)))
+				{
+					d.Assign.Add(f + " = (void *)NStubBufferCreate(a" + i + ", (size_t)a" + (i + 1) + ");");
+					d.Handles.Add(Tuple.Create("f" + j, key, Kind.Object));
+					i++;
+				}
+				else if (handle && p.Kind == Kind.String)
+				{
+					d.Assign.Add(f + " = (void *)NStubStringFromUtf8(NStubStringUtf8(a" + i + ", NULL), -1);");
+					d.Handles.Add(Tuple.Create("f" + j, key, Kind.String));
+				}
+				else if (handle && p.Kind == Kind.Object)
+				{
+					d.Assign.Add("if (a" + i + ") NObjectRef(a" + i + ");\n\t" + f + " = (void *)a" + i + ";");
+					d.Handles.Add(Tuple.Create("f" + j, key, Kind.Object));
+				}
+				else if (!handle && !p.ByRef && p.StoreKind != null && p.Kind != Kind.Struct && p.Kind != Kind.Object && p.Kind != Kind.String && p.Kind != Kind.Callback)
+				{
+					d.Assign.Add(f + " = (decltype(" + f + "))a" + i + ";");
+				}
+				else
+				{
+					return false;
+				}
+			}
+			return j == fields.Count;
+		}
+
+		private Disposable DisposableOf(CType t)
+		{
+			CType v = t.Value;
+			return v.Kind == Kind.Struct && v.Managed != null && Disposables.TryGetValue(v.Managed, out Disposable d) ? d : null;
+		}
+
+		// The store kind of a value, or the codec of a disposable struct (for the Gen* helpers that Fn names).
+		private string KindOf(CType t) => DisposableOf(t) != null ? "&GenCodec_" + DisposableOf(t).C : t.StoreKind;
+
+		private string Fn(CType t, string op) => (DisposableOf(t) != null ? "Gen" : "NStub") + op;
+
+		// <T>Create*: fills the struct from the arguments; <T>Dispose: frees its handles.
+		private string StructExport(Export e)
+		{
+			Disposable d = Disposables.Values.FirstOrDefault(x => x.Create == e || x.Dispose == e);
+			if (d == null)
+			{
+				return null;
+			}
+			int last = e.Sig.Params.Count - 1;
+			var b = new StringBuilder("\tif (!a" + last + ") return NStubErrorNull(" + Lit(e.Sig.Params[last].Name) + ");\n\t" + d.C + " *v = a" + last + ";\n");
+			if (e == d.Dispose)
+			{
+				return b + "\tGenCodec_" + d.C + ".release(v);\n\treturn N_OK;\n";
+			}
+			b.Append("\t*v = " + d.C + "();\n");
+			foreach (string a in d.Assign)
+			{
+				b.Append("\t" + a + "\n");
+			}
+			return b + "\treturn N_OK;\n";
+		}
+
+		private static string Codec(Disposable d)
+		{
+			var b = new StringBuilder();
+			b.AppendLine("static HNObject GenPack_" + d.C + "(const void *p)");
+			b.AppendLine("{");
+			b.AppendLine("\t" + d.C + " v = *(const " + d.C + " *)p;");
+			b.AppendLine("\tHNObject o = NStubObjectCreate(NStubTypeDefine(" + Lit(d.TypeName) + ", NULL));");
+			foreach (var h in d.Handles)
+			{
+				b.AppendLine("\tif (v." + h.Item1 + ") NStubSet(o, " + Lit(h.Item2) + ", " + (h.Item3 == Kind.String ? "NSK_HSTR" : "NSK_OBJ") + ", &v." + h.Item1 + ", sizeof(void *));");
+				b.AppendLine("\tv." + h.Item1 + " = NULL;");
+			}
+			b.AppendLine("\tNStubSet(o, \"Fields\", NSK_BLOB, &v, sizeof(v));");
+			b.AppendLine("\treturn o;");
+			b.AppendLine("}");
+			b.AppendLine("static void GenUnpack_" + d.C + "(HNObject o, void *p)");
+			b.AppendLine("{");
+			b.AppendLine("\t" + d.C + " *v = (" + d.C + " *)p;");
+			b.AppendLine("\t*v = " + d.C + "();");
+			b.AppendLine("\tif (!o) return;");
+			b.AppendLine("\tNStubGet(o, \"Fields\", NSK_BLOB, v, sizeof(*v));");
+			foreach (var h in d.Handles)
+			{
+				b.AppendLine("\tNStubGet(o, " + Lit(h.Item2) + ", " + (h.Item3 == Kind.String ? "NSK_HSTR" : "NSK_OBJ") + ", &v->" + h.Item1 + ", sizeof(void *));");
+			}
+			b.AppendLine("}");
+			b.AppendLine("static void GenRelease_" + d.C + "(void *p)");
+			b.AppendLine("{");
+			b.AppendLine("\t" + d.C + " *v = (" + d.C + " *)p;");
+			foreach (var h in d.Handles)
+			{
+				b.AppendLine("\t" + (h.Item3 == Kind.String ? "NStringFree((HNString)" : "NObjectUnref((HNObject)") + "v->" + h.Item1 + ");");
+			}
+			b.AppendLine("\t*v = " + d.C + "();");
+			b.AppendLine("}");
+			b.AppendLine("static const GenCodec GenCodec_" + d.C + " = { GenPack_" + d.C + ", GenUnpack_" + d.C + ", GenRelease_" + d.C + " };");
+			return b.ToString();
+		}
+
+		// Stores of disposable structs: each value an object of its own (handles copied in, read back as new handles).
+		private const string CodecHelpers = @"struct GenCodec
+{
+	HNObject (*pack)(const void *);
+	void (*unpack)(HNObject, void *);
+	void (*release)(void *);
+};
+static NResult GenGet(HNObject h, const char *name, const GenCodec *c, void *out, size_t)
+{
+	HNObject o = NULL;
+	NResult r = NStubGet(h, name, NSK_OBJ, &o, sizeof(o));
+	c->unpack(o, out);
+	NObjectUnref(o);
+	return r;
+}
+static NResult GenSet(HNObject h, const char *name, const GenCodec *c, const void *v, size_t)
+{
+	HNObject o = c->pack(v);
+	NResult r = NStubSet(h, name, NSK_OBJ, &o, sizeof(o));
+	NObjectUnref(o);
+	return r;
+}
+static NResult GenListGet(HNObject h, const char *name, int32_t index, const GenCodec *c, void *out, size_t)
+{
+	HNObject o = NULL;
+	NResult r = NStubListGet(h, name, index, NSK_OBJ, &o, sizeof(o));
+	if (r >= 0) c->unpack(o, out);
+	NObjectUnref(o);
+	return r;
+}
+static NResult GenListSet(HNObject h, const char *name, int32_t index, const GenCodec *c, const void *v, size_t)
+{
+	HNObject o = c->pack(v);
+	NResult r = NStubListSet(h, name, index, NSK_OBJ, &o, sizeof(o));
+	NObjectUnref(o);
+	return r;
+}
+static NResult GenListInsert(HNObject h, const char *name, int32_t index, const GenCodec *c, const void *v, size_t)
+{
+	HNObject o = c->pack(v);
+	NResult r = NStubListInsert(h, name, index, NSK_OBJ, &o, sizeof(o));
+	NObjectUnref(o);
+	return r;
+}
+static NResult GenListGetAll(HNObject h, const char *name, const GenCodec *c, size_t elementSize, void **pArray, int32_t *pCount)
+{
+	if (!pArray || !pCount) return NStubErrorNull(""value"");
+	int32_t n = NStubListCount(h, name);
+	uint8_t *ar = (uint8_t *)NCAlloc(elementSize * (n > 0 ? n : 1));
+	for (int32_t i = 0; i < n; i++) GenListGet(h, name, i, c, ar + elementSize * i, elementSize);
+	*pArray = ar;
+	*pCount = n;
+	return n;
+}
+
+";
 
 		private string TypeOf(string name, Param p)
 		{

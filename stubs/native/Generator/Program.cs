@@ -433,6 +433,7 @@ namespace NativeStandInGenerator
 		private readonly Model _model;
 		private readonly Dictionary<Type, Layout> _layouts = new Dictionary<Type, Layout>();
 		public readonly List<KeyValuePair<Type, string>> Definitions = new List<KeyValuePair<Type, string>>(); // in dependency order
+		public readonly HashSet<Type> Opaque = new HashSet<Type>(); // laid out as bytes alone (no fields f0, f1, ...)
 
 		public Structs(Model model)
 		{
@@ -514,6 +515,7 @@ namespace NativeStandInGenerator
 			}
 			if (!ok)
 			{
+				Opaque.Add(t);
 				// Overlapping, packed or opaque layouts: the bytes alone, aligned as the biggest field would be.
 				align = Math.Min(8, size >= 8 ? 8 : size >= 4 ? 4 : size >= 2 ? 2 : 1);
 				text.Clear();
