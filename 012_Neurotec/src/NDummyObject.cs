@@ -6,7 +6,7 @@ namespace Neurotec
 	{
 		private NObject source;
 
-		public NDummyObject(IntPtr handle, NObject source) : base(handle, NObject.NativeType.Handle, false)
+		public NDummyObject(IntPtr handle, NObject source) : base(new Interop.HNObject(handle, false))
 		{
 			// A source is required; only detaching clears it.
 			if (source == null)

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Core.Tests
 {
-	// Core jobs C1-C16 (/work/shared/jobs.md) through the Neurotec assembly down to libNCore.so.
+	// Core jobs C1-C16 through the Neurotec assembly down to libNCore.so.
 	public class CoreTests
 	{
 		private static NPropertyBag Bag(string name, object value)

@@ -39,7 +39,7 @@ namespace Neurotec.Interop
 			base.Dispose(disposing);
 		}
 
-		public override sealed T[] ToArray(int realCount)
+		public new T[] ToArray(int realCount)
 		{
 			if (realCount < 0)
 			{

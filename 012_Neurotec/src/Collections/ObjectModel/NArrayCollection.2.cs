@@ -9,6 +9,7 @@ namespace Neurotec.Collections.ObjectModel
 	/// </summary>
 	public abstract class NArrayCollection<T, TBase> : NReadOnlyCollection<T[]>
 	{
+		private readonly INObject owner;
 		private readonly NCollection<TBase> baseCollection;
 		private readonly GetCountWithHandle getCountWithHandle;
 		private readonly GetCapacityWithHandle getCapacityWithHandle;
@@ -37,6 +38,7 @@ namespace Neurotec.Collections.ObjectModel
 				throw new ArgumentNullException("getCount");
 			}
 
+			this.owner = owner;
 			this.baseCollection = baseCollection;
 			this.getCountWithHandle = getCount;
 			this.getCapacityWithHandle = getCapacity;

@@ -99,8 +99,8 @@ namespace Neurotec.Collections.ObjectModel
 					}
 				}
 			}
-			NObject owner = this.Owner;
-			IntPtr handle = owner.Handle;
+			NObject owner = (NObject)plainOwner;
+			IntPtr handle = owner.SafeHandle.DangerousGetHandle();
 			int t;
 			// A failing count leaves the list cleared, since this call is outside the try.
 			NResult.Check(getCount(handle, out t));
@@ -122,7 +122,7 @@ namespace Neurotec.Collections.ObjectModel
 					for (int j = 0; j != count; j++)
 					{
 						T item = oldItems[j];
-						if (item != null && item.Handle == hItem)
+						if (item != null && item.SafeHandle.DangerousGetHandle() == hItem)
 						{
 							items.Add(item);
 							oldItems[j] = null;
@@ -137,7 +137,7 @@ namespace Neurotec.Collections.ObjectModel
 						items.Add(item);
 					}
 				}
-				GC.KeepAlive(Owner);
+				GC.KeepAlive(owner);
 				Touch();
 			}
 			catch
@@ -210,7 +210,7 @@ namespace Neurotec.Collections.ObjectModel
 			for (int i = 0; i < count; i++)
 			{
 				T item = items[i];
-				if (item.Handle == handle) return i;
+				if (item.SafeHandle.DangerousGetHandle() == handle) return i;
 			}
 			return -1;
 		}

@@ -112,7 +112,7 @@ namespace Neurotec.Collections.ObjectModel
 		protected T InsertItem(int index, IntPtr hItem)
 		{
 			if (hItem == IntPtr.Zero) throw new ArgumentNullException("hItem");
-			NObject owner = this.Owner;
+			NObject owner = (NObject)plainOwner;
 			T item = owner == null ? fromHandle(hItem) : fromHandleWithObject(hItem, owner);
 			try
 			{
@@ -122,7 +122,7 @@ namespace Neurotec.Collections.ObjectModel
 			{
 				if (owner != null)
 				{
-					item.Owner = null;
+					item._owner = null;
 					item.Dispose();
 				}
 				throw;
@@ -156,7 +156,7 @@ namespace Neurotec.Collections.ObjectModel
 					}
 				}
 			}
-			NObject owner = this.Owner;
+			NObject owner = (NObject)plainOwner;
 			try
 			{
 				int t;
@@ -183,7 +183,7 @@ namespace Neurotec.Collections.ObjectModel
 						for (int j = 0; j != count; j++)
 						{
 							T item = oldItems[j];
-							if (item != null && item.Handle == h)
+							if (item != null && item.SafeHandle.DangerousGetHandle() == h)
 							{
 								items.Add(item);
 								// Clearing the slot stops one wrapper from matching two native
@@ -206,7 +206,7 @@ namespace Neurotec.Collections.ObjectModel
 							{
 								if (owner != null)
 								{
-									item.Owner = null;
+									item._owner = null;
 									item.Dispose();
 								}
 								throw;
@@ -214,7 +214,7 @@ namespace Neurotec.Collections.ObjectModel
 						}
 					}
 					// Keeps the owner reachable until all native get calls are done.
-					GC.KeepAlive(Owner);
+					GC.KeepAlive(owner);
 				}
 				catch
 				{
@@ -235,7 +235,7 @@ namespace Neurotec.Collections.ObjectModel
 						T item = oldItems[i];
 						if (item != null)
 						{
-							item.Owner = null;
+							item._owner = null;
 							item.Dispose();
 						}
 					}
@@ -314,7 +314,7 @@ namespace Neurotec.Collections.ObjectModel
 			for (int i = 0; i < count; i++)
 			{
 				T item = items[i];
-				if (item.Handle == handle) return i;
+				if (item.SafeHandle.DangerousGetHandle() == handle) return i;
 			}
 			return -1;
 		}
