@@ -89,8 +89,12 @@ namespace Core.Tests
 				PropertyDescriptor width = TypeDescriptor.GetProperties(bag)["Width"];
 				Assert.Equal(typeof(int), width.PropertyType);
 				Assert.Equal(3, width.GetValue(bag));
+				int changes = 0;
+				width.AddValueChanged(bag, (s, e) => changes++);
 				width.SetValue(bag, 9);
-				Assert.Equal(9, bag.GetProperty<int>("Width"));
+				bag.SetProperty("Width", 10);
+				Assert.Equal(10, bag.GetProperty<int>("Width"));
+				Assert.Equal(2, changes);
 			}
 		}
 

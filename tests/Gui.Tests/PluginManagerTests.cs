@@ -18,7 +18,8 @@ namespace Gui.Tests
 
 		// U2: the dialog on the device manager's plugin manager (which finds the virtual devices
 		// plugin beside it) lists the manager's plugins with module title, file name and state, titles
-		// itself from the interface type and preselects the given plugin.
+		// itself from the interface type and preselects the given plugin; after its Refresh button it
+		// still lists exactly the manager's plugins.
 		[Fact]
 		public void PluginManagerBoxListsPlugins()
 		{
@@ -47,6 +48,8 @@ namespace Gui.Tests
 				Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal);
 				if (form == null) return;
 				Application.Idle -= ReadDialog;
+				All(form).OfType<Button>().Single(b => b.Name == "refreshButton").PerformClick();
+				Application.DoEvents();
 				ListView list = All(form).OfType<ListView>().First(l => l.Items.Cast<ListViewItem>().Any(i => i.Tag == plugin));
 				Assert.Equal(string.Join(",", manager.Plugins.Select(p => p.FileName).OrderBy(n => n)), string.Join(",", list.Items.Cast<ListViewItem>().Select(i => ((NPlugin)i.Tag).FileName).OrderBy(n => n)));
 				ListViewItem item = list.Items.Cast<ListViewItem>().Single(i => i.Tag == plugin);

@@ -355,7 +355,9 @@ static void FireChanged(HNObject mgr, const char *event, int32_t action, int32_t
 	}
 }
 
-static HNObject AddPlugin(HNObject mgr, const std::string &path)
+// lists the library (Add event) and returns it borrowed; with onlyPlugins a library that is no plugin module
+// of the manager's interface is not listed and NULL is returned
+static HNObject AddPlugin(HNObject mgr, const std::string &path, bool onlyPlugins)
 {
 	std::string file = path.substr(path.find_last_of('/') + 1);
 	std::string name = file;
@@ -372,6 +374,12 @@ static HNObject AddPlugin(HNObject mgr, const std::string &path)
 		NStubSet(p, "State", NSK_I32, &s, 4);
 	}
 	else LoadPlugin(mgr, p, path, name);
+	int32_t state = NStubGetI32(p, "State");
+	if (onlyPlugins && (state == PS_NotRecognized || state == PS_InvalidModule || state == PS_InterfaceTypeMismatch))
+	{
+		Unref(p);
+		return nullptr;
+	}
 	int32_t index = NStubListInsert(mgr, "Plugins", -1, NSK_OBJ, &p, 0);
 	Unref(p);
 	FireChanged(mgr, "PluginsChanged", 0, index, p, nullptr);
@@ -405,17 +413,7 @@ static void Refresh(HNObject mgr)
 			known = fn && f == fn;
 			Unref(p);
 		}
-		if (!known)
-		{
-			HNObject p = AddPlugin(mgr, d + "/" + f);
-			// libraries that are no plugin module of this interface are not listed
-			int32_t s = NStubGetI32(p, "State");
-			if (s == PS_NotRecognized || s == PS_InvalidModule || s == PS_InterfaceTypeMismatch)
-			{
-				int32_t i = NStubListCount(mgr, "Plugins") - 1;
-				NStubListRemoveAt(mgr, "Plugins", i);
-			}
-		}
+		if (!known) AddPlugin(mgr, d + "/" + f, true);
 	}
 }
 
@@ -491,7 +489,7 @@ N_API NResult NPluginManagerAddPluginN(HNObject h, HNString hFileName, HNObject 
 		f = std::string(dir && *dir ? dir : LibraryDir()) + "/" + f;
 	}
 	if (access(f.c_str(), F_OK) != 0) return Err(N_E_FILE_NOT_FOUND, "Plugin file '" + f + "' is not found", f.c_str());
-	return OutObj(AddPlugin(h, f), ph);
+	return OutObj(AddPlugin(h, f, false), ph);
 }
 
 N_API NResult NPluginManagerGetDisabledPluginCount(HNObject h, int32_t *pValue)

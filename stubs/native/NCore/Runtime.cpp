@@ -712,6 +712,7 @@ void ncore::FirePropertyChanged(HNObject h, const char *name)
 	HNString s = Str(name);
 	FireEvent(h, "PropertyChanged", s);
 	delete s;
+	FireEvent(h, (std::string("ValueChanged:") + name).c_str(), nullptr); // NPropertyDescriptorAddValueChanged's handlers
 }
 
 N_API NResult NObjectAddPropertyChanged(HNObject h, HNCallback cb) { return NStubEventAdd(h, "PropertyChanged", cb); }
