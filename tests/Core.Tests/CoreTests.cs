@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Core.Tests
 {
-	// Core jobs C1-C16 (/work/shared/jobs.md) through the Neurotec assembly down to libNCore.so.
+	// Core jobs C1-C16 through the Neurotec assembly down to libNCore.so.
 	public class CoreTests
 	{
 		private static NPropertyBag Bag(string name, object value)
@@ -89,8 +89,12 @@ namespace Core.Tests
 				PropertyDescriptor width = TypeDescriptor.GetProperties(bag)["Width"];
 				Assert.Equal(typeof(int), width.PropertyType);
 				Assert.Equal(3, width.GetValue(bag));
+				int changes = 0;
+				width.AddValueChanged(bag, (s, e) => changes++);
 				width.SetValue(bag, 9);
-				Assert.Equal(9, bag.GetProperty<int>("Width"));
+				bag.SetProperty("Width", 10);
+				Assert.Equal(10, bag.GetProperty<int>("Width"));
+				Assert.Equal(2, changes);
 			}
 		}
 
