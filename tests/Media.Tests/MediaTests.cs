@@ -178,13 +178,26 @@ namespace Media.Tests
 			}
 		}
 
-		// M4: a stereo 16-bit buffer saved as WAV loads back with the same format, rate and samples.
+		// M4: a stereo 16-bit buffer saved as WAV loads back with the same format, rate and samples; the same bytes as
+		// an audio sample in 16-bit stereo PCM make the same buffer, while MP3 is not decoded.
 		[Fact]
 		public void SoundBufferWavRoundTrips()
 		{
 			var samples = new short[] { 0, 1000, -1000, 32767, -32768, 5 };
 			var bytes = new byte[samples.Length * 2];
 			Buffer.BlockCopy(samples, 0, bytes, 0, bytes.Length);
+			using (var format = new NAudioFormat { MediaSubtype = NAudioFormat.Pcm, ChannelCount = 2, SampleRate = 8000, BitsPerChannel = 16 })
+			using (NSoundBuffer fromSample = NSoundBuffer.FromAudioSample(format, bytes))
+			{
+				Assert.Equal(NMediaType.Audio, format.MediaType);
+				Assert.Equal(NSoundFormat.Stereo16S, fromSample.SoundFormat);
+				Assert.Equal(new short[] { -1000, 32767 }, fromSample.GetSample(1));
+				Assert.Contains((uint)NAudioFormat.Float, NSoundBuffer.GetSupportedAudioSubtypes());
+				Assert.False(NSoundBuffer.IsAudioSubtypeSupported(NAudioFormat.MP3));
+				Assert.Equal("MP3", NAudioFormat.MediaSubtypeToString(NAudioFormat.MP3));
+				format.MediaSubtype = NAudioFormat.MP3;
+				Assert.ThrowsAny<NotSupportedException>(() => NSoundBuffer.FromAudioSample(format, bytes));
+			}
 			using (var data = new NBuffer(bytes))
 			using (NSoundBuffer sound = NSoundBuffer.FromData(NSoundFormat.Stereo16S, 8000, 3, data))
 			using (NBuffer wav = sound.Save((NObject)null))
@@ -254,17 +267,30 @@ namespace Media.Tests
 			Assert.ThrowsAny<ArgumentException>(() => new ApduClass(true, ApduClassSecureMessaging.None, 20));
 		}
 
-		// M6: frames written by the legacy video writer read back in order, by the legacy reader and the media reader.
+		// No window: the codec dialog's owner.
+		private sealed class NoWindow : System.Windows.Forms.IWin32Window
+		{
+			public IntPtr Handle { get { return IntPtr.Zero; } }
+		}
+
+		// M6: frames written by the legacy video writer (with the options of a codec dialog that offers no choice) read
+		// back in order, by the legacy reader, the media reader and as video samples of a media source made from a
+		// file:// URL, also listed as a device of the virtual devices' folder. Other URL schemes, missing files and
+		// formats the source does not offer are refused.
 		[Fact]
 		public void VideoWritesAndReadsFrames()
 		{
-			string fileName = TempFile(".video");
+			string folder = TempFile("");
+			string fileName = Path.Combine(folder, "clip.video");
+			Directory.CreateDirectory(folder);
 			try
 			{
 				using (NImage first = CreateRgbImage())
 				using (NImage second = first.RotateFlip(NImageRotateFlipType.Rotate180))
 				{
-					using (var writer = new NVideoWriter(fileName, 4, 3, 25, null))
+					Assert.Null(NVideoWriterOptions.TryCreate(new NoWindow()));
+					using (var options = new NVideoWriterOptions(new NoWindow()))
+					using (var writer = new NVideoWriter(fileName, 4, 3, 25, options))
 					{
 						writer.WriteFrame(first);
 						writer.WriteFrame(second);
@@ -289,11 +315,44 @@ namespace Media.Tests
 						}
 						Assert.Null(reader.ReadVideoSample());
 					}
+					Environment.SetEnvironmentVariable("NDM_VIRTUAL_DIR", folder);
+					Assert.Equal(fileName, Assert.Single(NMediaSource.EnumDevices(NMediaType.Video)).Id);
+					Assert.Empty(NMediaSource.EnumDevices(NMediaType.Audio));
+					using (NMediaSource source = NMediaSource.FromUrl(new Uri(fileName)))
+					using (var format = (NVideoFormat)source.GetCurrentFormat(NMediaType.Video))
+					using (var reader = new NMediaReader(source, NMediaType.Video, false))
+					{
+						Assert.Equal(NMediaType.Video, format.MediaType);
+						Assert.Equal(new NURational(25, 1), format.FrameRate);
+						Assert.Single(source.GetFormats(NMediaType.Video));
+						reader.Start();
+						using (NVideoSample sample = reader.ReadVideoSampleData())
+						using (NImage frame = sample.ToImage())
+						{
+							Assert.True(format.IsCompatibleWith(sample.VideoFormat));
+							Assert.Equal(4u * 3 * 3, sample.Size);
+							Assert.Equal(255, System.Runtime.InteropServices.Marshal.ReadByte(sample.Ptr, (2 * 4 + 1) * 3));
+							Assert.Equal(new byte[] { 255, 0, 0 }, frame.GetPixel(1, 2));
+						}
+						format.Width = 8;
+						Assert.ThrowsAny<ArgumentException>(() => source.SetCurrentFormat(NMediaType.Video, format));
+					}
+					Assert.ThrowsAny<NotSupportedException>(() => new NMediaReader(new Uri("http://127.0.0.1/clip.video"), NMediaType.Video, false));
+					Assert.ThrowsAny<FileNotFoundException>(() => NMediaSource.FromFile(Path.Combine(folder, "missing.video")));
+				}
+				// A BGR3 frame given as bytes becomes an RGB image.
+				uint bgr3 = 'B' | 'G' << 8 | 'R' << 16 | (uint)'3' << 24;
+				Assert.Contains(bgr3, NImage.GetSupportedVideoSubtypes());
+				using (var format = new NVideoFormat { MediaSubtype = (int)bgr3, Width = 1, Height = 1 })
+				using (NImage pixel = NImage.FromVideoSample(format, new byte[] { 1, 2, 3 }))
+				{
+					Assert.Equal(new byte[] { 3, 2, 1 }, pixel.GetPixel(0, 0));
 				}
 			}
 			finally
 			{
-				File.Delete(fileName);
+				Environment.SetEnvironmentVariable("NDM_VIRTUAL_DIR", null);
+				Directory.Delete(folder, true);
 			}
 		}
 

@@ -8,6 +8,8 @@
 #define NMEDIA_STUB_H
 
 #include "NCoreStub.h"
+#include <algorithm>
+#include <cstring>
 #include <string>
 #include <vector>
 
@@ -87,7 +89,34 @@ NResult Jpeg2KEncode(HNObject hImage, float ratio, int profile, std::vector<uint
 /* ---- helpers ---- */
 inline const char *Utf8(HNString h) { return NStubStringUtf8(h, nullptr); }
 NResult OutString(const std::string &s, HNString *ph);
+template <class F> NResult WithSample(const void *sample, size_t size, F f) /* f(an NBuffer of the caller's bytes) */
+{
+	if (!sample && size) return NStubErrorNull("sample");
+	HNObject hSample = NStubBufferCreate(sample, size);
+	NResult r = f(hSample);
+	NObjectUnref(hSample);
+	return r;
+}
 
 } // namespace nmedia
+
+/* The two exports that list the subtypes of the array `values` (an NAlloc'd copy) and tell whether
+   one is among them. */
+#define NM_SUBTYPE_EXPORTS(listName, isName, values) \
+	NM_API NResult listName(uint32_t **parValues, int32_t *pCount) \
+	{ \
+		if (!parValues) return NStubErrorNull("arValues"); \
+		if (!pCount) return NStubErrorNull("valueCount"); \
+		if (!(*parValues = (uint32_t *)NAlloc(sizeof(values)))) return NStubError(N_E_OUT_OF_MEMORY, nullptr); \
+		memcpy(*parValues, values, sizeof(values)); \
+		*pCount = (int32_t)(sizeof(values) / sizeof(values[0])); \
+		return N_OK; \
+	} \
+	NM_API NResult isName(uint32_t value, NBool *pResult) \
+	{ \
+		if (!pResult) return NStubErrorNull("result"); \
+		*pResult = std::find(std::begin(values), std::end(values), value) != std::end(values); \
+		return N_OK; \
+	}
 
 #endif

@@ -174,6 +174,11 @@ uint16_t Le16(const uint8_t *p) { return (uint16_t)(p[0] | p[1] << 8); }
 void Put32(std::vector<uint8_t> &v, uint32_t x) { for (int i = 0; i < 4; i++) v.push_back((uint8_t)(x >> (8 * i))); }
 void Put16(std::vector<uint8_t> &v, uint16_t x) { v.push_back((uint8_t)x); v.push_back((uint8_t)(x >> 8)); }
 
+/* The subtypes (WAVE format tags) read here: integer PCM and IEEE float. */
+const uint32_t AudioSubtypes[] = { 1, 3 };
+
+NResult FromPcm(int tag, int channels, int32_t rate, int bits, const uint8_t *data, size_t dataSize, HNObject *ph);
+
 NResult WavRead(const uint8_t *p, size_t n, size_t *pRead, HNObject *ph)
 {
 	if (n < 12 || memcmp(p, "RIFF", 4) || memcmp(p + 8, "WAVE", 4)) return NStubError(N_E_FILE_FORMAT, "Not a WAV file");
@@ -195,8 +200,17 @@ NResult WavRead(const uint8_t *p, size_t n, size_t *pRead, HNObject *ph)
 		pos += 8 + size + (size & 1);
 	}
 	if (!data || !channels) return NStubError(N_E_FILE_FORMAT, "The WAV file has no format or no data");
-	if ((tag != 1 && tag != 3) || channels > 2 || (tag == 3 && bits != 32 && bits != 64) || (bits != 8 && bits != 16 && bits != 24 && bits != 32 && bits != 64))
-		return NStubError(N_E_NOT_SUPPORTED, "WAV with format tag %d, %d channels and %d bits is not supported", tag, channels, bits);
+	NResult r = FromPcm(tag, channels, (int32_t)rate, bits, data, dataSize, ph);
+	if (r >= 0 && pRead) *pRead = pos < n ? pos : n;
+	return r;
+}
+
+/* A sound buffer of interleaved samples of a WAVE format tag. */
+NResult FromPcm(int tag, int channels, int32_t rate, int bits, const uint8_t *data, size_t dataSize, HNObject *ph)
+{
+	if ((tag != (int)AudioSubtypes[0] && tag != (int)AudioSubtypes[1]) || channels < 1 || channels > 2 || (tag == 3 && bits != 32 && bits != 64)
+		|| (bits != 8 && bits != 16 && bits != 24 && bits != 32 && bits != 64))
+		return NStubError(N_E_NOT_SUPPORTED, "Sound with format tag %d, %d channels and %d bits is not supported", tag, channels, bits);
 	int log = bits == 8 ? 3 : bits == 16 ? 4 : bits == 64 ? 6 : 5;
 	int cf = tag == 3 ? CF_FLOAT : bits == 8 ? CF_UNSIGNED : CF_SIGNED;
 	uint32_t format = (uint32_t)channels | (uint32_t)channels << 12 | (uint32_t)cf << 16 | (uint32_t)log << 20;
@@ -204,7 +218,7 @@ NResult WavRead(const uint8_t *p, size_t n, size_t *pRead, HNObject *ph)
 	int32_t count = (int32_t)(dataSize / srcBlock);
 	HNObject h;
 	Sound *s;
-	NResult r = NewSound(format, (int32_t)rate, count, &h, &s);
+	NResult r = NewSound(format, rate, count, &h, &s);
 	if (r < 0) return r;
 	uint8_t *out = Data(s);
 	if (bits == 24)
@@ -217,7 +231,6 @@ NResult WavRead(const uint8_t *p, size_t n, size_t *pRead, HNObject *ph)
 		}
 	}
 	else memcpy(out, data, srcBlock * count);
-	if (pRead) *pRead = pos < n ? pos : n;
 	*ph = h;
 	return N_OK;
 }
@@ -391,6 +404,28 @@ NM_API NResult NSoundBufferCreateFromStream(HNObject hStream, uint32_t flags, HN
 	std::vector<uint8_t> data;
 	NResult r = ReadStream(hStream, data);
 	return r < 0 ? r : Load(data.data(), data.size(), nullptr, ph);
+}
+
+/* ---- audio samples ---- */
+
+NM_SUBTYPE_EXPORTS(NSoundBufferGetSupportedAudioSubtypes, NSoundBufferIsAudioSubtypeSupported, AudioSubtypes)
+
+/* The sample holds interleaved samples as the NAudioFormat (subtype, channels, rate, bits) describes. */
+NM_API NResult NSoundBufferCreateFromAudioSampleN(HNObject hFormat, HNObject hSample, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hFormat, NStubTypeDefine("NAudioFormat", "NMediaFormat"), "hFormat");
+	if (r < 0) return r;
+	if (!hSample) return NStubErrorNull("hSample");
+	if (!ph) return NStubErrorNull("phSoundBuffer");
+	size_t size = 0;
+	const uint8_t *p = (const uint8_t *)NStubBufferPtr(hSample, &size);
+	return FromPcm(NStubGetI32(hFormat, "MediaSubtype"), NStubGetI32(hFormat, "ChannelCount"), NStubGetI32(hFormat, "SampleRate"),
+		NStubGetI32(hFormat, "BitsPerChannel"), p, size, ph);
+}
+
+NM_API NResult NSoundBufferCreateFromAudioSample(HNObject hFormat, const void *sample, size_t sampleSize, HNObject *ph)
+{
+	return WithSample(sample, sampleSize, [&](HNObject hSample) { return NSoundBufferCreateFromAudioSampleN(hFormat, hSample, ph); });
 }
 
 NM_API NResult NSoundBufferSaveToFileN(HNObject h, HNString hFileName, HNObject hReserved, uint32_t flags)

@@ -42,6 +42,24 @@ HNObject NewVideo(const char *typeName, Video *v)
 
 } // namespace
 
+/* No codec dialog exists here, so the user can choose nothing: the constructor gets options that
+   keep the writer's own format, and TryCreate no options (null), as for a dialog left without a choice. */
+NM_API NResult NVideoWriterOptionsCreateWithGui(void *parent, HNObject *phOptions)
+{
+	(void)parent;
+	if (!phOptions) return NStubErrorNull("handle");
+	*phOptions = NStubObjectCreate(NStubTypeDefine("NVideoWriterOptions", "NObject"));
+	return N_OK;
+}
+
+NM_API NResult NVideoWriterOptionsTryCreateWithGui(void *parent, HNObject *phOptions)
+{
+	(void)parent;
+	if (!phOptions) return NStubErrorNull("handle");
+	*phOptions = nullptr;
+	return N_OK;
+}
+
 NM_API NResult NVideoWriterCreateFileN(HNString hFileName, int32_t width, int32_t height, double frameRate, HNObject hOptions, HNObject *phWriter)
 {
 	(void)hOptions;
