@@ -133,14 +133,91 @@ namespace Standards.Tests
 				{
 					Assert.Equal(new ushort[] { 200, 120, 40 }, fmc.Minutiae.Select(m => m.X).ToArray());
 					Assert.Equal(Minutiae(finger).OrderByDescending(m => m.X).ToArray(), Minutiae(back));
+					// The neighbours follow their minutiae through sorting, save and load.
+					fmc.MinutiaeFourNeighbors.Set(0, 1, new BdifFPMinutiaNeighbor(2, 7));
+					fmc.MinutiaeEightNeighbors.Set(1, 7, new BdifFPMinutiaNeighbor(0, 3));
+					fmc.SortMinutiae(FmcrMinutiaOrder.Ascending | FmcrMinutiaOrder.CartesianXY);
+					using (NBuffer saved = fmc.Save())
+					using (var loaded = new FMCRecord(saved, BdifStandard.Iso, FMCRecord.VersionIsoCurrent, FmcrMinutiaFormat.NormalSize))
+					{
+						var empty = BdifFPMinutiaNeighbor.Empty;
+						Assert.Equal(new[] { empty, new BdifFPMinutiaNeighbor(0, 7), empty, empty }, loaded.MinutiaeFourNeighbors.ToArray(2));
+						Assert.Equal(new BdifFPMinutiaNeighbor(2, 3), loaded.MinutiaeEightNeighbors[1, 7]);
+					}
+					Assert.ThrowsAny<ArgumentException>(() => fmc.MinutiaeFourNeighbors.Set(0, 0, new BdifFPMinutiaNeighbor(0, 1)));
 				}
 				using (NBuffer card = FMCard.WriteNormalSizeMinutiae(finger, FmcMinutiaOrder.None))
 				using (NFRecord read = FMCard.ReadNormalSizeMinutiae(card, FmcMinutiaOrder.None))
+				using (var fmc = new FMCRecord(BdifStandard.Iso, FMCRecord.VersionIso20, FmcrMinutiaFormat.NormalSize))
 				{
 					Assert.Equal(15, card.Size);
 					Assert.Equal(Minutiae(finger), Minutiae(read));
+					fmc.SetMinutiaeBuffer(card);
+					Assert.Equal(new ushort[] { 40, 120, 200 }, fmc.Minutiae.Select(m => m.X).ToArray());
+					Assert.Equal(card.ToArray(), fmc.GetMinutiaeBuffer().ToArray());
+					Assert.ThrowsAny<FormatException>(() => fmc.SetMinutiaeBuffer(new NBuffer(new byte[4])));
 				}
 			}
+		}
+
+		[Fact]
+		public void FaceImageIrisRecordAndFingerSegmentsKeepTheirValues()
+		{
+			using (var face = (FcrFaceImage)FcrFaceImage.NativeType.CreateInstance())
+			{
+				face.SetPoseAngleYawDegrees(-90, 5);
+				face.SetPoseAnglePitchDegrees(31, null);
+				face.SetExpression(BdifFaceExpression.Vendor, BdifFaceExpressionBitMask.Unspecified, 7);
+				face.SetImageColorSpace(FcrImageColorSpace.Vendor, 3);
+				face.SetSourceType(BdifImageSourceType.DigitalPhoto, 0);
+				using (var copy = (FcrFaceImage)face.Clone())
+				{
+					copy.GetPoseAngleRaw(out byte yaw, out byte pitch, out byte roll);
+					Assert.Equal(new byte[] { 136, 17, 0 }, new[] { yaw, pitch, roll });
+					Assert.Equal(new short?[] { -90, 32, null, 5 }, new[] { copy.PoseAngleYawDegrees, copy.PoseAnglePitchDegrees, copy.PoseAngleRollDegrees, copy.PoseAngleUncertaintyYawDegrees });
+					Assert.Equal(new object[] { BdifFaceExpression.Vendor, (ushort)7, (byte)3, BdifImageSourceType.DigitalPhoto },
+						new object[] { copy.Expression, copy.VendorExpression, copy.VendorImageColorSpace, copy.SourceType });
+				}
+				face.SetPoseAngle(Math.PI / 2, double.NaN, -Math.PI / 2);
+				face.SetPoseAngleUncertainty(Math.PI / 18, 0, double.NaN);
+				face.GetPoseAngleUncertainty(out double yawUncertainty, out double pitchUncertainty, out double rollUncertainty);
+				Assert.Equal(new short?[] { 90, null, -90 }, new[] { face.PoseAngleYawDegrees, face.PoseAnglePitchDegrees, face.PoseAngleRollDegrees });
+				Assert.Equal(new[] { Math.PI / 18, 0, double.NaN }, new[] { yawUncertainty, pitchUncertainty, rollUncertainty });
+				Assert.ThrowsAny<ArgumentException>(() => face.SetSourceType(BdifImageSourceType.DigitalPhoto, 4));
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => face.SetPoseAngleRollDegrees(200, null));
+			}
+			byte[] pixels = Enumerable.Range(0, 8 * 5).Select(i => (byte)(i * 6)).ToArray();
+			using (var data = new NBuffer(pixels))
+			using (NImage image = NImage.FromData(NPixelFormat.Grayscale8U, 8, 5, 0, 8, data))
+			using (var iris = new IIRecord(image, IirImageFormat.MonoRaw, BdifEyePosition.Left, BdifStandard.Iso, IIRecord.VersionIso20))
+			{
+				iris.IrisImages.Add(IirImageFormat.MonoRaw, BdifEyePosition.Right, image);
+				iris.IrisDiameter = 210;
+				using (var ansi = new IIRecord(iris, IIRecord.FlagProcessIrisFirstIrisImageOnly, BdifStandard.Ansi, IIRecord.VersionAnsi10))
+				using (var loaded = new IIRecord(ansi.Save(), BdifStandard.Ansi))
+				{
+					Assert.Equal(new object[] { BdifStandard.Ansi, IIRecord.VersionAnsi10, 1, (ushort)210 }, new object[] { loaded.Standard, loaded.Version, loaded.IrisImages.Count, loaded.IrisDiameter });
+					Assert.Equal(2, iris.IrisImages.Count);
+				}
+				Assert.ThrowsAny<ArgumentException>(() => new IIRecord(iris, BdifStandard.Ansi, IIRecord.VersionIso20));
+			}
+			using (var segmentation = (FirFingerViewSegmentation)FirFingerViewSegmentation.NativeType.CreateInstance())
+			{
+				FirFingerViewSegment first = segmentation.FingerSegments.Add();
+				FirFingerViewSegment second = segmentation.FingerSegments.Insert(0);
+				using (var copy = (FirFingerViewSegmentation)segmentation.Clone())
+				{
+					Assert.Equal(new[] { second, first }, segmentation.FingerSegments.ToArray());
+					Assert.Equal(2, copy.FingerSegments.Count);
+				}
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => segmentation.FingerSegments.Insert(3));
+			}
+			Assert.Equal("2024-03-07 09:05:02.040", new BdifCaptureDateTime(2024, 3, 7, 9, 5, 2, 40).ToString());
+			Assert.Equal("CertificationAuthorityId: 000A, CertificationSchemeId: 00FF", new BdifCertificationBlock(10, 255).ToString("X4"));
+			Assert.Equal("Index: -1, RidgeCount: 255", BdifFPMinutiaNeighbor.Empty.ToString());
+			Assert.Equal("Type: 4, Code: 53, X: 10, Y: 20, Z: 30", new BdifFaceFeaturePoint(BdifFaceFeaturePointType.Point3D, 53, 10, 20, 30).ToString());
+			Assert.Equal("QualityScore: 80, QualityAlgorithmVendorId: 49, QualityAlgorithmId: 2", new BdifQualityBlock(80, 49, 2).ToString());
+			Assert.Equal("FingerPosition: 2, AnnotationCode: 1", new BdifFPAnnotation(BdifFPPosition.RightIndexFinger, BdifFPAnnotationCode.AmputatedFinger).ToString());
 		}
 
 		// B5

@@ -24,6 +24,19 @@ namespace
 		NStubSet(to, name, kind, &v, size);
 	}
 
+	// The four and eight neighbours of each minutia of an FMCRecord: one item of 4 or 8 a minutia in the list
+	// MinutiaFourNeighbors or MinutiaEightNeighbors; a neighbour never set is Empty (index -1, ridge count 255).
+	struct Neighbor { int32_t index; uint8_t ridgeCount; }; // BdifFPMinutiaNeighbor
+
+	const char *NeighborList(int count) { return count == 4 ? "MinutiaFourNeighbors" : "MinutiaEightNeighbors"; }
+
+	std::vector<Neighbor> Neighbors(HNObject h, int32_t minutiaIndex, int count)
+	{
+		std::vector<Neighbor> out(count, Neighbor{ -1, 255 });
+		if (minutiaIndex < NStubListCount(h, NeighborList(count))) NStubListGet(h, NeighborList(count), minutiaIndex, NSK_BLOB, out.data(), count * sizeof(Neighbor));
+		return out;
+	}
+
 	// The first finger record of the subject's template.
 	NResult SubjectFingers(HNObject hSubject, std::vector<HNObject> &fingers)
 	{
@@ -57,16 +70,31 @@ namespace
 			}
 		};
 		bool descending = (order & 2) != 0;
-		std::stable_sort(ms.begin(), ms.end(), [&](const StdFmrMinutia &a, const StdFmrMinutia &b) {
+		std::vector<int32_t> from(ms.size()), to(ms.size());
+		for (size_t i = 0; i < from.size(); i++) from[i] = (int32_t)i;
+		std::stable_sort(from.begin(), from.end(), [&](int32_t a, int32_t b) {
 			for (int part = 0; part < 2; part++)
 			{
-				double va = value(a, part), vb = value(b, part);
+				double va = value(ms[a], part), vb = value(ms[b], part);
 				if (va != vb) return descending ? va > vb : va < vb;
 			}
 			return false;
 		});
+		for (size_t i = 0; i < from.size(); i++) to[from[i]] = (int32_t)i;
 		NStubListClear(h, "Minutia");
-		for (const StdFmrMinutia &m : ms) StdAddStruct(h, "Minutia", m);
+		for (int32_t i : from) StdAddStruct(h, "Minutia", ms[i]);
+		// The neighbours follow their minutiae and name them by their new places.
+		for (int count : { 4, 8 })
+		{
+			std::vector<std::vector<Neighbor>> all;
+			for (int32_t i : from) all.push_back(Neighbors(h, i, count));
+			NStubListClear(h, NeighborList(count));
+			for (std::vector<Neighbor> &n : all)
+			{
+				for (Neighbor &x : n) x.index = x.index < 0 ? x.index : to[x.index];
+				NStubListInsert(h, NeighborList(count), -1, NSK_BLOB, n.data(), count * sizeof(Neighbor));
+			}
+		}
 		return N_OK;
 	}
 
@@ -251,21 +279,71 @@ BIO_API NResult FMCRecordValidateMinutiaeUniqueness(HNObject h, NBool *pValue)
 	return N_OK;
 }
 
+namespace
+{
+	NResult CheckNeighbor(HNObject h, int32_t minutiaIndex, int32_t index, int count)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hRecord");
+		if (r < 0) return r;
+		int32_t minutiae = NStubListCount(h, "Minutia");
+		if (minutiaIndex < 0 || minutiaIndex >= minutiae) return NStubErrorIndex("minutiaIndex", minutiaIndex, minutiae);
+		return index < 0 || index >= count ? NStubErrorIndex("index", index, count) : N_OK;
+	}
+
+	NResult GetNeighbor(HNObject h, int32_t minutiaIndex, int32_t index, Neighbor *pValue, int count)
+	{
+		NResult r = CheckNeighbor(h, minutiaIndex, index, count);
+		if (r < 0) return r;
+		if (!pValue) return NStubErrorNull("value");
+		*pValue = Neighbors(h, minutiaIndex, count)[index];
+		return N_OK;
+	}
+
+	NResult GetNeighbors(HNObject h, int32_t minutiaIndex, Neighbor **parValues, int32_t *pCount, int count)
+	{
+		NResult r = CheckNeighbor(h, minutiaIndex, 0, count);
+		if (r < 0) return r;
+		if (!parValues || !pCount) return NStubErrorNull(parValues ? "valueCount" : "arMinutiaNeighbors");
+		if (!(*parValues = (Neighbor *)NAlloc(count * sizeof(Neighbor)))) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+		memcpy(*parValues, Neighbors(h, minutiaIndex, count).data(), count * sizeof(Neighbor));
+		*pCount = count;
+		return N_OK;
+	}
+
+	// A neighbour is another minutia of the record, or Empty (index -1).
+	NResult SetNeighbor(HNObject h, int32_t minutiaIndex, int32_t index, const Neighbor *pValue, int count)
+	{
+		NResult r = CheckNeighbor(h, minutiaIndex, index, count);
+		if (r < 0) return r;
+		if (!pValue) return NStubErrorNull("value");
+		if (pValue->index < -1 || pValue->index >= NStubListCount(h, "Minutia") || pValue->index == minutiaIndex)
+			return NStubErrorParam(N_E_ARGUMENT, "value", "Neighbour %d is not another minutia of the record", pValue->index);
+		std::vector<Neighbor> all = Neighbors(h, minutiaIndex, count), empty(count, Neighbor{ -1, 255 });
+		all[index] = *pValue;
+		while (NStubListCount(h, NeighborList(count)) <= minutiaIndex) NStubListInsert(h, NeighborList(count), -1, NSK_BLOB, empty.data(), count * sizeof(Neighbor));
+		r = NStubListSet(h, NeighborList(count), minutiaIndex, NSK_BLOB, all.data(), count * sizeof(Neighbor));
+		return r < 0 ? r : N_OK;
+	}
+}
+
+BIO_API NResult FMCRecordGetMinutiaFourNeighbor(HNObject h, int32_t m, int32_t i, Neighbor *p) { return GetNeighbor(h, m, i, p, 4); }
+BIO_API NResult FMCRecordGetMinutiaFourNeighbors(HNObject h, int32_t m, Neighbor **par, int32_t *pCount) { return GetNeighbors(h, m, par, pCount, 4); }
+BIO_API NResult FMCRecordSetMinutiaFourNeighbor(HNObject h, int32_t m, int32_t i, const Neighbor *p) { return SetNeighbor(h, m, i, p, 4); }
+BIO_API NResult FMCRecordGetMinutiaEightNeighbor(HNObject h, int32_t m, int32_t i, Neighbor *p) { return GetNeighbor(h, m, i, p, 8); }
+BIO_API NResult FMCRecordGetMinutiaEightNeighbors(HNObject h, int32_t m, Neighbor **par, int32_t *pCount) { return GetNeighbors(h, m, par, pCount, 8); }
+BIO_API NResult FMCRecordSetMinutiaEightNeighbor(HNObject h, int32_t m, int32_t i, const Neighbor *p) { return SetNeighbor(h, m, i, p, 8); }
+
 // ---- FMCard: minutiae of an NFRecord in the card formats ----
 // Normal size, 5 bytes a minutia: type (2 bits) and x (14 bits), y (16 bits), angle (256 a turn).
 // Compact size, 3 bytes a minutia: x and y in 0.1 mm, type (2 bits) and angle (6 bits, 64 a turn).
 
 namespace
 {
-	NResult CardBytes(HNObject hNF, int32_t order, bool normal, std::string &out)
+	// Minutiae with angles 256 a turn (ISO) in a card format, compact size at the resolutions given.
+	std::string EncodeCard(const std::vector<StdFmrMinutia> &ms, bool normal, int hr, int vr)
 	{
-		NResult r = NStubCheckObject(hNF, NULL, "hNFRecord");
-		if (r < 0) return r;
-		HNObject fmc = NULL;
-		r = NewFMC(hNF, StdBdifIso, 0x0200, normal ? 1 : 0, order, &fmc);
-		if (r < 0) return r;
-		int hr = NStubGetI32(hNF, "HorzResolution"), vr = NStubGetI32(hNF, "VertResolution");
-		for (const StdFmrMinutia &m : StdStructs<StdFmrMinutia>(fmc, "Minutia"))
+		std::string out;
+		for (const StdFmrMinutia &m : ms)
 		{
 			if (normal)
 			{
@@ -282,6 +360,32 @@ namespace
 				out += (char)((m.type & 3) << 6 | (m.angle >> 2));
 			}
 		}
+		return out;
+	}
+
+	// And back (compact size at 500 ppi).
+	NResult DecodeCard(const uint8_t *p, size_t size, bool normal, std::vector<StdFmrMinutia> &out)
+	{
+		if (!p && size) return NStubErrorNull("buffer");
+		size_t each = normal ? 5 : 3;
+		if (size % each) return NStubError(N_E_FORMAT, "%zu bytes are not whole %s size minutiae", size, normal ? "normal" : "compact");
+		for (size_t i = 0; i < size; i += each)
+		{
+			const uint8_t *m = p + i;
+			if (normal) out.push_back(StdFmrMinutia{ (uint16_t)((m[0] & 0x3F) << 8 | m[1]), (uint16_t)(m[2] << 8 | m[3]), m[0] >> 6, m[4], 0 });
+			else out.push_back(StdFmrMinutia{ (uint16_t)lround(m[0] * 500 / 254.0), (uint16_t)lround(m[1] * 500 / 254.0), m[2] >> 6, (uint8_t)((m[2] & 0x3F) << 2), 0 });
+		}
+		return N_OK;
+	}
+
+	NResult CardBytes(HNObject hNF, int32_t order, bool normal, std::string &out)
+	{
+		NResult r = NStubCheckObject(hNF, NULL, "hNFRecord");
+		if (r < 0) return r;
+		HNObject fmc = NULL;
+		r = NewFMC(hNF, StdBdifIso, 0x0200, normal ? 1 : 0, order, &fmc);
+		if (r < 0) return r;
+		out = EncodeCard(StdStructs<StdFmrMinutia>(fmc, "Minutia"), normal, NStubGetI32(hNF, "HorzResolution"), NStubGetI32(hNF, "VertResolution"));
 		NObjectUnref(fmc);
 		return N_OK;
 	}
@@ -314,32 +418,12 @@ namespace
 	NResult ReadCard(const uint8_t *p, size_t size, bool normal, size_t *pSize, HNObject *ph)
 	{
 		if (!ph) return NStubErrorNull("hNFRecord");
-		if (!p && size) return NStubErrorNull("buffer");
-		size_t each = normal ? 5 : 3;
-		if (size % each) return NStubError(N_E_FORMAT, "%zu bytes are not whole %s size minutiae", size, normal ? "normal" : "compact");
+		std::vector<StdFmrMinutia> ms;
+		NResult r = DecodeCard(p, size, normal, ms);
+		if (r < 0) return r;
 		HNObject nf = StdNewNFRecord(0, 0, 500, 500);
 		if (!nf) return NStubError(N_E_OUT_OF_MEMORY, NULL);
-		for (size_t i = 0; i < size; i += each)
-		{
-			const uint8_t *m = p + i;
-			StdNFMinutia v = {};
-			v.type = m[0] >> 6;
-			v.curvature = v.g = 255;
-			if (normal)
-			{
-				v.x = (uint16_t)((m[0] & 0x3F) << 8 | m[1]);
-				v.y = (uint16_t)(m[2] << 8 | m[3]);
-				v.rawAngle = m[4];
-			}
-			else
-			{
-				v.x = (uint16_t)lround(m[0] * 500 / 254.0);
-				v.y = (uint16_t)lround(m[1] * 500 / 254.0);
-				v.type = m[2] >> 6;
-				v.rawAngle = (uint8_t)((m[2] & 0x3F) << 2);
-			}
-			StdAddStruct(nf, "Minutia", v);
-		}
+		for (const StdFmrMinutia &m : ms) StdAddStruct(nf, "Minutia", StdNFMinutia{ m.x, m.y, m.type, m.angle, 0, 255, 255 });
 		if (pSize) *pSize = size;
 		*ph = nf;
 		return N_OK;
@@ -362,3 +446,39 @@ BIO_API NResult FMCardReadNormalSizeMinutiaeN(HNObject hBuffer, int32_t, uint32_
 BIO_API NResult FMCardReadCompactSizeMinutiaeN(HNObject hBuffer, int32_t, uint32_t, size_t *pSize, HNObject *ph) { return ReadCardN(hBuffer, false, pSize, ph); }
 BIO_API NResult FMCardReadNormalSizeMinutiaeEx(const uint8_t *buffer, size_t size, int32_t, uint32_t, size_t *pSize, HNObject *ph) { return ReadCard(buffer, size, true, pSize, ph); }
 BIO_API NResult FMCardReadCompactSizeMinutiaeEx(const uint8_t *buffer, size_t size, int32_t, uint32_t, size_t *pSize, HNObject *ph) { return ReadCard(buffer, size, false, pSize, ph); }
+
+// ---- FMCRecord minutiae buffer: the record's minutiae in its card format (MinutiaFormat) ----
+
+BIO_API NResult FMCRecordGetMinutiaeBuffer(HNObject h, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hBuffer");
+	std::vector<StdFmrMinutia> ms = StdStructs<StdFmrMinutia>(h, "Minutia");
+	for (StdFmrMinutia &m : ms) m.angle = FromFmrAngle(m.angle, NStubGetI32(h, "Standard"));
+	std::string bytes = EncodeCard(ms, NStubGetI32(h, "MinutiaFormat") == 1, 500, 500);
+	*ph = NStubBufferCreate(bytes.data(), bytes.size());
+	return N_OK;
+}
+
+// The minutiae of the bytes replace the record's (and their neighbours).
+BIO_API NResult FMCRecordSetMinutiaeBuffer(HNObject h, HNObject hBuffer)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!hBuffer) return NStubErrorNull("hBuffer");
+	size_t size;
+	const uint8_t *p = (const uint8_t *)NStubBufferPtr(hBuffer, &size);
+	std::vector<StdFmrMinutia> ms;
+	r = DecodeCard(p, size, NStubGetI32(h, "MinutiaFormat") == 1, ms);
+	if (r < 0) return r;
+	NStubListClear(h, "Minutia");
+	NStubListClear(h, NeighborList(4));
+	NStubListClear(h, NeighborList(8));
+	for (StdFmrMinutia &m : ms)
+	{
+		m.angle = ToFmrAngle(m.angle, NStubGetI32(h, "Standard"));
+		StdAddStruct(h, "Minutia", m);
+	}
+	return N_OK;
+}

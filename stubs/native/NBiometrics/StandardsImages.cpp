@@ -3,7 +3,9 @@
  * records, written from the managed callers in 008_NeurotecBiometrics/src/Standards: ANSI/NIST
  * image records made from an NImage or from encoded image data (AddType*RecordFrom*) and read back
  * (ToNImage), the face images of FCRecord (FcrFaceImage SetImage/ToNImage) and the iris images of
- * IIRecord, and those records made from a subject's face, finger and iris images (NSubjectTo*Record).
+ * IIRecord, and those records made from a subject's face, finger and iris images (NSubjectTo*Record)
+ * or from another IIRecord; the pose, expression, colour space and source type of a face image and
+ * the finger segments of a finger view's segmentation.
  * A record keeps its image encoded (Data, ImageData) by the NMedia stand-in, whose exports are
  * looked up in libNMedia.so beside this library: WSQ, JPEG and JPEG 2000 as the compression asks,
  * PNG (lossless) for no compression and the rest.
@@ -11,6 +13,8 @@
 #include "Standards.h"
 #include <cmath>
 #include <dlfcn.h>
+
+extern "C" NResult FirFingerViewSegmentTypeOf(HNObject *);
 
 namespace
 {
@@ -307,6 +311,141 @@ BIO_API NResult IIRecordCreateFromImageDataN(int32_t standard, uint16_t version,
 BIO_API NResult IIRecordCreateFromImageDataExN(int32_t standard, uint16_t version, int32_t position, int32_t kind, HNObject hBuffer, HNObject *ph)
 {
 	return NewIIRecord(standard, version, 0, position, kind, NULL, hBuffer, ph);
+}
+
+// An IIRecord of another standard or version with the source's iris images (only the first with FlagProcessIrisFirstIrisImageOnly).
+BIO_API NResult IIRecordCreateFromIIRecordEx(HNObject hSrc, uint32_t flags, int32_t standard, uint16_t version, HNObject *ph)
+{
+	NResult r = NStubCheckObject(hSrc, NULL, "hSrcRecord");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hRecord");
+	bool known = standard == StdBdifIso ? version == 0x0100 || version == 0x0200 || version == 0x0315 : standard == StdBdifAnsi && version == 0x0100;
+	if (!known) return NStubErrorParam(N_E_ARGUMENT, "version", "IIRecord version %d.%d is not one of standard %d", version >> 8, version & 0xFF, standard);
+	HNObject o = NULL;
+	r = NStubObjectClone(hSrc, &o);
+	if (r < 0) return r;
+	NStubSet(o, "Standard", NSK_I32, &standard, 4);
+	StdSetVersion(o, version);
+	int32_t count = NStubListCount(o, "IrisImage");
+	if ((flags & 0x1000) && count > 1) NStubListRemoveRange(o, "IrisImage", 1, count - 1);
+	StdFixOwners(o);
+	*ph = o;
+	return N_OK;
+}
+
+// ---- FcrFaceImage: pose angles, expression, colour space and source type ----
+// Pose angles are kept as the standard's bytes (0 unspecified): an angle is 1 + its 2-degree steps in [0, 360), read back
+// as -178 to 180 degrees; an uncertainty is 1 + its degrees (0 to 180).
+
+namespace
+{
+	const char *const poseNames[] = { "PoseAngleYaw", "PoseAnglePitch", "PoseAngleRoll" };
+	const char *const uncertaintyNames[] = { "PoseAngleUncertaintyYaw", "PoseAngleUncertaintyPitch", "PoseAngleUncertaintyRoll" };
+
+	NResult GetPose(HNObject h, const char *const *names, uint8_t *pYaw, uint8_t *pPitch, uint8_t *pRoll)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hFaceImage");
+		if (r < 0) return r;
+		if (!pYaw || !pPitch || !pRoll) return NStubErrorNull(!pYaw ? "yaw" : !pPitch ? "pitch" : "roll");
+		*pYaw = (uint8_t)NStubGetI32(h, names[0]);
+		*pPitch = (uint8_t)NStubGetI32(h, names[1]);
+		*pRoll = (uint8_t)NStubGetI32(h, names[2]);
+		return N_OK;
+	}
+
+	NResult SetPose(HNObject h, const char *const *names, const uint8_t *values)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hFaceImage");
+		if (r < 0) return r;
+		for (int i = 0; i < 3; i++)
+			if (values[i] > 181) return NStubErrorParam(N_E_ARGUMENT_OUT_OF_RANGE, names[i], "%s %d is not 0 to 181", names[i], values[i]);
+		for (int i = 0; i < 3; i++) NStubSet(h, names[i], NSK_U8, &values[i], 1);
+		return N_OK;
+	}
+
+	NResult GetDegrees(HNObject h, const char *name, bool uncertainty, int16_t *pValue, NBool *pHasValue)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hFaceImage");
+		if (r < 0) return r;
+		if (!pValue || !pHasValue) return NStubErrorNull(pValue ? "hasValue" : "value");
+		int raw = NStubGetI32(h, name);
+		*pHasValue = raw >= 1 && raw <= 181;
+		*pValue = (int16_t)(!*pHasValue ? 0 : uncertainty ? raw - 1 : raw <= 91 ? (raw - 1) * 2 : (raw - 181) * 2);
+		return N_OK;
+	}
+
+	// No value: both unspecified.
+	NResult SetDegrees(HNObject h, int axis, const int16_t *pValue, const int16_t *pUncertainty)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hFaceImage");
+		if (r < 0) return r;
+		if (pValue && (*pValue < -180 || *pValue > 180)) return NStubErrorParam(N_E_ARGUMENT_OUT_OF_RANGE, "value", "Angle %d is not -180 to 180 degrees", *pValue);
+		if (pUncertainty && (*pUncertainty < 0 || *pUncertainty > 180 || !pValue))
+			return NStubErrorParam(N_E_ARGUMENT_OUT_OF_RANGE, "valueUncertainty", "An uncertainty is 0 to 180 degrees of a given angle");
+		uint8_t angle = pValue ? (uint8_t)(lround(((*pValue % 360) + 360) % 360 / 2.0) % 180 + 1) : 0, uncertainty = pUncertainty ? (uint8_t)(*pUncertainty + 1) : 0;
+		NStubSet(h, poseNames[axis], NSK_U8, &angle, 1);
+		return NStubSet(h, uncertaintyNames[axis], NSK_U8, &uncertainty, 1);
+	}
+
+	// A value and the vendor's own value beside it, which only the Vendor value may carry.
+	NResult SetWithVendor(HNObject h, const char *name, int32_t value, bool isVendor, int32_t vendorValue)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hFaceImage");
+		if (r < 0) return r;
+		if (vendorValue && !isVendor) return NStubErrorParam(N_E_ARGUMENT, "vendorValue", "Vendor %s %d needs the %s Vendor", name, vendorValue, name);
+		NStubSet(h, name, NSK_I32, &value, 4);
+		return NStubSet(h, (std::string("Vendor") + name).c_str(), NSK_I32, &vendorValue, 4);
+	}
+}
+
+BIO_API NResult FcrFaceImageGetPoseAngle(HNObject h, uint8_t *y, uint8_t *p, uint8_t *r) { return GetPose(h, poseNames, y, p, r); }
+BIO_API NResult FcrFaceImageGetPoseAngleUncertainty(HNObject h, uint8_t *y, uint8_t *p, uint8_t *r) { return GetPose(h, uncertaintyNames, y, p, r); }
+BIO_API NResult FcrFaceImageSetPoseAngle(HNObject h, uint8_t y, uint8_t p, uint8_t r) { uint8_t v[] = { y, p, r }; return SetPose(h, poseNames, v); }
+BIO_API NResult FcrFaceImageSetPoseAngleUncertainty(HNObject h, uint8_t y, uint8_t p, uint8_t r) { uint8_t v[] = { y, p, r }; return SetPose(h, uncertaintyNames, v); }
+BIO_API NResult FcrFaceImageGetPoseAngleYawDegrees(HNObject h, int16_t *v, NBool *has) { return GetDegrees(h, poseNames[0], false, v, has); }
+BIO_API NResult FcrFaceImageGetPoseAnglePitchDegrees(HNObject h, int16_t *v, NBool *has) { return GetDegrees(h, poseNames[1], false, v, has); }
+BIO_API NResult FcrFaceImageGetPoseAngleRollDegrees(HNObject h, int16_t *v, NBool *has) { return GetDegrees(h, poseNames[2], false, v, has); }
+BIO_API NResult FcrFaceImageGetPoseAngleUncertaintyYawDegrees(HNObject h, int16_t *v, NBool *has) { return GetDegrees(h, uncertaintyNames[0], true, v, has); }
+BIO_API NResult FcrFaceImageGetPoseAngleUncertaintyPitchDegrees(HNObject h, int16_t *v, NBool *has) { return GetDegrees(h, uncertaintyNames[1], true, v, has); }
+BIO_API NResult FcrFaceImageGetPoseAngleUncertaintyRollDegrees(HNObject h, int16_t *v, NBool *has) { return GetDegrees(h, uncertaintyNames[2], true, v, has); }
+BIO_API NResult FcrFaceImageSetPoseAngleYawDegrees(HNObject h, const int16_t *v, const int16_t *u) { return SetDegrees(h, 0, v, u); }
+BIO_API NResult FcrFaceImageSetPoseAnglePitchDegrees(HNObject h, const int16_t *v, const int16_t *u) { return SetDegrees(h, 1, v, u); }
+BIO_API NResult FcrFaceImageSetPoseAngleRollDegrees(HNObject h, const int16_t *v, const int16_t *u) { return SetDegrees(h, 2, v, u); }
+
+BIO_API NResult FcrFaceImageSetExpressionEx(HNObject h, int32_t value, int32_t bitMask, uint16_t vendorValue)
+{
+	NResult r = SetWithVendor(h, "Expression", value, value == 0x8000 || (bitMask & 0x8000), vendorValue);
+	return r < 0 ? r : NStubSet(h, "ExpressionBitMask", NSK_I32, &bitMask, 4);
+}
+BIO_API NResult FcrFaceImageSetImageColorSpace(HNObject h, int32_t value, uint8_t vendorValue) { return SetWithVendor(h, "ImageColorSpace", value, value == 128, vendorValue); }
+BIO_API NResult FcrFaceImageSetSourceType(HNObject h, int32_t value, uint8_t vendorValue) { return SetWithVendor(h, "SourceType", value, value == 128, vendorValue); }
+
+// ---- FirFingerViewSegmentation: a new finger segment appended (index -1) or inserted ----
+
+static NResult NewFingerSegment(HNObject h, int32_t index, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, "hSegmentation");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hValue");
+	int32_t count = NStubListCount(h, "FingerSegment");
+	if (index < -1 || index > count) return NStubErrorIndex("index", index, count);
+	HNObject o = StdNew(FirFingerViewSegmentTypeOf);
+	if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
+	r = NStubListInsert(h, "FingerSegment", index, NSK_OBJ, &o, sizeof(o));
+	if (r < 0)
+	{
+		NObjectUnref(o);
+		return r;
+	}
+	NStubObjectSetOwner(o, h);
+	*ph = o;
+	return N_OK;
+}
+
+BIO_API NResult FirFingerViewSegmentationAddFingerSegmentEx(HNObject h, HNObject *ph) { return NewFingerSegment(h, -1, ph); }
+BIO_API NResult FirFingerViewSegmentationInsertFingerSegmentEx(HNObject h, int32_t index, HNObject *ph)
+{
+	return index < 0 ? NStubErrorIndex("index", index, NStubListCount(h, "FingerSegment")) : NewFingerSegment(h, index, ph);
 }
 
 // ---- BDIF image records of a subject: one face image, finger view or iris image a sample image ----

@@ -1,8 +1,9 @@
 /*
  * Stand-in for the product's libNBiometrics.so (hand-written part): the enum helpers of
  * NBiometricTypes (finger/palm/eye positions, impression types, statuses, pattern classes, NFIQ,
- * angles, quality) and the biometric attribute names of NBiometricAttributes, written from the
- * managed enums in 008_NeurotecBiometrics/src and their callers. Everything else of the library
+ * angles, quality), the biometric attribute names of NBiometricAttributes and the text of the value
+ * structs (quality blocks, feature points, BDIF blocks), written from the managed enums and structs
+ * in 008_NeurotecBiometrics/src and their callers. Everything else of the library
  * comes from the generated exports (stubs/native/Generator).
  */
 #include "NCoreStub.h"
@@ -397,4 +398,103 @@ BIO_API NResult NBiometricAttributesAttributeNameToIdN(HNString hName, int32_t *
 			return N_OK;
 		}
 	return NStubErrorParam(N_E_ARGUMENT, "value", "'%s' is not a biometric attribute name", name);
+}
+
+/* ---- ToString of the value structs: each field as NCore formats a value of its type (the format applies to every number) ---- */
+
+extern "C" NResult NTypeValueToStringN(HNObject hType, const void *pValue, size_t valueSize, HNString hFormat, HNString *phValue);
+
+namespace
+{
+	// A field of a struct: its name, place and NCore type (enums, which have no native type here, as their numbers).
+	struct Field { const char *name; size_t offset, size; const char *type; };
+
+	NResult FieldText(const void *value, const Field &f, HNString hFormat, std::string &out)
+	{
+		HNString s = NULL;
+		NResult r = NTypeValueToStringN(NStubTypeFind(f.type), (const char *)value + f.offset, f.size, hFormat, &s);
+		if (r < 0) return r;
+		out += NStubStringUtf8(s, NULL);
+		NStringFree(s);
+		return N_OK;
+	}
+
+	// "Name: value, Name: value", then the bytes of an NBuffer handle at dataOffset in hex ("Data: 0A0B").
+	NResult StructText(const void *value, const Field *fields, size_t count, HNString hFormat, HNString *ph, ptrdiff_t dataOffset = -1)
+	{
+		if (!value) return NStubErrorNull("pValue");
+		std::string text;
+		for (size_t i = 0; i < count; i++)
+		{
+			text += std::string(i ? ", " : "") + fields[i].name + ": ";
+			NResult r = FieldText(value, fields[i], hFormat, text);
+			if (r < 0) return r;
+		}
+		if (dataOffset >= 0)
+		{
+			size_t size = 0;
+			HNObject hData = *(const HNObject *)((const char *)value + dataOffset);
+			const uint8_t *p = hData ? (const uint8_t *)NStubBufferPtr(hData, &size) : NULL;
+			text += ", Data: ";
+			for (size_t i = 0; p && i < size; i++)
+			{
+				char hex[3];
+				snprintf(hex, sizeof(hex), "%02X", p[i]);
+				text += hex;
+			}
+		}
+		return OutString(text, ph);
+	}
+
+	struct QualityBlock { uint8_t score; uint16_t vendorId, algorithmId; };                  // NBiometricQualityBlock, BdifQualityBlock
+	const Field qualityFields[] = {{"QualityScore", offsetof(QualityBlock, score), 1, "NUInt8"},
+		{"QualityAlgorithmVendorId", offsetof(QualityBlock, vendorId), 2, "NUInt16"}, {"QualityAlgorithmId", offsetof(QualityBlock, algorithmId), 2, "NUInt16"}};
+	struct FeaturePoint { uint16_t code, x, y; uint8_t confidence; };                          // NLFeaturePoint
+	const Field featurePointFields[] = {{"Code", offsetof(FeaturePoint, code), 2, "NUInt16"}, {"X", offsetof(FeaturePoint, x), 2, "NUInt16"},
+		{"Y", offsetof(FeaturePoint, y), 2, "NUInt16"}, {"Confidence", offsetof(FeaturePoint, confidence), 1, "NUInt8"}};
+	struct CertificationBlock { uint16_t authorityId, schemeId; };                              // BdifCertificationBlock
+	const Field certificationFields[] = {{"CertificationAuthorityId", 0, 2, "NUInt16"}, {"CertificationSchemeId", 2, 2, "NUInt16"}};
+	const Field annotationFields[] = {{"FingerPosition", 0, 4, "NInt32"}, {"AnnotationCode", 4, 4, "NInt32"}}; // BdifFPAnnotation
+	struct ExtendedData { uint16_t organizationId, dataTypeId; HNObject hData; };              // BdifFPExtendedData_, EBdifExtendedDataBlock_
+	const Field extendedDataFields[] = {{"OrganizationId", 0, 2, "NUInt16"}, {"DataTypeId", 2, 2, "NUInt16"}};
+	struct Neighbor { int32_t index; uint8_t ridgeCount; };                                    // BdifFPMinutiaNeighbor
+	const Field neighborFields[] = {{"Index", offsetof(Neighbor, index), 4, "NInt32"}, {"RidgeCount", offsetof(Neighbor, ridgeCount), 1, "NUInt8"}};
+	struct FaceFeaturePoint { int32_t type; uint8_t code; uint32_t x, y, z; };                 // BdifFaceFeaturePoint
+	const Field faceFeaturePointFields[] = {{"Type", 0, 4, "NInt32"}, {"Code", offsetof(FaceFeaturePoint, code), 1, "NUInt8"},
+		{"X", offsetof(FaceFeaturePoint, x), 4, "NUInt32"}, {"Y", offsetof(FaceFeaturePoint, y), 4, "NUInt32"}, {"Z", offsetof(FaceFeaturePoint, z), 4, "NUInt32"}};
+	struct CaptureDateTime { uint16_t year; uint8_t month, day, hour, minute, second; uint16_t millisecond; }; // BdifCaptureDateTime
+}
+
+#define FIELDS_TO_STRING(Name, fields, ...) \
+	BIO_API NResult Name##ToStringN(const void *value, HNString hFormat, HNString *ph) { return StructText(value, fields, sizeof(fields) / sizeof(fields[0]), hFormat, ph, ##__VA_ARGS__); }
+
+FIELDS_TO_STRING(NBiometricQualityBlock, qualityFields)
+FIELDS_TO_STRING(BdifQualityBlock, qualityFields)
+FIELDS_TO_STRING(NLFeaturePoint, featurePointFields)
+FIELDS_TO_STRING(BdifCertificationBlock, certificationFields)
+FIELDS_TO_STRING(BdifFPAnnotation, annotationFields)
+FIELDS_TO_STRING(BdifFPMinutiaNeighbor, neighborFields)
+FIELDS_TO_STRING(BdifFaceFeaturePoint, faceFeaturePointFields)
+FIELDS_TO_STRING(BdifFPExtendedData, extendedDataFields, offsetof(ExtendedData, hData))
+FIELDS_TO_STRING(EBdifExtendedDataBlock, extendedDataFields, offsetof(ExtendedData, hData))
+
+// "yyyy-MM-dd HH:mm:ss.fff": each part in the given format, without one zero-padded to its width.
+BIO_API NResult BdifCaptureDateTimeToStringN(const void *value, HNString hFormat, HNString *ph)
+{
+	if (!value) return NStubErrorNull("pValue");
+	static const Field parts[] = {{"", offsetof(CaptureDateTime, year), 2, "NUInt16"}, {"-", offsetof(CaptureDateTime, month), 1, "NUInt8"},
+		{"-", offsetof(CaptureDateTime, day), 1, "NUInt8"}, {" ", offsetof(CaptureDateTime, hour), 1, "NUInt8"},
+		{":", offsetof(CaptureDateTime, minute), 1, "NUInt8"}, {":", offsetof(CaptureDateTime, second), 1, "NUInt8"},
+		{".", offsetof(CaptureDateTime, millisecond), 2, "NUInt16"}};
+	const char *given = NStubStringUtf8(hFormat, NULL);
+	std::string text;
+	for (const Field &f : parts)
+	{
+		text += f.name;
+		HNString format = given && *given ? NULL : NStubStringFromUtf8(&f == parts ? "D4" : &f == parts + 6 ? "D3" : "D2", -1);
+		NResult r = FieldText(value, f, format ? format : hFormat, text);
+		NStringFree(format);
+		if (r < 0) return r;
+	}
+	return OutString(text, ph);
 }
