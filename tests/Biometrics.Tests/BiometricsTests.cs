@@ -123,6 +123,7 @@ namespace Biometrics.Tests
 					Assert.Equal(80, block.QualityScore);
 					Assert.Equal(0x0031, block.QualityAlgorithmVendorId);
 					Assert.Equal(2, block.QualityAlgorithmId);
+					Assert.Equal("QualityScore: 080, QualityAlgorithmVendorId: 049, QualityAlgorithmId: 002", block.ToString("D3"));
 				}
 			}
 			Assert.Equal("Sharpness", new NBiometricAttributes.Attribute(NBiometricAttributeId.Sharpness, 70, 50).Name);
@@ -146,6 +147,7 @@ namespace Biometrics.Tests
 			Assert.True(NBiometricTypes.IsBiometricStatusFinal(NBiometricStatus.Ok));
 			Assert.False(NBiometricTypes.IsBiometricStatusFinal(NBiometricStatus.None));
 			Assert.Equal(90f, NBiometricTypes.AngleToDegrees(64));
+			Assert.Equal("Code: 7, X: 10, Y: 20, Confidence: 254", new NLFeaturePoint(7, 10, 20).ToString());
 		}
 	}
 }

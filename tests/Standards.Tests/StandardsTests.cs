@@ -216,7 +216,6 @@ namespace Standards.Tests
 			Assert.Equal("CertificationAuthorityId: 000A, CertificationSchemeId: 00FF", new BdifCertificationBlock(10, 255).ToString("X4"));
 			Assert.Equal("Index: -1, RidgeCount: 255", BdifFPMinutiaNeighbor.Empty.ToString());
 			Assert.Equal("Type: 4, Code: 53, X: 10, Y: 20, Z: 30", new BdifFaceFeaturePoint(BdifFaceFeaturePointType.Point3D, 53, 10, 20, 30).ToString());
-			Assert.Equal("QualityScore: 80, QualityAlgorithmVendorId: 49, QualityAlgorithmId: 2", new BdifQualityBlock(80, 49, 2).ToString());
 			Assert.Equal("FingerPosition: 2, AnnotationCode: 1", new BdifFPAnnotation(BdifFPPosition.RightIndexFinger, BdifFPAnnotationCode.AmputatedFinger).ToString());
 		}
 
