@@ -420,18 +420,18 @@ BIO_API NResult FcrFaceImageSetExpressionEx(HNObject h, int32_t value, int32_t b
 BIO_API NResult FcrFaceImageSetImageColorSpace(HNObject h, int32_t value, uint8_t vendorValue) { return SetWithVendor(h, "ImageColorSpace", value, value == 128, vendorValue); }
 BIO_API NResult FcrFaceImageSetSourceType(HNObject h, int32_t value, uint8_t vendorValue) { return SetWithVendor(h, "SourceType", value, value == 128, vendorValue); }
 
-// ---- FirFingerViewSegmentation: a new finger segment appended (index -1) or inserted ----
+// ---- FirFingerViewSegmentation: a new finger segment appended or inserted ----
 
-static NResult NewFingerSegment(HNObject h, int32_t index, HNObject *ph)
+static NResult NewFingerSegment(HNObject h, bool append, int32_t index, HNObject *ph)
 {
 	NResult r = NStubCheckObject(h, NULL, "hSegmentation");
 	if (r < 0) return r;
 	if (!ph) return NStubErrorNull("hValue");
 	int32_t count = NStubListCount(h, "FingerSegment");
-	if (index < -1 || index > count) return NStubErrorIndex("index", index, count);
+	if (!append && (index < 0 || index > count)) return NStubErrorIndex("index", index, count);
 	HNObject o = StdNew(FirFingerViewSegmentTypeOf);
 	if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
-	r = NStubListInsert(h, "FingerSegment", index, NSK_OBJ, &o, sizeof(o));
+	r = NStubListInsert(h, "FingerSegment", append ? -1 : index, NSK_OBJ, &o, sizeof(o));
 	if (r < 0)
 	{
 		NObjectUnref(o);
@@ -442,11 +442,8 @@ static NResult NewFingerSegment(HNObject h, int32_t index, HNObject *ph)
 	return N_OK;
 }
 
-BIO_API NResult FirFingerViewSegmentationAddFingerSegmentEx(HNObject h, HNObject *ph) { return NewFingerSegment(h, -1, ph); }
-BIO_API NResult FirFingerViewSegmentationInsertFingerSegmentEx(HNObject h, int32_t index, HNObject *ph)
-{
-	return index < 0 ? NStubErrorIndex("index", index, NStubListCount(h, "FingerSegment")) : NewFingerSegment(h, index, ph);
-}
+BIO_API NResult FirFingerViewSegmentationAddFingerSegmentEx(HNObject h, HNObject *ph) { return NewFingerSegment(h, true, 0, ph); }
+BIO_API NResult FirFingerViewSegmentationInsertFingerSegmentEx(HNObject h, int32_t index, HNObject *ph) { return NewFingerSegment(h, false, index, ph); }
 
 // ---- BDIF image records of a subject: one face image, finger view or iris image a sample image ----
 
