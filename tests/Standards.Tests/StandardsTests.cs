@@ -7,6 +7,8 @@ using Neurotec.Biometrics.Standards;
 using Neurotec.Images;
 using Neurotec.IO;
 using Neurotec.SmartCards;
+using Neurotec.Sound;
+using Point = Neurotec.Drawing.Point;
 using Xunit;
 
 namespace Standards.Tests
@@ -37,8 +39,14 @@ namespace Standards.Tests
 			using (var template = new ANTemplate(ANTemplate.Version52, "CAR", "DAI000000", "ORI000000", "TCN-1"))
 			{
 				((ANType1Record)template.Records[0]).Priority = 3;
+				((ANType1Record)template.Records[0]).Charsets.Add(ANType1Record.CharsetUtf8, "UTF-8", "1");
 				ANType9Record type9 = template.Records.AddType9(finger);
-				type9.Fields.Add(20, "U");
+				ANField field = type9.Fields.Add(20, "U");
+				field.Items.Add("Hand", "string", "L");
+				field.Items.Insert(0, "Finger", "int", "2");
+				field.Items.Add("3");
+				field.Items.RemoveAt(2);
+				field.SubFields.Add("S").Items.Add("Side", "string", "R");
 				template.Save(file);
 				try
 				{
@@ -54,11 +62,31 @@ namespace Standards.Tests
 						Assert.Equal(9, loaded9.RecordType.Number);
 						Assert.Equal(loaded, loaded9.Owner);
 						Assert.Equal("U", loaded9.Fields.GetByNumber(20).Value);
+						ANField.ItemCollection items = loaded9.Fields.GetByNumber(20).Items;
+						string typeName;
+						Assert.Equal(new[] { "2", "L" }, items.ToArray());
+						Assert.Equal("Hand", items.GetName(1, out typeName));
+						Assert.Equal("string", typeName);
+						items.SetName(0, "Digit", null);
+						Assert.Equal("Digit", items.GetName(0, out typeName));
+						Assert.Null(typeName);
+						Assert.Equal("Side", loaded9.Fields.GetByNumber(20).SubFields[0].Items.GetName(0, out typeName));
+						Assert.True(type1.Charsets.Contains(ANType1Record.CharsetUtf8));
+						Assert.False(type1.Charsets.Contains(ANType1Record.CharsetAscii));
+						Assert.Equal("UTF-8", type1.Charsets[0].Name);
 						Assert.True(loaded9.MinutiaeFormat);
 						Assert.Equal(new[] { 203u, 610u, 1016u }, loaded9.Minutiae.Select(m => m.X).ToArray());
 						Assert.Equal(Math.PI / 4, loaded9.Minutiae[0].Theta, 6);
 						Assert.Equal(BdifFPMinutiaType.Bifurcation, loaded9.Minutiae[1].Type);
 					}
+					// The standard character sets of field 1.015 follow the version.
+					Assert.Equal(new[] { 0, 2, 3, 4 }, ANType1Record.GetStandardCharsetIndexes(ANTemplate.Version52));
+					Assert.Equal("UNICODE", ANType1Record.GetStandardCharsetName(ANTemplate.Version40, ANType1Record.CharsetUnicode));
+					Assert.Equal("8-bit Latin", ANType1Record.GetStandardCharsetDescription(ANTemplate.Version40, ANType1Record.CharsetLatin));
+					Assert.Equal(ANType1Record.CharsetUtf32, ANType1Record.GetStandardCharsetIndexByName(ANTemplate.Version52, "utf-32"));
+					Assert.True(ANType1Record.IsCharsetKnown(ANTemplate.Version52, 200));
+					Assert.True(ANType1Record.IsCharsetUserDefined(ANTemplate.Version52, 200));
+					Assert.False(ANType1Record.IsCharsetStandard(ANTemplate.Version52, 200));
 				}
 				finally
 				{
@@ -76,6 +104,9 @@ namespace Standards.Tests
 				Assert.ThrowsAny<InvalidOperationException>(() => template.Records.AddType20());
 				Assert.Equal(2, template.Records.Count);
 				Assert.ThrowsAny<InvalidOperationException>(() => new ANTemplate(template, ANTemplate.Version20));
+				Assert.ThrowsAny<ArgumentException>(() => ANType1Record.GetStandardCharsetName(ANTemplate.Version52, ANType1Record.CharsetLatin));
+				string typeName;
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => template.Records[1].Fields.Add(25, "").Items.GetName(0, out typeName));
 				byte[] saved = template.Save(BdifEncodingType.Traditional).ToArray();
 				Assert.ThrowsAny<FormatException>(() => new ANTemplate(saved.Take(saved.Length - 5).ToArray()));
 			}
@@ -87,9 +118,29 @@ namespace Standards.Tests
 			byte[] pixels = Enumerable.Range(0, 8 * 5).Select(i => (byte)(i * 6)).ToArray();
 			using (var data = new NBuffer(pixels))
 			using (NImage image = NImage.FromData(NPixelFormat.Grayscale8U, 8, 5, 0, 8, data))
+			using (var samples = new NBuffer(new byte[] { 1, 0, 2, 0, 3, 0, 4, 0 }))
+			using (NSoundBuffer sound = NSoundBuffer.FromData(NSoundFormat.Mono16S, 8000, 4, samples))
 			using (var template = new ANTemplate(ANTemplate.Version52, "CAR", "D", "O", "T"))
 			{
-				template.Records.AddType14("SRC", BdifScaleUnits.PixelsPerInch, ANImageCompressionAlgorithm.None, image);
+				ANType14Record added14 = template.Records.AddType14("SRC", BdifScaleUnits.PixelsPerInch, ANImageCompressionAlgorithm.None, image);
+				// Field 14.025, an alternate finger segment: FGP, number of points, then their coordinates.
+				ANSubField alternate = added14.Fields.Add(25, "").SubFields.Add("");
+				foreach (string item in new[] { "2", "2", "10", "20", "30", "40" })
+				{
+					alternate.Items.Add(item);
+				}
+				// Type-11 audio with a segment quality block, Type-20 segment vertices, a Type-21 context format.
+				ANType11Record added11 = template.Records.AddType11("SRC", new ANAcquisitionSource(ANAcquisitionSourceType.DigitalAudioRecordingDevice, null, null, "mic"), sound);
+				added11.SegmentQualityBlocks.Add(new ANSegmentQualityBlock(new uint[] { 1, 2 }, 80, 0x0031, 7, "clear"));
+				ANType20Record added20 = template.Records.AddType20();
+				added20.Segments.Add(new ANSegment(1, "part1"));
+				added20.SegmentsVertices.Add(0, new Point(1, 2));
+				added20.SegmentsVertices.Add(0, new Point(9, 9));
+				added20.SegmentsVertices.Insert(0, 1, new Point(3, 4));
+				added20.SegmentsVertices.Set(0, 2, new Point(5, 6));
+				added20.SegmentsVertices.Add(0, new Point(7, 8));
+				added20.SegmentsVertices.RemoveAt(0, 3);
+				template.Records.AddType21().SetAssociatedContextFormat("WAV", "PCM");
 				using (var loaded = new ANTemplate(template.Save(BdifEncodingType.Traditional)))
 				{
 					var type14 = (ANType14Record)loaded.Records[1];
@@ -99,7 +150,29 @@ namespace Standards.Tests
 						Assert.Equal(5u, back.Height);
 						Assert.Equal(pixels, back.GetPixels().ToArray());
 					}
+					Assert.Equal(new[] { new Point(10, 20), new Point(30, 40) }, type14.AlternateSegmentsVertices.Single());
+					var type11 = (ANType11Record)loaded.Records[2];
+					using (NSoundBuffer back = type11.ToNSoundBuffer())
+					{
+						Assert.Equal(8000, back.SampleRate);
+						Assert.Equal(new short[] { 3 }, back.GetSample(2));
+					}
+					Assert.Equal("mic", type11.AcquisitionSource.Value.SpecialCharacteristics);
+					ANSegmentQualityBlock block = type11.SegmentQualityBlocks.Single();
+					Assert.Equal(new uint[] { 1, 2 }, block.SegmentIdentifierList);
+					Assert.Equal("clear", block.Comment);
+					var type20 = (ANType20Record)loaded.Records[3];
+					Assert.Equal("part1", type20.Segments[0].InternalFilePointer);
+					Assert.Equal(new[] { new Point(1, 2), new Point(3, 4), new Point(5, 6) }, type20.SegmentsVertices.ToArray(0));
+					Assert.Equal(new Point(3, 4), type20.SegmentsVertices.Get(0, 1));
+					type20.SegmentsVertices.Clear(0);
+					Assert.Equal(0, type20.SegmentsVertices.GetCount(0));
+					Assert.ThrowsAny<ArgumentOutOfRangeException>(() => type20.SegmentsVertices.Add(1, new Point(1, 1)));
+					Assert.Equal("PCM", ((ANType21Record)loaded.Records[4]).DecodingInstructions);
+					type14.Fields.GetByNumber(25).SubFields.Add("").Items.Add("7");
+					Assert.ThrowsAny<FormatException>(() => type14.AlternateSegmentsVertices);
 				}
+				Assert.ThrowsAny<InvalidOperationException>(() => template.Records.AddType11().ToNSoundBuffer());
 			}
 		}
 

@@ -175,7 +175,7 @@ namespace NativeStandInGenerator
 			CType element = null;
 			if (rest.StartsWith("Get") && ps.Count == 3 && IsHandle(ps[0]) && IsIndex(ps[1]) && IsOut(ps[2]))
 			{
-				noun = rest.Substring(3);
+				noun = ListNoun(rest.Substring(3), ps[2].Type);
 				element = ps[2].Type.Elem;
 			}
 			else if ((rest.StartsWith("Add") || rest.StartsWith("Insert")) && ps.Count >= 2 && IsHandle(ps[0]) && !(ps.Count == 2 && ps[1].Type.Kind == Kind.Callback) && !IsOutHandle(ps[ps.Count - 1]))
@@ -186,6 +186,7 @@ namespace NativeStandInGenerator
 					noun = noun.Substring(0, noun.Length - 2);
 				}
 				Param v = rest.StartsWith("Add") ? ps[1] : ps.Count > 2 ? ps[2] : null;
+				noun = ListNoun(noun, v?.Type);
 				if (v != null && (IsValue(v) || IsNullableIn(v)))
 				{
 					element = v.Type.Value;
@@ -225,6 +226,10 @@ namespace NativeStandInGenerator
 			string ev = events?.FirstOrDefault(e => Singular(owner, e.Substring(0, e.Length - 17)) == noun);
 			return ev == null ? "NULL" : Lit(ev);
 		}
+
+		// The N of a handle-taking export is no part of its item noun (GetItemN and GetItemCount name one list).
+		private static string ListNoun(string noun, CType value) => noun.Length > 1 && noun.EndsWith("N", StringComparison.Ordinal) && char.IsLower(noun[noun.Length - 2])
+			&& value != null && (value.Value.Kind == Kind.String || value.Value.Kind == Kind.Object) ? noun.Substring(0, noun.Length - 1) : noun;
 
 		private bool IsCollection(string owner, string noun) => _collections.TryGetValue(owner, out var nouns) && nouns.Contains(noun);
 
@@ -451,11 +456,11 @@ namespace NativeStandInGenerator
 			}
 			if (rest.StartsWith("Get") && n == 3 && IsIndex(ps[1]) && IsOut(ps[2]))
 			{
-				return check + CheckOut(2, ps[2]) + "\treturn " + Fn(ps[2].Type, "ListGet") + "(a0, " + Lit(rest.Substring(3)) + ", a1, " + KindOf(ps[2].Type) + ", a2, " + Size(ps[2]) + ");\n";
+				return check + CheckOut(2, ps[2]) + "\treturn " + Fn(ps[2].Type, "ListGet") + "(a0, " + Lit(ListNoun(rest.Substring(3), ps[2].Type)) + ", a1, " + KindOf(ps[2].Type) + ", a2, " + Size(ps[2]) + ");\n";
 			}
-			if (rest.StartsWith("Set") && n == 3 && IsIndex(ps[1]) && (IsValue(ps[2]) || IsNullableIn(ps[2])) && IsCollection(owner, rest.Substring(3)))
+			if (rest.StartsWith("Set") && n == 3 && IsIndex(ps[1]) && (IsValue(ps[2]) || IsNullableIn(ps[2])) && IsCollection(owner, ListNoun(rest.Substring(3), ps[2].Type)))
 			{
-				string noun = rest.Substring(3);
+				string noun = ListNoun(rest.Substring(3), ps[2].Type);
 				string item = ps[2].Type.ByRef ? "a2" : "&a2";
 				return check + ReadOld(owner, noun, 1) + "\tr = " + Fn(ps[2].Type, "ListSet") + "(a0, " + Lit(noun) + ", a1, " + KindOf(ps[2].Type) + ", " + item + ", " + Size(ps[2]) + ");\n"
 					+ "\tif (r >= 0) r = GenFire(a0, " + Lit(noun) + ", " + Event(owner, noun) + ", 2, a1, " + item + ", a1, pOld);\n" + ReleaseOld(owner, noun) + "\treturn r < 0 ? r : N_OK;\n";
@@ -486,6 +491,7 @@ namespace NativeStandInGenerator
 				{
 					return null;
 				}
+				noun = ListNoun(noun, v < n ? ps[v].Type : null);
 				if (v < n && (IsValue(ps[v]) || IsNullableIn(ps[v])) && (n == v + 1 || (n == v + 2 && add && ps[v + 1].Type.ByRef && IsInt(ps[v + 1].Type.Elem))))
 				{
 					var b = new StringBuilder(check);
@@ -537,6 +543,10 @@ namespace NativeStandInGenerator
 				return null;
 			}
 			bool getter = !rest.StartsWith("Set");
+			if (!getter && prop.EndsWith("Ex", StringComparison.Ordinal) && !_model.ByName.ContainsKey(owner + "Get" + prop) && _model.ByName.ContainsKey(owner + "Get" + prop.Substring(0, prop.Length - 2)))
+			{
+				prop = prop.Substring(0, prop.Length - 2); // Set<P>Ex(h, ref struct) sets what Get<P> reads
+			}
 			Param value = n >= 2 ? ps[1] : null;
 			if (value != null && value.Type.Value.Kind == Kind.String && prop.EndsWith("N") && prop.Length > 1)
 			{

@@ -55,6 +55,8 @@ NResult StdANAddRecord(HNObject hTemplate, int number, HNObject *phRecord);
 // Images through the NMedia stand-in (StandardsImages.cpp): encoded by an ANImageCompressionAlgorithm, decoded from any format it reads.
 NResult StdEncodeImage(HNObject hImage, int32_t compression, HNObject *phBuffer);
 NResult StdDecodeImage(HNObject hBuffer, HNObject *phImage);
+// An export of libNMedia.so beside this library, or NULL.
+void *StdMediaSymbol(const char *name);
 
 // Finger conversions (StandardsBdif.cpp): NFRecord <-> FmrFingerView / FMCRecord item lists.
 void StdNFToFmr(HNObject nf, HNObject target, int standard);

@@ -6,12 +6,15 @@
  * subfields in "SubField". Which record types a transaction may hold follows the version of the
  * standard that introduced or retired them. Save and load use the NCore save format (not the
  * traditional .an2 layout). Also the shared helpers of Standards.h and the conversions between
- * Type-9 records and NFRecord/FMRecord/NTemplate.
+ * Type-9 records and NFRecord/FMRecord/NTemplate, the named items of fields and subfields, the
+ * standard character sets of Type-1 records, Type-14 alternate segments, Type-20/21 segment
+ * vertices and file formats and the audio of Type-11 records.
  */
 #include "Standards.h"
 #include <cmath>
 #include <cstdio>
 #include <cstring>
+#include <strings.h>
 
 // ---- shared helpers (Standards.h) ----
 
@@ -816,4 +819,339 @@ BIO_API NResult ANType1RecordSetAgencyNamesEx(HNObject h, const StringPair *p)
 BIO_API NResult ANType1RecordGetAgencyNames(HNObject h, StringPair *p, NBool *pHasValue)
 {
 	return GetPair(h, "AgencyNamesDestinationAgency", "AgencyNamesOriginatingAgency", p, pHasValue);
+}
+
+// ---- items of fields and subfields: values in "Item", each with a name and an item type name at the same index of "ItemName" and "ItemTypeName" ----
+
+namespace
+{
+	const char *const ItemLists[] = { "Item", "ItemName", "ItemTypeName" };
+
+	NResult InsertItem(HNObject h, const char *param, int32_t index, HNString name, HNString typeName, HNString value, int32_t *pIndex)
+	{
+		NResult r = NStubCheckObject(h, NULL, param);
+		if (r < 0) return r;
+		int32_t count = NStubListCount(h, "Item");
+		if (index < -1 || index > count) return NStubErrorIndex("index", index, count);
+		HNString parts[] = { value, name, typeName };
+		for (int i = 0; i < 3 && r >= 0; i++) r = NStubListInsert(h, ItemLists[i], index < 0 ? count : index, NSK_HSTR, &parts[i], sizeof(HNString));
+		if (r >= 0 && pIndex) *pIndex = r;
+		return r < 0 ? r : N_OK;
+	}
+
+	NResult RemoveItems(HNObject h, const char *param, int32_t index, int32_t count)
+	{
+		NResult r = NStubCheckObject(h, NULL, param);
+		for (int i = 0; i < 3 && r >= 0; i++) r = NStubListRemoveRange(h, ItemLists[i], index, count);
+		return r < 0 ? r : N_OK;
+	}
+
+	NResult CheckItem(HNObject h, const char *param, int32_t index)
+	{
+		NResult r = NStubCheckObject(h, NULL, param);
+		if (r < 0) return r;
+		int32_t count = NStubListCount(h, "Item");
+		return index < 0 || index >= count ? NStubErrorIndex("index", index, count) : N_OK;
+	}
+
+	NResult GetItemName(HNObject h, const char *param, int32_t index, HNString *phName, HNString *phTypeName)
+	{
+		NResult r = CheckItem(h, param, index);
+		if (r < 0) return r;
+		if (!phName || !phTypeName) return NStubErrorNull("hName");
+		NStubListGet(h, "ItemName", index, NSK_HSTR, phName, sizeof(HNString));
+		return NStubListGet(h, "ItemTypeName", index, NSK_HSTR, phTypeName, sizeof(HNString));
+	}
+
+	NResult SetItemName(HNObject h, const char *param, int32_t index, HNString name, HNString typeName)
+	{
+		NResult r = CheckItem(h, param, index);
+		if (r >= 0) r = NStubListSet(h, "ItemName", index, NSK_HSTR, &name, sizeof(name));
+		return r < 0 ? r : NStubListSet(h, "ItemTypeName", index, NSK_HSTR, &typeName, sizeof(typeName));
+	}
+}
+
+#define ITEMS(Owner, param) \
+	BIO_API NResult Owner##AddItemN(HNObject h, HNString hValue, int32_t *pIndex) { return InsertItem(h, param, -1, NULL, NULL, hValue, pIndex); } \
+	BIO_API NResult Owner##AddItemExN(HNObject h, HNString hName, HNString hTypeName, HNString hValue, int32_t *pIndex) { return InsertItem(h, param, -1, hName, hTypeName, hValue, pIndex); } \
+	BIO_API NResult Owner##InsertItemN(HNObject h, int32_t index, HNString hValue) { return InsertItem(h, param, index, NULL, NULL, hValue, NULL); } \
+	BIO_API NResult Owner##InsertItemExN(HNObject h, int32_t index, HNString hName, HNString hTypeName, HNString hValue) { return InsertItem(h, param, index, hName, hTypeName, hValue, NULL); } \
+	BIO_API NResult Owner##RemoveItemAt(HNObject h, int32_t index) { return RemoveItems(h, param, index, 1); } \
+	BIO_API NResult Owner##RemoveItemRange(HNObject h, int32_t index, int32_t count) { return RemoveItems(h, param, index, count); } \
+	BIO_API NResult Owner##GetItemNameN(HNObject h, int32_t index, HNString *phName, HNString *phTypeName) { return GetItemName(h, param, index, phName, phTypeName); } \
+	BIO_API NResult Owner##SetItemNameN(HNObject h, int32_t index, HNString hName, HNString hTypeName) { return SetItemName(h, param, index, hName, hTypeName); }
+ITEMS(ANField, "hField")
+ITEMS(ANSubField, "hSubField")
+
+// ---- Type-1 character sets (field 1.015): the standard's table by version, 128 to 999 user-defined ----
+
+namespace
+{
+	struct StandardCharset
+	{
+		int32_t index;
+		const char *name, *description;
+		uint16_t first, last;
+	};
+	const StandardCharset Charsets[] = {
+		{ 0, "ASCII", "7-bit English", V30, V52 }, { 1, "Latin", "8-bit Latin", V30, V40 }, { 2, "UNICODE", "16-bit Unicode", V30, V40 },
+		{ 2, "UTF-16", "16-bit Unicode (UTF-16)", V50, V52 }, { 3, "UTF-8", "8-bit Unicode (UTF-8)", V40, V52 }, { 4, "UTF-32", "32-bit Unicode (UTF-32)", V50, V52 } };
+
+	NResult CheckVersion(uint16_t version)
+	{
+		return IsVersion(version) ? N_OK : NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+	}
+
+	const StandardCharset *FindCharset(uint16_t version, int32_t index, const char *name)
+	{
+		for (const StandardCharset &c : Charsets)
+			if (version >= c.first && version <= c.last && (name ? strcasecmp(name, c.name) == 0 : c.index == index)) return &c;
+		return NULL;
+	}
+
+	bool IsUserDefined(uint16_t version, int32_t index) { return version >= V30 && index >= 128 && index <= 999; }
+
+	NResult CharsetText(uint16_t version, int32_t index, bool description, HNString *phValue)
+	{
+		NResult r = CheckVersion(version);
+		if (r < 0) return r;
+		if (!phValue) return NStubErrorNull("hValue");
+		const StandardCharset *c = FindCharset(version, index, NULL);
+		if (!c) return NStubErrorParam(N_E_ARGUMENT, "charsetIndex", "%d is not a standard character set of ANSI/NIST-ITL %d.%d", index, version >> 8, version & 0xFF);
+		*phValue = NStubStringFromUtf8(description ? c->description : c->name, -1);
+		return N_OK;
+	}
+
+	NResult CharsetIs(uint16_t version, int32_t index, int what, NBool *pValue)
+	{
+		NResult r = CheckVersion(version);
+		if (r < 0) return r;
+		if (!pValue) return NStubErrorNull("value");
+		bool standard = FindCharset(version, index, NULL) != NULL, user = IsUserDefined(version, index);
+		*pValue = what == 0 ? standard || user : what == 1 ? standard : user;
+		return N_OK;
+	}
+}
+
+BIO_API NResult ANType1RecordGetStandardCharsetIndexes(uint16_t version, int32_t *arValue, int32_t valueLength)
+{
+	NResult r = CheckVersion(version);
+	if (r < 0) return r;
+	int32_t n = 0;
+	for (const StandardCharset &c : Charsets)
+		if (version >= c.first && version <= c.last)
+		{
+			if (arValue && n >= valueLength) return NStubErrorParam(N_E_ARGUMENT, "valueLength", "valueLength is too small");
+			if (arValue) arValue[n] = c.index;
+			n++;
+		}
+	return n;
+}
+
+BIO_API NResult ANType1RecordIsCharsetKnown(uint16_t version, int32_t index, NBool *pValue) { return CharsetIs(version, index, 0, pValue); }
+BIO_API NResult ANType1RecordIsCharsetStandard(uint16_t version, int32_t index, NBool *pValue) { return CharsetIs(version, index, 1, pValue); }
+BIO_API NResult ANType1RecordIsCharsetUserDefined(uint16_t version, int32_t index, NBool *pValue) { return CharsetIs(version, index, 2, pValue); }
+BIO_API NResult ANType1RecordGetStandardCharsetNameN(uint16_t version, int32_t index, HNString *phValue) { return CharsetText(version, index, false, phValue); }
+BIO_API NResult ANType1RecordGetStandardCharsetDescriptionN(uint16_t version, int32_t index, HNString *phValue) { return CharsetText(version, index, true, phValue); }
+
+// The index of a standard character set by its name (any case), -1 if the version has none of that name.
+BIO_API NResult ANType1RecordGetStandardCharsetIndexByNameN(uint16_t version, HNString hName, int32_t *pValue)
+{
+	NResult r = CheckVersion(version);
+	if (r < 0) return r;
+	if (!hName) return NStubErrorNull("hName");
+	if (!pValue) return NStubErrorNull("value");
+	const StandardCharset *c = FindCharset(version, 0, NStubStringUtf8(hName, NULL));
+	*pValue = c ? c->index : -1;
+	return N_OK;
+}
+
+// The record's charsets are read through their generated collection export (ANCharset_: index, name, version).
+struct StdCharset { int32_t index; HNString hName, hVersion; };
+extern "C" NResult ANType1RecordGetCharset(HNObject, int32_t, StdCharset *);
+
+BIO_API NResult ANType1RecordContainsCharset(HNObject h, int32_t index, NBool *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	*pValue = 0;
+	for (int32_t i = 0, n = NStubListCount(h, "Charset"); i < n && !*pValue; i++)
+	{
+		StdCharset c = {};
+		if ((r = ANType1RecordGetCharset(h, i, &c)) < 0) return r;
+		*pValue = c.index == index;
+		NStringFree(c.hName);
+		NStringFree(c.hVersion);
+	}
+	return N_OK;
+}
+
+// ---- Type-14 alternate finger segments (field 14.025): a subfield a segment, its items FGP, NOP and NOP pairs of HPO, VPO ----
+
+struct StdPoint { int32_t x, y; }; // System.Drawing.Point
+
+BIO_API NResult ANType14RecordGetAlternateSegmentCount(HNObject h, int32_t *pValue)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	int32_t i = FieldIndex(h, 25);
+	HNObject field = NULL;
+	if (i >= 0) NStubListGet(h, "Field", i, NSK_OBJ, &field, sizeof(field));
+	*pValue = field ? NStubListCount(field, "SubField") : 0;
+	NObjectUnref(field);
+	return N_OK;
+}
+
+BIO_API NResult ANType14RecordGetAlternateSegmentVertices(HNObject h, int32_t index, StdPoint **parValues, int32_t *pCount)
+{
+	int32_t count = 0;
+	NResult r = ANType14RecordGetAlternateSegmentCount(h, &count);
+	if (r < 0) return r;
+	if (!parValues || !pCount) return NStubErrorNull("arValues");
+	if (index < 0 || index >= count) return NStubErrorIndex("index", index, count);
+	HNObject field = NULL, sub = NULL;
+	NStubListGet(h, "Field", FieldIndex(h, 25), NSK_OBJ, &field, sizeof(field));
+	NStubListGet(field, "SubField", index, NSK_OBJ, &sub, sizeof(sub));
+	NObjectUnref(field);
+	std::vector<int32_t> items;
+	for (int32_t i = 0, n = NStubListCount(sub, "Item"); i < n; i++)
+	{
+		HNString s = NULL;
+		NStubListGet(sub, "Item", i, NSK_HSTR, &s, sizeof(s));
+		const char *text = NStubStringUtf8(s, NULL);
+		items.push_back(text ? atoi(text) : 0);
+		NStringFree(s);
+	}
+	NObjectUnref(sub);
+	int32_t points = items.size() >= 2 ? items[1] : -1;
+	if (points < 0 || items.size() != 2 + 2 * (size_t)points)
+		return NStubError(N_E_FORMAT, "Alternate segment %d of field 14.025 does not hold its number of points and their coordinates", index);
+	StdPoint *ar = (StdPoint *)NCAlloc(sizeof(StdPoint) * (points ? points : 1));
+	for (int32_t i = 0; i < points; i++) ar[i] = StdPoint{ items[2 + 2 * i], items[3 + 2 * i] };
+	*parValues = ar;
+	*pCount = points;
+	return N_OK;
+}
+
+// ---- Type-20 and Type-21 segment vertices: the list "Vertex" of each segment's object (a segment set anew starts without vertices) ----
+
+namespace
+{
+	// The object of segment `segment` (+1) or the error.
+	NResult SegmentOf(HNObject h, int32_t segment, HNObject *pSegment)
+	{
+		NResult r = NStubCheckObject(h, NULL, "hRecord");
+		if (r < 0) return r;
+		int32_t count = NStubListCount(h, "Segment");
+		if (segment < 0 || segment >= count) return NStubErrorIndex("segmentIndex", segment, count);
+		*pSegment = NULL;
+		return NStubListGet(h, "Segment", segment, NSK_OBJ, pSegment, sizeof(HNObject));
+	}
+
+	// op: 0 count, 1 get, 2 get all, 3 set, 4 insert (index -1 appends), 5 remove, 6 clear.
+	NResult Vertices(HNObject h, int32_t segment, int op, int32_t index, StdPoint *p, int32_t *pOut, StdPoint **par)
+	{
+		HNObject s = NULL;
+		NResult r = SegmentOf(h, segment, &s);
+		if (r < 0) return r;
+		if ((op == 0 && !pOut) || ((op == 1 || op == 3 || op == 4) && !p) || (op == 2 && (!par || !pOut))) r = NStubErrorNull("value");
+		else if (op == 0) *pOut = NStubListCount(s, "Vertex");
+		else if (op == 1) r = NStubListGet(s, "Vertex", index, NSK_BLOB, p, sizeof(*p));
+		else if (op == 2) r = NStubListGetAll(s, "Vertex", NSK_BLOB, sizeof(StdPoint), (void **)par, pOut);
+		else if (op == 3) r = NStubListSet(s, "Vertex", index, NSK_BLOB, p, sizeof(*p));
+		else if (op == 4 && (r = NStubListInsert(s, "Vertex", index, NSK_BLOB, p, sizeof(*p))) >= 0 && pOut) *pOut = r;
+		else if (op == 5) r = NStubListRemoveAt(s, "Vertex", index);
+		else if (op == 6) r = NStubListClear(s, "Vertex");
+		NObjectUnref(s);
+		return r < 0 ? r : N_OK;
+	}
+}
+
+#define SEGMENT_VERTICES(T) \
+	BIO_API NResult T##GetSegmentVertexCount(HNObject h, int32_t s, int32_t *pValue) { return Vertices(h, s, 0, 0, NULL, pValue, NULL); } \
+	BIO_API NResult T##GetSegmentVertex(HNObject h, int32_t s, int32_t i, StdPoint *p) { return Vertices(h, s, 1, i, p, NULL, NULL); } \
+	BIO_API NResult T##GetSegmentVertices(HNObject h, int32_t s, StdPoint **par, int32_t *pCount) { return Vertices(h, s, 2, 0, NULL, pCount, par); } \
+	BIO_API NResult T##SetSegmentVertex(HNObject h, int32_t s, int32_t i, StdPoint *p) { return Vertices(h, s, 3, i, p, NULL, NULL); } \
+	BIO_API NResult T##AddSegmentVertex(HNObject h, int32_t s, StdPoint *p, int32_t *pIndex) { return Vertices(h, s, 4, -1, p, pIndex, NULL); } \
+	BIO_API NResult T##InsertSegmentVertex(HNObject h, int32_t s, int32_t i, StdPoint *p) { return Vertices(h, s, 4, i, p, NULL, NULL); } \
+	BIO_API NResult T##RemoveSegmentVertexAt(HNObject h, int32_t s, int32_t i) { return Vertices(h, s, 5, i, NULL, NULL, NULL); } \
+	BIO_API NResult T##ClearSegmentVertices(HNObject h, int32_t s) { return Vertices(h, s, 6, 0, NULL, NULL, NULL); }
+SEGMENT_VERTICES(ANType20Record)
+SEGMENT_VERTICES(ANType21Record)
+
+// ---- Type-20 source representation format and Type-21 associated context format (ANFileFormat_: file type, decoding instructions) ----
+
+struct StdFileFormat { HNString hFileType, hDecodingInstructions; };
+extern "C"
+{
+	NResult ANType20RecordGetSourceRepresentationFormat(HNObject, StdFileFormat *, NBool *);
+	NResult ANType20RecordSetSourceRepresentationFormatEx(HNObject, const StdFileFormat *);
+	NResult ANType21RecordGetAssociatedContextFormat(HNObject, StdFileFormat *, NBool *);
+	NResult ANType21RecordSetAssociatedContextFormatEx(HNObject, const StdFileFormat *);
+}
+
+namespace
+{
+	typedef NResult (*FileFormatGetter)(HNObject, StdFileFormat *, NBool *);
+
+	// One string of the record's file format (NULL when it has none).
+	NResult FileFormatPart(HNObject h, FileFormatGetter get, bool decoding, HNString *phValue)
+	{
+		if (!phValue) return NStubErrorNull("hValue");
+		StdFileFormat f = {};
+		NBool has = 0;
+		NResult r = get(h, &f, &has);
+		if (r < 0) return r;
+		*phValue = decoding ? f.hDecodingInstructions : f.hFileType;
+		NStringFree(decoding ? f.hFileType : f.hDecodingInstructions);
+		return N_OK;
+	}
+}
+
+#define FILE_FORMAT(T, Name) \
+	BIO_API NResult T##Set##Name##N(HNObject h, HNString hFileType, HNString hDecodingInstructions) \
+	{ \
+		StdFileFormat f = { hFileType, hDecodingInstructions }; \
+		return T##Set##Name##Ex(h, &f); \
+	} \
+	BIO_API NResult T##Get##Name##FileTypeN(HNObject h, HNString *ph) { return FileFormatPart(h, T##Get##Name, false, ph); } \
+	BIO_API NResult T##Get##Name##DecodingInstructionsN(HNObject h, HNString *ph) { return FileFormatPart(h, T##Get##Name, true, ph); }
+FILE_FORMAT(ANType20Record, SourceRepresentationFormat)
+FILE_FORMAT(ANType21Record, AssociatedContextFormat)
+
+// ---- Type-11 audio: the sound kept as WAV data (Data) by the NMedia stand-in (libNMedia.so beside this library) ----
+
+extern "C" NResult ANType11RecordSetAcquisitionSource(HNObject hRecord, const void *pAcquisitionSource);
+
+BIO_API NResult ANTemplateAddType11RecordFromNSoundBufferN(HNObject h, HNString hSrc, const void *pAcquisitionSource, HNObject hSoundBuffer, uint32_t, HNObject *ph)
+{
+	if (!hSoundBuffer) return NStubErrorNull("hSoundBuffer");
+	if (!ph) return NStubErrorNull("hRecord");
+	auto save = (NResult (*)(HNObject, HNObject, uint32_t, HNObject *))StdMediaSymbol("NSoundBufferSaveToMemoryN");
+	if (!save) return NStubError(N_E_DLL_NOT_FOUND, "The NMedia library is not available");
+	HNObject data = NULL, rec = NULL;
+	NResult r = save(hSoundBuffer, NULL, 0, &data);
+	if (r >= 0) r = StdANAddRecord(h, 11, &rec);
+	if (r >= 0)
+	{
+		SetStr(rec, "Src", hSrc);
+		if (pAcquisitionSource) ANType11RecordSetAcquisitionSource(rec, pAcquisitionSource);
+		NStubSet(rec, "Data", NSK_OBJ, &data, sizeof(data));
+		*ph = rec;
+	}
+	NObjectUnref(data);
+	return r;
+}
+
+BIO_API NResult ANType11RecordToNSoundBuffer(HNObject h, uint32_t, HNObject *ph)
+{
+	NResult r = NStubCheckObject(h, NULL, "hRecord");
+	if (r < 0) return r;
+	if (!ph) return NStubErrorNull("hSoundBuffer");
+	HNObject data = NStubGetObj(h, "Data");
+	if (!data) return NStubError(N_E_INVALID_OPERATION, "The record holds no audio");
+	auto load = (NResult (*)(HNObject, uint32_t, size_t *, HNObject *))StdMediaSymbol("NSoundBufferCreateFromMemoryN");
+	return load ? load(data, 0, NULL, ph) : NStubError(N_E_DLL_NOT_FOUND, "The NMedia library is not available");
 }

@@ -167,6 +167,8 @@ namespace
 	}
 }
 
+void *StdMediaSymbol(const char *name) { return MediaSymbol(name); }
+
 NResult StdEncodeImage(HNObject hImage, int32_t compression, HNObject *phBuffer)
 {
 	typedef NResult (*FormatGetter)(HNObject *);
