@@ -41,35 +41,70 @@ namespace Media.Tests
 			return Path.Combine(Path.GetTempPath(), "media-test-" + Guid.NewGuid().ToString("N") + extension);
 		}
 
-		// M1: an RGB image converted to grayscale keeps its size and turns red into its luminance.
+		// M1: an RGB image converted to grayscale keeps its size and turns red into its luminance; a clone keeps the
+		// pixels of the time it was made; the darkest (0, 0) and brightest (the red pixel) gray values span the colours
+		// and the value range given. Camera YCbCr planes (chroma at half size) fill an RGB image; a plane too small for
+		// it is refused.
 		[Fact]
 		public void RgbImageConvertsToGrayscale()
 		{
+			using (var y = new NBuffer(new byte[] { 76, 76, 76, 150 }))
+			using (var cr = new NBuffer(new byte[] { 255 }))
+			using (var cb = new NBuffer(new byte[] { 85 }))
+			using (NImage fromYCbCr = NImage.Create(NPixelFormat.Rgb8U, 2, 2, 0))
 			using (NImage rgb = CreateRgbImage())
 			using (NImage gray = NImage.FromImage(NPixelFormat.Grayscale8U, 0, rgb))
+			using (NImage clone = (NImage)gray.Clone())
+			using (NImage colored = NImages.GetGrayscaleColorWrapper(gray, new NRgb(0, 0, 255), new NRgb(255, 0, 0)))
+			using (NImage stretched = NImages.RecolorImage(gray, NPixelFormat.Grayscale8U, new byte[] { 40 }, new byte[] { 76 }))
 			{
 				Assert.Equal(NPixelFormat.Grayscale8U, gray.PixelFormat);
 				Assert.Equal(4u, gray.Width);
 				Assert.Equal(3u, gray.Height);
 				Assert.Equal(new byte[] { 76 }, gray.GetPixel(1, 2));
 				Assert.Equal(new byte[] { 255, 0, 0 }, rgb.GetPixel(1, 2));
+				gray.SetPixel(1, 2, new byte[] { 9 });
+				Assert.Equal(new byte[] { 76 }, clone.GetPixel(1, 2));
+				Assert.Equal(new byte[] { 255, 0, 0 }, colored.GetPixel(1, 2));
+				Assert.Equal(new byte[] { 0, 0, 255 }, colored.GetPixel(0, 0));
+				Assert.Equal(new byte[] { 255 }, stretched.GetPixel(1, 2));
+				Assert.Equal(new byte[] { 0 }, stretched.GetPixel(0, 0));
+				Assert.ThrowsAny<ArgumentException>(() => NImages.RecolorImage(rgb, NPixelFormat.Grayscale8U, null, null));
+				fromYCbCr.CopyFromYCbCrData(y, 2, 1, cr, 1, 1, cb, 1, 1);
+				Assert.Equal(new byte[] { 254, 0, 0 }, fromYCbCr.GetPixel(0, 0));
+				Assert.ThrowsAny<ArgumentException>(() => fromYCbCr.CopyFromYCbCrData(cr, 2, 1, cr, 1, 1, cb, 1, 1));
 			}
 		}
 
-		// M1: a quarter turn clockwise moves the bottom-left area to the top-left; a crop keeps the chosen area.
+		// M1: a quarter turn clockwise moves the bottom-left area to the top-left; a crop keeps the chosen area. The
+		// typed images' indexers read and write one pixel of their format, refusing one outside the image; NRgb prints
+		// its channels in the format given.
 		[Fact]
 		public void RotateAndCropMovePixels()
 		{
-			using (NImage rgb = CreateRgbImage())
+#pragma warning disable 618 // the typed image classes are obsolete, not gone
+			using (var rgb = (NRgbImage)CreateRgbImage())
 			using (NImage rotated = rgb.RotateFlip(NImageRotateFlipType.Rotate90))
 			using (NImage cropped = rgb.Crop(1, 1, 2, 2))
+			using (var gray = (NGrayscaleImage)NImage.Create(NPixelFormat.Grayscale8U, 2, 2, 0))
+			using (var mono = (NMonochromeImage)NImage.Create(NPixelFormat.Grayscale1U, 9, 1, 0))
 			{
 				Assert.Equal(3u, rotated.Width);
 				Assert.Equal(4u, rotated.Height);
 				Assert.Equal(new byte[] { 255, 0, 0 }, rotated.GetPixel(0, 1));
 				Assert.Equal(2u, cropped.Width);
 				Assert.Equal(new byte[] { 255, 0, 0 }, cropped.GetPixel(0, 1));
+				Assert.Equal("(255, 0, 0)", rgb[1, 2].ToString());
+				rgb[0, 0] = new NRgb(1, 2, 3);
+				Assert.Equal("(01, 02, 03)", rgb[0, 0].ToString("X2"));
+				gray[1, 1] = 200;
+				Assert.Equal(200, gray[1, 1]);
+				mono[8, 0] = true;
+				Assert.True(mono[8, 0]);
+				Assert.False(mono[7, 0]);
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => gray[2, 0]);
 			}
+#pragma warning restore 618
 		}
 
 		// M2: each format, chosen by the file name, keeps the size and (grayscale ones as gray) the format; the
@@ -106,12 +141,15 @@ namespace Media.Tests
 			}
 		}
 
-		// M2: a format's writer gives the encoded image, and the reader chosen from those bytes reads it once.
+		// M2: a format's writer gives the encoded image, and the reader chosen from those bytes reads it once; so does
+		// the (older) image file on a saved PNG. A format's info is of its own class.
 		[Fact]
 		public void FormatWriterAndReaderRoundTrip()
 		{
+			string fileName = TempFile(".png");
 			using (NImage rgb = CreateRgbImage())
 			using (NImageWriter writer = NImageFormat.Png.OpenWriter())
+			using (NImageInfo info = NImageFormat.WebP.CreateInfo(rgb))
 			{
 				writer.Write(rgb, null, 0);
 				using (NBuffer png = writer.GetBuffer())
@@ -121,6 +159,24 @@ namespace Media.Tests
 					Assert.Equal("PNG", reader.Format.Name);
 					Assert.Equal(new byte[] { 255, 0, 0 }, read.GetPixel(1, 2));
 					Assert.Null(reader.Read());
+				}
+				Assert.IsType<WebPInfo>(info);
+				try
+				{
+					rgb.Save(fileName);
+#pragma warning disable 618 // NImageFile is obsolete, not gone
+					using (NImageFile file = NImageFile.FromFile(fileName))
+					using (NImage read = file.ReadImage())
+					{
+						Assert.Equal("PNG", file.Format.Name);
+						Assert.Equal(new byte[] { 255, 0, 0 }, read.GetPixel(1, 2));
+						Assert.Null(file.ReadImage());
+					}
+#pragma warning restore 618
+				}
+				finally
+				{
+					File.Delete(fileName);
 				}
 			}
 		}
@@ -157,10 +213,13 @@ namespace Media.Tests
 		public void LoadingMissingOrUnknownDataFails()
 		{
 			Assert.ThrowsAny<FileNotFoundException>(() => NImage.FromFile(TempFile(".png")));
+#pragma warning disable 618 // NImageFile is obsolete, not gone
+			Assert.ThrowsAny<FileNotFoundException>(() => NImageFile.FromFile(TempFile(".png")));
+#pragma warning restore 618
 			Assert.ThrowsAny<FormatException>(() => NImage.FromMemory(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }));
 		}
 
-		// M3: NImage to System.Drawing.Bitmap and back keeps the size and the colours.
+		// M3: NImage to System.Drawing.Bitmap (or a bitmap handle) and back keeps the size and the colours.
 		[Fact]
 		public void ImageConvertsToBitmapAndBack()
 		{
@@ -171,14 +230,16 @@ namespace Media.Tests
 				Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), bitmap.GetPixel(1, 2).ToArgb());
 				Assert.Equal(Color.FromArgb(30, 40, 200).ToArgb(), bitmap.GetPixel(3, 2).ToArgb());
 				using (NImage back = NImage.FromBitmap(bitmap))
+				using (NImage fromHandle = NImage.FromHBitmap(rgb.ToHBitmap()))
 				{
 					Assert.Equal(NPixelFormat.Rgb8U, back.PixelFormat);
 					Assert.Equal(new byte[] { 30, 40, 200 }, back.GetPixel(3, 2));
+					Assert.Equal(new byte[] { 30, 40, 200 }, fromHandle.GetPixel(3, 2));
 				}
 			}
 		}
 
-		// M4: a stereo 16-bit buffer saved as WAV loads back with the same format, rate and samples.
+		// M4: a stereo 16-bit buffer saved as WAV loads back with the same format, rate and samples; a clone has them too.
 		[Fact]
 		public void SoundBufferWavRoundTrips()
 		{
@@ -189,11 +250,13 @@ namespace Media.Tests
 			using (NSoundBuffer sound = NSoundBuffer.FromData(NSoundFormat.Stereo16S, 8000, 3, data))
 			using (NBuffer wav = sound.Save((NObject)null))
 			using (NSoundBuffer loaded = NSoundBuffer.FromMemory(wav))
+			using (var clone = (NSoundBuffer)sound.Clone())
 			{
 				Assert.Equal(NSoundFormat.Stereo16S, loaded.SoundFormat);
 				Assert.Equal(8000, loaded.SampleRate);
 				Assert.Equal(3, loaded.Length);
 				Assert.Equal(new short[] { -1000, 32767 }, loaded.GetSample(1));
+				Assert.Equal(new short[] { -1000, 32767 }, clone.GetSample(1));
 			}
 		}
 

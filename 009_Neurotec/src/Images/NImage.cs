@@ -1106,10 +1106,9 @@ namespace Neurotec.Images
 		/// </summary>
 		public IntPtr ToHBitmap()
 		{
-			using (System.Drawing.Bitmap bitmap = ToBitmap())
-			{
-				return bitmap.GetHbitmap();
-			}
+			IntPtr hBitmap;
+			NResult.Check(NImageToHBitmap(SafeHandle, out hBitmap));
+			return hBitmap;
 		}
 
 		public static NImage FromBitmap(System.Drawing.Bitmap bitmap)

@@ -37,7 +37,7 @@ namespace Neurotec.Images
 		static NImageInfo()
 		{
 			// Formats without an info class of their own hand back plain NImageInfo objects.
-			NTypeMap.Add(NImageInfoTypeOf, typeof(NImageInfo), handle => { return new NImageInfo(handle); }, typeof(NImageRotateFlipType));
+			NTypeMap.Add(NImageInfoTypeOf, typeof(NImageInfo), handle => { return new NImageInfo(handle); }, typeof(NImageRotateFlipType), typeof(PngInfo), typeof(TiffInfo), typeof(WebPInfo));
 		}
 
 		#endregion

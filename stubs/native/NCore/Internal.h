@@ -66,6 +66,7 @@ struct __attribute__((visibility("hidden"))) NStubObject_
 	std::map<std::string, std::vector<HNCallback>> *events;
 	void *native;
 	void (*freeNative)(void *);
+	void *(*copyNative)(const void *); // gives a clone its own native state (NULL: not cloned)
 	NStubObject_(NStubObject_ *t);
 	virtual ~NStubObject_();
 	virtual NStubObject_ *CloneObject(); // NULL: use the generic store copy
@@ -199,6 +200,7 @@ namespace ncore
 	// save format
 	void SaveObject(HNObject h, std::string &out);
 	NResult LoadObject(const uint8_t *&p, const uint8_t *end, HNObject *ph);
+	NResult CloneNative(HNObject src, HNObject clone); // Runtime.cpp: the clone gets a copy of src's native state
 
 	// buffers and streams
 	HNObject NewBuffer(const void *data, size_t size);

@@ -26,7 +26,7 @@ N_API void NFree(void *p) { free(p); }
 
 NStubObject_::NStubObject_(NStubObject_ *t)
 	: magic(Magic), refs(1), immortal(false), type(t), flags(0), owner(nullptr), store(nullptr), events(nullptr),
-	  native(nullptr), freeNative(nullptr)
+	  native(nullptr), freeNative(nullptr), copyNative(nullptr)
 {
 }
 
@@ -117,12 +117,24 @@ N_API NResult NStubCheckObject(HNObject h, HNObject type, const char *param)
 	return N_OK;
 }
 
-N_API void NStubObjectSetNative(HNObject h, void *data, void (*freeData)(void *))
+N_API void NStubObjectSetNativeEx(HNObject h, void *data, void (*freeData)(void *), void *(*copyData)(const void *))
 {
 	if (!IsObject(h)) return;
 	if (h->freeNative && h->native && h->native != data) h->freeNative(h->native);
 	h->native = data;
 	h->freeNative = freeData;
+	h->copyNative = copyData;
+}
+
+N_API void NStubObjectSetNative(HNObject h, void *data, void (*freeData)(void *)) { NStubObjectSetNativeEx(h, data, freeData, nullptr); }
+
+NResult ncore::CloneNative(HNObject src, HNObject clone)
+{
+	if (!src->copyNative || !src->native) return N_OK;
+	void *data = src->copyNative(src->native);
+	if (!data) return Err(N_E_OUT_OF_MEMORY, "The object's native state could not be copied");
+	NStubObjectSetNativeEx(clone, data, src->freeNative, src->copyNative);
+	return N_OK;
 }
 
 N_API void *NStubObjectGetNative(HNObject h) { return IsObject(h) ? h->native : nullptr; }

@@ -741,6 +741,8 @@ N_API NResult NObjectClone(HNObject h, HNObject *ph)
 		NResult r = LoadObject(p, p + s.size(), &c);
 		if (r < 0) return r;
 	}
+	NResult r = CloneNative(h, c);
+	if (r < 0) { Unref(c); return r; }
 	*ph = c;
 	return N_OK;
 }

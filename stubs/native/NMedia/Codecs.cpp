@@ -1057,7 +1057,7 @@ struct WriterState { const FormatDesc *desc; std::string fileName; HNObject stre
 void FreeReaderState(void *p) { delete (ReaderState *)p; }
 void FreeWriterState(void *p) { WriterState *w = (WriterState *)p; NObjectUnref(w->stream); delete w; }
 
-NResult NewReader(const FormatDesc *d, std::vector<uint8_t> &data, HNObject *phReader)
+NResult NewReader(const FormatDesc *d, std::vector<uint8_t> &data, HNObject *phReader, const char *typeName = "NImageReader")
 {
 	if (!phReader) return NStubErrorNull("phReader");
 	if (!d) return NStubError(N_E_FILE_FORMAT, "The data is not in a known image format");
@@ -1065,7 +1065,7 @@ NResult NewReader(const FormatDesc *d, std::vector<uint8_t> &data, HNObject *phR
 	ReaderState *state = new ReaderState();
 	state->desc = d;
 	state->data.swap(data);
-	*phReader = NStubObjectCreate(NStubTypeDefine("NImageReader", "NObject"));
+	*phReader = NStubObjectCreate(NStubTypeDefine(typeName, "NObject"));
 	NStubObjectSetNative(*phReader, state, FreeReaderState);
 	return N_OK;
 }
@@ -1096,14 +1096,22 @@ template <class T> NResult StateOf(HNObject h, const char *typeName, T **pp)
 
 } // namespace
 
+/* A reader of the file in format d (NULL: the format its content, else its name, tells). */
+static NResult FileReader(const FormatDesc *d, HNString hFileName, HNObject *phReader, const char *typeName = "NImageReader")
+{
+	std::vector<uint8_t> data;
+	NResult r = ReadFile(Utf8(hFileName), data);
+	if (r < 0) return r;
+	if (!d && !(d = BySignature(data.data(), data.size()))) d = ByExtension(Utf8(hFileName));
+	return NewReader(d, data, phReader, typeName);
+}
+
 NM_API NResult NImageFormatOpenReaderFromFileN(HNObject hFormat, HNString hFileName, uint32_t flags, HNObject *phReader)
 {
 	(void)flags;
 	const FormatDesc *d;
-	std::vector<uint8_t> data;
 	NResult r = FormatDescOf(hFormat, &d);
-	if (r < 0 || (r = ReadFile(Utf8(hFileName), data)) < 0) return r;
-	return NewReader(d, data, phReader);
+	return r < 0 ? r : FileReader(d, hFileName, phReader);
 }
 
 NM_API NResult NImageFormatOpenReaderFromMemoryN(HNObject hFormat, HNObject hBuffer, uint32_t flags, HNObject *phReader)
@@ -1132,11 +1140,7 @@ NM_API NResult NImageFormatOpenReaderFromStream(HNObject hFormat, HNObject hStre
 NM_API NResult NImageFormatSelectReaderFromFileN(HNString hFileName, uint32_t flags, HNObject *phReader)
 {
 	(void)flags;
-	std::vector<uint8_t> data;
-	NResult r = ReadFile(Utf8(hFileName), data);
-	if (r < 0) return r;
-	const FormatDesc *d = BySignature(data.data(), data.size());
-	return NewReader(d ? d : ByExtension(Utf8(hFileName)), data, phReader);
+	return FileReader(nullptr, hFileName, phReader);
 }
 
 NM_API NResult NImageFormatSelectReaderFromMemoryN(HNObject hBuffer, uint32_t flags, HNObject *phReader)
@@ -1178,11 +1182,10 @@ NM_API NResult NImageFormatOpenWriterToStream(HNObject hFormat, HNObject hStream
 }
 
 /* The one image of the data; once it is read, the image is null (nothing more to read). */
-NM_API NResult NImageReaderRead(HNObject hReader, uint32_t flags, HNObject *phInfo, HNObject *phImage)
+static NResult ReadNext(HNObject hReader, const char *typeName, HNObject *phInfo, HNObject *phImage)
 {
-	(void)flags;
 	ReaderState *state;
-	NResult r = StateOf(hReader, "NImageReader", &state);
+	NResult r = StateOf(hReader, typeName, &state);
 	if (r < 0) return r;
 	if (!phImage) return NStubErrorNull("phImage");
 	*phImage = nullptr;
@@ -1191,6 +1194,12 @@ NM_API NResult NImageReaderRead(HNObject hReader, uint32_t flags, HNObject *phIn
 	if ((r = LoadImage(state->data.data(), state->data.size(), FormatObject(state->desc->id), &state->readSize, phInfo, phImage)) < 0) return r;
 	state->read = true;
 	return N_OK;
+}
+
+NM_API NResult NImageReaderRead(HNObject hReader, uint32_t flags, HNObject *phInfo, HNObject *phImage)
+{
+	(void)flags;
+	return ReadNext(hReader, "NImageReader", phInfo, phImage);
 }
 
 NM_API NResult NImageReaderReadInfo(HNObject hReader, uint32_t flags, HNObject *phInfo)
@@ -1214,12 +1223,26 @@ NM_API NResult NImageReaderGetReadSize(HNObject hReader, size_t *pSize)
 	return N_OK;
 }
 
-NM_API NResult NImageReaderGetFormatEx(HNObject hReader, HNObject *phValue)
+static NResult ReaderFormat(HNObject hReader, const char *typeName, HNObject *phValue)
 {
 	ReaderState *state;
-	NResult r = StateOf(hReader, "NImageReader", &state);
+	NResult r = StateOf(hReader, typeName, &state);
 	return r < 0 ? r : OutFormat(state->desc->id, phValue);
 }
+
+NM_API NResult NImageReaderGetFormatEx(HNObject hReader, HNObject *phValue) { return ReaderFormat(hReader, "NImageReader", phValue); }
+
+/* ---- NImageFile: the older reader of one image file (format given, or chosen by content, then by name) ---- */
+
+NM_API NResult NImageFileCreateN(HNString hFileName, HNObject hFormat, HNObject *phImageFile)
+{
+	const FormatDesc *d = nullptr;
+	NResult r = hFormat ? FormatDescOf(hFormat, &d) : N_OK;
+	return r < 0 ? r : FileReader(d, hFileName, phImageFile, "NImageFile");
+}
+
+NM_API NResult NImageFileReadImage(HNObject hImageFile, HNObject *phImage) { return ReadNext(hImageFile, "NImageFile", nullptr, phImage); }
+NM_API NResult NImageFileGetFormatEx(HNObject hImageFile, HNObject *phValue) { return ReaderFormat(hImageFile, "NImageFile", phValue); }
 
 /* None of the formats holds more than one image, so a second write fails. */
 NM_API NResult NImageWriterWrite(HNObject hWriter, HNObject hImage, HNObject hInfo, uint32_t flags)

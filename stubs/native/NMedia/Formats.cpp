@@ -1,7 +1,7 @@
 /*
  * Stand-in for the product's NMedia library: the packed sample, pixel and sound format codes
- * (decoding, building, validity, names, row and block sizes) and the validity tests of the media
- * enums, computed from the code layout documented in Media.h.
+ * (decoding, building, validity, names, row and block sizes), the validity tests of the media
+ * enums and the text of NRgb, computed from the code layout documented in Media.h.
  */
 #include "Media.h"
 #include <cstdio>
@@ -203,6 +203,25 @@ NM_API NResult NPixelFormatToStringN(uint32_t f, HNString hFormat, HNString *phV
 {
 	(void)hFormat;
 	return OutString(FormatName(f, false), phValue);
+}
+
+/* ---- NRgb ---- */
+extern "C" NResult NTypeValueToStringN(HNObject hType, const void *pValue, size_t valueSize, HNString hFormat, HNString *phValue);
+
+/* "(red, green, blue)", each byte in the format NCore gives a byte value ("X2" gives hex digits). */
+NM_API NResult NRgbToStringN(const uint8_t *pValue, HNString hFormat, HNString *phValue)
+{
+	if (!pValue) return NStubErrorNull("value");
+	std::string s = "(";
+	for (int c = 0; c < 3; c++)
+	{
+		HNString hText = nullptr;
+		NResult r = NTypeValueToStringN(NStubTypeDefine("NUInt8", nullptr), pValue + c, 1, hFormat, &hText);
+		if (r < 0) return r;
+		s += std::string(c ? ", " : "") + Utf8(hText);
+		NStringFree(hText);
+	}
+	return OutString(s + ")", phValue);
 }
 
 /* ---- NSoundFormat ---- */

@@ -31,6 +31,19 @@ static void FreeImage(void *p)
 	delete img;
 }
 
+/* A clone's own pixels (a wrapper's clone no longer shares the caller's buffer) and info. */
+static void *CopyImage(const void *p)
+{
+	const Image *src = (const Image *)p;
+	Image *img = new Image(*src);
+	img->offset = 0;
+	img->pixels = NStubBufferCreate(nullptr, src->stride * src->height);
+	img->info = nullptr;
+	if (!img->pixels || (src->info && NStubObjectClone(src->info, &img->info) < 0)) { FreeImage(img); return nullptr; }
+	memcpy(ImageData(img), ImageData((Image *)src), (src->height - 1) * src->stride + RowSize(FmtBitsPerPixel(src->format), src->width, 1));
+	return img;
+}
+
 Image *GetImage(HNObject h)
 {
 	if (!h || !NStubTypeIs(NStubObjectType(h), ImageType())) return nullptr;
@@ -71,7 +84,7 @@ static HNObject Attach(Image *img)
 {
 	if (!img->info) img->info = NStubObjectCreate(NStubTypeDefine("NImageInfo", "NExpandableObject"));
 	HNObject h = NStubObjectCreate(TypeOfFormat(img->format));
-	NStubObjectSetNative(h, img, FreeImage);
+	NStubObjectSetNativeEx(h, img, FreeImage, CopyImage);
 	return h;
 }
 
@@ -587,6 +600,52 @@ NM_API NResult NImageCopyFromDataPlanesPartN(HNObject hImage, uint32_t srcFormat
 		srcLeft, srcTop, left, top, width, height, flags);
 }
 
+/* One plane of YCbCr data: the chroma planes are at full size when their buffer holds that, else at half size (4:2:0);
+   a pixel stride of 2 reads interleaved chroma, as cameras give it. */
+struct YCbCrPlane { const uint8_t *data; int rowStride, pixelStride, shift; };
+
+static NResult PlaneOf(HNObject hPlane, int rowStride, int pixelStride, uint32_t width, uint32_t height, int maxShift, const char *param, YCbCrPlane *pPlane)
+{
+	if (!hPlane) return NStubErrorNull(param);
+	if (rowStride <= 0 || pixelStride <= 0) return NStubErrorParam(N_E_ARGUMENT_OUT_OF_RANGE, param, "The strides of a plane must be positive");
+	size_t size = 0;
+	const uint8_t *p = (const uint8_t *)NStubBufferPtr(hPlane, &size);
+	for (int shift = 0; shift <= maxShift; shift++)
+	{
+		uint32_t w = (width + (1u << shift) - 1) >> shift, h = (height + (1u << shift) - 1) >> shift;
+		if ((size_t)(h - 1) * rowStride + (size_t)(w - 1) * pixelStride < size)
+		{
+			*pPlane = { p, rowStride, pixelStride, shift };
+			return N_OK;
+		}
+	}
+	return NStubErrorParam(N_E_ARGUMENT, param, "The plane is too small for the image");
+}
+
+/* BT.601 full range (JFIF) YCbCr to the image's pixel format. */
+NM_API NResult NImageCopyFromYCbCrDataN(HNObject hImage, HNObject hPlaneY, int32_t rowStrideY, int32_t pixelStrideY, HNObject hPlaneCb, int32_t rowStrideCb,
+	int32_t pixelStrideCb, HNObject hPlaneCr, int32_t rowStrideCr, int32_t pixelStrideCr)
+{
+	Image *img;
+	YCbCrPlane py, pb, pr;
+	NResult r = CheckImage(hImage, "hImage", &img);
+	if (r < 0 || (r = PlaneOf(hPlaneY, rowStrideY, pixelStrideY, img->width, img->height, 0, "hPlaneY", &py)) < 0
+		|| (r = PlaneOf(hPlaneCb, rowStrideCb, pixelStrideCb, img->width, img->height, 1, "hPlaneCb", &pb)) < 0
+		|| (r = PlaneOf(hPlaneCr, rowStrideCr, pixelStrideCr, img->width, img->height, 1, "hPlaneCr", &pr)) < 0) return r;
+	PixelArea a = AreaOf(img);
+	for (uint32_t y = 0; y < img->height; y++)
+		for (uint32_t x = 0; x < img->width; x++)
+		{
+			double l = py.data[(size_t)y * py.rowStride + (size_t)x * py.pixelStride];
+			double cb = pb.data[(size_t)(y >> pb.shift) * pb.rowStride + (size_t)(x >> pb.shift) * pb.pixelStride] - 128.0;
+			double cr = pr.data[(size_t)(y >> pr.shift) * pr.rowStride + (size_t)(x >> pr.shift) * pr.pixelStride] - 128.0;
+			double rgba[4] = { (l + 1.402 * cr) / 255, (l - 0.344136 * cb - 0.714136 * cr) / 255, (l + 1.772 * cb) / 255, 1 };
+			for (int c = 0; c < 3; c++) rgba[c] = std::min(1.0, std::max(0.0, rgba[c]));
+			WritePixel(a, a.data + (size_t)y * a.stride, x, rgba);
+		}
+	return N_OK;
+}
+
 static NResult CopyTo(HNObject hImage, uint32_t left, uint32_t top, PixelArea &dst, uint32_t dstLeft, uint32_t dstTop, uint32_t width, uint32_t height, uint32_t flags)
 {
 	Image *img;
@@ -932,5 +991,181 @@ NM_API NResult NImageSetPaletteN(HNObject hImage, HNObject hPalette, int32_t pal
 		return NStubErrorParam(N_E_ARGUMENT_OUT_OF_RANGE, "paletteLength", "Invalid palette length %d", paletteLength);
 	img->palette.assign(p, p + paletteLength * entry);
 	img->paletteLength = paletteLength;
+	return N_OK;
+}
+
+/* ---- NGrayscaleImage, NRgbImage, NMonochromeImage: one pixel of their one format ---- */
+
+static NResult TypedPixel(HNObject hImage, uint32_t format, uint32_t x, uint32_t y, const void *pValue, uint8_t **pRow)
+{
+	Image *img;
+	NResult r = CheckImage(hImage, "hImage", &img);
+	if (r < 0) return r;
+	if (!pValue) return NStubErrorNull("value");
+	if (img->format != format) return NStubError(N_E_INVALID_CAST, "The image is not of pixel format 0x%08X", format);
+	if (x >= img->width || y >= img->height) return NStubError(N_E_ARGUMENT_OUT_OF_RANGE, "Pixel (%u, %u) lies outside the image", x, y);
+	*pRow = ImageData(img) + (size_t)y * img->stride;
+	return N_OK;
+}
+
+#define TYPED_PIXEL(Name, format, Type, get, set) \
+	NM_API NResult Name##GetPixel(HNObject hImage, uint32_t x, uint32_t y, Type *pValue) \
+	{ \
+		uint8_t *row; \
+		NResult r = TypedPixel(hImage, format, x, y, pValue, &row); \
+		if (r >= 0) get; \
+		return r; \
+	} \
+	NM_API NResult Name##SetPixel(HNObject hImage, uint32_t x, uint32_t y, Type value) \
+	{ \
+		uint8_t *row; \
+		NResult r = TypedPixel(hImage, format, x, y, &value, &row); \
+		if (r >= 0) set; \
+		return r; \
+	}
+
+TYPED_PIXEL(NGrayscaleImage, 0x00301001u, uint8_t, *pValue = row[x], row[x] = value)
+TYPED_PIXEL(NMonochromeImage, 0x00001001u, NBool, *pValue = (NBool)ReadBits(row, x, 1), WriteBits(row, x, 1, value ? 1 : 0))
+
+NM_API NResult NRgbImageGetPixel(HNObject hImage, uint32_t x, uint32_t y, uint8_t *pValue)
+{
+	uint8_t *row;
+	NResult r = TypedPixel(hImage, 0x00303003u, x, y, pValue, &row);
+	if (r >= 0) memcpy(pValue, row + (size_t)x * 3, 3);
+	return r;
+}
+
+NM_API NResult NRgbImageSetPixel(HNObject hImage, uint32_t x, uint32_t y, const uint8_t *pValue)
+{
+	uint8_t *row;
+	NResult r = TypedPixel(hImage, 0x00303003u, x, y, pValue, &row);
+	if (r >= 0) memcpy(row + (size_t)x * 3, pValue, 3);
+	return r;
+}
+
+/* ---- NImages: grayscale values spread over colors ---- */
+
+/* The lowest and highest grayscale value of the image (normalised). */
+static void GrayRange(Image *img, double *pLow, double *pHigh)
+{
+	PixelArea a = AreaOf(img);
+	*pLow = 1e300, *pHigh = -1e300;
+	for (uint32_t y = 0; y < img->height; y++)
+		for (uint32_t x = 0; x < img->width; x++)
+		{
+			double rgba[4];
+			ReadPixel(a, a.data + (size_t)y * a.stride, x, rgba);
+			*pLow = std::min(*pLow, rgba[0]);
+			*pHigh = std::max(*pHigh, rgba[0]);
+		}
+}
+
+/* A normalised value given as an array of one channel value of the image's format (null: *pValue stays). */
+static NResult GrayBound(Image *img, HNObject hValue, double *pValue)
+{
+	if (!hValue) return N_OK;
+	uint8_t bytes[8] = { 0 };
+	int bits = FmtBitsPerChannel(img->format);
+	NResult r = NArrayCopyTo(hValue, bytes, bits < 8 ? 1 : bits / 8);
+	if (r < 0) return r;
+	double rgba[4] = { bytes[0] / (double)((1u << std::min(bits, 8)) - 1) };
+	PixelArea a = { img->format, 1, 1, sizeof(bytes), bytes, nullptr, 0 };
+	if (bits >= 8) ReadPixel(a, bytes, 0, rgba);
+	*pValue = rgba[0];
+	return N_OK;
+}
+
+/* A new image of `format` where each grayscale value v of the source, at place t of [low, high] (clamped), has
+   the color from + t (to - from). */
+static NResult Recolor(HNObject hImage, uint32_t format, HNObject hLow, HNObject hHigh, const double from[3], const double to[3], HNObject *phDstImage)
+{
+	Image *src, *dst;
+	double low, high;
+	NResult r = CheckImage(hImage, "hImage", &src);
+	if (r < 0) return r;
+	if (!phDstImage) return NStubErrorNull("phDstImage");
+	if (FmtType(src->format) != PT_GRAYSCALE) return NStubErrorParam(N_E_ARGUMENT, "hImage", "The image is not a grayscale image");
+	GrayRange(src, &low, &high);
+	if ((r = GrayBound(src, hLow, &low)) < 0 || (r = GrayBound(src, hHigh, &high)) < 0) return r;
+	HNObject h;
+	if ((r = NewImage(format, src->width, src->height, 0, &h, &dst)) < 0) return r;
+	CopyImageFacts(src, dst);
+	PixelArea s = AreaOf(src), d = AreaOf(dst);
+	for (uint32_t y = 0; y < src->height; y++)
+		for (uint32_t x = 0; x < src->width; x++)
+		{
+			double rgba[4];
+			ReadPixel(s, s.data + (size_t)y * s.stride, x, rgba);
+			double t = high > low ? std::min(1.0, std::max(0.0, (rgba[0] - low) / (high - low))) : 0;
+			for (int c = 0; c < 3; c++) rgba[c] = from[c] + t * (to[c] - from[c]);
+			rgba[3] = 1;
+			WritePixel(d, d.data + (size_t)y * d.stride, x, rgba);
+		}
+	*phDstImage = h;
+	return N_OK;
+}
+
+/* The image's lowest value shows as minColor, its highest as maxColor, the values between on the line between. */
+NM_API NResult NImagesGetGrayscaleColorWrapperEx(HNObject hImage, const uint8_t *pMinColor, const uint8_t *pMaxColor, HNObject *phDstImage)
+{
+	if (!pMinColor || !pMaxColor) return NStubErrorNull(pMinColor ? "maxColor" : "minColor");
+	double from[3], to[3];
+	for (int c = 0; c < 3; c++) { from[c] = pMinColor[c] / 255.0; to[c] = pMaxColor[c] / 255.0; }
+	return Recolor(hImage, 0x00303003u, nullptr, nullptr, from, to, phDstImage);
+}
+
+/* [minValue, maxValue] spread over the whole range of the new pixel format. */
+NM_API NResult NImagesRecolorImage(HNObject hImage, uint32_t format, HNObject hMinValue, HNObject hMaxValue, HNObject *phDstImage)
+{
+	const double black[3] = { 0, 0, 0 }, white[3] = { 1, 1, 1 };
+	return Recolor(hImage, format, hMinValue, hMaxValue, black, white, phDstImage);
+}
+
+/* ---- NImage -> GDI bitmap handle ---- */
+
+/* Under Mono, System.Drawing's bitmap handles (Image.FromHbitmap, Bitmap.GetHbitmap) are libgdiplus bitmaps. */
+extern "C" {
+struct GdiplusStartupInput { uint32_t version; void *debugEventCallback; NBool suppressBackgroundThread, suppressExternalCodecs; };
+int GdiplusStartup(uintptr_t *token, const GdiplusStartupInput *input, void *output);
+int GdipCreateBitmapFromScan0(int width, int height, int stride, int format, uint8_t *scan0, void **bitmap);
+int GdipBitmapSetPixel(void *bitmap, int x, int y, uint32_t argb);
+int GdipBitmapSetResolution(void *bitmap, float xdpi, float ydpi);
+int GdipDisposeImage(void *image);
+}
+
+/* A new libgdiplus bitmap holding the image (24-bit RGB, 32-bit ARGB when it has alpha) and its resolution; the caller frees it. */
+NM_API NResult NImageToHBitmap(HNObject hImage, void **phBitmap)
+{
+	Image *img;
+	NResult r = CheckImage(hImage, "hImage", &img);
+	if (r < 0) return r;
+	if (!phBitmap) return NStubErrorNull("phBitmap");
+	const int gdiFormat = FmtExtra(img->format) != EC_NONE ? 0x0026200A : 0x00021808, GdiplusNotInitialized = 18; /* Format32bppArgb, Format24bppRgb */
+	void *bitmap = nullptr;
+	int status = GdipCreateBitmapFromScan0((int)img->width, (int)img->height, 0, gdiFormat, nullptr, &bitmap);
+	if (status == GdiplusNotInitialized)
+	{
+		uintptr_t token, output[2];
+		GdiplusStartupInput input = { 1, nullptr, 0, 0 };
+		if ((status = GdiplusStartup(&token, &input, output)) == 0)
+			status = GdipCreateBitmapFromScan0((int)img->width, (int)img->height, 0, gdiFormat, nullptr, &bitmap);
+	}
+	PixelArea a = AreaOf(img);
+	for (uint32_t y = 0; y < img->height && status == 0; y++)
+		for (uint32_t x = 0; x < img->width && status == 0; x++)
+		{
+			double rgba[4];
+			uint32_t argb = 0;
+			ReadPixel(a, a.data + (size_t)y * a.stride, x, rgba);
+			for (int c : { 3, 0, 1, 2 }) argb = argb << 8 | (uint32_t)lround(std::min(1.0, std::max(0.0, rgba[c])) * 255);
+			status = GdipBitmapSetPixel(bitmap, (int)x, (int)y, argb);
+		}
+	if (status == 0 && img->horzResolution > 0 && img->vertResolution > 0) status = GdipBitmapSetResolution(bitmap, img->horzResolution, img->vertResolution);
+	if (status != 0)
+	{
+		if (bitmap) GdipDisposeImage(bitmap);
+		return NStubError(N_E_EXTERNAL, "libgdiplus could not create the bitmap (status %d)", status);
+	}
+	*phBitmap = bitmap;
 	return N_OK;
 }

@@ -49,6 +49,19 @@ uint8_t *Data(Sound *s)
 	return p ? p + s->offset : nullptr;
 }
 
+/* A clone's own samples (a wrapper's clone no longer shares the caller's buffer). */
+void *CopySound(const void *p)
+{
+	const Sound *src = (const Sound *)p;
+	Sound *s = new Sound(*src);
+	s->samples = NStubBufferCreate(nullptr, BlockSize(src->format) * (size_t)std::max(src->capacity, 1));
+	s->offset = 0;
+	s->wrapper = false;
+	if (!s->samples) { delete s; return nullptr; }
+	memcpy(Data(s), Data((Sound *)src), BlockSize(src->format) * (size_t)src->capacity);
+	return s;
+}
+
 NResult CheckFormat(uint32_t format, int32_t sampleRate, int32_t count)
 {
 	if (!SoundFormatValid(format)) return NStubErrorParam(N_E_ARGUMENT, "soundFormat", "Invalid sound format 0x%08X", format);
@@ -68,7 +81,7 @@ NResult NewSound(uint32_t format, int32_t sampleRate, int32_t length, HNObject *
 	s->length = s->capacity = length;
 	s->samples = NStubBufferCreate(nullptr, BlockSize(format) * (size_t)std::max(length, 1));
 	HNObject h = NStubObjectCreate(SoundType());
-	NStubObjectSetNative(h, s, FreeSound);
+	NStubObjectSetNativeEx(h, s, FreeSound, CopySound);
 	*ph = h;
 	if (pp) *pp = s;
 	return N_OK;
@@ -286,7 +299,7 @@ static NResult Wrap(uint32_t format, int32_t sampleRate, int32_t srcCount, HNObj
 	s->offset = BlockSize(format) * (size_t)index;
 	s->wrapper = true;
 	HNObject h = NStubObjectCreate(SoundType());
-	NStubObjectSetNative(h, s, FreeSound);
+	NStubObjectSetNativeEx(h, s, FreeSound, CopySound);
 	*ph = h;
 	return N_OK;
 }

@@ -107,6 +107,7 @@ HNObject NStubObjectCreateByName(const char *typeName);        /* same, type def
 HNObject NStubObjectType(HNObject h);                          /* borrowed type */
 NResult NStubCheckObject(HNObject h, HNObject type, const char *param); /* N_OK, or N_E_ARGUMENT_NULL / N_E_INVALID_CAST (type may be NULL) with the last error set */
 void NStubObjectSetNative(HNObject h, void *data, void (*freeData)(void *)); /* attach private native state (freed with the object; not saved/cloned) */
+void NStubObjectSetNativeEx(HNObject h, void *data, void (*freeData)(void *), void *(*copyData)(const void *)); /* same; a clone of the object gets copyData(data) (NULL = out of memory) */
 void *NStubObjectGetNative(HNObject h);                        /* the attached native state, or NULL */
 void NStubObjectSetOwner(HNObject h, HNObject owner);          /* weak owner link (NObjectGetOwnerEx) */
 NResult NObjectRef(HNObject h);                                /* export: +1 (no-op on types) */
