@@ -3,6 +3,8 @@
  * whose native state (nmedia::Image) holds the format, size, stride, an NBuffer of pixels (shared
  * with the caller for wrappers), resolution, palette and the info read with it. Conversions between
  * any two pixel formats go through normalised RGBA values; same-format copies are plain row copies.
+ * Also here: the typed images' pixels, YCbCr planes, NImages' recolouring and the bitmap handles
+ * that Mono's System.Drawing takes (libgdiplus bitmaps).
  */
 #include "Media.h"
 #include <algorithm>
@@ -1105,7 +1107,8 @@ static NResult Recolor(HNObject hImage, uint32_t format, HNObject hLow, HNObject
 	return N_OK;
 }
 
-/* The image's lowest value shows as minColor, its highest as maxColor, the values between on the line between. */
+/* A new RGB image (computed once, not a live view) where the image's lowest value shows as minColor, its highest as
+   maxColor, the values between on the line between. */
 NM_API NResult NImagesGetGrayscaleColorWrapperEx(HNObject hImage, const uint8_t *pMinColor, const uint8_t *pMaxColor, HNObject *phDstImage)
 {
 	if (!pMinColor || !pMaxColor) return NStubErrorNull(pMinColor ? "maxColor" : "minColor");
