@@ -290,6 +290,7 @@ namespace Standards.Tests
 			Assert.Equal("Index: -1, RidgeCount: 255", BdifFPMinutiaNeighbor.Empty.ToString());
 			Assert.Equal("Type: 4, Code: 53, X: 10, Y: 20, Z: 30", new BdifFaceFeaturePoint(BdifFaceFeaturePointType.Point3D, 53, 10, 20, 30).ToString());
 			Assert.Equal("FingerPosition: 2, AnnotationCode: 1", new BdifFPAnnotation(BdifFPPosition.RightIndexFinger, BdifFPAnnotationCode.AmputatedFinger).ToString());
+			Assert.Equal("OrganizationId: 1, DataTypeId: 2, Data: 0A0B", new EBdifExtendedDataBlock(1, 2, new byte[] { 10, 11 }).ToString());
 		}
 
 		// B5
