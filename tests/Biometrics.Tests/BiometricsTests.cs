@@ -102,6 +102,17 @@ namespace Biometrics.Tests
 					Assert.Equal(fingers.Records[1].Minutiae.ToArray(), loadedFingers.Records[1].Minutiae.ToArray());
 					Assert.Null(loaded.Faces);
 				}
+				Assert.Equal(fingers.Save().Size, NFTemplate.CalculateSize(fingers.Records.Select(r => r.Save().Size).ToArray()));
+			}
+			using (var face = new NLRecord { Quality = 60 })
+			using (var small = new NLRecord(face, NTemplateSize.Small))
+			using (var faces = new NLTemplate())
+			{
+				Assert.Equal(60, small.Quality);
+				faces.Records.Add(small);
+				faces.Records.Add(face);
+				Assert.Equal(faces.Save().Size, NLTemplate.CalculateSize(new[] { small.Save().Size, face.Save().Size }));
+				Assert.ThrowsAny<ArgumentException>(() => new NLRecord(face, (NTemplateSize)100));
 			}
 		}
 
@@ -126,6 +137,40 @@ namespace Biometrics.Tests
 					Assert.Equal(same, loaded.Score);
 					Assert.Equal(details.MatedMinutiae, loaded.MatedMinutiae);
 				}
+			}
+			// Multi-modal details read from each modality's saved details, one after the other; their score is the mean
+			// over all records (fingers 100 and 0, the face 100, the palm 100).
+			using (var fingers = new NFTemplate())
+			using (var palms = new NFTemplate(true))
+			using (var faces = new NLTemplate())
+			using (var fingerMatcher = new NfsMatcher())
+			using (var palmMatcher = new NfsMatcher(true))
+			using (var faceMatcher = new NlsMatcher())
+			{
+				fingers.Records.Add(NewRecord(0));
+				fingers.Records.Add(NewRecord(60));
+				palms.Records.Add(NewRecord(0));
+				faces.Records.Add(new NLRecord { Quality = 10 });
+				byte[] f = fingers.Save().ToArray(), p = palms.Save().ToArray(), l = faces.Save().ToArray();
+				NfsmMatchDetails fingerDetails, palmDetails;
+				NlsmMatchDetails faceDetails;
+				fingerMatcher.Verify(f, p, out fingerDetails);
+				palmMatcher.Verify(p, p, out palmDetails);
+				faceMatcher.Verify(l, l, out faceDetails);
+				byte[] all = fingerDetails.Serialize().ToArray().Concat(faceDetails.Serialize().ToArray()).Concat(palmDetails.Serialize().ToArray()).ToArray();
+				using (NMMatchDetails details = NMMatchDetails.Deserialize(all))
+				using (var stream = new MemoryStream())
+				{
+					Assert.Equal(75, details.Score);
+					Assert.Equal(50, details.FingersMatchDetails.Score);
+					Assert.Null(details.IrisesMatchDetails);
+					details.Serialize(stream);
+					Assert.Equal(all, stream.ToArray());
+					stream.Position = 0;
+					using (NMMatchDetails loaded = NMMatchDetails.Deserialize(stream))
+						Assert.Equal(100, loaded.PalmsMatchDetails.Score);
+				}
+				Assert.ThrowsAny<FormatException>(() => NMMatchDetails.Deserialize(fingerDetails.Serialize().ToArray().Concat(fingerDetails.Serialize().ToArray()).ToArray()));
 			}
 		}
 

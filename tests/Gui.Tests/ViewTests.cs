@@ -37,12 +37,14 @@ namespace Gui.Tests
 		/// <summary>Whether a reddish pixel lies in the square of the given radius about (x, y) (lines are antialiased).</summary>
 		private static bool RedNear(Bitmap bitmap, int x, int y, int radius = 2)
 		{
+			return ColorNear(bitmap, x, y, c => c.R > 150 && c.G < 120 && c.B < 120, radius);
+		}
+
+		private static bool ColorNear(Bitmap bitmap, int x, int y, Func<Color, bool> match, int radius = 2)
+		{
 			for (int i = Math.Max(0, x - radius); i <= Math.Min(bitmap.Width - 1, x + radius); i++)
 				for (int j = Math.Max(0, y - radius); j <= Math.Min(bitmap.Height - 1, y + radius); j++)
-				{
-					Color c = bitmap.GetPixel(i, j);
-					if (c.R > 150 && c.G < 120 && c.B < 120) return true;
-				}
+					if (match(bitmap.GetPixel(i, j))) return true;
 			return false;
 		}
 
@@ -68,7 +70,8 @@ namespace Gui.Tests
 		}
 
 		// U3: the minutiae are painted over the record's image, centred in a larger control; a click
-		// on a minutia's point selects it and a click off every feature clears the selection.
+		// on a minutia's point selects it (painted with its neighbours) and a click off every feature
+		// clears the selection.
 		[Fact]
 		public void NFViewPaintsAndSelectsMinutiaAtItsPoint()
 		{
@@ -84,6 +87,10 @@ namespace Gui.Tests
 				view.Mouse("down", 150, 160);
 				view.Mouse("up", 150, 160);
 				Assert.Equal(1, view.SelectedMinutiaIndex);
+				record.RidgeCountsType = NFRidgeCountsType.FourNeighbors;
+				record.MinutiaeNeighbors[1, 0] = new NFMinutiaNeighbor(0, 4);
+				using (Bitmap shot = Paint(view))
+					Assert.True(ColorNear(shot, 130, 130, c => c.R > 200 && c.G > 120 && c.G < 200 && c.B < 80), "no neighbour drawn");
 				view.Mouse("down", 105, 105);
 				Assert.Equal(-1, view.SelectedMinutiaIndex);
 			}
