@@ -127,10 +127,13 @@ namespace
 		return s;
 	}
 
+	// A neighbour beyond the minutiae (removed since) reads as an empty slot.
 	Slots SlotsOf(HNObject h, int32_t minutia)
 	{
 		Slots s = EmptySlots();
 		if (minutia < NStubListCount(h, "MinutiaNeighbors")) NStubListGet(h, "MinutiaNeighbors", minutia, NSK_BLOB, &s, sizeof(s));
+		for (Neighbor &n : s.n)
+			if (n.index >= NStubListCount(h, "Minutia")) n = EmptySlots().n[0];
 		return s;
 	}
 
@@ -169,7 +172,7 @@ namespace
 			m.x = (uint16_t)(m.x - dx), m.y = (uint16_t)(m.y - dy);
 			StdAddStruct(h, "Minutia", m);
 			for (Neighbor &n : slots[i].n)
-				if (n.index >= 0) n = n.index < (int32_t)ms.size() && newIndex[n.index] >= 0 ? Neighbor{ newIndex[n.index], n.ridgeCount, { 0, 0, 0 } } : EmptySlots().n[0];
+				if (n.index >= 0) n = newIndex[n.index] >= 0 ? Neighbor{ newIndex[n.index], n.ridgeCount, { 0, 0, 0 } } : EmptySlots().n[0];
 			if (hasSlots) StdAddStruct(h, "MinutiaNeighbors", slots[i]);
 		}
 	}
