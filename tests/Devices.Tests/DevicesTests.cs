@@ -76,10 +76,12 @@ namespace Devices.Tests
 		}
 
 		// D1: the manager lists the virtual devices of the NdmVirtual plugin, and a device connected through the
-		// plugin comes and goes with collection events raised from the stand-in's thread.
+		// plugin comes and goes with collection events raised from the stand-in's thread, which ends with the last
+		// manager (a program that handles device events exits).
 		[Fact]
 		public void ManagerListsVirtualDevicesAndConnectsThroughPlugin()
 		{
+			var threads = new List<Thread>();
 			using (NDeviceManager manager = CreateManager())
 			{
 				Assert.True(manager.IsInitialized);
@@ -93,9 +95,8 @@ namespace Devices.Tests
 				Assert.Equal(new[] { "DeviceType", "FileName" }, NDeviceManager.GetConnectToDeviceParameters(plugin).Select(p => p.Name));
 
 				var events = new List<NotifyCollectionChangedAction>();
-				var threads = new List<int>();
 				var changed = new AutoResetEvent(false);
-				manager.Devices.CollectionChanged += (s, e) => { events.Add(e.Action); threads.Add(Thread.CurrentThread.ManagedThreadId); changed.Set(); };
+				manager.Devices.CollectionChanged += (s, e) => { events.Add(e.Action); threads.Add(Thread.CurrentThread); changed.Set(); };
 				NDevice device;
 				using (var parameters = new NPropertyBag())
 				{
@@ -111,8 +112,9 @@ namespace Devices.Tests
 				Assert.False(manager.Devices.Contains(device.Id));
 				Assert.False(device.IsAvailable);
 				Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Remove }, events.ToArray());
-				Assert.DoesNotContain(Thread.CurrentThread.ManagedThreadId, threads);
+				Assert.DoesNotContain(Thread.CurrentThread, threads);
 			}
+			Assert.True(SpinWait.SpinUntil(() => !threads[0].IsAlive, 5000));
 		}
 
 		// D2: a capturing camera gives the file's image, the microphone the WAV file's sound.
@@ -149,7 +151,8 @@ namespace Devices.Tests
 			}
 		}
 
-		// D3: the fingerprint scanner captures its file's image into an NFinger, raising CapturePreview.
+		// D3: the fingerprint scanner captures its file's image into an NFinger, raising CapturePreview; a palm scanner
+		// connected through the plugin is one of palms.
 		[Fact]
 		public void FingerScannerCapturesIntoFinger()
 		{
@@ -167,6 +170,9 @@ namespace Devices.Tests
 				AssertSameImage(expected, finger.GetProperty<NImage>("Image"));
 				// an iris scanner takes no finger
 				Assert.ThrowsAny<ArgumentException>(() => ((NIrisScanner)manager.Devices["NdmVirtual.IrisScanner"]).Capture(finger));
+				var palmScanner = (NPalmScanner)manager.ConnectToDevice("NdmVirtual", "DeviceType=PalmScanner;FileName=" + OtherImageFile);
+				Assert.Equal(NBiometricType.Palm, palmScanner.BiometricType);
+				manager.DisconnectFromDevice(palmScanner);
 			}
 		}
 

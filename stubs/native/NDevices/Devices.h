@@ -37,7 +37,7 @@ enum {
 	DT_CAMERA = 1 << 0, DT_BIOMETRIC = 1 << 1, DT_FSCANNER = 1 << 2, DT_FINGER = 1 << 3, DT_PALM = 1 << 4,
 	DT_IRIS = 1 << 5, DT_CAPTURE = 1 << 6, DT_MICROPHONE = 1 << 7, DT_SIGNATURE = 1 << 8, DT_ANY = (int32_t)(1u << 31)
 };
-enum { BT_FINGER = 0x08, BT_IRIS = 0x10, BT_SIGNATURE = 0x80 };
+enum { BT_FINGER = 0x08, BT_IRIS = 0x10, BT_SIGNATURE = 0x80, BT_PALM = 0x20000 };
 enum { BS_OK = 1, BS_TIMEOUT = 3, BS_BAD_OBJECT = 40 };
 extern const uint32_t InterfaceVersions; /* the device plugin interface (NPluginManager "NDevices") */
 

@@ -39,17 +39,27 @@ void *LibrarySymbol(const char *lib, const char *name)
 
 // ---- the stand-in's own thread ----
 
+/* The thread runs while a device manager lives or work is left. The runtime that hosts the managed callers (Mono)
+   waits at shutdown for every native thread that has called into it and fails when one first calls in after its
+   cleanup, so the thread also leaves when that runtime shuts down. Nothing joins it. */
 static std::mutex qm;
 static std::condition_variable qcv;
 static std::deque<std::function<void()>> queue;
 static std::vector<std::function<bool()>> tickers;
 static std::thread::id workerId;
+static int liveManagers = 0;
+
+static bool RuntimeShuttingDown()
+{
+	static auto isShuttingDown = (int (*)())dlsym(RTLD_DEFAULT, "mono_runtime_is_shutting_down");
+	return isShuttingDown && isShuttingDown();
+}
 
 static void Worker()
 {
 	std::unique_lock<std::mutex> l(qm);
 	auto nextTick = std::chrono::steady_clock::now() + std::chrono::milliseconds(100);
-	for (;;)
+	while ((liveManagers > 0 || !queue.empty() || !tickers.empty()) && !RuntimeShuttingDown())
 	{
 		if (!queue.empty())
 		{
@@ -73,6 +83,7 @@ static void Worker()
 		}
 		else qcv.wait_until(l, nextTick);
 	}
+	workerId = std::thread::id();
 }
 
 static void StartWorker()
@@ -85,6 +96,12 @@ static void StartWorker()
 	}
 }
 
+static void CountManager(int delta)
+{
+	std::lock_guard<std::mutex> g(qm);
+	liveManagers += delta;
+}
+
 void Post(std::function<void()> f)
 {
 	std::lock_guard<std::mutex> g(qm);
@@ -95,7 +112,12 @@ void Post(std::function<void()> f)
 
 void RunAndWait(std::function<void()> f)
 {
-	if (std::this_thread::get_id() == workerId)
+	bool onWorker;
+	{
+		std::lock_guard<std::mutex> g(qm);
+		onWorker = std::this_thread::get_id() == workerId;
+	}
+	if (onWorker)
 	{
 		f();
 		return;
@@ -192,7 +214,7 @@ HNObject NewDevice(HNObject hPlugin, int32_t kind, const char *id, const char *d
 	d->kind = kind;
 	d->files = files;
 	NStubObjectSetNative(h, d, FreeDevice);
-	int32_t one = 1, biometric = kind & DT_FSCANNER ? BT_FINGER : kind & DT_IRIS ? BT_IRIS : kind & DT_SIGNATURE ? BT_SIGNATURE : 0;
+	int32_t one = 1, biometric = kind & DT_PALM ? BT_PALM : kind & DT_FSCANNER ? BT_FINGER : kind & DT_IRIS ? BT_IRIS : kind & DT_SIGNATURE ? BT_SIGNATURE : 0;
 	int32_t mediaType = kind & DT_CAMERA ? 2 /* Video */ : kind & DT_MICROPHONE ? 1 /* Audio */ : 0;
 	NStubSet(h, "Id", NSK_STR, id, 0);
 	NStubSet(h, "DisplayName", NSK_STR, displayName, 0);
@@ -311,6 +333,7 @@ static void ForgetManager(void *p)
 {
 	std::lock_guard<std::recursive_mutex> g(lock);
 	managers.erase(std::remove(managers.begin(), managers.end(), (HNObject)p), managers.end());
+	CountManager(-1);
 }
 
 ND_API NResult NDeviceManagerCreateEx(HNObject *phDeviceManager)
@@ -323,6 +346,7 @@ ND_API NResult NDeviceManagerCreateEx(HNObject *phDeviceManager)
 	NStubObjectSetNative(h, h, ForgetManager);
 	std::lock_guard<std::recursive_mutex> g(lock);
 	managers.push_back(h);
+	CountManager(1);
 	*phDeviceManager = h;
 	return N_OK;
 }
