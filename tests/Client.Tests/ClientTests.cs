@@ -43,25 +43,30 @@ namespace Client.Tests
 			return Path.Combine(Folder, Guid.NewGuid().ToString("N") + ".db");
 		}
 
-		// K1: the client captures each sample of a subject from its device (here the virtual signature scanner, found
-		// through the client's device manager) and tells of each sample and subject done.
+		// K1: the client captures each sample of a subject from its device (here the virtual signature scanner and
+		// camera, found through the client's device manager; the client starts the camera itself) and tells of each
+		// sample and subject done.
 		[Fact]
 		public void ClientCapturesASubjectFromTheVirtualDevices()
 		{
 			using (var client = new NBiometricClient())
 			using (var subject = new NSubject())
 			using (var signature = new NSignature())
+			using (var face = (NFace)NFace.NativeType.CreateInstance())
 			using (NImage expected = NImage.FromFile(Path.Combine(Folder, "finger.png")))
 			{
 				int done = 0;
 				client.CurrentBiometricCompleted += (s, e) => done++;
 				client.CurrentSubjectCompleted += (s, e) => done += 10;
 				subject.Signatures.Add(signature);
+				subject.Faces.Add(face);
 				Assert.Equal(NBiometricStatus.Ok, client.Capture(subject));
-				Assert.Equal(11, done);
+				Assert.Equal(12, done);
 				Assert.Equal(NBiometricStatus.Ok, signature.Status);
 				Assert.Equal(new[] { expected.Width, expected.Height }, new[] { signature.Image.Width, signature.Image.Height });
 				Assert.Equal(expected.GetPixel(9, 0), signature.Image.GetPixel(9, 0));
+				Assert.Equal(NBiometricStatus.Ok, face.Status);
+				Assert.Equal(expected.GetPixel(9, 0), face.Image.GetPixel(9, 0));
 			}
 		}
 

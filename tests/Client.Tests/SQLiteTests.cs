@@ -28,8 +28,9 @@ namespace Client.Tests
 			return subject;
 		}
 
-		// K1: two subjects enrolled through a client on an SQLite file are there for a new client on the same file,
-		// which identifies the first from the same image; an id the file does not hold is not verified.
+		// K1: two subjects enrolled through a client on an SQLite file are there for a client on the same file through
+		// ODBC (Debian's SQLite ODBC driver), which identifies the first from the same image and enrolls a third; a new
+		// client on the file sees all three; an id the file does not hold is not verified.
 		[Fact]
 		public void EnrolledSubjectsSurviveInTheSQLiteFile()
 		{
@@ -42,10 +43,18 @@ namespace Client.Tests
 				Assert.Equal(NBiometricStatus.Ok, client.Enroll(b));
 			}
 			using (var client = new NBiometricClient())
+			using (NSubject probe = Subject(null, 7, 3), d = Subject("d", 5, 4))
+			{
+				client.DatabaseConnection = new NOdbcBiometricConnection { ConnectionString = "Driver=SQLite3;Database=" + file, TableName = "Subjects", SubjectIdColumn = "Id" };
+				Assert.Equal(NBiometricStatus.Ok, client.Identify(probe));
+				Assert.Equal("a", probe.MatchingResults.First().GetProperty<string>("Id"));
+				Assert.Equal(NBiometricStatus.Ok, client.Enroll(d));
+			}
+			using (var client = new NBiometricClient())
 			using (NSubject probe = Subject(null, 7, 3), unknown = Subject("c", 7, 3))
 			{
 				client.SetDatabaseConnectionToSQLite(file);
-				Assert.Equal(new[] { "a", "b" }, client.ListIds());
+				Assert.Equal(new[] { "a", "b", "d" }, client.ListIds());
 				Assert.Equal(NBiometricStatus.Ok, client.Identify(probe));
 				Assert.Equal("a", probe.MatchingResults.First().GetProperty<string>("Id"));
 				Assert.Equal(NBiometricStatus.IdNotFound, client.Verify(unknown));

@@ -159,10 +159,14 @@ NResult CaptureBiometric(HNObject hClient, HNObject hBiometric, int32_t *pStatus
 	if (device && m->kind == DT_CAMERA)
 	{
 		HNObject image = nullptr;
+		auto start = Fn<NResult (*)(HNObject)>("NDevices", "NCaptureDeviceStartCapturing"), stop = Fn<NResult (*)(HNObject)>("NDevices", "NCaptureDeviceStopCapturing");
 		auto frame = Fn<NResult (*)(HNObject, HNObject *)>("NDevices", "NCameraGetFrame");
 		auto setImage = Fn<NResult (*)(HNObject, HNObject)>("NBiometrics", "NFaceSetImage");
 		*pStatus = BS_OK;
-		if ((r = frame(device, &image)) >= 0) r = setImage(hBiometric, image);
+		// the camera captures for this frame only, unless the caller had started it
+		bool started = !NStubGetI32(device, "Capturing") && (r = start(device)) >= 0;
+		if (r >= 0 && (r = frame(device, &image)) >= 0) r = setImage(hBiometric, image);
+		if (started) stop(device);
 		NObjectUnref(image);
 	}
 	else if (device)
