@@ -297,27 +297,43 @@ namespace Media.Tests
 			}
 		}
 
-		// M7 over PC/SC: with the resource manager running (pcscd, with the vsmartcard virtual reader), the readers are
-		// listed and a status change reports the first one's state; without it, the context fails with "no service".
+		// M7 over PC/SC: the readers of the resource manager (pcscd, started here when none runs, stopped by its pid)
+		// include the virtual reader of vsmartcard-vpcd, and a status change reports its state.
 		[Fact]
 		public void SmartCardReadersAreListed()
 		{
-			SCardManager manager;
+			System.Diagnostics.Process pcscd = null;
+			SCardManager manager = null;
 			try
 			{
-				manager = new SCardManager(SCardScope.System);
+				for (int tries = 0; manager == null; tries++)
+				{
+					try
+					{
+						manager = new SCardManager(SCardScope.System);
+					}
+					catch (Win32Exception e) when (e.NativeErrorCode == unchecked((int)0x8010001D) && tries < 50)
+					{
+						pcscd = pcscd ?? System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pcscd", "--foreground") { UseShellExecute = false });
+						Thread.Sleep(100);
+					}
+				}
+				using (manager)
+				{
+					string reader = Array.Find(manager.ListReaders(), r => r.StartsWith("Virtual PCD"));
+					Assert.NotNull(reader);
+					var states = new[] { new SCardReaderState(reader) };
+					manager.GetStatusChange(states, 0);
+					Assert.NotEqual(0, (int)(states[0].EventState & (SCardStates.Empty | SCardStates.Present)));
+				}
 			}
-			catch (Win32Exception e) when (e.NativeErrorCode == unchecked((int)0x8010001D))
+			finally
 			{
-				return;
-			}
-			using (manager)
-			{
-				string[] readers = manager.ListReaders();
-				Assert.NotEmpty(readers);
-				var states = new[] { new SCardReaderState(readers[0]) };
-				manager.GetStatusChange(states, 0);
-				Assert.NotEqual(0, (int)(states[0].EventState & (SCardStates.Empty | SCardStates.Present)));
+				if (pcscd != null)
+				{
+					System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("kill", pcscd.Id.ToString()) { UseShellExecute = false }).WaitForExit();
+					pcscd.WaitForExit();
+				}
 			}
 		}
 	}
