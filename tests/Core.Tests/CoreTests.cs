@@ -5,9 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Neurotec;
+using Neurotec.Biometrics;
 using Neurotec.Collections.ObjectModel;
+using Neurotec.ComponentModel;
 using Neurotec.IO;
 using Neurotec.Plugins;
+using Neurotec.Reflection;
 using Neurotec.Text;
 using Xunit;
 
@@ -79,6 +82,22 @@ namespace Core.Tests
 			Assert.Same(type, NType.GetType("NPropertyBag"));
 			Assert.False(string.IsNullOrEmpty(type.Module.Title));
 			Assert.True(NTypes.NAttributesNativeType.IsEnum);
+			NMethodInfo setProperty = NObject.NativeType.GetDeclaredMethod("SetProperty");
+			Assert.Equal(new[] { "name", "value" }, setProperty.Parameters.Select(p => p.GetProperty<string>("Name")));
+			Assert.Contains(NObject.NativeType.DeclaredEvents, e => e.Name == "PropertyChanged");
+			using (NPropertyBag bag = Bag("Width", 7))
+			{
+				setProperty.Invoke(bag, new object[] { "Width", 8 });
+				Assert.Equal(8, bag.GetProperty<int>("Width"));
+				Assert.Contains(NTypeDescriptor.GetMethods(bag), m => m.Name == "SetProperty" && m.Parameters.Count == 2);
+				Assert.Contains(NTypeDescriptor.GetEvents(bag), e => e.Name == "PropertyChanged");
+			}
+			using (var subject = new NSubject())
+			{
+				subject.Fingers.Add((NFinger)NFinger.NativeType.CreateInstance());
+				var fingers = (NCollection)NSubject.NativeType.GetDeclaredPart("Finger").GetObjectPart(subject);
+				Assert.Single(fingers);
+			}
 		}
 
 		[Fact]

@@ -18,6 +18,8 @@ namespace NativeStandInGenerator
 		private readonly Dictionary<string, CType> _elements = new Dictionary<string, CType>(); // owner + "." + noun -> element type
 		private readonly Dictionary<string, List<string>> _changeEvents = new Dictionary<string, List<string>>(); // owner prefix -> <Items>CollectionChanged
 
+		private readonly HashSet<string> _served = new HashSet<string>(); // exports with a body here
+
 		public Emitter(Model model, string lib)
 		{
 			_model = model;
@@ -42,6 +44,7 @@ namespace NativeStandInGenerator
 				else
 				{
 					generic++;
+					_served.Add(e.Name);
 				}
 				body.Append(Definition(e, text));
 			}
@@ -80,6 +83,7 @@ namespace NativeStandInGenerator
 			}
 			_out.AppendLine();
 			_out.Append(body);
+			_out.Append(Declarations());
 			return _out.ToString();
 		}
 
@@ -199,6 +203,36 @@ namespace NativeStandInGenerator
 			{
 				_elements[split.Item1 + "." + noun] = element;
 			}
+		}
+
+		// Reflection over the owner types: the lists that the collection exports here serve are declared as their NCollection
+		// parts, the <Items>CollectionChanged events as their events, at load time and only where the exports are still
+		// these weak ones (an export defined in stubs/native/<lib>/*.cpp resolves elsewhere than its local alias here).
+		private string Declarations()
+		{
+			var aliases = new StringBuilder();
+			var b = new StringBuilder();
+			Func<IEnumerable<string>, string> serves = names => string.Join(" && ", names.Select(x =>
+			{
+				aliases.Append("static void genOwn_" + x + "() __attribute__((alias(" + Lit(x) + ")));\n");
+				return "GenServes(genOwn_" + x + ", (void *)&gen_" + x + ")";
+			}));
+			foreach (string owner in _collections.Keys.Where(_model.TypeNames.Contains).OrderBy(o => o, StringComparer.Ordinal))
+			{
+				var parts = _collections[owner].Where(noun => _served.Contains(owner + "Get" + noun + "Count") && _served.Contains(owner + "Get" + noun)).OrderBy(n => n, StringComparer.Ordinal);
+				var events = _changeEvents.TryGetValue(owner, out var evs) ? evs.Where(ev => _served.Contains(owner + "Add" + ev)) : new string[0];
+				foreach (string noun in parts)
+				{
+					b.Append("\tif (" + serves(new[] { owner + "Get" + noun + "Count", owner + "Get" + noun }) + ") NStubTypeAddPart(NStubTypeDefine(" + Lit(owner) + ", NULL), " + Lit(noun) + ", NStubTypeFind(\"NCollection\"));\n");
+				}
+				foreach (string ev in events)
+				{
+					b.Append("\tif (" + serves(new[] { owner + "Add" + ev }) + ") NStubTypeAddEvent(NStubTypeDefine(" + Lit(owner) + ", NULL), " + Lit(ev) + ", NStubTypeFind(\"NCollectionCollectionChangedCallback\"));\n");
+				}
+			}
+			return b.Length == 0 ? "" : "// parts and events of the owner types (reflection)\n" + aliases
+				+ "static bool GenServes(void (*own)(), void *final) { void *volatile p = (void *)own; return p == final; }\n"
+				+ "static const bool GenDeclared = []() {\n" + b + "\treturn true;\n}();\n";
 		}
 
 		// The <Items>CollectionChanged event that the owner's export subscribes to for the list of noun, as a C literal or NULL.

@@ -120,7 +120,11 @@ N_API NResult NCollectionGetN(HNObject h, int32_t index, HNObject *ph)
 {
 	PART_ARG(h);
 	OUT_ARG(ph);
-	return NStubListGet(c->Host(), c->list.c_str(), index, NSK_OBJ, ph, 0);
+	Guard g(Lock());
+	int32_t n = NStubListCount(c->Host(), c->list.c_str());
+	if (index < 0 || index >= n) return NStubErrorIndex("index", index, n);
+	*ph = ValueFromProp(c->Host()->store->lists[c->list][index]); // an owner's item (object, number) comes boxed in an NValue
+	return N_OK;
 }
 
 N_API NResult NCollectionSetN(HNObject h, int32_t index, HNObject hValue)

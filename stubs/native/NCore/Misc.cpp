@@ -1021,6 +1021,12 @@ static NResult Descriptors(TypeObj *t, HNObject hObject, int kind, void **par, i
 					if (dup) continue;
 					seen.push_back(m.name);
 					v.push_back(Descriptor(typeNames[kind], m.name, m.type, b, m.attributes));
+					for (auto &p : m.params) // a method's parameters
+					{
+						HNObject pd = Descriptor("NParameterDescriptor", p.first, p.second, b, 0);
+						NStubListInsert(v.back(), "Parameters", -1, NSK_OBJ, &pd, 0);
+						Unref(pd);
+					}
 				}
 		if (kind == 0 && IsObject(hObject) && hObject->store)
 			for (auto &n : hObject->store->order)

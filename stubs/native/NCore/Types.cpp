@@ -173,7 +173,18 @@ static void InitCore()
 		{"NFileShare", "Delete", 4}, {"NFileShare", "Inheritable", 16},
 	};
 	for (auto &c : constants)
-		Registry()[c.type]->members.push_back(TypeObj::Member{3, c.name, Registry()[c.type], 0, c.value, nullptr});
+		Registry()[c.type]->members.push_back(TypeObj::Member{3, c.name, Registry()[c.type], 0, c.value, nullptr, {}});
+	// what NObjectInvokeN (InvokeBuiltin) and NObjectAddHandlerN (FirePropertyChanged) answer on every object
+	TypeObj *o = Registry()["NObject"], *str = Registry()["NString"];
+	NStubTypeAddMethod(o, "Reset", nullptr);
+	NStubTypeAddMethod(o, "Clone", o);
+	NStubTypeAddMethod(o, "ToString", str);
+	NStubTypeAddMethod(o, "GetProperty", Registry()["NValue"]);
+	NStubTypeAddMethod(o, "SetProperty", nullptr);
+	NStubTypeAddMethod(o, "ResetProperty", nullptr);
+	for (const char *m : {"GetProperty", "SetProperty", "ResetProperty"}) NStubTypeAddMethodParameter(o, m, "name", str);
+	NStubTypeAddMethodParameter(o, "SetProperty", "value", Registry()["NValue"]);
+	NStubTypeAddEvent(o, "PropertyChanged", Registry()["NObjectPropertyChangedCallback"]);
 }
 
 TypeObj *ncore::TypeB(const char *name, const char *baseName)
@@ -269,13 +280,23 @@ static void AddMember(HNObject type, int kind, const char *name, HNObject mtype,
 	Guard g(Lock());
 	for (auto &m : t->members)
 		if (m.kind == kind && m.name == name) return;
-	t->members.push_back(TypeObj::Member{kind, name, mtype, attributes, value, nullptr});
+	t->members.push_back(TypeObj::Member{kind, name, mtype, attributes, value, nullptr, {}});
 }
 
 N_API void NStubTypeAddEnumConstant(HNObject enumType, const char *name, int64_t value) { AddMember(enumType, 3, name, enumType, 0, value); }
 N_API void NStubTypeAddProperty(HNObject type, const char *name, HNObject propertyType, uint32_t attributes) { AddMember(type, 0, name, propertyType, attributes, 0); }
-N_API void NStubTypeAddMethod(HNObject type, const char *name) { AddMember(type, 1, name, nullptr, 0, 0); }
-N_API void NStubTypeAddEvent(HNObject type, const char *name) { AddMember(type, 2, name, nullptr, 0, 0); }
+N_API void NStubTypeAddMethod(HNObject type, const char *name, HNObject returnType) { AddMember(type, 1, name, returnType, 0, 0); }
+N_API void NStubTypeAddEvent(HNObject type, const char *name, HNObject callbackType) { AddMember(type, 2, name, callbackType, 0, 0); }
+N_API void NStubTypeAddPart(HNObject type, const char *name, HNObject partType) { AddMember(type, 5, name, partType, 0, 0); }
+
+N_API void NStubTypeAddMethodParameter(HNObject type, const char *method, const char *name, HNObject parameterType)
+{
+	TypeObj *t = AsType(type);
+	if (!t || !method || !name) return;
+	Guard g(Lock());
+	for (auto &m : t->members)
+		if (m.kind == 1 && m.name == method) m.params.emplace_back(name, parameterType);
+}
 
 N_API NResult NStubTypeOf(const char *name, const char *baseName, HNObject *phType)
 {
@@ -523,16 +544,26 @@ N_API NResult NTypeGetEnumAlternative(HNObject hType, HNObject *ph) { return NTy
 N_API NResult NTypeIdentifierToStringN(HNString hValue, HNString, HNString *ph) { return OutStr(StrOf(hValue), ph); }
 
 // reflection members: each is an immortal info object carrying its facts as stored properties
-static const char *MemberTypeName(int kind)
+static std::string MemberTypeName(const TypeObj::Member &m)
 {
 	static const char *n[] = {"NPropertyInfo", "NMethodInfo", "NEventInfo", "NEnumConstantInfo", "NConstantInfo", "NObjectPartInfo"};
-	return n[kind];
+	return m.kind == 5 && m.type ? AsType(m.type)->name + "Info" : n[m.kind]; // NCollectionInfo, NDictionaryInfo...
+}
+
+// an immortal NParameterInfo of a method (name empty for the return parameter)
+static HNObject ParameterInfo(const std::string &name, HNObject type)
+{
+	HNObject p = NewOfType(Type("NParameterInfo"));
+	p->immortal = true;
+	NStubSet(p, "Name", NSK_STR, name.c_str(), 0);
+	NStubSet(p, "ParameterType", NSK_OBJ, &type, 0);
+	return p;
 }
 
 static HNObject MemberInfo(TypeObj *t, TypeObj::Member &m)
 {
 	if (m.info) return m.info;
-	HNObject o = NewOfType(Type(MemberTypeName(m.kind)));
+	HNObject o = NewOfType(Type(MemberTypeName(m).c_str()));
 	o->immortal = true;
 	NStubSet(o, "Name", NSK_STR, m.name.c_str(), 0);
 	NStubSet(o, "DeclaringType", NSK_OBJ, &t, 0);
@@ -541,6 +572,17 @@ static HNObject MemberInfo(TypeObj *t, TypeObj::Member &m)
 	{
 		NStubSet(o, m.kind == 0 ? "PropertyType" : "Type", NSK_OBJ, &m.type, 0);
 		if (m.kind == 0) NStubSet(o, "Type", NSK_OBJ, &m.type, 0);
+		if (m.kind == 5) NStubSet(o, "PartType", NSK_OBJ, &m.type, 0);
+	}
+	if (m.kind == 1)
+	{
+		for (auto &p : m.params)
+		{
+			HNObject pi = ParameterInfo(p.first, p.second);
+			NStubListInsert(o, "Parameters", -1, NSK_OBJ, &pi, 0);
+		}
+		HNObject ret = m.type ? ParameterInfo("", m.type) : nullptr;
+		if (ret) NStubSet(o, "ReturnParameter", NSK_OBJ, &ret, 0);
 	}
 	if (m.kind == 3 || m.kind == 4)
 	{

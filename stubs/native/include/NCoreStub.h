@@ -97,8 +97,10 @@ HNObject NStubTypeBase(HNObject type);                            /* borrowed ba
 NBool NStubTypeIs(HNObject type, HNObject baseType);             /* type == baseType or derives from it */
 void NStubTypeAddEnumConstant(HNObject enumType, const char *name, int64_t value);   /* reflection: an enum member */
 void NStubTypeAddProperty(HNObject type, const char *name, HNObject propertyType, uint32_t attributes); /* reflection: a declared property */
-void NStubTypeAddMethod(HNObject type, const char *name);          /* reflection: a declared method */
-void NStubTypeAddEvent(HNObject type, const char *name);           /* reflection: a declared event */
+void NStubTypeAddMethod(HNObject type, const char *name, HNObject returnType); /* reflection: a declared method (returnType NULL = none) */
+void NStubTypeAddMethodParameter(HNObject type, const char *method, const char *name, HNObject parameterType); /* reflection: the next parameter of a declared method */
+void NStubTypeAddEvent(HNObject type, const char *name, HNObject callbackType); /* reflection: a declared event and the callback type of its handlers */
+void NStubTypeAddPart(HNObject type, const char *name, HNObject partType); /* reflection: a declared part (NCollection...) over the owner's list `name` */
 NResult NStubTypeOf(const char *name, const char *baseName, HNObject *phType); /* body of an XTypeOf export: *phType = NStubTypeDefine(...), N_OK */
 
 /* ---- objects ---- */
