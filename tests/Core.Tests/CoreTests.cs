@@ -90,13 +90,17 @@ namespace Core.Tests
 				setProperty.Invoke(bag, new object[] { "Width", 8 });
 				Assert.Equal(8, bag.GetProperty<int>("Width"));
 				Assert.Contains(NTypeDescriptor.GetMethods(bag), m => m.Name == "SetProperty" && m.Parameters.Count == 2);
-				Assert.Contains(NTypeDescriptor.GetEvents(bag), e => e.Name == "PropertyChanged");
+				string changed = null;
+				NTypeDescriptor.GetEvents(bag).Single(e => e.Name == "PropertyChanged").AddHandler(bag, (PropertyChangedEventHandler)((s, e) => changed = e.PropertyName));
+				bag.SetProperty("Height", 2);
+				Assert.Equal("Height", changed);
 			}
 			using (var subject = new NSubject())
 			{
 				subject.Fingers.Add((NFinger)NFinger.NativeType.CreateInstance());
 				var fingers = (NCollection)NSubject.NativeType.GetDeclaredPart("Finger").GetObjectPart(subject);
 				Assert.Single(fingers);
+				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => fingers[1]);
 			}
 		}
 
