@@ -71,6 +71,11 @@ namespace Neurotec.Biometrics
 				return NEAttributesRemoveInnerBoundaryPointsCollectionChanged(hObject, hCallback);
 			}
 
+			protected override Func<NObject, object> GetObjectToCollection()
+			{
+				return obj => ((NEAttributes)obj).InnerBoundaryPoints;
+			}
+
 			protected override bool SupportsCollectionChanged
 			{
 				get { return true; }
@@ -135,6 +140,11 @@ namespace Neurotec.Biometrics
 			protected override int RemoveCollectionChangedNative(HNObject hObject, HNCallback hCallback)
 			{
 				return NEAttributesRemoveOuterBoundaryPointsCollectionChanged(hObject, hCallback);
+			}
+
+			protected override Func<NObject, object> GetObjectToCollection()
+			{
+				return obj => ((NEAttributes)obj).OuterBoundaryPoints;
 			}
 
 			protected override bool SupportsCollectionChanged

@@ -1283,9 +1283,10 @@ namespace Neurotec
 			}
 			// Convert.ChangeType throws InvalidCastException when the value does not implement
 			// IConvertible. It can also throw OverflowException when the target type cannot hold
-			// the value.
+			// the value. It converts to no enum, so an enum without a native type is made from
+			// its value.
 			if (changeType)
-				value = System.Convert.ChangeType(value, type);
+				value = type.IsEnum && value != null ? Enum.ToObject(type, value) : System.Convert.ChangeType(value, type);
 			return value;
 		}
 

@@ -7,6 +7,7 @@ using Neurotec.Biometrics.Standards;
 using Neurotec.Biometrics.Tools;
 using Neurotec.Images;
 using Neurotec.IO;
+using Neurotec.Sound;
 using Xunit;
 
 namespace Engine.Tests
@@ -67,6 +68,7 @@ namespace Engine.Tests
 				Assert.Equal(NBiometricStatus.Ok, engine.Identify(probe));
 				Assert.Equal(new[] { "a" }, probe.MatchingResults.Select(Id).ToArray());
 				Assert.Equal(NBiometricStatus.Ok, probe.Fingers[0].Status);
+				Assert.Equal(NBiometricType.Finger, probe.Fingers[0].BiometricType);
 				Assert.NotNull(probe.GetTemplate().Fingers);
 			}
 		}
@@ -114,8 +116,61 @@ namespace Engine.Tests
 			}
 		}
 
+		// B7: a subject's template converted from its own records (FMRecord, its CBEFF record, FIRecord images), from a
+		// buffer, file or stream of one format, and a subject read back from its saved file; Clear empties it; a missing
+		// file is reported.
+		[Fact]
+		public void SubjectTemplateComesFromRecordsAndFiles()
+		{
+			string file = Path.Combine(Path.GetTempPath(), "subject-" + Guid.NewGuid().ToString("N"));
+			const ushort iso = CbeffBiometricOrganizations.IsoIecJtc1SC37Biometrics, fmr = CbeffBdbFormatIdentifiers.IsoIecJtc1SC37BiometricsFingerMinutiaeRecordX;
+			Func<NSubject, int> minutiae = s => s.GetTemplate().Fingers.Records[0].Minutiae.Count;
+			using (var engine = new NBiometricEngine())
+			using (NImage image = Ridges(7, 3))
+			using (NSubject a = Subject("a", image), b = new NSubject())
+			{
+				Assert.Equal(NBiometricStatus.Ok, engine.CreateTemplate(a));
+				using (FMRecord fm = a.ToFMRecord(BdifStandard.Iso, new NVersion(2, 0)))
+				using (var cbeff = new CbeffRecord(fm, CbeffRecord.PatronFormatIsoIecJtc1SC37BiometricsTlvEncoded))
+				using (FIRecord fi = a.ToFIRecord(BdifStandard.Iso, new NVersion(2, 0)))
+				{
+					b.SetTemplate(fm);
+					Assert.Equal(minutiae(a), minutiae(b));
+					b.Clear();
+					Assert.Null(b.GetTemplate());
+					b.SetTemplate(cbeff);
+					Assert.Equal(minutiae(a), minutiae(b));
+					b.SetTemplate(fi);
+					Assert.Equal(NBiometricStatus.Ok, engine.Verify(b, a));
+				}
+				using (NBuffer buffer = a.GetTemplateBuffer(iso, fmr, new NVersion(2, 0)))
+				using (var stream = new NMemoryStream(buffer))
+				using (NSubject fromStream = NSubject.FromStream(stream, iso, fmr))
+				{
+					b.SetTemplateBuffer(buffer, iso, fmr);
+					Assert.Equal(minutiae(a), minutiae(b));
+					Assert.Equal(minutiae(a), minutiae(fromStream));
+					File.WriteAllBytes(file, buffer.ToArray());
+				}
+				using (NSubject fromFile = NSubject.FromFile(file, iso, fmr))
+				{
+					Assert.Equal(minutiae(a), minutiae(fromFile));
+				}
+				File.WriteAllBytes(file, a.Save().ToArray());
+				using (NSubject saved = NSubject.FromFile(file))
+				{
+					Assert.Equal("a", saved.Id);
+					Assert.Equal(minutiae(a), minutiae(saved));
+				}
+				File.Delete(file);
+				Assert.ThrowsAny<FileNotFoundException>(() => NSubject.FromFile(file));
+				a.Clear();
+				Assert.Empty(a.Fingers);
+			}
+		}
+
 		// Statuses follow the input: no sample, a sample without an image, an unknown id, a missing id, a quality under
-		// the engine's threshold.
+		// the engine's threshold; a fresh engine reads each setting as its plain default.
 		[Fact]
 		public void StatusesFollowTheInput()
 		{
@@ -131,21 +186,45 @@ namespace Engine.Tests
 				Assert.Equal(NBiometricStatus.IdNotFound, engine.Verify(unknown));
 				Assert.Equal(NBiometricStatus.IdNotFound, engine.Delete("nobody"));
 				Assert.Equal(NBiometricStatus.InvalidId, engine.Enroll(noId));
+				Assert.Equal(0, engine.FingersQualityThreshold);
+				Assert.Equal(TimeSpan.Zero, engine.Timeout);
+				Assert.Equal(default(NMatchingSpeed), engine.FingersMatchingSpeed);
+				Assert.Null(engine.BiographicDataSchema);
 				engine.FingersQualityThreshold = 255;
 				Assert.Equal(NBiometricStatus.BadObject, engine.CreateTemplate(unknown));
 			}
 		}
 
-		// B8: the face is the area that differs from the image border; its attributes give the rectangle.
+		// B8: the face is the area that differs from the image border; its attributes give the rectangle. An iris's
+		// attributes give its outer boundary round that area and its inner one round the darkest part; a voice's give its
+		// sound level.
 		[Fact]
-		public void DetectFacesFindsTheFaceRectangle()
+		public void DetectionFindsTheFaceAndIrisAreasAndTheVoiceLevel()
 		{
 			using (var engine = new NBiometricEngine())
 			using (NImage image = CreateImage(100, 80, (x, y) => (byte)(x >= 30 && x < 70 && y >= 10 && y < 60 ? (x + y) % 7 * 20 : 250)))
 			using (NFace face = engine.DetectFaces(image))
+			using (NImage eye = CreateImage(120, 100, (x, y) => (byte)((x - 60) * (x - 60) + (y - 50) * (y - 50) < 100 ? 0 : (x - 60) * (x - 60) + (y - 50) * (y - 50) < 900 ? 90 + (x + y) % 5 * 10 : 230)))
+			using (NBuffer samples = new NBuffer(Enumerable.Range(0, 8000).SelectMany(i => BitConverter.GetBytes((short)(8000 * Math.Sin(i / 5.0)))).ToArray()))
+			using (NSoundBuffer sound = NSoundBuffer.FromData(NSoundFormat.Mono16S, 8000, 8000, samples))
+			using (NSubject subject = new NSubject())
+			using (NIris iris = new NIris { Image = eye })
+			using (NVoice voice = new NVoice())
 			{
 				var bounds = face.Objects.Single().BoundingRect;
 				Assert.Equal(new[] { 30, 10, 40, 50 }, new[] { bounds.X, bounds.Y, bounds.Width, bounds.Height });
+
+				voice.SetProperty("SoundBuffer", sound);
+				subject.Irises.Add(iris);
+				subject.Voices.Add(voice);
+				engine.CreateTemplate(subject);
+				NEAttributes attributes = iris.Objects.Single();
+				Assert.Equal(NBiometricType.Iris, attributes.BiometricType);
+				Assert.True(attributes.IsOuterBoundaryAvailable && attributes.IsInnerBoundaryAvailable);
+				Assert.Equal(new[] { 31, 21, 59, 59 }, new[] { attributes.BoundingRect.X, attributes.BoundingRect.Y, attributes.BoundingRect.Width, attributes.BoundingRect.Height });
+				Assert.Equal(new[] { 60, 41 }, new[] { attributes.InnerBoundaryPoints[0].X, attributes.InnerBoundaryPoints[0].Y });
+				Assert.InRange(voice.Objects.Single().SoundLevel, 0.17, 0.18);
+				Assert.True(voice.Objects.Single().IsVoiceDetected);
 			}
 		}
 

@@ -9,6 +9,7 @@ using Neurotec.Biometrics.Standards;
 using Neurotec.Biometrics.Standards.Gui;
 using Neurotec.Images;
 using Neurotec.IO;
+using Neurotec.Sound;
 using Xunit;
 
 namespace Gui.Tests
@@ -108,8 +109,8 @@ namespace Gui.Tests
 			}
 		}
 
-		// U4: the face the engine finds is drawn over its image with its frame; the iris and voice
-		// views take their objects and paint.
+		// U4: the face the engine finds is drawn over its image with its frame; the iris view draws the
+		// iris with the boundaries the engine finds; the voice view shows the level the engine finds.
 		[Fact]
 		public void BiometricViewsPaintTheirObjects()
 		{
@@ -123,16 +124,29 @@ namespace Gui.Tests
 				Assert.Equal(Color.Gray.ToArgb(), shot.GetPixel(2, 2).ToArgb());
 				Assert.Equal(Color.Green.ToArgb(), shot.GetPixel(frame.X, frame.Y + frame.Height / 2).ToArgb());
 			}
-			using (NIris iris = new NIris { Image = Image(200, 150, g => g.FillEllipse(Brushes.Black, 80, 55, 40, 40)) })
-			using (NIrisView view = new NIrisView { Size = new Size(200, 150), Iris = iris })
-			using (Bitmap shot = Paint(view))
-			{
-				Assert.Equal(Color.Black.ToArgb(), shot.GetPixel(100, 75).ToArgb());
-			}
+			using (NBiometricEngine engine = new NBiometricEngine())
+			using (NSubject subject = new NSubject())
+			using (NIris iris = new NIris { Image = Image(200, 150, g => { g.FillEllipse(Brushes.DarkSlateGray, 60, 35, 80, 80); g.FillEllipse(Brushes.Black, 85, 60, 30, 30); }) })
+			using (NBuffer samples = new NBuffer(Enumerable.Range(0, 8000).SelectMany(i => BitConverter.GetBytes((short)(8000 * Math.Sin(i / 5.0)))).ToArray()))
+			using (NSoundBuffer sound = NSoundBuffer.FromData(NSoundFormat.Mono16S, 8000, 8000, samples))
 			using (NVoice voice = new NVoice())
-			using (NVoiceView view = new NVoiceView { Size = new Size(200, 80), Voice = voice })
 			{
-				Paint(view).Dispose();
+				voice.SetProperty("SoundBuffer", sound);
+				subject.Irises.Add(iris);
+				subject.Voices.Add(voice);
+				engine.CreateTemplate(subject);
+				var pupilTop = iris.Objects.Single().InnerBoundaryPoints[0];
+				using (NIrisView view = new NIrisView { Size = new Size(200, 150), Iris = iris })
+				using (Bitmap shot = Paint(view))
+				{
+					Assert.Equal(Color.Black.ToArgb(), shot.GetPixel(100, 75).ToArgb());
+					Assert.True(RedNear(shot, pupilTop.X, pupilTop.Y));
+				}
+				using (NVoiceView view = new NVoiceView { Size = new Size(200, 80), Voice = voice })
+				{
+					Paint(view).Dispose();
+					Assert.Contains("Voice detected: Yes", view.Controls[0].Controls.OfType<Label>().Select(l => l.Text));
+				}
 			}
 		}
 

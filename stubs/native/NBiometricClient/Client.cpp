@@ -245,6 +245,15 @@ NResult CaptureAsync(HNObject hClient, HNObject hTarget, bool subject, HNObject 
 NBC_API NResult NBiometricClientCreate(HNObject *phBiometricClient)
 {
 	if (!phBiometricClient) return NStubErrorNull("phBiometricClient");
+	// the client's own settings that NBiometricClient reads by name (the engine's are declared by libNBiometrics.so)
+	static const bool declared = [] {
+		HNObject type = Type("NBiometricClient", "NBiometricEngine");
+		NStubTypeAddProperty(type, "CurrentBiometricCompletedTimeout", NStubTypeFind("NInt32"), 0);
+		NStubTypeAddProperty(type, "CustomDataSchema", Type("NBiographicDataSchema", "NObject"), 0);
+		NStubTypeAddProperty(type, "Fingers.CheckForDuplicatesWhenCapturing", NStubTypeFind("NBoolean"), 0);
+		return true;
+	}();
+	(void)declared;
 	HNObject h = NStubObjectCreate(Type("NBiometricClient", "NBiometricEngine"));
 	int32_t one = 1, all = -1;
 	HNCallback cb = nullptr;

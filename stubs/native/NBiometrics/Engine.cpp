@@ -2,20 +2,25 @@
  * Stand-in for the product's libNBiometrics.so (hand-written part): the biometric engine
  * (NBiometricEngine*: create template, enroll, identify, verify, verify offline, get, update,
  * delete, clear, count, list, detect faces, tasks and their async forms), the subject's template
- * buffer and the attribute values by id of the attributes it fills, written from the managed
- * callers in 008_NeurotecBiometrics/src and 011_Biometrics/src.
+ * (as a buffer, from standards records and files of one template format, and back), NSubject.Clear,
+ * the modality of samples and attributes and the attribute values by id of the attributes it fills,
+ * written from the managed callers in 008_NeurotecBiometrics/src and 011_Biometrics/src.
  * Not the product's algorithms: a plain, deterministic engine. An image is read on a 16 x 16 grid of
  * cells; each cell gives its mean, its gradient orientation and whether it is textured. A template
  * (NTemplate) holds one record per sample (NFRecord for fingers and palms, with a minutia at each
  * dark textured cell; NLRecord, NERecord, NSRecord for faces, irises, voices), each with those cell
  * features; two records score the share (0-100) of cells that agree, so the same image scores 100
- * and another image low. A face is the bounding box of the pixels that differ from the image border.
+ * and another image low. A face is the bounding box of the pixels that differ from the image border;
+ * an iris's outer boundary is the ellipse in that box, its inner one the ellipse round the pixels in
+ * it darker than halfway between its darkest pixel and its mean; a voice's sound level is the root
+ * mean square of its samples.
  * The engine works on any object whose type derives from NBiometricEngine (the client of
  * libNBiometricClient.so too): its gallery is kept in its store, list "Gallery.Id" (ids) beside list
  * "Gallery.Template" (template objects) in the same order, and each gallery change fires its event
- * "GalleryChanged" as proc(hEngine, param). Settings are the engine's named properties.
+ * "GalleryChanged" as proc(hEngine, param). Settings are the engine's named properties, each
+ * declared on its type with a zero, false or null default.
  */
-#include "NCoreStub.h"
+#include "Standards.h"
 #include "../NMedia/Media.h"
 #include <algorithm>
 #include <cmath>
@@ -25,11 +30,25 @@
 #include <string>
 #include <vector>
 
-#define BIO_API extern "C" NSTUB_EXPORT
-
 extern "C" NResult NValueCreateFromInt32(int32_t value, uint32_t attributes, HNObject *ph);
 extern "C" NResult NValueCreateFromObject(HNObject hType, HNObject hValue, uint32_t attributes, HNObject *ph);
 extern "C" NResult NBiometricStatusTypeOf(HNObject *phValue);
+extern "C" NResult NObjectReset(HNObject h);
+extern "C"
+{
+	// Standards*.cpp and the generated exports
+	NResult ANTemplateToNTemplate(HNObject h, uint32_t flags, HNObject *ph);
+	NResult FMCRecordToNFRecord(HNObject h, uint32_t flags, HNObject *ph);
+	NResult NSubjectToANTemplateN(HNObject hSubject, uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, HNObject *ph);
+	NResult NSubjectToFMRecordEx(HNObject hSubject, int32_t standard, uint16_t version, uint32_t flags, HNObject *ph);
+	NResult NSubjectToFMCRecord(HNObject hSubject, int32_t standard, uint16_t version, int32_t format, HNObject *ph);
+	NResult NSubjectToFIRecord(HNObject hSubject, int32_t standard, uint16_t version, HNObject *ph);
+	NResult NSubjectToFCRecord(HNObject hSubject, int32_t standard, uint16_t version, HNObject *ph);
+	NResult NSubjectToIIRecord(HNObject hSubject, int32_t standard, uint16_t version, HNObject *ph);
+	NResult NSubjectClearFingers(HNObject), NSubjectClearFaces(HNObject), NSubjectClearIrises(HNObject), NSubjectClearPalms(HNObject),
+		NSubjectClearVoices(HNObject), NSubjectClearSignatures(HNObject), NSubjectClearRelatedSubjects(HNObject), NSubjectClearMissingFingers(HNObject),
+		NSubjectClearMissingEyes(HNObject);
+}
 
 namespace nbe
 {
@@ -183,7 +202,58 @@ namespace nbe
 	}
 
 	HNObject Type(const char *name, const char *base) { return NStubTypeDefine(name, base); }
-	HNObject EngineType() { return Type("NBiometricEngine", "NObject"); }
+	// The settings that NBiometricEngine reads by name (008_NeurotecBiometrics/src/NBiometricEngine.cs), declared on
+	// its type by value type, so that a fresh engine reads each as zero, false or null until it is set; enums read
+	// as their zero member.
+	void DeclareSettings(HNObject type)
+	{
+		static const char *const settings[][2] = {
+			{ "NBoolean", "Faces.CheckIcaoCompliance Faces.CreateThumbnailImage Faces.DetectAllFeaturePoints Faces.DetectLiveness "
+				"Faces.DetectProperties Faces.DetermineAge Faces.DetermineGender Faces.IcaoRemoveBackground Faces.IcaoRemoveRedEye "
+				"Fingers.CalculateNfiq Fingers.CalculateNfiq2 Fingers.CalculateNfiq21 Fingers.DetectLiveness Fingers.DeterminePatternClass "
+				"Fingers.FastExtraction Fingers.ReturnBinarizedImage Irises.DetectCosmeticLenses Irises.DetectLiveness Irises.DetectPosition "
+				"Irises.FastExtraction Matching.FirstResultOnly Matching.WithDetails Palms.ReturnBinarizedImage Voices.ExtractTextDependentFeatures "
+				"Voices.ExtractTextIndependentFeatures Voices.MatchTextDependentFeatures Voices.MatchTextIndependentFeatures" },
+			{ "NUInt8", "Faces.AdditionalFacesConfidenceThreshold Faces.ConfidenceThreshold Faces.LivenessConfidenceThreshold Faces.LivenessThreshold "
+				"Faces.PassiveLivenessSensitivityThreshold Faces.QualityThreshold Faces.TokenQualityThreshold Fingers.LivenessConfidenceThreshold "
+				"Fingers.QualityThreshold Irises.ConfidenceThreshold Irises.LivenessConfidenceThreshold Irises.QualityThreshold Palms.QualityThreshold" },
+			{ "NInt32", "Faces.LivenessBlinkTimeout Faces.MinimalInterOcularDistance Faces.ThumbnailImageWidth Faces.TokenImageWidth "
+				"Fingers.MinimalMinutiaCount Matching.MaximalResultCount Matching.Threshold MaximalThreadCount Voices.MaximalPauseDurationRaw "
+				"Faces.MatchingSpeed Fingers.MatchingSpeed Irises.MatchingSpeed Palms.MatchingSpeed Faces.ExtractionScenario Fingers.ExtractionScenario "
+				"Irises.ExtractionScenario Palms.ExtractionScenario Faces.TemplateSize Fingers.TemplateSize Irises.TemplateSize Palms.TemplateSize "
+				"Voices.TemplateSize Faces.LivenessMode Matching.Scenario BiometricTemplateFormat" },
+			{ "NSingle", "Faces.MaximalRoll Faces.MaximalYaw Fingers.MaximalRotation Irises.MaximalRotation Palms.MaximalRotation" },
+			{ "NInt64", "Voices.MaximalLoadedFileSize" },
+			{ "NTimeSpan", "Timeout" },
+			{ "NString", "SelectedGalleryId" },
+			{ "NBiographicDataSchema", "BiographicDataSchema" } };
+		for (auto &group : settings)
+		{
+			HNObject valueType = NStubTypeFind(group[0]);
+			if (!valueType) valueType = Type(group[0], "NObject");
+			for (const char *p = group[1]; *p;)
+			{
+				const char *end = strchr(p, ' ');
+				std::string name = end ? std::string(p, end) : std::string(p);
+				NStubTypeAddProperty(type, name.c_str(), valueType, 0);
+				p = end ? end + 1 : p + name.size();
+			}
+		}
+	}
+
+	HNObject EngineType()
+	{
+		static HNObject type = [] {
+			HNObject t = Type("NBiometricEngine", "NObject");
+			DeclareSettings(t);
+			return t;
+		}();
+		return type;
+	}
+
+	// The engine's settings are declared when the library loads: a client (an engine of libNBiometricClient.so) may
+	// read them before any engine call.
+	__attribute__((constructor)) void DeclareEngineType() { EngineType(); }
 
 	// A setting of the engine, or its default when the engine has none stored.
 	int32_t Setting(HNObject hEngine, const char *name, int32_t defaultValue)
@@ -230,6 +300,86 @@ namespace nbe
 		return N_OK;
 	}
 
+	// The sound level of a voice: the root mean square of its samples as values in [-1, 1] (NMedia's conversion to 64F).
+	NResult SoundLevel(HNObject hSound, double *pLevel)
+	{
+		auto getFormat = (NResult (*)(HNObject, uint32_t *))Media("NSoundBufferGetSoundFormat");
+		auto getLength = (NResult (*)(HNObject, int32_t *))Media("NSoundBufferGetLength");
+		auto getRate = (NResult (*)(HNObject, int32_t *))Media("NSoundBufferGetSampleRate");
+		auto copyTo = (NResult (*)(HNObject, uint32_t, int32_t, int32_t, HNObject, int32_t, uint32_t))Media("NSoundBufferCopyToDataN");
+		if (!getFormat || !getLength || !getRate || !copyTo) return NStubError(N_E_DLL_NOT_FOUND, "The media stand-in (libNMedia.so) is not beside libNBiometrics.so");
+		uint32_t format = 0;
+		int32_t length = 0, rate = 0;
+		NResult r;
+		if ((r = getFormat(hSound, &format)) < 0 || (r = getLength(hSound, &length)) < 0 || (r = getRate(hSound, &rate)) < 0) return r;
+		size_t n = (size_t)std::max(length, 0) * nmedia::FmtChannels(format);
+		HNObject buffer = NStubBufferCreate(nullptr, std::max<size_t>(n, 1) * sizeof(double));
+		uint32_t float64 = (format & 0xFF) | ((uint32_t)nmedia::FmtChannels(format) << 12) | (nmedia::CF_FLOAT << 16) | (6u << 20);
+		double sum = 0;
+		if ((r = copyTo(hSound, float64, rate, length, buffer, 0, 0)) >= 0)
+		{
+			const double *p = (const double *)NStubBufferPtr(buffer, nullptr);
+			for (size_t i = 0; i < n; i++) sum += p[i] * p[i];
+		}
+		NObjectUnref(buffer);
+		*pLevel = n ? std::sqrt(sum / n) : 0;
+		return r;
+	}
+
+	// An ellipse of 32 points in the rectangle, from its top clockwise.
+	void AddEllipse(HNObject hAttributes, const char *list, Rect a)
+	{
+		for (int i = 0; i < 32; i++)
+		{
+			double t = i * 2 * M_PI / 32;
+			double rx = (a.width - 1) / 2.0, ry = (a.height - 1) / 2.0;
+			int32_t point[2] = { (int32_t)std::lround(a.x + rx + rx * std::sin(t)), (int32_t)std::lround(a.y + ry - ry * std::cos(t)) };
+			NStubListInsert(hAttributes, list, -1, NSK_BLOB, point, sizeof(point));
+		}
+	}
+
+	// The boundaries of an iris: the outer one round the area that differs from the image border (as a face is found), the
+	// inner one (the pupil) round the pixels in it darker than halfway between its darkest pixel and its mean.
+	void IrisBoundaries(const Gray &g, HNObject hAttributes)
+	{
+		Rect outer, inner{ 0, 0, 0, 0 };
+		NBool found = FindFace(g, &outer);
+		if (found)
+		{
+			double mean = 0;
+			int darkest = 255;
+			for (int32_t y = outer.y; y < outer.y + outer.height; y++)
+				for (int32_t x = outer.x; x < outer.x + outer.width; x++)
+				{
+					mean += g.At(x, y);
+					darkest = std::min(darkest, (int)g.At(x, y));
+				}
+			mean /= (double)outer.width * outer.height;
+			int32_t left = outer.x + outer.width, top = outer.y + outer.height, right = -1, bottom = -1;
+			for (int32_t y = outer.y; y < outer.y + outer.height; y++)
+				for (int32_t x = outer.x; x < outer.x + outer.width; x++)
+					if (g.At(x, y) < (darkest + mean) / 2)
+					{
+						left = std::min(left, x), right = std::max(right, x);
+						top = std::min(top, y), bottom = std::max(bottom, y);
+					}
+			if (right >= left) inner = Rect{ left, top, right - left + 1, bottom - top + 1 };
+			NStubSet(hAttributes, "BoundingRect", NSK_BLOB, &outer, sizeof(outer));
+			AddEllipse(hAttributes, "OuterBoundaryPoint", outer);
+			if (inner.width) AddEllipse(hAttributes, "InnerBoundaryPoint", inner);
+		}
+		NBool innerFound = found && inner.width > 0;
+		NStubSet(hAttributes, "OuterBoundaryAvailable", NSK_BOOL, &found, sizeof(found));
+		NStubSet(hAttributes, "InnerBoundaryAvailable", NSK_BOOL, &innerFound, sizeof(innerFound));
+	}
+
+	// The attributes of a sample, each sample's only object.
+	void SetAttributes(HNObject hBiometric, HNObject hAttributes)
+	{
+		NStubListClear(hBiometric, "Object");
+		NStubListInsert(hBiometric, "Object", -1, NSK_OBJ, &hAttributes, 0);
+	}
+
 	// One record of a sample: its features and status; NULL record when the status is not Ok.
 	NResult MakeRecord(HNObject hEngine, const Modality &m, HNObject hBiometric, int32_t *pStatus, HNObject *phRecord)
 	{
@@ -252,7 +402,20 @@ namespace nbe
 		Rect area{ 0, 0, 0, 0 };
 		NResult r = voice ? VoiceFeatures(source, f) : ToGray(source, g);
 		if (r < 0) return r;
-		if (!voice)
+		if (voice)
+		{
+			// NSAttributes: the sound level, and voice detected from a level of 0.02 (-34 dB) up
+			double level = 0;
+			if ((r = SoundLevel(source, &level)) < 0) return r;
+			HNObject attributes = NStubObjectCreate(Type("NSAttributes", "NBiometricAttributes"));
+			NBool detected = level >= 0.02;
+			NStubSet(attributes, "SoundLevel", NSK_F64, &level, sizeof(level));
+			NStubSet(attributes, "VoiceDetected", NSK_BOOL, &detected, sizeof(detected));
+			SetI32(attributes, "Status", BsOk);
+			SetAttributes(hBiometric, attributes);
+			NObjectUnref(attributes);
+		}
+		else
 		{
 			area = Rect{ 0, 0, (int32_t)g.width, (int32_t)g.height };
 			bool face = strcmp(m.list, "Face") == 0;
@@ -279,8 +442,8 @@ namespace nbe
 					NStubSet(attributes, "NoseTip", NSK_BLOB, &nose, sizeof(nose));
 					NStubSet(attributes, "MouthCenter", NSK_BLOB, &mouth, sizeof(mouth));
 				}
-				NStubListClear(hBiometric, "Object");
-				NStubListInsert(hBiometric, "Object", -1, NSK_OBJ, &attributes, 0);
+				else IrisBoundaries(g, attributes);
+				SetAttributes(hBiometric, attributes);
 				NObjectUnref(attributes);
 			}
 			if (textured * 10 < Grid * Grid)
@@ -1002,6 +1165,266 @@ BIO_API NResult NSubjectSetTemplateBuffer(HNObject hSubject, HNObject hValue)
 	SetObj(hSubject, "Template", t);
 	NObjectUnref(t);
 	return N_OK;
+}
+
+/* The subject from files, streams and buffers of one template format, and its template in such a format. A format is a
+   CBEFF BDB format owner and type: Neurotechnologija's NTemplate (its NCore save format) or a standards record, saved in
+   the NCore format as the standards files save it. A record becomes the subject's template as the standards conversions
+   make finger records of minutiae (ANTemplate Type-9, FMRecord, FMCRecord) and as CreateTemplate makes records of the
+   images of FIRecord, FCRecord and IIRecord; a CBEFF record through the record its BDB holds (a group's first). */
+namespace nbe
+{
+	struct Format { uint16_t owner, type; StdTypeOfProc record; int standard; };
+	const Format Formats[] = {
+		{ 0x0031, 0x0000, NTemplateTypeOf, 0 }, { 0x001B, 0x8013, ANTemplateTypeOf, 0 },
+		{ 0x0101, 0x0002, FMRecordTypeOf, StdBdifIso }, { 0x001B, 0x0202, FMRecordTypeOf, StdBdifAnsi },
+		{ 0x0101, 0x0004, FMCRecordTypeOf, StdBdifIso }, { 0x0101, 0x0006, FMCRecordTypeOf, StdBdifIso },
+		{ 0x0101, 0x0007, FIRecordTypeOf, StdBdifIso }, { 0x001B, 0x0401, FIRecordTypeOf, StdBdifAnsi },
+		{ 0x0101, 0x0008, FCRecordTypeOf, StdBdifIso }, { 0x001B, 0x0501, FCRecordTypeOf, StdBdifAnsi },
+		{ 0x0101, 0x0009, IIRecordTypeOf, StdBdifIso }, { 0x001B, 0x0601, IIRecordTypeOf, StdBdifAnsi } };
+
+	NResult FindFormat(uint16_t owner, uint16_t type, const Format **ppFormat)
+	{
+		for (const Format &f : Formats)
+			if (f.owner == owner && f.type == type)
+			{
+				*ppFormat = &f;
+				return N_OK;
+			}
+		return NStubErrorParam(N_E_ARGUMENT, "formatType", "Template format %04X:%04X is not supported", owner, type);
+	}
+
+	bool IsA(HNObject h, StdTypeOfProc typeOf)
+	{
+		HNObject type = nullptr;
+		return typeOf(&type) >= 0 && NStubTypeIs(NStubObjectType(h), type);
+	}
+
+	NResult RecordTemplate(HNObject hRecord, int depth, HNObject *phTemplate);
+
+	// The template of the record a CBEFF record's BDB holds.
+	NResult CbeffTemplate(HNObject hRecord, int depth, HNObject *phTemplate)
+	{
+		std::vector<HNObject> children = StdItems(hRecord, "Record");
+		NResult r;
+		if (!children.empty()) r = depth < 8 ? RecordTemplate(children[0], depth + 1, phTemplate) : NStubError(N_E_FORMAT, "The CBEFF records are nested too deep");
+		else
+		{
+			uint32_t format = (uint32_t)NStubGetI64(hRecord, "BdbFormat");
+			HNObject bdb = NStubGetObj(hRecord, "BdbBuffer"), rec = nullptr;
+			const Format *f = nullptr;
+			size_t size = 0;
+			const void *data = bdb ? NStubBufferPtr(bdb, &size) : nullptr;
+			if ((r = FindFormat(format >> 16, format & 0xFFFF, &f)) >= 0 && (r = StdLoad(f->record, data ? data : "", size, nullptr, &rec)) >= 0)
+				r = RecordTemplate(rec, depth + 1, phTemplate);
+			NObjectUnref(rec);
+		}
+		StdRelease(children);
+		return r;
+	}
+
+	NResult RecordTemplate(HNObject hRecord, int depth, HNObject *phTemplate)
+	{
+		*phTemplate = nullptr;
+		if (IsA(hRecord, NTemplateTypeOf)) return NStubObjectClone(hRecord, phTemplate);
+		if (IsA(hRecord, ANTemplateTypeOf)) return ANTemplateToNTemplate(hRecord, 0, phTemplate);
+		if (IsA(hRecord, CbeffRecordTypeOf)) return CbeffTemplate(hRecord, depth, phTemplate);
+		std::vector<HNObject> fingers;
+		if (IsA(hRecord, FMRecordTypeOf))
+		{
+			std::vector<HNObject> views = StdItems(hRecord, "FingerView");
+			for (HNObject view : views) fingers.push_back(StdFmrViewToNF(hRecord, view));
+			StdRelease(views);
+		}
+		else if (IsA(hRecord, FMCRecordTypeOf))
+		{
+			HNObject nf = nullptr;
+			NResult r = FMCRecordToNFRecord(hRecord, 0, &nf);
+			if (r < 0) return r;
+			fingers.push_back(nf);
+		}
+		if (!fingers.empty())
+		{
+			*phTemplate = StdNewNTemplate(fingers);
+			StdRelease(fingers);
+			return *phTemplate ? N_OK : NStubError(N_E_OUT_OF_MEMORY, nullptr);
+		}
+		// the record's images (list, sample list) as the samples of a subject of its own
+		static const struct { StdTypeOfProc record; const char *items, *samples; } images[] = {
+			{ FIRecordTypeOf, "FingerView", "Finger" }, { FCRecordTypeOf, "FaceImage", "Face" }, { IIRecordTypeOf, "IrisImage", "Iris" } };
+		const char *list = nullptr, *samples = nullptr;
+		for (auto &kind : images)
+			if (IsA(hRecord, kind.record)) list = kind.items, samples = kind.samples;
+		if (!samples) return NStubError(N_E_ARGUMENT, "A %s does not convert to a template", NStubTypeName(NStubObjectType(hRecord)));
+		HNObject subject = NStubObjectCreate(Type("NSubject", "NExpandableObject"));
+		std::vector<HNObject> items = StdItems(hRecord, list);
+		NResult r = N_OK;
+		for (size_t i = 0; i < items.size() && r >= 0; i++)
+		{
+			HNObject image = nullptr, sample = NStubObjectCreate(Type((std::string("N") + samples).c_str(), "NBiometric"));
+			if ((r = StdDecodeImage(NStubGetObj(items[i], "ImageData"), &image)) >= 0)
+			{
+				SetObj(sample, "Image", image);
+				r = NStubListInsert(subject, samples, -1, NSK_OBJ, &sample, 0);
+			}
+			NObjectUnref(image);
+			NObjectUnref(sample);
+		}
+		int32_t status = BsNone;
+		if (r >= 0 && (r = CreateTemplate(nullptr, subject, &status)) >= 0)
+		{
+			HNObject t = NStubGetObj(subject, "Template");
+			if (status != BsOk || !t) r = NStubError(N_E_INVALID_OPERATION, "The record's images make no template (status %d)", status);
+			else
+			{
+				NObjectRef(t);
+				*phTemplate = t;
+			}
+		}
+		StdRelease(items);
+		NObjectUnref(subject);
+		return r;
+	}
+
+	NResult SetTemplateFrom(HNObject hSubject, HNObject hRecord, StdTypeOfProc typeOf)
+	{
+		HNObject type = nullptr, t = nullptr;
+		typeOf(&type);
+		NResult r = CheckSubject(hSubject, "hSubject");
+		if (r < 0 || (r = NStubCheckObject(hRecord, type, "hValue")) < 0) return r;
+		std::lock_guard<std::recursive_mutex> g(lock);
+		if ((r = RecordTemplate(hRecord, 0, &t)) >= 0) SetObj(hSubject, "Template", t);
+		NObjectUnref(t);
+		return r;
+	}
+
+	// A new subject whose template is the record of the format in the bytes.
+	NResult SubjectFromBytes(const std::string &data, uint16_t owner, uint16_t type, size_t *pRead, HNObject *phSubject)
+	{
+		if (!phSubject) return NStubErrorNull("hSubject");
+		const Format *f = nullptr;
+		HNObject rec = nullptr, t = nullptr;
+		NResult r = FindFormat(owner, type, &f);
+		if (r >= 0 && (r = StdLoad(f->record, data.data(), data.size(), pRead, &rec)) >= 0 && (r = RecordTemplate(rec, 0, &t)) >= 0)
+		{
+			*phSubject = NStubObjectCreate(Type("NSubject", "NExpandableObject"));
+			SetObj(*phSubject, "Template", t);
+		}
+		NObjectUnref(rec);
+		NObjectUnref(t);
+		return r;
+	}
+
+	// The modality of a sample or of its attributes: the one stored, else that of its type.
+	NResult ModalityOf(HNObject h, const char *param, int32_t *pValue)
+	{
+		static const std::pair<const char *, int32_t> types[] = { { "NFinger", 0x8 }, { "NFace", 0x2 }, { "NIris", 0x10 }, { "NPalm", 0x20000 },
+			{ "NVoice", 0x4 }, { "NSignature", 0x80 }, { "NFAttributes", 0x8 }, { "NLAttributes", 0x2 }, { "NEAttributes", 0x10 },
+			{ "NSAttributes", 0x4 }, { "NAAttributes", 0x80 } };
+		NResult r = NStubCheckObject(h, nullptr, param);
+		if (r < 0) return r;
+		if (!pValue) return NStubErrorNull("value");
+		*pValue = NStubGetI32(h, "BiometricType");
+		for (HNObject t = NStubObjectType(h); t && !*pValue; t = NStubTypeBase(t))
+			for (auto &type : types)
+				if (strcmp(NStubTypeName(t), type.first) == 0) *pValue = type.second;
+		return N_OK;
+	}
+}
+
+BIO_API NResult NBiometricGetBiometricType(HNObject hBiometric, int32_t *pValue) { return ModalityOf(hBiometric, "hBiometric", pValue); }
+BIO_API NResult NBiometricAttributesGetBiometricType(HNObject hAttributes, int32_t *pValue) { return ModalityOf(hAttributes, "hAttributes", pValue); }
+
+BIO_API NResult NSubjectSetTemplateAN(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, ANTemplateTypeOf); }
+BIO_API NResult NSubjectSetTemplateFM(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, FMRecordTypeOf); }
+BIO_API NResult NSubjectSetTemplateFMC(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, FMCRecordTypeOf); }
+BIO_API NResult NSubjectSetTemplateFI(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, FIRecordTypeOf); }
+BIO_API NResult NSubjectSetTemplateFC(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, FCRecordTypeOf); }
+BIO_API NResult NSubjectSetTemplateII(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, IIRecordTypeOf); }
+BIO_API NResult NSubjectSetTemplateCbeff(HNObject hSubject, HNObject hValue) { return SetTemplateFrom(hSubject, hValue, CbeffRecordTypeOf); }
+
+BIO_API NResult NSubjectSetTemplateBufferWithFormat(HNObject hSubject, HNObject hValue, uint16_t formatOwner, uint16_t formatType)
+{
+	NResult r = CheckSubject(hSubject, "hSubject");
+	if (r < 0) return r;
+	if (!hValue) return NStubErrorNull("hValue");
+	size_t size = 0;
+	const void *data = NStubBufferPtr(hValue, &size);
+	HNObject s = nullptr;
+	std::lock_guard<std::recursive_mutex> g(lock);
+	if ((r = SubjectFromBytes(std::string(data ? (const char *)data : "", size), formatOwner, formatType, nullptr, &s)) >= 0)
+		SetObj(hSubject, "Template", NStubGetObj(s, "Template"));
+	NObjectUnref(s);
+	return r;
+}
+
+// The subject's template as the record of the format (made by the subject's To* conversions), saved.
+BIO_API NResult NSubjectGetTemplateBufferWithFormatEx(HNObject hSubject, uint16_t formatOwner, uint16_t formatType, uint16_t version, HNObject *phValue)
+{
+	NResult r = CheckSubject(hSubject, "hSubject");
+	if (r < 0) return r;
+	if (!phValue) return NStubErrorNull("hValue");
+	const Format *f = nullptr;
+	if ((r = FindFormat(formatOwner, formatType, &f)) < 0) return r;
+	if (f->record == NTemplateTypeOf) return NSubjectGetTemplateBuffer(hSubject, phValue);
+	HNObject rec = nullptr;
+	if (f->record == ANTemplateTypeOf) r = NSubjectToANTemplateN(hSubject, version, nullptr, nullptr, nullptr, nullptr, &rec);
+	else if (f->record == FMRecordTypeOf) r = NSubjectToFMRecordEx(hSubject, f->standard, version, 0, &rec);
+	else if (f->record == FMCRecordTypeOf) r = NSubjectToFMCRecord(hSubject, f->standard, version, formatType == 0x0004 ? 1 /* NormalSize */ : 0, &rec);
+	else if (f->record == FIRecordTypeOf) r = NSubjectToFIRecord(hSubject, f->standard, version, &rec);
+	else if (f->record == FCRecordTypeOf) r = NSubjectToFCRecord(hSubject, f->standard, version, &rec);
+	else r = NSubjectToIIRecord(hSubject, f->standard, version, &rec);
+	if (r >= 0) r = StdSaveToBuffer(rec, phValue);
+	NObjectUnref(rec);
+	return r;
+}
+
+BIO_API NResult NSubjectCreateFromFileN(HNString hFileName, uint32_t flags, HNObject *phSubject)
+{
+	if (!hFileName) return NStubErrorNull("hFileName");
+	if (!phSubject) return NStubErrorNull("hSubject");
+	std::string data;
+	NResult r = StdReadFile(NStubStringUtf8(hFileName, nullptr), data);
+	return r < 0 ? r : NStubObjectCreateFromMemory(Type("NSubject", "NExpandableObject"), data.data(), data.size(), flags, nullptr, phSubject);
+}
+
+BIO_API NResult NSubjectCreateFromFileWithFormatN(HNString hFileName, uint16_t formatOwner, uint16_t formatType, uint32_t, HNObject *phSubject)
+{
+	if (!hFileName) return NStubErrorNull("hFileName");
+	std::string data;
+	NResult r = StdReadFile(NStubStringUtf8(hFileName, nullptr), data);
+	return r < 0 ? r : SubjectFromBytes(data, formatOwner, formatType, nullptr, phSubject);
+}
+
+BIO_API NResult NSubjectCreateFromStreamWithFormat(HNObject hStream, uint16_t formatOwner, uint16_t formatType, uint32_t, HNObject *phSubject)
+{
+	std::string data;
+	NResult r = StdReadStream(hStream, data);
+	return r < 0 ? r : SubjectFromBytes(data, formatOwner, formatType, nullptr, phSubject);
+}
+
+BIO_API NResult NSubjectCreateFromMemoryWithFormatN(HNObject hBuffer, uint16_t formatOwner, uint16_t formatType, uint32_t, size_t *pSize, HNObject *phSubject)
+{
+	if (!hBuffer) return NStubErrorNull("hBuffer");
+	size_t size = 0;
+	const void *data = NStubBufferPtr(hBuffer, &size);
+	return SubjectFromBytes(std::string(data ? (const char *)data : "", size), formatOwner, formatType, pSize, phSubject);
+}
+
+BIO_API NResult NSubjectCreateFromMemoryWithFormat(const void *buffer, size_t bufferSize, uint16_t formatOwner, uint16_t formatType, uint32_t, size_t *pSize, HNObject *phSubject)
+{
+	if (!buffer) return NStubErrorNull("buffer");
+	return SubjectFromBytes(std::string((const char *)buffer, bufferSize), formatOwner, formatType, pSize, phSubject);
+}
+
+// Clears every sample list (each firing its change event) and then every other field.
+BIO_API NResult NSubjectClear(HNObject hSubject)
+{
+	NResult r = CheckSubject(hSubject, "hSubject");
+	for (auto clear : { NSubjectClearFingers, NSubjectClearFaces, NSubjectClearIrises, NSubjectClearPalms, NSubjectClearVoices, NSubjectClearSignatures,
+		NSubjectClearRelatedSubjects, NSubjectClearMissingFingers, NSubjectClearMissingEyes })
+		if (r >= 0) r = clear(hSubject);
+	return r < 0 ? r : NObjectReset(hSubject);
 }
 
 /* Attribute values by id of the attributes the engine fills (lists "AttributeId", "AttributeValue" and

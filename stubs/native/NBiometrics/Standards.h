@@ -56,11 +56,19 @@ NResult StdANAddRecord(HNObject hTemplate, int number, HNObject *phRecord);
 NResult StdEncodeImage(HNObject hImage, int32_t compression, HNObject *phBuffer);
 NResult StdDecodeImage(HNObject hBuffer, HNObject *phImage);
 
+// The bytes of a file (N_E_FILE_NOT_FOUND when it cannot be opened) and the rest of a stream (StandardsAN.cpp).
+NResult StdReadFile(const char *fileName, std::string &data);
+NResult StdReadStream(HNObject hStream, std::string &data);
+// An NTemplate whose Fingers NFTemplate holds the finger records (StandardsAN.cpp).
+HNObject StdNewNTemplate(const std::vector<HNObject> &nfRecords);
+
 // Finger conversions (StandardsBdif.cpp): NFRecord <-> FmrFingerView / FMCRecord item lists.
 void StdNFToFmr(HNObject nf, HNObject target, int standard);
 void StdFmrToNF(HNObject source, int standard, HNObject nf);
 HNObject StdNewNFRecord(uint16_t width, uint16_t height, uint16_t horzResolution, uint16_t vertResolution);
 HNObject StdNewFMRecord(int standard, uint16_t version, const std::vector<HNObject> &nfRecords);
+// The NFRecord of one finger view of an FMRecord.
+HNObject StdFmrViewToNF(HNObject hFM, HNObject hView);
 // The NFRecords of an NTemplate (its Fingers NFTemplate), each +1.
 std::vector<HNObject> StdTemplateFingers(HNObject hNTemplate);
 

@@ -93,6 +93,48 @@ NResult StdLoad(StdTypeOfProc typeOf, const void *data, size_t size, size_t *pRe
 	return r;
 }
 
+NResult StdReadFile(const char *fileName, std::string &data)
+{
+	FILE *f = fopen(fileName, "rb");
+	if (!f) return NStubError(N_E_FILE_NOT_FOUND, "Could not find file '%s'", fileName);
+	char chunk[65536];
+	size_t got;
+	while ((got = fread(chunk, 1, sizeof(chunk), f)) > 0) data.append(chunk, got);
+	fclose(f);
+	return N_OK;
+}
+
+NResult StdReadStream(HNObject hStream, std::string &data)
+{
+	if (!hStream) return NStubErrorNull("hStream");
+	char chunk[4096];
+	size_t got = 0;
+	do
+	{
+		NResult r = NStubStreamRead(hStream, chunk, sizeof(chunk), &got);
+		if (r < 0) return r;
+		data.append(chunk, got);
+	} while (got > 0);
+	return N_OK;
+}
+
+HNObject StdNewNTemplate(const std::vector<HNObject> &nfRecords)
+{
+	HNObject t = StdNew(NTemplateTypeOf), fingers = NULL;
+	for (size_t i = 0; t && i < nfRecords.size(); i++)
+	{
+		if (!fingers && !(fingers = StdNew(NFTemplateTypeOf))) break;
+		StdAppend(fingers, "Record", nfRecords[i]);
+	}
+	if (fingers)
+	{
+		NStubSet(t, "Fingers", NSK_OBJ, &fingers, sizeof(fingers));
+		NStubObjectSetOwner(fingers, t);
+		NObjectUnref(fingers);
+	}
+	return t;
+}
+
 std::vector<HNObject> StdTemplateFingers(HNObject hNTemplate)
 {
 	std::vector<HNObject> out;
@@ -293,17 +335,6 @@ namespace
 		return nf;
 	}
 
-	NResult ReadAll(const char *fileName, std::string &data)
-	{
-		FILE *f = fopen(fileName, "rb");
-		if (!f) return NStubError(N_E_FILE_NOT_FOUND, "Could not find file '%s'", fileName);
-		char chunk[65536];
-		size_t got;
-		while ((got = fread(chunk, 1, sizeof(chunk), f)) > 0) data.append(chunk, got);
-		fclose(f);
-		return N_OK;
-	}
-
 	NResult GetListItem(HNObject h, const char *param, const char *name, int32_t index, HNObject *ph)
 	{
 		NResult r = NStubCheckObject(h, NULL, param);
@@ -418,23 +449,15 @@ BIO_API NResult ANTemplateCreateFromFileEx2N(HNString hFileName, uint32_t, HNObj
 {
 	if (!hFileName) return NStubErrorNull("hFileName");
 	std::string data;
-	NResult r = ReadAll(Str(hFileName).c_str(), data);
+	NResult r = StdReadFile(Str(hFileName).c_str(), data);
 	return r < 0 ? r : StdLoad(ANTemplateTypeOf, data.data(), data.size(), NULL, ph);
 }
 
 BIO_API NResult ANTemplateCreateFromStreamEx2(HNObject hStream, uint32_t, HNObject *ph)
 {
-	if (!hStream) return NStubErrorNull("hStream");
 	std::string data;
-	char chunk[4096];
-	size_t got = 0;
-	do
-	{
-		NResult r = NStubStreamRead(hStream, chunk, sizeof(chunk), &got);
-		if (r < 0) return r;
-		data.append(chunk, got);
-	} while (got > 0);
-	return StdLoad(ANTemplateTypeOf, data.data(), data.size(), NULL, ph);
+	NResult r = StdReadStream(hStream, data);
+	return r < 0 ? r : StdLoad(ANTemplateTypeOf, data.data(), data.size(), NULL, ph);
 }
 
 BIO_API NResult ANTemplateSaveToMemoryN(HNObject h, int32_t, uint32_t, HNObject *phBuffer)
@@ -546,8 +569,7 @@ BIO_API NResult ANTemplateAddType9RecordFromFMRecord(HNObject h, HNObject hFM, u
 	if (fingerViewIndex >= count) return NStubErrorIndex("fingerViewIndex", fingerViewIndex, count);
 	HNObject view = NULL;
 	NStubListGet(hFM, "FingerView", fingerViewIndex, NSK_OBJ, &view, sizeof(view));
-	HNObject nf = StdNewNFRecord(NStubGetI32(hFM, "SizeX"), NStubGetI32(hFM, "SizeY"), 500, 500);
-	StdFmrToNF(view, NStubGetI32(hFM, "Standard"), nf);
+	HNObject nf = StdFmrViewToNF(hFM, view);
 	NObjectUnref(view);
 	r = AddType9FromNF(h, 1, nf, ph);
 	NObjectUnref(nf);
@@ -567,24 +589,16 @@ BIO_API NResult ANTemplateToNTemplate(HNObject h, uint32_t, HNObject *ph)
 	NResult r = NStubCheckObject(h, NULL, "hTemplate");
 	if (r < 0) return r;
 	if (!ph) return NStubErrorNull("hNTemplate");
-	HNObject t = StdNew(NTemplateTypeOf), fingers = NULL;
-	if (!t) return NStubError(N_E_OUT_OF_MEMORY, NULL);
-	std::vector<HNObject> records = StdItems(h, "Record");
+	std::vector<HNObject> records = StdItems(h, "Record"), nfs;
 	for (HNObject rec : records)
 	{
-		if (NStubGetI32(rec, "RecordType") != 9) continue;
-		if (!fingers) fingers = StdNew(NFTemplateTypeOf);
-		HNObject nf = Type9ToNF(rec);
-		if (nf) StdAppend(fingers, "Record", nf);
-		NObjectUnref(nf);
+		HNObject nf = NStubGetI32(rec, "RecordType") == 9 ? Type9ToNF(rec) : NULL;
+		if (nf) nfs.push_back(nf);
 	}
+	HNObject t = StdNewNTemplate(nfs);
 	StdRelease(records);
-	if (fingers)
-	{
-		NStubSet(t, "Fingers", NSK_OBJ, &fingers, sizeof(fingers));
-		NStubObjectSetOwner(fingers, t);
-		NObjectUnref(fingers);
-	}
+	StdRelease(nfs);
+	if (!t) return NStubError(N_E_OUT_OF_MEMORY, NULL);
 	*ph = t;
 	return N_OK;
 }

@@ -153,6 +153,13 @@ HNObject StdNewFMRecord(int standard, uint16_t version, const std::vector<HNObje
 	return fm;
 }
 
+HNObject StdFmrViewToNF(HNObject hFM, HNObject hView)
+{
+	HNObject nf = StdNewNFRecord(NStubGetI32(hFM, "SizeX"), NStubGetI32(hFM, "SizeY"), 500, 500);
+	if (nf) StdFmrToNF(hView, NStubGetI32(hFM, "Standard"), nf);
+	return nf;
+}
+
 // ---- FMRecord ----
 
 BIO_API NResult FMRecordCreateFromMemoryN(HNObject hBuffer, uint32_t, int32_t, size_t *pSize, HNObject *ph)

@@ -279,18 +279,11 @@ BIO_API NResult CbeffRecordCreateFromMemoryNEx(HNObject hBuffer, uint32_t patron
 
 BIO_API NResult CbeffRecordCreateFromStreamEx(HNObject hStream, uint32_t patronFormat, uint32_t flags, HNObject *ph)
 {
-	if (!hStream) return NStubErrorNull("hStream");
 	std::string data;
-	char chunk[4096];
-	size_t got = 0;
-	do
-	{
-		NResult r = NStubStreamRead(hStream, chunk, sizeof(chunk), &got);
-		if (r < 0) return r;
-		data.append(chunk, got);
-	} while (got > 0);
+	NResult r = StdReadStream(hStream, data);
+	if (r < 0) return r;
 	HNObject b = NStubBufferCreate(data.data(), data.size());
-	NResult r = CbeffRecordCreateFromMemoryNEx(b, patronFormat, flags, NULL, ph);
+	r = CbeffRecordCreateFromMemoryNEx(b, patronFormat, flags, NULL, ph);
 	NObjectUnref(b);
 	return r;
 }
