@@ -116,9 +116,9 @@ namespace Engine.Tests
 			}
 		}
 
-		// B7: a subject's template converted from its own records (FMRecord, its CBEFF record, FIRecord images), from a
-		// buffer, file or stream of one format, and a subject read back from its saved file; Clear empties it; a missing
-		// file is reported.
+		// B7: a subject's template converted from its own records (ANTemplate, FMRecord, its CBEFF record, FIRecord
+		// images), from a buffer, file or stream of one format, and a subject read back from its saved file; Clear empties
+		// it; a missing file is reported.
 		[Fact]
 		public void SubjectTemplateComesFromRecordsAndFiles()
 		{
@@ -133,7 +133,10 @@ namespace Engine.Tests
 				using (FMRecord fm = a.ToFMRecord(BdifStandard.Iso, new NVersion(2, 0)))
 				using (var cbeff = new CbeffRecord(fm, CbeffRecord.PatronFormatIsoIecJtc1SC37BiometricsTlvEncoded))
 				using (FIRecord fi = a.ToFIRecord(BdifStandard.Iso, new NVersion(2, 0)))
+				using (ANTemplate an = a.ToANTemplate(new NVersion(5, 2), "T", "D", "O", "C"))
 				{
+					b.SetTemplate(an);
+					Assert.Equal(minutiae(a), minutiae(b));
 					b.SetTemplate(fm);
 					Assert.Equal(minutiae(a), minutiae(b));
 					b.Clear();

@@ -18,7 +18,8 @@
  * libNBiometricClient.so too): its gallery is kept in its store, list "Gallery.Id" (ids) beside list
  * "Gallery.Template" (template objects) in the same order, and each gallery change fires its event
  * "GalleryChanged" as proc(hEngine, param). Settings are the engine's named properties, each
- * declared on its type with a zero, false or null default.
+ * declared on its type with a zero, false or null default (a new engine stores its matching
+ * threshold and maximal result count).
  */
 #include "Standards.h"
 #include "../NMedia/Media.h"
