@@ -638,9 +638,9 @@ namespace Neurotec
 			IntPtr ptr = NTypes.GetPointerForObject(value);
 			try
 			{
-				using (HNCallback hFree = NTypes.CreateCallback(NTypes.pointerFreeProc, null))
-				using (HNCallback hGetHC = NTypes.CreateCallback(NTypes.pointerGetHashCodeProc, null))
-				using (HNCallback hEquals = NTypes.CreateCallback(NTypes.pointerEqualsProc, null))
+				using (HNCallback hFree = NTypes.CreateCallback(NTypes.pointerFreeProc, (object)null))
+				using (HNCallback hGetHC = NTypes.CreateCallback(NTypes.pointerGetHashCodeProc, (object)null))
+				using (HNCallback hEquals = NTypes.CreateCallback(NTypes.pointerEqualsProc, (object)null))
 				{
 					HNObject hValue;
 					int result = NValueCreateCustomN(ptr, hFree, hGetHC, hEquals, attributes, out hValue);

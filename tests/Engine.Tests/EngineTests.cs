@@ -173,7 +173,8 @@ namespace Engine.Tests
 		}
 
 		// Statuses follow the input: no sample, a sample without an image, an unknown id, a missing id, a quality under
-		// the engine's threshold; a fresh engine reads each setting as its plain default.
+		// the engine's threshold; a fresh engine reads each setting as its plain default, and an enum setting reads back
+		// what was set, whether its enum has a registered native type or none.
 		[Fact]
 		public void StatusesFollowTheInput()
 		{
@@ -193,6 +194,10 @@ namespace Engine.Tests
 				Assert.Equal(TimeSpan.Zero, engine.Timeout);
 				Assert.Equal(default(NMatchingSpeed), engine.FingersMatchingSpeed);
 				Assert.Null(engine.BiographicDataSchema);
+				engine.FacesLivenessMode = NLivenessMode.Passive;
+				engine.FingersMatchingSpeed = NMatchingSpeed.High;
+				Assert.Equal(NLivenessMode.Passive, engine.FacesLivenessMode);
+				Assert.Equal(NMatchingSpeed.High, engine.FingersMatchingSpeed);
 				engine.FingersQualityThreshold = 255;
 				Assert.Equal(NBiometricStatus.BadObject, engine.CreateTemplate(unknown));
 			}

@@ -755,7 +755,10 @@ static NResult ValueTo(HNObject hValue, int kind, void *out, size_t size)
 	OUT_ARG(out);
 	if (v->isArray) return Err(N_E_INVALID_CAST, "An array value can not be converted to a single value");
 	Prop p;
-	NResult r = PropFromValue(hValue, p);
+	p.kind = KindOfType(v->valueType);
+	p.bytes = v->bytes;
+	// a custom value (one with a free callback) is stored whole, but converts as the pointer it holds
+	NResult r = v->hFree ? N_OK : PropFromValue(hValue, p);
 	if (r < 0) return r;
 	if (p.kind == NSK_OBJ && !p.obj) return Err(N_E_INVALID_CAST, "The value is null");
 	return PropToKind(p, kind, out, size);
