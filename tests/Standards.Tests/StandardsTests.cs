@@ -67,6 +67,7 @@ namespace Standards.Tests
 						Assert.Equal(new[] { "2", "L" }, items.ToArray());
 						Assert.Equal("Hand", items.GetName(1, out typeName));
 						Assert.Equal("string", typeName);
+						Assert.Equal(new[] { (byte)'L' }, items.GetData(1).ToArray());
 						items.SetName(0, "Digit", null);
 						Assert.Equal("Digit", items.GetName(0, out typeName));
 						Assert.Null(typeName);

@@ -883,6 +883,21 @@ namespace
 		if (r >= 0) r = NStubListSet(h, "ItemName", index, NSK_HSTR, &name, sizeof(name));
 		return r < 0 ? r : NStubListSet(h, "ItemTypeName", index, NSK_HSTR, &typeName, sizeof(typeName));
 	}
+
+	// An item's data: a new NBuffer with the UTF-8 bytes of its value.
+	NResult GetItemData(HNObject h, const char *param, int32_t index, HNObject *phValue)
+	{
+		NResult r = CheckItem(h, param, index);
+		if (r < 0) return r;
+		if (!phValue) return NStubErrorNull("hValue");
+		HNString value = NULL;
+		NStubListGet(h, "Item", index, NSK_HSTR, &value, sizeof(value));
+		size_t size = 0;
+		const char *text = NStubStringUtf8(value, &size);
+		*phValue = NStubBufferCreate(text, text ? size : 0);
+		NStringFree(value);
+		return N_OK;
+	}
 }
 
 #define ITEMS(Owner, param) \
@@ -893,7 +908,8 @@ namespace
 	BIO_API NResult Owner##RemoveItemAt(HNObject h, int32_t index) { return RemoveItems(h, param, index, 1); } \
 	BIO_API NResult Owner##RemoveItemRange(HNObject h, int32_t index, int32_t count) { return RemoveItems(h, param, index, count); } \
 	BIO_API NResult Owner##GetItemNameN(HNObject h, int32_t index, HNString *phName, HNString *phTypeName) { return GetItemName(h, param, index, phName, phTypeName); } \
-	BIO_API NResult Owner##SetItemNameN(HNObject h, int32_t index, HNString hName, HNString hTypeName) { return SetItemName(h, param, index, hName, hTypeName); }
+	BIO_API NResult Owner##SetItemNameN(HNObject h, int32_t index, HNString hName, HNString hTypeName) { return SetItemName(h, param, index, hName, hTypeName); } \
+	BIO_API NResult Owner##GetItemDataN(HNObject h, int32_t index, HNObject *phValue) { return GetItemData(h, param, index, phValue); }
 ITEMS(ANField, "hField")
 ITEMS(ANSubField, "hSubField")
 
