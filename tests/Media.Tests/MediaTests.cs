@@ -257,6 +257,7 @@ namespace Media.Tests
 				Assert.False(NSoundBuffer.IsAudioSubtypeSupported(NAudioFormat.MP3));
 				Assert.Equal("MP3", NAudioFormat.MediaSubtypeToString(NAudioFormat.MP3));
 				format.MediaSubtype = NAudioFormat.MP3;
+				Assert.False(NSoundBuffer.IsAudioFormatSupported(format));
 				Assert.ThrowsAny<NotSupportedException>(() => NSoundBuffer.FromAudioSample(format, bytes));
 			}
 			using (var data = new NBuffer(bytes))
@@ -386,6 +387,7 @@ namespace Media.Tests
 					using (var reader = new NMediaReader(source, NMediaType.Video, false))
 					{
 						Assert.Equal(NMediaType.Video, format.MediaType);
+						Assert.True(NImage.IsVideoFormatSupported(format));
 						Assert.Equal(new NURational(25, 1), format.FrameRate);
 						Assert.Single(source.GetFormats(NMediaType.Video));
 						reader.Start();

@@ -25,6 +25,7 @@ enum { PT_GRAYSCALE = 1, PT_RGB = 3, ST_MONO = 1, ST_STEREO = 2 };
 enum { EC_NONE = 0, EC_ALPHA = 1, EC_PALPHA = 2 };
 enum { CF_UNSIGNED = 0, CF_SIGNED = 1, CF_FLOAT = 2 };
 enum { SEPARATED = 0x10000000u };
+enum { MT_AUDIO = 1, MT_VIDEO = 2 }; /* NMediaType */
 
 inline int FmtType(uint32_t f) { return (int)(f & 0xFF); }
 inline int FmtExtra(uint32_t f) { return (int)((f >> 8) & 0xF); }

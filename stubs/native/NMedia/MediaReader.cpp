@@ -36,7 +36,6 @@ extern "C" NResult NObjectClone(HNObject h, HNObject *ph);
 namespace {
 
 const int64_t TicksPerSecond = 10000000;
-enum { MT_AUDIO = 1, MT_VIDEO = 2 };
 enum { STATE_STOPPED = 0, STATE_PAUSED = 1, STATE_RUNNING = 2 };
 
 struct Reader {
@@ -516,20 +515,37 @@ NM_API NResult NVideoSampleToImage(HNObject h, HNObject *phValue)
 
 NM_SUBTYPE_EXPORTS(NImageGetSupportedVideoSubtypes, NImageIsVideoSubtypeSupported, VideoSubtypes)
 
+/* The subtype and frame size of a format whose samples make images: video of a supported subtype, with a frame size. */
+static NResult VideoFrameFormat(HNObject hFormat, uint32_t *pSubtype, uint32_t *pWidth, uint32_t *pHeight)
+{
+	*pSubtype = *pWidth = *pHeight = 0;
+	NStubGet(hFormat, "MediaSubtype", NSK_U32, pSubtype, sizeof(uint32_t));
+	NStubGet(hFormat, "Width", NSK_U32, pWidth, sizeof(uint32_t));
+	NStubGet(hFormat, "Height", NSK_U32, pHeight, sizeof(uint32_t));
+	NBool supported = 0;
+	NImageIsVideoSubtypeSupported(*pSubtype, &supported);
+	if (NStubGetI32(hFormat, "MediaType") != MT_VIDEO || !supported)
+		return NStubErrorParam(N_E_NOT_SUPPORTED, "hFormat", "Video subtype 0x%08X is not supported", *pSubtype);
+	return *pWidth && *pHeight ? N_OK : NStubErrorParam(N_E_ARGUMENT, "hFormat", "The video format has no frame size");
+}
+
+NM_API NResult NImageIsVideoFormatSupported(HNObject hFormat, NBool *pResult)
+{
+	NResult r = NStubCheckObject(hFormat, FormatType(), "hFormat");
+	if (r < 0) return r;
+	if (!pResult) return NStubErrorNull("result");
+	uint32_t subtype, width, height;
+	*pResult = VideoFrameFormat(hFormat, &subtype, &width, &height) >= 0;
+	NStubErrorClear();
+	return N_OK;
+}
+
 /* RGB3 and BGR3 frames become Rgb8U images, GREY frames Grayscale8U ones. */
 NM_API NResult NImageCreateFromVideoSampleN(HNObject hFormat, HNObject hSample, HNObject *phImage)
 {
 	NResult r = NStubCheckObject(hFormat, NStubTypeDefine("NVideoFormat", "NMediaFormat"), "hFormat");
-	if (r < 0) return r;
-	uint32_t subtype = 0, width = 0, height = 0;
-	NStubGet(hFormat, "MediaSubtype", NSK_U32, &subtype, sizeof(subtype));
-	NStubGet(hFormat, "Width", NSK_U32, &width, sizeof(width));
-	NStubGet(hFormat, "Height", NSK_U32, &height, sizeof(height));
-	NBool supported = 0;
-	NImageIsVideoSubtypeSupported(subtype, &supported);
-	if (!supported)
-		return NStubErrorParam(N_E_NOT_SUPPORTED, "hFormat", "Video subtype 0x%08X is not supported", subtype);
-	if (!width || !height) return NStubErrorParam(N_E_ARGUMENT, "hFormat", "The video format has no frame size");
+	uint32_t subtype, width, height;
+	if (r < 0 || (r = VideoFrameFormat(hFormat, &subtype, &width, &height)) < 0) return r;
 	return NImageCreateFromDataExN(subtype == Grey ? Grayscale8U : Rgb8U, width, height, 0, 0, hSample, subtype == Bgr3 ? FlagSrcSwap : 0, phImage);
 }
 

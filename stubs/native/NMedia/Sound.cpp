@@ -218,11 +218,17 @@ NResult WavRead(const uint8_t *p, size_t n, size_t *pRead, HNObject *ph)
 	return r;
 }
 
+/* Whether samples of a WAVE format tag, channel count and bits make a sound buffer. */
+bool PcmSupported(int tag, int channels, int bits)
+{
+	return (tag == (int)AudioSubtypes[0] || tag == (int)AudioSubtypes[1]) && channels >= 1 && channels <= 2 && (tag != 3 || bits == 32 || bits == 64)
+		&& (bits == 8 || bits == 16 || bits == 24 || bits == 32 || bits == 64);
+}
+
 /* A sound buffer of interleaved samples of a WAVE format tag. */
 NResult FromPcm(int tag, int channels, int32_t rate, int bits, const uint8_t *data, size_t dataSize, HNObject *ph)
 {
-	if ((tag != (int)AudioSubtypes[0] && tag != (int)AudioSubtypes[1]) || channels < 1 || channels > 2 || (tag == 3 && bits != 32 && bits != 64)
-		|| (bits != 8 && bits != 16 && bits != 24 && bits != 32 && bits != 64))
+	if (!PcmSupported(tag, channels, bits))
 		return NStubError(N_E_NOT_SUPPORTED, "Sound with format tag %d, %d channels and %d bits is not supported", tag, channels, bits);
 	int log = bits == 8 ? 3 : bits == 16 ? 4 : bits == 64 ? 6 : 5;
 	int cf = tag == 3 ? CF_FLOAT : bits == 8 ? CF_UNSIGNED : CF_SIGNED;
@@ -422,6 +428,17 @@ NM_API NResult NSoundBufferCreateFromStream(HNObject hStream, uint32_t flags, HN
 /* ---- audio samples ---- */
 
 NM_SUBTYPE_EXPORTS(NSoundBufferGetSupportedAudioSubtypes, NSoundBufferIsAudioSubtypeSupported, AudioSubtypes)
+
+/* An audio format is supported when its samples make a sound buffer (see FromPcm). */
+NM_API NResult NSoundBufferIsAudioFormatSupported(HNObject hFormat, NBool *pResult)
+{
+	NResult r = NStubCheckObject(hFormat, NStubTypeDefine("NMediaFormat", "NExpandableObject"), "hFormat");
+	if (r < 0) return r;
+	if (!pResult) return NStubErrorNull("result");
+	*pResult = NStubGetI32(hFormat, "MediaType") == MT_AUDIO
+		&& PcmSupported(NStubGetI32(hFormat, "MediaSubtype"), NStubGetI32(hFormat, "ChannelCount"), NStubGetI32(hFormat, "BitsPerChannel"));
+	return N_OK;
+}
 
 /* The sample holds interleaved samples as the NAudioFormat (subtype, channels, rate, bits) describes. */
 NM_API NResult NSoundBufferCreateFromAudioSampleN(HNObject hFormat, HNObject hSample, HNObject *ph)
