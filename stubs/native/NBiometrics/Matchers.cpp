@@ -13,14 +13,10 @@
  * Either way the same template scores 100 and different ones score low. Templates are the saved
  * NFRecord/NFTemplate/NTemplate, NERecord/NETemplate and NLRecord/NLTemplate buffers.
  */
-#include "NCoreStub.h"
+#include "Standards.h"
 #include <cstdlib>
 #include <algorithm>
 #include <cstring>
-#include <string>
-#include <vector>
-
-#define BIO_API extern "C" NSTUB_EXPORT
 
 namespace
 {
@@ -296,15 +292,8 @@ BIO_API NResult NfmMatchDetailsDeserializeFromStream(HNObject hStream, void **pp
 	if (!hStream) return NStubErrorNull("hStream");
 	if (!ppMatchDetails) return NStubErrorNull("pMatchDetails");
 	std::string data;
-	char chunk[4096];
-	size_t got = 0;
-	do
-	{
-		NResult r = NStubStreamRead(hStream, chunk, sizeof(chunk), &got);
-		if (r < 0) return r;
-		data.append(chunk, got);
-	} while (got > 0);
-	return Deserialize((const uint8_t *)data.data(), data.size(), (MatchDetails **)ppMatchDetails);
+	NResult r = StdReadStream(hStream, data);
+	return r < 0 ? r : Deserialize((const uint8_t *)data.data(), data.size(), (MatchDetails **)ppMatchDetails);
 }
 
 /* ---- iris and face matchers: records compared whole ---- */
@@ -896,15 +885,8 @@ namespace
 		if (!hStream) return NStubErrorNull("hStream");
 		if (!pp) return NStubErrorNull("pMatchDetails");
 		std::string data;
-		char chunk[4096];
-		size_t got = 0;
-		do
-		{
-			NResult r = NStubStreamRead(hStream, chunk, sizeof(chunk), &got);
-			if (r < 0) return r;
-			data.append(chunk, got);
-		} while (got > 0);
-		return LoadMulti(m, (const uint8_t *)data.data(), data.size(), pp);
+		NResult r = StdReadStream(hStream, data);
+		return r < 0 ? r : LoadMulti(m, (const uint8_t *)data.data(), data.size(), pp);
 	}
 }
 
