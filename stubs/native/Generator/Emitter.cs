@@ -319,8 +319,7 @@ namespace NativeStandInGenerator
 			{
 				return "\tconst void *pOld = NULL;\n";
 			}
-			string kind = DisposableOf(e) != null ? KindOf(e) : new CType { Kind = e.Kind, Size = e.Size, Signed = e.Signed, Decl = e.Decl }.StoreKind;
-			return "\t" + e.Decl + " old = {};\n\tr = " + Fn(e, "ListGet") + "(a0, " + Lit(noun) + ", a" + index + ", " + kind + ", &old, sizeof(old));\n\tif (r < 0) return r;\n\tconst void *pOld = &old;\n";
+			return "\t" + e.Decl + " old = {};\n\tr = " + Fn(e, "ListGet") + "(a0, " + Lit(noun) + ", a" + index + ", " + KindOf(e) + ", &old, sizeof(old));\n\tif (r < 0) return r;\n\tconst void *pOld = &old;\n";
 		}
 
 		private string ReleaseOld(string owner, string noun)
@@ -506,7 +505,7 @@ namespace NativeStandInGenerator
 				{
 					return null;
 				}
-				return check + "\tr = " + Fn(element, "ListGetAll") + "(a0, " + Lit(noun) + ", " + (DisposableOf(element) != null ? KindOf(element) : new CType { Kind = element.Kind, Size = element.Size, Signed = element.Signed, Decl = element.Decl }.StoreKind) + ", sizeof(" + element.Decl + "), a1, a2);\n\treturn r < 0 ? r : N_OK;\n";
+				return check + "\tr = " + Fn(element, "ListGetAll") + "(a0, " + Lit(noun) + ", " + KindOf(element) + ", sizeof(" + element.Decl + "), a1, a2);\n\treturn r < 0 ? r : N_OK;\n";
 			}
 			if (rest.StartsWith("Add") && n >= 2 && IsOutHandle(last) && ps.Skip(1).Take(n - 2).All(p => !p.Type.ByRef || IsNullableIn(p)))
 			{
