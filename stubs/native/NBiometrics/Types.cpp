@@ -452,8 +452,7 @@ namespace
 	struct FeaturePoint { uint16_t code, x, y; uint8_t confidence; };                          // NLFeaturePoint
 	const Field featurePointFields[] = {{"Code", offsetof(FeaturePoint, code), 2, "NUInt16"}, {"X", offsetof(FeaturePoint, x), 2, "NUInt16"},
 		{"Y", offsetof(FeaturePoint, y), 2, "NUInt16"}, {"Confidence", offsetof(FeaturePoint, confidence), 1, "NUInt8"}};
-	struct CertificationBlock { uint16_t authorityId, schemeId; };                              // BdifCertificationBlock
-	const Field certificationFields[] = {{"CertificationAuthorityId", 0, 2, "NUInt16"}, {"CertificationSchemeId", 2, 2, "NUInt16"}};
+	const Field certificationFields[] = {{"CertificationAuthorityId", 0, 2, "NUInt16"}, {"CertificationSchemeId", 2, 2, "NUInt16"}}; // BdifCertificationBlock
 	const Field annotationFields[] = {{"FingerPosition", 0, 4, "NInt32"}, {"AnnotationCode", 4, 4, "NInt32"}}; // BdifFPAnnotation
 	struct ExtendedData { uint16_t organizationId, dataTypeId; HNObject hData; };              // BdifFPExtendedData_, EBdifExtendedDataBlock_
 	const Field extendedDataFields[] = {{"OrganizationId", 0, 2, "NUInt16"}, {"DataTypeId", 2, 2, "NUInt16"}};
