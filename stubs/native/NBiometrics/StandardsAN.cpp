@@ -173,6 +173,11 @@ namespace
 		return false;
 	}
 
+	NResult CheckVersion(uint16_t version)
+	{
+		return IsVersion(version) ? N_OK : NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+	}
+
 	const Kind *KindOf(int number)
 	{
 		for (const Kind &k : Kinds)
@@ -225,14 +230,15 @@ namespace
 	NResult NewTemplate(uint16_t version, HNString tot, HNString dai, HNString ori, HNString tcn, uint32_t flags, HNObject *ph)
 	{
 		if (!ph) return NStubErrorNull("hTemplate");
-		if (!IsVersion(version)) return NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+		NResult r = CheckVersion(version);
+		if (r < 0) return r;
 		HNObject o = StdNew(ANTemplateTypeOf), type1 = NULL;
 		if (!o) return NStubError(N_E_OUT_OF_MEMORY, NULL);
 		StdSetVersion(o, version);
 		NStubSet(o, "Flags", NSK_U32, &flags, sizeof(flags));
 		NBool validated = 1;
 		NStubSet(o, "Validated", NSK_BOOL, &validated, sizeof(validated));
-		NResult r = AddRecord(o, 1, &type1);
+		r = AddRecord(o, 1, &type1);
 		if (r < 0)
 		{
 			NObjectUnref(o);
@@ -494,7 +500,7 @@ BIO_API NResult ANTemplateCreateFromANTemplate(HNObject hSrc, uint16_t version, 
 	NResult r = NStubCheckObject(hSrc, NULL, "hSrcTemplate");
 	if (r < 0) return r;
 	if (!ph) return NStubErrorNull("hTemplate");
-	if (!IsVersion(version)) return NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
+	if ((r = CheckVersion(version)) < 0) return r;
 	HNObject o = NULL;
 	r = NStubObjectClone(hSrc, &o);
 	if (r < 0) return r;
@@ -926,11 +932,6 @@ namespace
 	const StandardCharset Charsets[] = {
 		{ 0, "ASCII", "7-bit English", V30, V52 }, { 1, "Latin", "8-bit Latin", V30, V40 }, { 2, "UNICODE", "16-bit Unicode", V30, V40 },
 		{ 2, "UTF-16", "16-bit Unicode (UTF-16)", V50, V52 }, { 3, "UTF-8", "8-bit Unicode (UTF-8)", V40, V52 }, { 4, "UTF-32", "32-bit Unicode (UTF-32)", V50, V52 } };
-
-	NResult CheckVersion(uint16_t version)
-	{
-		return IsVersion(version) ? N_OK : NStubErrorParam(N_E_ARGUMENT, "version", "ANSI/NIST-ITL version %d.%d is not supported", version >> 8, version & 0xFF);
-	}
 
 	const StandardCharset *FindCharset(uint16_t version, int32_t index, const char *name)
 	{
