@@ -71,16 +71,18 @@ namespace nbe
 
 	std::recursive_mutex lock;
 
+	// The stand-in library `file` beside this one, or NULL.
+	void *Library(const char *file)
+	{
+		Dl_info info;
+		std::string dir = ".";
+		if (dladdr((void *)&Library, &info) && info.dli_fname && strrchr(info.dli_fname, '/')) dir.assign(info.dli_fname, strrchr(info.dli_fname, '/'));
+		return dlopen((dir + "/" + file).c_str(), RTLD_NOW | RTLD_GLOBAL);
+	}
+
 	void *Media(const char *name)
 	{
-		static void *lib = nullptr;
-		if (!lib)
-		{
-			Dl_info info;
-			std::string dir = ".";
-			if (dladdr((void *)&Media, &info) && info.dli_fname && strrchr(info.dli_fname, '/')) dir.assign(info.dli_fname, strrchr(info.dli_fname, '/'));
-			lib = dlopen((dir + "/libNMedia.so").c_str(), RTLD_NOW | RTLD_GLOBAL);
-		}
+		static void *lib = Library("libNMedia.so");
 		return lib ? dlsym(lib, name) : nullptr;
 	}
 
@@ -301,30 +303,13 @@ namespace nbe
 		return N_OK;
 	}
 
-	// The sound level of a voice: the root mean square of its samples as values in [-1, 1] (NMedia's conversion to 64F).
+	// The sound level of a voice as the NMediaProc stand-in computes it (NSoundProc.GetSoundLevel): the root mean square of
+	// its samples as values in [-1, 1].
 	NResult SoundLevel(HNObject hSound, double *pLevel)
 	{
-		auto getFormat = (NResult (*)(HNObject, uint32_t *))Media("NSoundBufferGetSoundFormat");
-		auto getLength = (NResult (*)(HNObject, int32_t *))Media("NSoundBufferGetLength");
-		auto getRate = (NResult (*)(HNObject, int32_t *))Media("NSoundBufferGetSampleRate");
-		auto copyTo = (NResult (*)(HNObject, uint32_t, int32_t, int32_t, HNObject, int32_t, uint32_t))Media("NSoundBufferCopyToDataN");
-		if (!getFormat || !getLength || !getRate || !copyTo) return NStubError(N_E_DLL_NOT_FOUND, "The media stand-in (libNMedia.so) is not beside libNBiometrics.so");
-		uint32_t format = 0;
-		int32_t length = 0, rate = 0;
-		NResult r;
-		if ((r = getFormat(hSound, &format)) < 0 || (r = getLength(hSound, &length)) < 0 || (r = getRate(hSound, &rate)) < 0) return r;
-		size_t n = (size_t)std::max(length, 0) * nmedia::FmtChannels(format);
-		HNObject buffer = NStubBufferCreate(nullptr, std::max<size_t>(n, 1) * sizeof(double));
-		uint32_t float64 = (format & 0xFF) | ((uint32_t)nmedia::FmtChannels(format) << 12) | (nmedia::CF_FLOAT << 16) | (6u << 20);
-		double sum = 0;
-		if ((r = copyTo(hSound, float64, rate, length, buffer, 0, 0)) >= 0)
-		{
-			const double *p = (const double *)NStubBufferPtr(buffer, nullptr);
-			for (size_t i = 0; i < n; i++) sum += p[i] * p[i];
-		}
-		NObjectUnref(buffer);
-		*pLevel = n ? std::sqrt(sum / n) : 0;
-		return r;
+		static void *lib = Library("libNMediaProc.so");
+		auto level = lib ? (NResult (*)(HNObject, double *))dlsym(lib, "NspGetSoundLevel") : nullptr;
+		return level ? level(hSound, pLevel) : NStubError(N_E_DLL_NOT_FOUND, "The media processing stand-in (libNMediaProc.so) is not beside libNBiometrics.so");
 	}
 
 	// An ellipse of 32 points in the rectangle, from its top clockwise.
