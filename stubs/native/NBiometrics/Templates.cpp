@@ -264,37 +264,35 @@ namespace
 				StdAddStruct(h, name, item);
 			}
 	}
+
+	// A clone of the record (of the type typeOf gives) for a template size, with the given flags.
+	NResult CopyRecord(HNObject hSrcRecord, StdTypeOfProc typeOf, int32_t dstTemplateSize, uint32_t flags, HNObject *phDstRecord)
+	{
+		NResult r = CheckRecord(hSrcRecord, typeOf, "hSrcRecord");
+		if (r < 0) return r;
+		if (!phDstRecord) return NStubErrorNull("hDstRecord");
+		if (MinutiaCap(dstTemplateSize) < 0) return NStubErrorParam(N_E_ARGUMENT, "dstTemplateSize", "%d is not a template size", dstTemplateSize);
+		if ((r = NStubObjectClone(hSrcRecord, phDstRecord)) < 0) return r;
+		NStubSet(*phDstRecord, "Flags", NSK_U32, &flags, sizeof(flags));
+		return N_OK;
+	}
 }
 
 BIO_API NResult NFRecordCreateFromNFRecord(HNObject hSrcRecord, int32_t dstTemplateSize, uint32_t flags, HNObject *phDstRecord)
 {
-	NResult r = CheckRecord(hSrcRecord, NFRecordTypeOf, "hSrcRecord");
-	if (r < 0) return r;
-	if (!phDstRecord) return NStubErrorNull("hDstRecord");
-	int32_t cap = MinutiaCap(dstTemplateSize);
-	if (cap < 0) return NStubErrorParam(N_E_ARGUMENT, "dstTemplateSize", "%d is not a template size", dstTemplateSize);
-	HNObject o = NULL;
-	if ((r = NStubObjectClone(hSrcRecord, &o)) < 0) return r;
-	NStubSet(o, "Flags", NSK_U32, &flags, sizeof(flags));
-	if ((r = Truncate(o, QualityAndCenterOfMass, cap, 0)) < 0)
+	NResult r = CopyRecord(hSrcRecord, NFRecordTypeOf, dstTemplateSize, flags, phDstRecord);
+	if (r >= 0 && (r = Truncate(*phDstRecord, QualityAndCenterOfMass, MinutiaCap(dstTemplateSize), 0)) < 0)
 	{
-		NObjectUnref(o);
-		return r;
+		NObjectUnref(*phDstRecord);
+		*phDstRecord = NULL;
 	}
-	*phDstRecord = o;
-	return N_OK;
+	return r;
 }
 
 // A face record holds one fixed set of cell features here, so every template size keeps all of it.
 BIO_API NResult NLRecordCreateFromNLRecord(HNObject hSrcRecord, int32_t dstTemplateSize, uint32_t flags, HNObject *phDstRecord)
 {
-	NResult r = CheckRecord(hSrcRecord, NLRecordTypeOf, "hSrcRecord");
-	if (r < 0) return r;
-	if (!phDstRecord) return NStubErrorNull("hDstRecord");
-	if (MinutiaCap(dstTemplateSize) < 0) return NStubErrorParam(N_E_ARGUMENT, "dstTemplateSize", "%d is not a template size", dstTemplateSize);
-	if ((r = NStubObjectClone(hSrcRecord, phDstRecord)) < 0) return r;
-	NStubSet(*phDstRecord, "Flags", NSK_U32, &flags, sizeof(flags));
-	return N_OK;
+	return CopyRecord(hSrcRecord, NLRecordTypeOf, dstTemplateSize, flags, phDstRecord);
 }
 
 BIO_API NResult NFRecordTruncateMinutiae(HNObject hRecord, int32_t maxCount) { return Truncate(hRecord, ConvexHull, maxCount, 0); }
