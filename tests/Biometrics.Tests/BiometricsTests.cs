@@ -56,6 +56,12 @@ namespace Biometrics.Tests
 				Assert.Equal(new ushort[] { 100, 20 }, record.Minutiae.Select(m => m.X));
 				Assert.Equal(200, record.Width);
 				Assert.Empty(record.Cores);
+				// Removing a minutia moves the slots after it and renumbers them; one naming it becomes empty.
+				record.Minutiae.Add(new NFMinutia(150, 50, NFMinutiaType.End, 0));
+				record.MinutiaeNeighbors[2, 0] = new NFMinutiaNeighbor(0, 4);
+				record.MinutiaeNeighbors[2, 1] = new NFMinutiaNeighbor(1, 6);
+				record.Minutiae.RemoveAt(0);
+				Assert.Equal(new[] { -1, 0 }, record.MinutiaeNeighbors.ToArray(1).Take(2).Select(n => n.Index));
 			}
 			using (var many = new NFRecord(400, 400, 500, 500))
 			{

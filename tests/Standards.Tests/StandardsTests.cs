@@ -219,6 +219,11 @@ namespace Standards.Tests
 						Assert.Equal(new BdifFPMinutiaNeighbor(2, 3), loaded.MinutiaeEightNeighbors[1, 7]);
 					}
 					Assert.ThrowsAny<ArgumentException>(() => fmc.MinutiaeFourNeighbors.Set(0, 0, new BdifFPMinutiaNeighbor(0, 1)));
+					// Cleared and filled again, the minutiae have no neighbours.
+					FmrMinutia[] minutiae = fmc.Minutiae.ToArray();
+					fmc.Minutiae.Clear();
+					foreach (FmrMinutia m in minutiae) fmc.Minutiae.Add(m);
+					Assert.Equal(BdifFPMinutiaNeighbor.Empty, fmc.MinutiaeEightNeighbors[1, 7]);
 				}
 				using (NBuffer card = FMCard.WriteNormalSizeMinutiae(finger, FmcMinutiaOrder.None))
 				using (NFRecord read = FMCard.ReadNormalSizeMinutiae(card, FmcMinutiaOrder.None))

@@ -25,6 +25,7 @@ struct StdFmrCore { uint16_t x, y; int32_t angle; };                            
 struct StdFmrDelta { uint16_t x, y; int32_t angle1, angle2, angle3; };                             // FmrDelta
 struct StdANFPMinutia { uint32_t x, y; double theta; int32_t type; };                             // ANFPMinutia (x, y in 0.01 mm, theta in radians)
 struct StdANFPoint { uint32_t x, y; };                                                             // ANFCore, ANFDelta
+struct StdNeighbor { int32_t index; uint8_t ridgeCount, pad[3]; };                                // NFMinutiaNeighbor, BdifFPMinutiaNeighbor
 
 enum { StdBdifIso = 0, StdBdifAnsi = 1 };
 
@@ -49,6 +50,12 @@ NResult StdSaveToBuffer(HNObject h, HNObject *phBuffer);
 // Loads the saved `typeOf` object in the bytes and gives its children their owners again.
 NResult StdLoad(StdTypeOfProc typeOf, const void *data, size_t size, size_t *pRead, HNObject *ph);
 void StdFixOwners(HNObject h);
+
+// Keeps the list `list` of every `typeOf` record (item i: the `slots` neighbours of minutia i; the items after the last
+// one set may be missing) in step with the record's minutiae collection (Templates.cpp): an item follows its minutia
+// when minutiae are inserted or removed, the indexes in it are renumbered, and one naming a removed minutia (or, after
+// a reset such as Clear, every one) becomes empty (index -1, ridge count `emptyRidgeCount`).
+void StdFollowMinutiae(StdTypeOfProc typeOf, const char *list, int32_t slots, uint8_t emptyRidgeCount);
 
 // A new record of type `number` appended to an ANTemplate (StandardsAN.cpp).
 NResult StdANAddRecord(HNObject hTemplate, int number, HNObject *phRecord);

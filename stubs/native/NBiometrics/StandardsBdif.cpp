@@ -26,9 +26,15 @@ namespace
 
 	// The four and eight neighbours of each minutia of an FMCRecord: one item of 4 or 8 a minutia in the list
 	// MinutiaFourNeighbors or MinutiaEightNeighbors; a neighbour never set is Empty (index -1, ridge count 255).
-	struct Neighbor { int32_t index; uint8_t ridgeCount; }; // BdifFPMinutiaNeighbor
+	// Both lists follow the changes of the minutiae collection.
+	typedef StdNeighbor Neighbor;
 
 	const char *NeighborList(int count) { return count == 4 ? "MinutiaFourNeighbors" : "MinutiaEightNeighbors"; }
+
+	__attribute__((constructor)) void FollowFMCRecordMinutiae()
+	{
+		for (int count : { 4, 8 }) StdFollowMinutiae(FMCRecordTypeOf, NeighborList(count), count, 255);
+	}
 
 	std::vector<Neighbor> Neighbors(HNObject h, int32_t minutiaIndex, int count)
 	{

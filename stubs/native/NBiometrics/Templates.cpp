@@ -8,7 +8,8 @@
  * An NFRecord keeps beside its list "Minutia" the list "MinutiaNeighbors": entry i holds the 8
  * neighbour slots of minutia i (a minutia with no entry has empty slots, index -1). A minutia shows
  * as many slots as the record's RidgeCountsType names (4 or 8, else none). Sorting, truncating and
- * cropping keep each minutia's slots with it and renumber the indexes in them.
+ * cropping keep each minutia's slots with it and renumber the indexes in them; so do the changes of
+ * the minutiae collection, through StdFollowMinutiae (which serves the FMCRecord neighbours too).
  */
 #include "Standards.h"
 #include <algorithm>
@@ -99,7 +100,7 @@ CALCULATE_SIZE(NSTemplate)
 
 namespace
 {
-	struct Neighbor { int32_t index; uint8_t ridgeCount, pad[3]; }; // NFMinutiaNeighbor
+	typedef StdNeighbor Neighbor;
 	struct Slots { Neighbor n[8]; };
 	struct DoubleCore { uint16_t x, y; };                            // NFDoubleCore
 	static_assert(sizeof(Neighbor) == 8 && sizeof(Slots) == 64, "NFMinutiaNeighbor");
@@ -127,13 +128,10 @@ namespace
 		return s;
 	}
 
-	// A neighbour beyond the minutiae (removed since) reads as an empty slot.
 	Slots SlotsOf(HNObject h, int32_t minutia)
 	{
 		Slots s = EmptySlots();
 		if (minutia < NStubListCount(h, "MinutiaNeighbors")) NStubListGet(h, "MinutiaNeighbors", minutia, NSK_BLOB, &s, sizeof(s));
-		for (Neighbor &n : s.n)
-			if (n.index >= NStubListCount(h, "Minutia")) n = EmptySlots().n[0];
 		return s;
 	}
 
@@ -450,4 +448,57 @@ BIO_API NResult NFRecordSetMinutiaNeighbor(HNObject hRecord, int32_t minutiaInde
 	s.n[index] = Neighbor{ pValue->index, pValue->ridgeCount, { 0, 0, 0 } };
 	while (NStubListCount(hRecord, "MinutiaNeighbors") <= minutiaIndex) StdAddStruct(hRecord, "MinutiaNeighbors", EmptySlots());
 	return NStubListSet(hRecord, "MinutiaNeighbors", minutiaIndex, NSK_BLOB, &s, sizeof(s));
+}
+
+/* ---- neighbour lists that follow the minutiae (Standards.h) ---- */
+
+extern "C"
+{
+	NResult NCallbackCreateRaw(void *pProc, void *pParam, HNCallback *phCallback);
+	NResult NObjectGetOwnerEx(HNObject h, HNObject *phOwner);
+}
+
+namespace
+{
+	struct FollowedList { HNObject type; const char *list; int32_t slots; uint8_t emptyRidgeCount; };
+
+	// A change handler of the minutiae collection of every record of the type (NCore calls it before the record's
+	// own): h is the record, or the NCore collection part over its list. Add, Remove and Reset (Clear) move the
+	// list's items; a replaced minutia keeps its slots.
+	NResult MinutiaeChanged(HNObject h, int32_t action, int32_t newIndex, const void *, int32_t newCount, int32_t oldIndex, const void *, int32_t oldCount, void *pParam)
+	{
+		const FollowedList &f = *(const FollowedList *)pParam;
+		HNObject owner = NULL;
+		if (NStubObjectType(h) != f.type && NObjectGetOwnerEx(h, &owner) >= 0) NObjectUnref(h = owner); // the part keeps it alive
+		if (action == 4) return NStubListClear(h, f.list);
+		if (action > 1) return N_OK;
+		bool added = action == 0;
+		int32_t at = added ? newIndex : oldIndex, count = added ? newCount : oldCount, n = NStubListCount(h, f.list);
+		std::vector<StdNeighbor> item(f.slots), empty(f.slots, StdNeighbor{ -1, f.emptyRidgeCount, { 0, 0, 0 } });
+		size_t size = f.slots * sizeof(StdNeighbor);
+		for (int32_t i = 0; i < n; i++)
+		{
+			NStubListGet(h, f.list, i, NSK_BLOB, item.data(), size);
+			for (StdNeighbor &x : item)
+				if (!added && x.index >= at && x.index < at + count) x = empty[0];
+				else if (x.index >= at) x.index += added ? count : -count;
+			NStubListSet(h, f.list, i, NSK_BLOB, item.data(), size);
+		}
+		if (at >= n) return N_OK;
+		if (!added) return NStubListRemoveRange(h, f.list, at, std::min(count, n - at));
+		for (int32_t i = 0; i < count; i++) NStubListInsert(h, f.list, at, NSK_BLOB, empty.data(), size);
+		return N_OK;
+	}
+
+	__attribute__((constructor)) void FollowNFRecordMinutiae() { StdFollowMinutiae(NFRecordTypeOf, "MinutiaNeighbors", 8, 0); }
+}
+
+// The handler serves the records of the type, whichever way they were made (created, loaded, cloned, converted).
+void StdFollowMinutiae(StdTypeOfProc typeOf, const char *list, int32_t slots, uint8_t emptyRidgeCount)
+{
+	HNObject type = NULL;
+	HNCallback cb = NULL;
+	typeOf(&type);
+	if (NCallbackCreateRaw((void *)MinutiaeChanged, new FollowedList{ type, list, slots, emptyRidgeCount }, &cb) >= 0) NStubEventAdd(type, "CollectionChanged:Minutia", cb);
+	NCallbackFree(cb);
 }

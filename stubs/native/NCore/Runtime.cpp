@@ -676,29 +676,29 @@ N_API NResult NStubEventRemove(HNObject h, const char *event, HNCallback cb)
 	return N_OK;
 }
 
+// the handlers added to h's type serve every object of that type and come before h's own
 N_API int32_t NStubEventGetAll(HNObject h, const char *event, HNCallback *out, int32_t max)
 {
-	if (!IsObject(h) || !h->events) return 0;
+	if (!IsObject(h)) return 0;
 	Guard g(Lock());
-	auto it = h->events->find(event);
-	if (it == h->events->end()) return 0;
-	int32_t n = (int32_t)it->second.size();
-	if (!out) return n;
-	if (n > max) n = max;
-	for (int32_t i = 0; i < n; i++) out[i] = CbRef(it->second[i]);
+	int32_t n = 0;
+	for (HNObject o : {h->type, h})
+	{
+		if (!o || !o->events) continue;
+		auto it = o->events->find(event);
+		if (it == o->events->end()) continue;
+		for (HNCallback cb : it->second)
+			if (!out) n++;
+			else if (n < max) out[n++] = CbRef(cb);
+	}
 	return n;
 }
 
 static std::vector<HNCallback> Subscribers(HNObject h, const char *event)
 {
-	std::vector<HNCallback> v;
 	Guard g(Lock());
-	if (IsObject(h) && h->events)
-	{
-		auto it = h->events->find(event);
-		if (it != h->events->end())
-			for (HNCallback cb : it->second) v.push_back(CbRef(cb));
-	}
+	std::vector<HNCallback> v(NStubEventGetAll(h, event, nullptr, 0));
+	NStubEventGetAll(h, event, v.data(), (int32_t)v.size());
 	return v;
 }
 
@@ -720,7 +720,7 @@ void ncore::FireEvent(HNObject h, const char *event, HNString arg)
 
 void ncore::FirePropertyChanged(HNObject h, const char *name)
 {
-	if (!IsObject(h) || !h->events) return;
+	if (!IsObject(h) || (!h->events && !(h->type && h->type->events))) return;
 	HNString s = Str(name);
 	FireEvent(h, "PropertyChanged", s);
 	delete s;

@@ -146,7 +146,7 @@ void *NStubCallbackProc(HNCallback cb);                       /* the function po
 void *NStubCallbackParam(HNCallback cb);                      /* the user parameter to pass last */
 NResult NStubEventAdd(HNObject h, const char *event, HNCallback cb);    /* subscribe (the store clones cb) */
 NResult NStubEventRemove(HNObject h, const char *event, HNCallback cb); /* unsubscribe the first equal (pEquals) callback */
-int32_t NStubEventGetAll(HNObject h, const char *event, HNCallback *out, int32_t max); /* owned (+1) callbacks, count returned (out NULL = count only) */
+int32_t NStubEventGetAll(HNObject h, const char *event, HNCallback *out, int32_t max); /* owned (+1) callbacks, count returned (out NULL = count only); those added to h's type, which serve all its objects, first */
 NResult NCallbackFree(HNCallback cb);                         /* export: release (pFree once at the last ref) */
 void NStringFree(HNString h);                                 /* export */
 
