@@ -97,8 +97,12 @@ namespace Core.Tests
 			}
 			using (var subject = new NSubject())
 			{
-				subject.Fingers.Add((NFinger)NFinger.NativeType.CreateInstance());
 				var fingers = (NCollection)NSubject.NativeType.GetDeclaredPart("Finger").GetObjectPart(subject);
+				var finger = (NFinger)NFinger.NativeType.CreateInstance();
+				object added = null;
+				fingers.CollectionChanged += (s, e) => added = e.NewItems[0];
+				subject.Fingers.Add(finger);
+				Assert.Equal(finger, added);
 				Assert.Single(fingers);
 				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => fingers[1]);
 			}
