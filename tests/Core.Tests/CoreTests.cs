@@ -99,10 +99,13 @@ namespace Core.Tests
 			{
 				var fingers = (NCollection)NSubject.NativeType.GetDeclaredPart("Finger").GetObjectPart(subject);
 				var finger = (NFinger)NFinger.NativeType.CreateInstance();
-				object added = null;
-				fingers.CollectionChanged += (s, e) => added = e.NewItems[0];
+				var changed = new System.Collections.Generic.List<object>();
+				fingers.CollectionChanged += (s, e) => changed.Add((e.NewItems ?? e.OldItems)[0]);
 				subject.Fingers.Add(finger);
-				Assert.Equal(finger, added);
+				fingers.RemoveAt(0);
+				fingers.Add(finger);
+				Assert.Equal(new object[] { finger, finger, finger }, changed);
+				Assert.Equal(finger, subject.Fingers.Single());
 				Assert.Single(fingers);
 				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => fingers[1]);
 			}

@@ -75,9 +75,30 @@ static NResult Fire(PartObj *c, int32_t action, int32_t newIndex, void *arNew, i
 	return r;
 }
 
+// A part over an owner's list keeps the owner's objects in it (as the owner's exports do) and hands them out boxed in
+// NValues, as NCollection's callers read its items.
+static HNObject Stored(PartObj *c, HNObject hValue)
+{
+	ValueObj *v = c->host && IsObject(hValue) ? As<ValueObj>(hValue) : nullptr;
+	return v && !v->isArray && v->obj ? v->obj : hValue;
+}
+
+static HNObject Boxed(PartObj *c, HNObject o) // +1
+{
+	if (!o) return nullptr;
+	if (c->host && !As<ValueObj>(o)) return NStubValueCreate(NStubObjectType(o), &o, sizeof(o));
+	NObjectRef(o);
+	return o;
+}
+
 static NResult FireItems(PartObj *c, int32_t action, int32_t newIndex, std::vector<HNObject> nw, int32_t oldIndex, std::vector<HNObject> old)
 {
-	return Fire(c, action, newIndex, nw.empty() ? nullptr : nw.data(), (int32_t)nw.size(), oldIndex, old.empty() ? nullptr : old.data(), (int32_t)old.size());
+	for (auto *v : {&nw, &old})
+		for (HNObject &o : *v) o = Boxed(c, o);
+	NResult r = Fire(c, action, newIndex, nw.empty() ? nullptr : nw.data(), (int32_t)nw.size(), oldIndex, old.empty() ? nullptr : old.data(), (int32_t)old.size());
+	for (auto *v : {&nw, &old})
+		for (HNObject o : *v) Unref(o);
+	return r;
 }
 
 // items are stored as objects; a NULL item is allowed
@@ -135,7 +156,8 @@ N_API NResult NCollectionSetN(HNObject h, int32_t index, HNObject hValue)
 	if (index < 0 || index >= n) return NStubErrorIndex("index", index, n);
 	HNObject old = ItemAt(c, index);
 	NObjectRef(old);
-	NResult r = NStubListSet(c->Host(), c->list.c_str(), index, NSK_OBJ, &hValue, 0);
+	HNObject stored = Stored(c, hValue);
+	NResult r = NStubListSet(c->Host(), c->list.c_str(), index, NSK_OBJ, &stored, 0);
 	if (r >= 0) r = FireItems(c, 2, index, {hValue}, index, {old});
 	Unref(old);
 	return r;
@@ -147,7 +169,8 @@ N_API NResult NCollectionInsertN(HNObject h, int32_t index, HNObject hValue)
 	if (c->readOnly) return ReadOnly();
 	int32_t n = NStubListCount(c->Host(), c->list.c_str());
 	if (index < 0 || index > n) return NStubErrorIndex("index", index, n);
-	NResult r = NStubListInsert(c->Host(), c->list.c_str(), index, NSK_OBJ, &hValue, 0);
+	HNObject stored = Stored(c, hValue);
+	NResult r = NStubListInsert(c->Host(), c->list.c_str(), index, NSK_OBJ, &stored, 0);
 	if (r < 0) return r;
 	return FireItems(c, 0, index, {hValue}, -1, {});
 }
@@ -169,7 +192,11 @@ N_API NResult NCollectionInsertRangeN(HNObject h, int32_t index, HNObject *ar, i
 	if (!ar && count > 0) return Err(N_E_ARGUMENT_NULL, "arhValues is null", "arhValues");
 	int32_t n = NStubListCount(c->Host(), c->list.c_str());
 	if (index < 0 || index > n) return NStubErrorIndex("index", index, n);
-	for (int32_t i = 0; i < count; i++) NStubListInsert(c->Host(), c->list.c_str(), index + i, NSK_OBJ, &ar[i], 0);
+	for (int32_t i = 0; i < count; i++)
+	{
+		HNObject stored = Stored(c, ar[i]);
+		NStubListInsert(c->Host(), c->list.c_str(), index + i, NSK_OBJ, &stored, 0);
+	}
 	if (count <= 0) return N_OK;
 	return Fire(c, 0, index, ar, count, -1, nullptr, 0);
 }
@@ -236,7 +263,7 @@ N_API NResult NCollectionIndexOfN(HNObject h, HNObject hValue, int32_t *pResult)
 	int32_t n = NStubListCount(c->Host(), c->list.c_str());
 	*pResult = -1;
 	for (int32_t i = 0; i < n; i++)
-		if (ObjectEquals(ItemAt(c, i), hValue))
+		if (ObjectEquals(ItemAt(c, i), Stored(c, hValue)))
 		{
 			*pResult = i;
 			break;
@@ -295,7 +322,15 @@ N_API NResult NCollectionClear(HNObject h)
 N_API NResult NCollectionToArrayN(HNObject h, void **par, int32_t *pCount)
 {
 	PART_ARG(h);
-	return NStubListGetAll(c->Host(), c->list.c_str(), NSK_OBJ, sizeof(void *), par, pCount);
+	NResult r = NStubListGetAll(c->Host(), c->list.c_str(), NSK_OBJ, sizeof(void *), par, pCount);
+	for (int32_t i = 0; r >= 0 && i < *pCount; i++)
+	{
+		HNObject &o = ((HNObject *)*par)[i];
+		HNObject b = Boxed(c, o);
+		Unref(o);
+		o = b;
+	}
+	return r;
 }
 
 static HNObject MakeArray(const std::vector<HNObject> &items)
