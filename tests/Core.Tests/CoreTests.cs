@@ -100,11 +100,14 @@ namespace Core.Tests
 				var fingers = (NCollection)NSubject.NativeType.GetDeclaredPart("Finger").GetObjectPart(subject);
 				var finger = (NFinger)NFinger.NativeType.CreateInstance();
 				var changed = new System.Collections.Generic.List<object>();
+				var ownerChanged = new System.Collections.Generic.List<object>();
 				fingers.CollectionChanged += (s, e) => changed.Add((e.NewItems ?? e.OldItems)[0]);
+				subject.Fingers.CollectionChanged += (s, e) => ownerChanged.Add((e.NewItems ?? e.OldItems)[0]);
 				subject.Fingers.Add(finger);
 				fingers.RemoveAt(0);
 				fingers.Add(finger);
 				Assert.Equal(new object[] { finger, finger, finger }, changed);
+				Assert.Equal(changed, ownerChanged);
 				Assert.Equal(finger, subject.Fingers.Single());
 				Assert.Single(fingers);
 				Assert.ThrowsAny<ArgumentOutOfRangeException>(() => fingers[1]);

@@ -66,30 +66,11 @@ namespace NativeStandInGenerator
 			_out.AppendLine("#include <string>");
 			_out.AppendLine("#include <vector>");
 			_out.AppendLine();
-			_out.AppendLine("// Calls the change callbacks of an owner's list: those of its <Items>CollectionChanged export (event ev) and of the");
-			_out.AppendLine("// NCore collection parts over the list (event \"CollectionChanged:<list>\"), which are handed an object item boxed in an NValue.");
-			_out.AppendLine("typedef NResult (*GenChangedProc)(HNObject, int32_t, int32_t, const void *, int32_t, int32_t, const void *, int32_t, void *);");
+			_out.AppendLine("// Calls the change callbacks of an owner's list (NStubListChanged): those of its <Items>CollectionChanged export (event ev)");
+			_out.AppendLine("// and of the NCore collection parts over the list, which are handed an object item boxed in an NValue.");
 			_out.AppendLine("static NResult GenFire(HNObject h, const char *list, const char *ev, bool objects, int32_t action, int32_t newIndex, const void *arNew, int32_t oldIndex, const void *arOld)");
 			_out.AppendLine("{");
-			_out.AppendLine("\tstd::string events[2] = { std::string(\"CollectionChanged:\") + list, ev ? ev : \"\" };");
-			_out.AppendLine("\tHNObject items[2] = { objects && arNew ? *(const HNObject *)arNew : NULL, objects && arOld ? *(const HNObject *)arOld : NULL }, boxed[2];");
-			_out.AppendLine("\tfor (int k = 0; k < 2; k++) boxed[k] = items[k] ? NStubValueCreate(NStubObjectType(items[k]), &items[k], sizeof(HNObject)) : NULL;");
-			_out.AppendLine("\tNResult r = N_OK;");
-			_out.AppendLine("\tfor (const std::string &e : events)");
-			_out.AppendLine("\t{");
-			_out.AppendLine("\t\tconst void *nw = &e == events && boxed[0] ? &boxed[0] : arNew, *old = &e == events && boxed[1] ? &boxed[1] : arOld;");
-			_out.AppendLine("\t\tint32_t n = e.empty() ? 0 : NStubEventGetAll(h, e.c_str(), NULL, 0);");
-			_out.AppendLine("\t\tif (n <= 0) continue;");
-			_out.AppendLine("\t\tstd::vector<HNCallback> cbs(n);");
-			_out.AppendLine("\t\tn = NStubEventGetAll(h, e.c_str(), cbs.data(), n);");
-			_out.AppendLine("\t\tfor (int32_t i = 0; i < n; i++)");
-			_out.AppendLine("\t\t{");
-			_out.AppendLine("\t\t\tif (r >= 0) r = ((GenChangedProc)NStubCallbackProc(cbs[i]))(h, action, newIndex, nw, nw ? 1 : 0, oldIndex, old, old ? 1 : 0, NStubCallbackParam(cbs[i]));");
-			_out.AppendLine("\t\t\tNCallbackFree(cbs[i]);");
-			_out.AppendLine("\t\t}");
-			_out.AppendLine("\t}");
-			_out.AppendLine("\tfor (HNObject b : boxed) NObjectUnref(b);");
-			_out.AppendLine("\treturn r;");
+			_out.AppendLine("\treturn NStubListChanged(h, list, ev, objects, action, newIndex, arNew, arNew ? 1 : 0, oldIndex, arOld, arOld ? 1 : 0);");
 			_out.AppendLine("}");
 			_out.AppendLine();
 			_out.Append(CodecHelpers);
@@ -245,7 +226,7 @@ namespace NativeStandInGenerator
 				var events = _changeEvents.TryGetValue(owner, out var evs) ? evs.Where(ev => _served.Contains(owner + "Add" + ev)) : new string[0];
 				foreach (string noun in parts)
 				{
-					b.Append("\tif (" + serves(new[] { owner + "Get" + noun + "Count", owner + "Get" + noun }) + ") NStubTypeAddPart(NStubTypeDefine(" + Lit(owner) + ", NULL), " + Lit(noun) + ", NStubTypeFind(\"NCollection\"));\n");
+					b.Append("\tif (" + serves(new[] { owner + "Get" + noun + "Count", owner + "Get" + noun }) + ") NStubTypeAddPart(NStubTypeDefine(" + Lit(owner) + ", NULL), " + Lit(noun) + ", NStubTypeFind(\"NCollection\"), " + Event(owner, noun) + ");\n");
 				}
 				foreach (string ev in events)
 				{
@@ -258,7 +239,7 @@ namespace NativeStandInGenerator
 		}
 
 		// The <Items>CollectionChanged event that the owner's export subscribes to for the list of noun, as a C literal or NULL,
-		// and whether the list holds objects (GenFire's ev and objects).
+		// and whether the list holds objects (the ev and objects of GenFire and NStubTypeAddPart).
 		private string Event(string owner, string noun)
 		{
 			_changeEvents.TryGetValue(owner, out var events);

@@ -20,6 +20,7 @@ struct PartObj : NStubObject_
 	HNObject host = nullptr; // the owner whose store holds the items (ref'd)
 	std::string list;        // the list name in the host's store
 	bool readOnly = false;
+	std::string ev;          // the owner's event that reports the changes of its object list too (declared with the part)
 	PartObj(TypeObj *t) : NStubObject_(t) {}
 	~PartObj() { Unref(host); }
 	HNObject Host() { return host ? host : this; }
@@ -53,6 +54,10 @@ N_API NResult NStubObjectPartGet(HNObject owner, const char *typeName, const cha
 	NObjectRef(owner);
 	p->owner = owner;
 	p->list = name;
+	Guard g(Lock());
+	for (TypeObj *t = AsType(owner->type); t; t = t->base)
+		for (auto &m : t->members)
+			if (m.kind == 5 && m.name == name && p->ev.empty()) p->ev = m.event;
 	*ph = p;
 	return N_OK;
 }
@@ -83,22 +88,49 @@ static HNObject Stored(PartObj *c, HNObject hValue)
 	return v && !v->isArray && v->obj ? v->obj : hValue;
 }
 
-static HNObject Boxed(PartObj *c, HNObject o) // +1
+static HNObject Boxed(HNObject o) // +1
 {
 	if (!o) return nullptr;
-	if (c->host && !As<ValueObj>(o)) return NStubValueCreate(NStubObjectType(o), &o, sizeof(o));
+	if (!As<ValueObj>(o)) return NStubValueCreate(NStubObjectType(o), &o, sizeof(o));
 	NObjectRef(o);
 	return o;
 }
 
+// One change of an owner's list, made through its exports or a part over it: the parts' subscribers get object items
+// boxed, those of the owner's own event (ev) the owner's objects as they are.
+N_API NResult NStubListChanged(HNObject h, const char *list, const char *ev, NBool objects, int32_t action, int32_t newIndex, const void *arNew,
+	int32_t newCount, int32_t oldIndex, const void *arOld, int32_t oldCount)
+{
+	std::vector<HNObject> boxed[2];
+	for (int k = 0; k < 2 && objects; k++)
+		for (int32_t i = 0; i < (k ? oldCount : newCount); i++) boxed[k].push_back(Boxed(((const HNObject *)(k ? arOld : arNew))[i]));
+	std::string events[2] = {std::string("CollectionChanged:") + list, ev ? ev : ""};
+	NResult r = N_OK;
+	for (const std::string &e : events)
+	{
+		const void *nw = &e == events && !boxed[0].empty() ? boxed[0].data() : arNew, *old = &e == events && !boxed[1].empty() ? boxed[1].data() : arOld;
+		int32_t n = e.empty() ? 0 : NStubEventGetAll(h, e.c_str(), nullptr, 0);
+		std::vector<HNCallback> cbs(n > 0 ? n : 0);
+		n = n > 0 ? NStubEventGetAll(h, e.c_str(), cbs.data(), n) : 0;
+		for (int32_t i = 0; i < n; i++)
+		{
+			if (r >= 0 && cbs[i]->proc)
+				r = ((ChangedProc)cbs[i]->proc)(h, action, newIndex, (void *)nw, newCount, oldIndex, (void *)old, oldCount, cbs[i]->param);
+			CbUnref(cbs[i]);
+		}
+	}
+	for (auto &v : boxed)
+		for (HNObject o : v) Unref(o);
+	return r;
+}
+
+// the items of a part over an owner's list are the owner's objects
 static NResult FireItems(PartObj *c, int32_t action, int32_t newIndex, std::vector<HNObject> nw, int32_t oldIndex, std::vector<HNObject> old)
 {
-	for (auto *v : {&nw, &old})
-		for (HNObject &o : *v) o = Boxed(c, o);
-	NResult r = Fire(c, action, newIndex, nw.empty() ? nullptr : nw.data(), (int32_t)nw.size(), oldIndex, old.empty() ? nullptr : old.data(), (int32_t)old.size());
-	for (auto *v : {&nw, &old})
-		for (HNObject o : *v) Unref(o);
-	return r;
+	if (c->host)
+		return NStubListChanged(c->host, c->list.c_str(), c->ev.c_str(), true, action, newIndex, nw.empty() ? nullptr : nw.data(), (int32_t)nw.size(), oldIndex,
+			old.empty() ? nullptr : old.data(), (int32_t)old.size());
+	return Fire(c, action, newIndex, nw.empty() ? nullptr : nw.data(), (int32_t)nw.size(), oldIndex, old.empty() ? nullptr : old.data(), (int32_t)old.size());
 }
 
 // items are stored as objects; a NULL item is allowed
@@ -158,7 +190,7 @@ N_API NResult NCollectionSetN(HNObject h, int32_t index, HNObject hValue)
 	NObjectRef(old);
 	HNObject stored = Stored(c, hValue);
 	NResult r = NStubListSet(c->Host(), c->list.c_str(), index, NSK_OBJ, &stored, 0);
-	if (r >= 0) r = FireItems(c, 2, index, {hValue}, index, {old});
+	if (r >= 0) r = FireItems(c, 2, index, {stored}, index, {old});
 	Unref(old);
 	return r;
 }
@@ -172,7 +204,7 @@ N_API NResult NCollectionInsertN(HNObject h, int32_t index, HNObject hValue)
 	HNObject stored = Stored(c, hValue);
 	NResult r = NStubListInsert(c->Host(), c->list.c_str(), index, NSK_OBJ, &stored, 0);
 	if (r < 0) return r;
-	return FireItems(c, 0, index, {hValue}, -1, {});
+	return FireItems(c, 0, index, {stored}, -1, {});
 }
 
 N_API NResult NCollectionAddN(HNObject h, HNObject hValue, int32_t *pIndex)
@@ -192,13 +224,14 @@ N_API NResult NCollectionInsertRangeN(HNObject h, int32_t index, HNObject *ar, i
 	if (!ar && count > 0) return Err(N_E_ARGUMENT_NULL, "arhValues is null", "arhValues");
 	int32_t n = NStubListCount(c->Host(), c->list.c_str());
 	if (index < 0 || index > n) return NStubErrorIndex("index", index, n);
+	std::vector<HNObject> stored;
 	for (int32_t i = 0; i < count; i++)
 	{
-		HNObject stored = Stored(c, ar[i]);
-		NStubListInsert(c->Host(), c->list.c_str(), index + i, NSK_OBJ, &stored, 0);
+		stored.push_back(Stored(c, ar[i]));
+		NStubListInsert(c->Host(), c->list.c_str(), index + i, NSK_OBJ, &stored.back(), 0);
 	}
 	if (count <= 0) return N_OK;
-	return Fire(c, 0, index, ar, count, -1, nullptr, 0);
+	return FireItems(c, 0, index, stored, -1, {});
 }
 
 N_API NResult NCollectionAddRangeN(HNObject h, HNObject *ar, int32_t count, int32_t *pIndex)
@@ -316,17 +349,17 @@ N_API NResult NCollectionClear(HNObject h)
 	if (c->readOnly) return ReadOnly();
 	NResult r = NStubListClear(c->Host(), c->list.c_str());
 	if (r < 0) return r;
-	return Fire(c, 4, -1, nullptr, 0, -1, nullptr, 0);
+	return FireItems(c, 4, -1, {}, -1, {});
 }
 
 N_API NResult NCollectionToArrayN(HNObject h, void **par, int32_t *pCount)
 {
 	PART_ARG(h);
 	NResult r = NStubListGetAll(c->Host(), c->list.c_str(), NSK_OBJ, sizeof(void *), par, pCount);
-	for (int32_t i = 0; r >= 0 && i < *pCount; i++)
+	for (int32_t i = 0; r >= 0 && c->host && i < *pCount; i++)
 	{
 		HNObject &o = ((HNObject *)*par)[i];
-		HNObject b = Boxed(c, o);
+		HNObject b = Boxed(o);
 		Unref(o);
 		o = b;
 	}

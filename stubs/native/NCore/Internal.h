@@ -101,8 +101,8 @@ namespace ncore
 		uint32_t tflags;
 		size_t size;
 		HNObject module;
-		struct Member { int kind; std::string name; HNObject type; uint32_t attributes; int64_t value; HNObject info; std::vector<std::pair<std::string, HNObject>> params; };
-		std::vector<Member> members; // kind: 0 property, 1 method, 2 event, 3 enum constant, 4 constant, 5 part; type: of the value, return, callback or part
+		struct Member { int kind; std::string name; HNObject type; uint32_t attributes; int64_t value; HNObject info; std::vector<std::pair<std::string, HNObject>> params; std::string event; };
+		std::vector<Member> members; // kind: 0 property, 1 method, 2 event, 3 enum constant, 4 constant, 5 part; type: of the value, return, callback or part; event: of a part over an object list, its owner's change event
 		TypeObj(const std::string &n, TypeObj *b);
 	};
 

@@ -273,21 +273,24 @@ N_API HNObject NStubTypeBase(HNObject type)
 
 N_API NBool NStubTypeIs(HNObject type, HNObject baseType) { return TypeIs(AsType(type), AsType(baseType)); }
 
-static void AddMember(HNObject type, int kind, const char *name, HNObject mtype, uint32_t attributes, int64_t value)
+static void AddMember(HNObject type, int kind, const char *name, HNObject mtype, uint32_t attributes, int64_t value, const char *event = "")
 {
 	TypeObj *t = AsType(type);
 	if (!t || !name) return;
 	Guard g(Lock());
 	for (auto &m : t->members)
 		if (m.kind == kind && m.name == name) return;
-	t->members.push_back(TypeObj::Member{kind, name, mtype, attributes, value, nullptr, {}});
+	t->members.push_back(TypeObj::Member{kind, name, mtype, attributes, value, nullptr, {}, event});
 }
 
 N_API void NStubTypeAddEnumConstant(HNObject enumType, const char *name, int64_t value) { AddMember(enumType, 3, name, enumType, 0, value); }
 N_API void NStubTypeAddProperty(HNObject type, const char *name, HNObject propertyType, uint32_t attributes) { AddMember(type, 0, name, propertyType, attributes, 0); }
 N_API void NStubTypeAddMethod(HNObject type, const char *name, HNObject returnType) { AddMember(type, 1, name, returnType, 0, 0); }
 N_API void NStubTypeAddEvent(HNObject type, const char *name, HNObject callbackType) { AddMember(type, 2, name, callbackType, 0, 0); }
-N_API void NStubTypeAddPart(HNObject type, const char *name, HNObject partType) { AddMember(type, 5, name, partType, 0, 0); }
+N_API void NStubTypeAddPart(HNObject type, const char *name, HNObject partType, const char *event, NBool objects)
+{
+	AddMember(type, 5, name, partType, 0, 0, event && objects ? event : "");
+}
 
 N_API void NStubTypeAddMethodParameter(HNObject type, const char *method, const char *name, HNObject parameterType)
 {

@@ -100,7 +100,7 @@ void NStubTypeAddProperty(HNObject type, const char *name, HNObject propertyType
 void NStubTypeAddMethod(HNObject type, const char *name, HNObject returnType); /* reflection: a declared method (returnType NULL = none) */
 void NStubTypeAddMethodParameter(HNObject type, const char *method, const char *name, HNObject parameterType); /* reflection: the next parameter of a declared method */
 void NStubTypeAddEvent(HNObject type, const char *name, HNObject callbackType); /* reflection: a declared event and the callback type of its handlers */
-void NStubTypeAddPart(HNObject type, const char *name, HNObject partType); /* reflection: a declared part (NCollection...) over the owner's list `name` */
+void NStubTypeAddPart(HNObject type, const char *name, HNObject partType, const char *event, NBool objects); /* reflection: a declared part (NCollection...) over the owner's list `name`; event (or NULL) reports its changes (NStubListChanged), objects: it holds objects */
 NResult NStubTypeOf(const char *name, const char *baseName, HNObject *phType); /* body of an XTypeOf export: *phType = NStubTypeDefine(...), N_OK */
 
 /* ---- objects ---- */
@@ -169,6 +169,8 @@ NResult NStubStreamWrite(HNObject hStream, const void *buf, size_t size);
 /* ---- object parts (NCollection/NDictionary/NArrayCollection views over the owner's list `name`;
    a dictionary keeps <name>.Keys and <name>.Values, an array collection <name>[i] and <name>.Count) ---- */
 NResult NStubObjectPartGet(HNObject owner, const char *typeName, const char *name, HNObject *ph); /* owned part of owner ("NCollection", "NDictionary", "NArrayCollection") */
+NResult NStubListChanged(HNObject owner, const char *name, const char *event, NBool objects, int32_t action, int32_t newIndex, const void *arNew, int32_t newCount,
+	int32_t oldIndex, const void *arOld, int32_t oldCount); /* calls the change callbacks of the parts over the list (object items boxed in NValues) and of the owner's event */
 NResult NStubArrayCollectionSetBaseCount(HNObject owner, const char *name, int32_t count);       /* number of arrays of an array collection */
 
 /* ---- modules (library info, plugins) ---- */
