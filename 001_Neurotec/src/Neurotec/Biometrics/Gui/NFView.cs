@@ -105,7 +105,7 @@ namespace Neurotec.Biometrics.Gui
                 {
                     // Going through the property clears the core, delta and minutia selections
                     // too.
-                    view.SelectedDoubleCoreIndex = view.GetDoubleCoreAtScreenPoint(pt.X, pt.Y);
+                    view.SelectedDoubleCoreIndex = (view._showSingularPoints && view._allowSelection) ? view.GetDoubleCoreAtScreenPoint(pt.X, pt.Y) : -1;
                     if (view.SelectedDoubleCoreIndex != -1)
                     {
                         return true;
