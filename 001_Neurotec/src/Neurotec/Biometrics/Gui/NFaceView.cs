@@ -1777,9 +1777,9 @@ namespace Neurotec.Biometrics.Gui
 				using (SolidBrush faceBrush = new SolidBrush(_faceRectangleColor))
 				using (Font statusViewFont = new Font(Font.FontFamily, widthPercent))
 				{
-					// Reading g.Transform returns a copy, so rotating rollMatrix does not affect
-					// the graphics until it is assigned back.
-					Matrix rollMatrix = g.Transform;
+					// A copy of the base transform, so rotating rollMatrix does not affect the
+					// graphics until it is assigned back, and no earlier face's transform carries over.
+					Matrix rollMatrix = transformMatrix.Clone();
 					if (!_showFaceOval && this.RotateFaceRectangle)
 					{
 						// Rotates by Roll about the box centre. (X*2 + W) / 2 is X + W/2, and
@@ -1793,8 +1793,8 @@ namespace Neurotec.Biometrics.Gui
 
 					Rectangle faceBoundingRect = ToSystemRectangle(attribute.BoundingRect);
 					// Faces with an empty box are skipped. This happens after the roll transform
-					// is applied, so g.Transform still holds this face's rotation when the next
-					// face reads it.
+					// is applied, so g.Transform still holds this face's rotation until the next
+					// face starts again from the base transform.
 					if (faceBoundingRect.IsEmpty) continue;
 
 					PaintFaceOval(g, attribute.LivenessAction, resolutionParameters.OvalMultiplier);
@@ -1861,7 +1861,7 @@ namespace Neurotec.Biometrics.Gui
 					// whole view is mirrored.
 					if (_mirrorHorizontally)
 					{
-						g.Transform = MirrorAtCenter(rollMatrix, faceBoundingRect);
+						g.Transform = MirrorAtCenter(rollMatrix.Clone(), faceBoundingRect);
 					}
 
 					NLivenessAction liveness = attribute.LivenessAction;
