@@ -732,6 +732,7 @@ namespace Neurotec.Biometrics.Gui
 		}
 
 		Font _treeMinutiaNumberFont = new System.Drawing.Font("Arial", 10f, System.Drawing.FontStyle.Regular);
+		private Font _treeMinutiaNumberBoxFont;
 		/// <summary>
 		/// Gets or sets the font property used to create tree minutia number text.
 		/// </summary>
@@ -1114,7 +1115,7 @@ namespace Neurotec.Biometrics.Gui
 				}
 				else
 				{
-					if (_image != null)
+					if (_image != null && !_image.IsEmpty)
 					{
 						rect.X = 0;
 						rect.Y = 0;
@@ -1434,7 +1435,8 @@ namespace Neurotec.Biometrics.Gui
 				// Boxes are 1.7 times as wide as they are tall. The number font is rebuilt in
 				// pixels at the box height, so the text scales with the box.
 				boxWidth = (float)(1.7 * boxHeight);
-				_treeMinutiaNumberFont = new Font(_treeMinutiaNumberFont.FontFamily, ((float)boxHeight), _treeMinutiaNumberFont.Style, System.Drawing.GraphicsUnit.Pixel);
+				if (_treeMinutiaNumberBoxFont != null) _treeMinutiaNumberBoxFont.Dispose();
+				_treeMinutiaNumberBoxFont = new Font(_treeMinutiaNumberFont.FontFamily, ((float)boxHeight), _treeMinutiaNumberFont.Style, System.Drawing.GraphicsUnit.Pixel);
 			}
 
 			//box positions for the vertex numbers
@@ -2160,8 +2162,8 @@ namespace Neurotec.Biometrics.Gui
 					double angle = ClockWise ? -core.Angle : core.Angle;
 					if (core.RawAngle != -1 && !double.IsNaN(angle))
 					{
-						// The core arrow tip is at 40 px, but CheckCoreAngleSelected tests the tip
-						// at 20 px.
+						// The core arrow tip is at 40 px, and CheckCoreAngleSelected tests the
+						// same tip.
 						float arrowStartX = (float)(CoreDrawLineLength * 2 * Math.Cos(angle));
 						float arrowStartY = (float)(CoreDrawLineLength * 2 * Math.Sin(angle));
 						AdjustableArrowCap arrow = new AdjustableArrowCap(ArrowCapSize, ArrowWidth, true);
@@ -2368,7 +2370,7 @@ namespace Neurotec.Biometrics.Gui
 			using (Brush brush = new SolidBrush(_treeMinutiaNumberColor))
 			{
 				DrawText(g, vertex.Index.ToString(System.Globalization.CultureInfo.InvariantCulture),
-					_treeMinutiaNumberFont, brush,
+					_treeMinutiaNumberBoxFont ?? _treeMinutiaNumberFont, brush,
 					new System.Drawing.RectangleF(x, y, width, height), format);
 			}
 		}
@@ -2515,8 +2517,8 @@ namespace Neurotec.Biometrics.Gui
 				double angle = ClockWise ? -core.Angle : core.Angle;
 				if (core.RawAngle != -1 && !double.IsNaN(angle))
 				{
-					float tipX = deltaX + (float)(CoreDrawLineLength * Math.Cos(angle));
-					float tipY = deltaY + (float)(CoreDrawLineLength * Math.Sin(angle));
+					float tipX = deltaX + (float)(CoreDrawLineLength * 2 * Math.Cos(angle));
+					float tipY = deltaY + (float)(CoreDrawLineLength * 2 * Math.Sin(angle));
 					if (tipX * tipX + tipY * tipY <= rad2)
 					{
 						return true;
@@ -2708,7 +2710,7 @@ namespace Neurotec.Biometrics.Gui
 					// A rotation starts only when the click lands on the arrow tip of the
 					// currently selected minutia or core. The angle is applied right away on mouse
 					// down.
-					if ((AllowTurn && _selectedMinutiaArrowIndex != -1) || _selectedCoreArrowIndex != -1)
+					if (AllowTurn && (_selectedMinutiaArrowIndex != -1 || _selectedCoreArrowIndex != -1))
 					{
 						AngleSelectionStarted = true;
 						if (_selectedMinutiaArrowIndex != -1)
@@ -3412,6 +3414,15 @@ namespace Neurotec.Biometrics.Gui
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+			}
+			if (disposing)
+			{
+				StopPulsing();
+				if (_treeMinutiaNumberBoxFont != null)
+				{
+					_treeMinutiaNumberBoxFont.Dispose();
+					_treeMinutiaNumberBoxFont = null;
+				}
 			}
 			base.Dispose(disposing);
 			// The images are released after the base dispose, whatever the value of disposing.
