@@ -149,6 +149,7 @@ namespace Neurotec.Biometrics.Gui
 
 		private void SubscribeToVoiceEvents()
 		{
+			_attributes = null;
 			if (_voice != null)
 			{
 				_voice.Objects.CollectionChanged += OnObjectsCollectionChanged;
