@@ -371,12 +371,15 @@ namespace Neurotec.FaceVerification
 		}
 
 		/// <summary>
-		/// Uninitializes the process-wide engine no matter what disposing is, so it also runs from
-		/// the finalizer. A failure code throws here as well.
+		/// Uninitializes the process-wide engine only on explicit disposal, never from the
+		/// finalizer. A failure code throws here as well.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
-			NResult.Check(NFaceVerificationUninitialize());
+			if (disposing)
+			{
+				NResult.Check(NFaceVerificationUninitialize());
+			}
 		}
 
 		/// <summary>
