@@ -394,6 +394,7 @@ namespace Neurotec.Cluster
                         // Only insert requires templates; the null check comes after delete has
                         // left this block.
                         if (templates == null) throw new ArgumentNullException("templates");
+                        if (templates.Length < ids.Length) throw new ArgumentException("templates must have at least as many entries as ids", "templates");
 
                         MyData = initialize_admin_handle();
                         if (MyData == IntPtr.Zero) throw new Exception("Failed to initialize handle");
