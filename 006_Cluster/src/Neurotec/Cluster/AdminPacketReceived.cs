@@ -225,9 +225,9 @@ namespace Neurotec.Cluster
 			// The native side reports an explicit length, and the string is copied from the ANSI
 			// bytes right away.
 			ClusterStatusCode result = cluster_admin_get_insert_task_error(MyData, templateIndex, out errorLen, out errPtr);
-			// The copy happens whatever status was returned, so a failing call still yields a
-			// string built from the returned pointer and length.
-			errorStr = Marshal.PtrToStringAnsi(errPtr, errorLen);
+			// The copy happens only when the call succeeded; a failing call yields a null string
+			// together with its status.
+			errorStr = result == ClusterStatusCode.OK ? Marshal.PtrToStringAnsi(errPtr, errorLen) : null;
 
 			return result;
 		}
@@ -262,9 +262,9 @@ namespace Neurotec.Cluster
 			int errorLen;
 			IntPtr errPtr;
 			ClusterStatusCode result = cluster_admin_get_delete_task_error(MyData, templateIndex, out errorLen, out errPtr);
-			// Same handling as the insert variant: the length-bounded ANSI copy runs before the
-			// status is checked.
-			errorStr = Marshal.PtrToStringAnsi(errPtr, errorLen);
+			// Same handling as the insert variant: the length-bounded ANSI copy runs only after
+			// the status is checked.
+			errorStr = result == ClusterStatusCode.OK ? Marshal.PtrToStringAnsi(errPtr, errorLen) : null;
 
 			return result;
 		}
