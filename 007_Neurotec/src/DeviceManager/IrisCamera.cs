@@ -61,47 +61,53 @@ namespace Neurotec.DeviceManager
 		#endregion
 
 		/// <summary>
-		/// Native callback shared by every manager. It runs under the manager list lock, so
-		/// managers cannot be added or removed while an acquisition is being dispatched.
+		/// Native callback shared by every manager. It takes a snapshot of the managers under the
+		/// manager list lock and dispatches after releasing it.
 		/// </summary>
 		private static void OnIrisesAcquired(IntPtr hCamera, IntPtr hLeftIris, IntPtr hRightIris, IntPtr pParam)
 		{
+			List<KeyValuePair<IrisCamera, SynchronizationContext>> targets = new List<KeyValuePair<IrisCamera, SynchronizationContext>>();
 			lock (IrisCameraMan.irisCameraMans)
 			{
-				// The images wrap native handles without taking ownership and are disposed when
-				// dispatch returns, so handlers must copy any image they want to keep.
-				using (NGrayscaleImage leftIris = FromHandle<NGrayscaleImage>(hLeftIris, false, false))
-				using (NGrayscaleImage rightIris = FromHandle<NGrayscaleImage>(hRightIris, false, false))
+				foreach (IrisCameraMan irisCameraMan in IrisCameraMan.irisCameraMans)
 				{
-					IrisCameraIrisesAcquiredEventArgs ea = new IrisCameraIrisesAcquiredEventArgs(leftIris, rightIris);
-					foreach (IrisCameraMan irisCameraMan in IrisCameraMan.irisCameraMans)
+					// Each manager resolves the same native handle to its own wrapper, so
+					// every manager's subscribers are raised.
+					IrisCamera camera = irisCameraMan.Cameras[hCamera];
+					targets.Add(new KeyValuePair<IrisCamera, SynchronizationContext>(camera, camera.owner.SynchronizationContext));
+				}
+			}
+			// The images wrap native handles without taking ownership and are disposed when
+			// dispatch returns, so handlers must copy any image they want to keep.
+			using (NGrayscaleImage leftIris = FromHandle<NGrayscaleImage>(hLeftIris, false, false))
+			using (NGrayscaleImage rightIris = FromHandle<NGrayscaleImage>(hRightIris, false, false))
+			{
+				IrisCameraIrisesAcquiredEventArgs ea = new IrisCameraIrisesAcquiredEventArgs(leftIris, rightIris);
+				foreach (KeyValuePair<IrisCamera, SynchronizationContext> target in targets)
+				{
+					IrisCamera camera = target.Key;
+					// With no synchronization context, handlers run on the native callback
+					// thread.
+					if (target.Value == null)
 					{
-						// Each manager resolves the same native handle to its own wrapper, so
-						// every manager's subscribers are raised.
-						IrisCamera camera = irisCameraMan.Cameras[hCamera];
-						// With no synchronization context, handlers run on the native callback
-						// thread.
-						if (camera.owner.SynchronizationContext == null)
+						camera.OnIrisesAcquired(ea);
+					}
+					else if (!camera.isStopping && Monitor.TryEnter(camera.synInvokeLock))
+					{
+						try
 						{
-							camera.OnIrisesAcquired(ea);
+							// Send blocks until the UI thread has run the handlers, which
+							// keeps the borrowed images valid for them.
+							target.Value.Send(state =>
+							{
+								var parameters = (KeyValuePair<EventInvoker<IrisCameraIrisesAcquiredEventArgs>, IrisCameraIrisesAcquiredEventArgs>)state;
+								parameters.Key(parameters.Value);
+							}, 
+							new KeyValuePair<EventInvoker<IrisCameraIrisesAcquiredEventArgs>, IrisCameraIrisesAcquiredEventArgs>(camera.OnIrisesAcquired, ea));
 						}
-						else if (!camera.isStopping && Monitor.TryEnter(camera.synInvokeLock))
+						finally
 						{
-							try
-							{
-								// Send blocks until the UI thread has run the handlers, which
-								// keeps the borrowed images valid for them.
-								camera.owner.SynchronizationContext.Send(state =>
-								{
-									var parameters = (KeyValuePair<EventInvoker<IrisCameraIrisesAcquiredEventArgs>, IrisCameraIrisesAcquiredEventArgs>)state;
-									parameters.Key(parameters.Value);
-								}, 
-								new KeyValuePair<EventInvoker<IrisCameraIrisesAcquiredEventArgs>, IrisCameraIrisesAcquiredEventArgs>(camera.OnIrisesAcquired, ea));
-							}
-							finally
-							{
-								Monitor.Exit(camera.synInvokeLock);
-							}
+							Monitor.Exit(camera.synInvokeLock);
 						}
 					}
 				}
@@ -378,8 +384,8 @@ namespace Neurotec.DeviceManager
 			{
 				lock (IrisCameraMan.irisCameraMans)
 				{
-					// Removal happens before uninitialize under the lock, so the callback cannot
-					// reach this manager once native cleanup starts.
+					// Removal happens before uninitialize under the lock, so later callbacks do not
+					// pick up this manager once native cleanup starts.
 					IrisCameraMan.irisCameraMans.Remove(this);
 					IrisCameraManUninitialize();
 				}
