@@ -111,21 +111,25 @@ namespace Neurotec.Biometrics.Standards
 			_comment = comment;
 			_timingComment = timingComment;
 			_timeSourceDescription = timeSourceDescription;
-			// Each nullable date becomes a flag plus ticks, or -1 when absent. The constructor
-			// stores the ticks without converting Local kind, unlike the property setters, so a
-			// Local argument is later read back as UTC with the same clock value.
+			// Each nullable date becomes a flag plus ticks, or -1 when absent. Like the property
+			// setters, the constructor converts a Local argument to UTC before storing its ticks.
 			_hasTaggedDate = taggedDate.HasValue;
-			_taggedDate = taggedDate.HasValue ? taggedDate.Value.Ticks : -1L;
+			_taggedDate = taggedDate.HasValue ? ToUtcTicks(taggedDate.Value) : -1L;
 			_hasTaggedStartTime = taggedStartTime.HasValue;
-			_taggedStartTime = taggedStartTime.HasValue ? taggedStartTime.Value.Ticks : -1L;
+			_taggedStartTime = taggedStartTime.HasValue ? ToUtcTicks(taggedStartTime.Value) : -1L;
 			_hasTaggedEndTime = taggedEndTime.HasValue;
-			_taggedEndTime = taggedEndTime.HasValue ? taggedEndTime.Value.Ticks : -1L;
+			_taggedEndTime = taggedEndTime.HasValue ? ToUtcTicks(taggedEndTime.Value) : -1L;
 			_hasOriginalRecordingDate = originalRecordingDate.HasValue;
-			_originalRecordingDate = originalRecordingDate.HasValue ? originalRecordingDate.Value.Ticks : -1L;
+			_originalRecordingDate = originalRecordingDate.HasValue ? ToUtcTicks(originalRecordingDate.Value) : -1L;
 			_hasSegmentRecordingStartTime = segmentRecordingStartTime.HasValue;
-			_segmentRecordingStartTime = segmentRecordingStartTime.HasValue ? segmentRecordingStartTime.Value.Ticks : -1L;
+			_segmentRecordingStartTime = segmentRecordingStartTime.HasValue ? ToUtcTicks(segmentRecordingStartTime.Value) : -1L;
 			_hasSegmentRecordingEndTime = segmentRecordingEndTime.HasValue;
-			_segmentRecordingEndTime = segmentRecordingEndTime.HasValue ? segmentRecordingEndTime.Value.Ticks : -1L;
+			_segmentRecordingEndTime = segmentRecordingEndTime.HasValue ? ToUtcTicks(segmentRecordingEndTime.Value) : -1L;
+		}
+
+		private static long ToUtcTicks(DateTime value)
+		{
+			return value.Kind == DateTimeKind.Local ? value.ToUniversalTime().Ticks : value.Ticks;
 		}
         
         #endregion
