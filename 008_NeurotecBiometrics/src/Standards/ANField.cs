@@ -213,17 +213,18 @@ namespace Neurotec.Biometrics.Standards
 			}
 
 			/// <summary>
-			/// Both names come back as native strings; the type name is converted first so the name
-			/// handle can be disposed inside the using block even if conversion throws.
+			/// Both names come back as native strings; both handles are disposed by the using blocks
+			/// even if a conversion throws.
 			/// </summary>
 			public string GetName(int index, out string typeName)
 			{
 				HNString hName;
 				HNString hTypeName;
 				NResult.Check(ANFieldGetItemNameN(_owner.SafeHandle, index, out hName, out hTypeName));
-				typeName = hTypeName.ToString();
 				using (hName)
+				using (hTypeName)
 				{
+					typeName = hTypeName.ToString();
 					return hName.ToString();
 				}
 			}
