@@ -95,7 +95,14 @@ namespace Neurotec.Biometrics.Standards
 				BdifFPExtendedData_ value;
 				// Builds the native-side form from this value before every format call.
 				BdifFPExtendedData_.Create(this, out value);
-				NResult.Check(BdifFPExtendedDataToStringN(ref value, fFormat.Value, out hValue));
+				try
+				{
+					NResult.Check(BdifFPExtendedDataToStringN(ref value, fFormat.Value, out hValue));
+				}
+				finally
+				{
+					BdifFPExtendedData_.Dispose(ref value);
+				}
 			}
 			using (hValue)
 				return hValue.ToString();
