@@ -31,6 +31,7 @@ namespace Neurotec.Biometrics.Standards
 		/// </summary>
 		static EBdifTypes()
 		{
+			Neurotec.NTypeMap.Add(EBdifFPCaptureDeviceTechnologyTypeOf, typeof(EBdifFPCaptureDeviceTechnology));
 			Neurotec.NTypeMap.Add(EBdifPADDecisionTypeOf, typeof(EBdifPADDecision));
 			Neurotec.NTypeMap.Add(EBdifPADCaptureContextTypeOf, typeof(EBdifPADCaptureContext));
 			Neurotec.NTypeMap.Add(EBdifPADSupervisionLevelTypeOf, typeof(EBdifPADSupervisionLevel));
