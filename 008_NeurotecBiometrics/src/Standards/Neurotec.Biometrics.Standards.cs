@@ -145,9 +145,16 @@ namespace Neurotec.Biometrics.Standards
 				// The managed struct holds a byte[] reference, so it is copied into the interop
 				// layout before the native call; the native side only sees this copy.
 				Neurotec.Biometrics.Standards.Interop.EBdifExtendedDataBlock_.Create(this, out value);
-				// NResult.Check turns a failing native result code into an exception; hValue is
-				// then never wrapped by the using below.
-				NResult.Check(EBdifExtendedDataBlockToStringN(ref value, (HNString)hFormat, out hValue));
+				try
+				{
+					// NResult.Check turns a failing native result code into an exception; hValue is
+					// then never wrapped by the using below.
+					NResult.Check(EBdifExtendedDataBlockToStringN(ref value, (HNString)hFormat, out hValue));
+				}
+				finally
+				{
+					Neurotec.Biometrics.Standards.Interop.EBdifExtendedDataBlock_.Dispose(ref value);
+				}
 			}
 			// The native call hands ownership of the returned string handle to the caller, so it
 			// is released here after being read into a managed string.
