@@ -498,7 +498,7 @@ namespace Neurotec.Accelerator.Admin.Rest.Model
                 // object with only P1 = 5 and one with only P2 = 5 both hash to 2424. That is
                 // allowed, since Equals still tells them apart.
                 if (this.AcceleratedModalities != null)
-                    hashCode = hashCode * 59 + this.AcceleratedModalities.GetHashCode();
+                    hashCode = hashCode * 59 + this.AcceleratedModalities.Aggregate(17, (h, m) => h * 59 + m.GetHashCode());
                 if (this.FingersMaximalRotation != null)
                     hashCode = hashCode * 59 + this.FingersMaximalRotation.GetHashCode();
                 if (this.FingersTurboUseAdaptiveSpeed != null)
