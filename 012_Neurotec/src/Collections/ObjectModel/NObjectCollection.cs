@@ -101,7 +101,7 @@ namespace Neurotec.Collections.ObjectModel
 			}
 			else
 			{
-				using (var items = new NObjectArray<T>(count, true, Cache, null))
+				using (var items = new NObjectArray<T>(count, true, Cache, Owner))
 				{
 					count = NResult.Check(GetAllNative(NObject.ToHandle(_owner), items.Ptr, count));
 					if (_owner == null)
