@@ -74,11 +74,20 @@ namespace Neurotec.Collections.ObjectModel
 		#region Private
 
 		/// <summary>
-		/// Only removes wrappers from the list; they are not disposed here.
+		/// Removes wrappers from the list; with an owner they are also detached and disposed.
 		/// </summary>
 		private void DisposeItems(int index, int count)
 		{
+			List<T> removed = items.GetRange(index, count);
 			items.RemoveRange(index, count);
+			if (plainOwner != null)
+			{
+				foreach (T item in removed)
+				{
+					item._owner = null;
+					item.Dispose();
+				}
+			}
 		}
 
 		private void DisposeItem(int index)
