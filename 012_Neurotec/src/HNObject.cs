@@ -71,7 +71,7 @@ namespace Neurotec
 					try
 					{
 						IntPtr pDelegate = Marshal.GetFunctionPointerForDelegate(callback);
-						if (NResult.Check(NObjectAddDisposedCallback(this.handle, pDelegate, IntPtr.Zero)) != 0)
+						if (NResult.Check(NObjectAddDisposedCallback(this.handle, pDelegate, IntPtr.Zero)) >= 0)
 						{
 							this.pDisposedCallback = pDelegate;
 						}
