@@ -28,7 +28,7 @@ namespace Neurotec.Interop
 					System.IntPtr valuePtr;
 					if (array[i] != null)
 					{
-						using (var value = NValue.FromObject(array[i]))
+						using (var value = Neurotec.NArray.FromArray(array[i]))
 						{
 							valuePtr = value.SafeHandle.DangerousGetHandle();
 							// The extra reference keeps the native value alive after the using
