@@ -332,9 +332,8 @@ namespace Neurotec.Interop
 			if (_type == null || (_type == NCore.GetNativeType(_type) && _array != null && _arrayIndex == 0 && _arrayCount == _array.Length && realCount == _arrayCount))
 				return _array;
 
-			// The result always has Length elements even when realCount is smaller; the elements
-			// past realCount stay at their default value.
-			Array array = Array.CreateInstance(_type, Length);
+			// The result has exactly realCount elements.
+			Array array = Array.CreateInstance(_type, realCount);
 			CopyTo(array, 0, realCount);
 			return array;
 		}
