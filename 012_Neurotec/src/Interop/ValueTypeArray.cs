@@ -233,7 +233,7 @@ namespace Neurotec.Interop
 			if (Length != 1) throw new InvalidOperationException("NValueArray contains more than one element");
 			if (_array != null)
 			{
-				return _array.GetValue(0);
+				return _array.GetValue(_arrayIndex);
 			}
 			if (!IsDirect)
 			{
