@@ -177,7 +177,7 @@ namespace Neurotec
 			}
 		}
 
-		private bool isDisposing = true;
+		private bool isDisposing = false;
 
 		/// <summary>
 		/// Ownership can be taken only once. A second claim throws.
@@ -260,6 +260,7 @@ namespace Neurotec
 			if (!isDisposing)
 			{
 				handle = IntPtr.Zero;
+				ownsHandle = false;
 				Close();
 			}
 		}
@@ -437,6 +438,7 @@ namespace Neurotec
 			// The native free can still invoke callbacks such as close and free. The KeepAlive
 			// calls after NObject.Free keep the stream and every delegate reachable until that
 			// call has returned.
+			isDisposing = true;
 			if (ownsHandle)
 			{
 				NObject.Free(handle);
