@@ -337,6 +337,7 @@ namespace Neurotec
                     pair.Value.TypeHandle.Dispose();
                 }
                 _typeMap.Clear();
+                _reverseTypeMap.Clear();
                 lock (_typeRegistrationQueue)
                 {
                     _typeRegistrationQueue.Clear();
