@@ -1056,11 +1056,11 @@ namespace Neurotec
 			bool changeType = false;
 			object value = null;
 			// Wrapped values hold a managed object behind a pointer. That object is returned
-			// directly, and converted only when a type was requested and differs.
+			// directly, and converted only when a type was requested and the object is not of it.
 			if (IsWrapper)
 			{
 				value = NTypes.GetObjectFromPointer(ToPointer());
-				if (value != null && type != null && value.GetType() != type)
+				if (value != null && type != null && !type.IsInstanceOfType(value))
 				{
 					changeType = true;
 				}
