@@ -78,42 +78,59 @@ namespace Neurotec.DeviceManager
 			}
 		}
 
-		private static void OnFingerPlaced(IntPtr hScanner, IntPtr pParam)
+		/// <summary>
+		/// Takes the scanner of every live manager for the native handle, with its owner's
+		/// synchronization context, under the static manager lock. Delivery runs after the lock is
+		/// released, so a Send that waits for the UI thread cannot block a manager being created
+		/// or disposed there.
+		/// </summary>
+		private static List<KeyValuePair<FPScanner, SynchronizationContext>> GetTargets(IntPtr hScanner)
 		{
+			List<KeyValuePair<FPScanner, SynchronizationContext>> targets = new List<KeyValuePair<FPScanner, SynchronizationContext>>();
 			lock (FPScannerMan.fpScannerMans)
 			{
-				EventArgs ea = EventArgs.Empty;
 				foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
 				{
 					FPScanner scanner = fpScannerMan.Scanners[hScanner];
-					if (scanner.owner.SynchronizationContext != null)
+					targets.Add(new KeyValuePair<FPScanner, SynchronizationContext>(scanner, scanner.owner.SynchronizationContext));
+				}
+			}
+			return targets;
+		}
+
+		private static void OnFingerPlaced(IntPtr hScanner, IntPtr pParam)
+		{
+			EventArgs ea = EventArgs.Empty;
+			foreach (KeyValuePair<FPScanner, SynchronizationContext> target in GetTargets(hScanner))
+			{
+				FPScanner scanner = target.Key;
+				if (target.Value != null)
+				{
+					// TryEnter rather than Enter: if StopCapturing holds synInvokeLock, the
+					// event is dropped instead of blocking the native thread while Send waits
+					// on the UI thread.
+					if (!scanner.isStopping && Monitor.TryEnter(scanner.synInvokeLock))
 					{
-						// TryEnter rather than Enter: if StopCapturing holds synInvokeLock, the
-						// event is dropped instead of blocking the native thread while Send waits
-						// on the UI thread.
-						if (!scanner.isStopping && Monitor.TryEnter(scanner.synInvokeLock))
+						try
 						{
-							try
+							// Send is synchronous, so the lock is held until the handler
+							// returns; this is what lets StopCapturing see a delivery in
+							// progress.
+							target.Value.Send((state) =>
 							{
-								// Send is synchronous, so the lock is held until the handler
-								// returns; this is what lets StopCapturing see a delivery in
-								// progress.
-								scanner.owner.SynchronizationContext.Send((state) =>
-								{
-									var pair = (KeyValuePair<EventInvoker<EventArgs>, EventArgs>)state;
-									pair.Key(pair.Value);
-								}, new KeyValuePair<EventInvoker<EventArgs>, EventArgs>(scanner.OnFingerPlaced, ea));
-							}
-							finally
-							{
-								Monitor.Exit(scanner.synInvokeLock);
-							}
+								var pair = (KeyValuePair<EventInvoker<EventArgs>, EventArgs>)state;
+								pair.Key(pair.Value);
+							}, new KeyValuePair<EventInvoker<EventArgs>, EventArgs>(scanner.OnFingerPlaced, ea));
+						}
+						finally
+						{
+							Monitor.Exit(scanner.synInvokeLock);
 						}
 					}
-					else
-					{
-						scanner.OnFingerPlaced(ea);
-					}
+				}
+				else
+				{
+					scanner.OnFingerPlaced(ea);
 				}
 			}
 		}
@@ -124,34 +141,31 @@ namespace Neurotec.DeviceManager
 		/// </summary>
 		private static void OnFingerRemoved(IntPtr hScanner, IntPtr pParam)
 		{
-			lock (FPScannerMan.fpScannerMans)
+			EventArgs ea = EventArgs.Empty;
+			foreach (KeyValuePair<FPScanner, SynchronizationContext> target in GetTargets(hScanner))
 			{
-				EventArgs ea = EventArgs.Empty;
-				foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
+				FPScanner scanner = target.Key;
+				if (target.Value != null)
 				{
-					FPScanner scanner = fpScannerMan.Scanners[hScanner];
-					if (scanner.owner.SynchronizationContext != null)
+					if (!scanner.isStopping && Monitor.TryEnter(scanner.synInvokeLock))
 					{
-						if (!scanner.isStopping && Monitor.TryEnter(scanner.synInvokeLock))
+						try
 						{
-							try
+							target.Value.Send((state) =>
 							{
-								scanner.owner.SynchronizationContext.Send((state) =>
-								{
-									var pair = (KeyValuePair<EventInvoker<EventArgs>, EventArgs>)state;
-									pair.Key(pair.Value);
-								}, new KeyValuePair<EventInvoker<EventArgs>, EventArgs>(scanner.OnFingerRemoved, ea));
-							}
-							finally
-							{
-								Monitor.Exit(scanner.synInvokeLock);
-							}
+								var pair = (KeyValuePair<EventInvoker<EventArgs>, EventArgs>)state;
+								pair.Key(pair.Value);
+							}, new KeyValuePair<EventInvoker<EventArgs>, EventArgs>(scanner.OnFingerRemoved, ea));
+						}
+						finally
+						{
+							Monitor.Exit(scanner.synInvokeLock);
 						}
 					}
-					else
-					{
-						scanner.OnFingerRemoved(ea);
-					}
+				}
+				else
+				{
+					scanner.OnFingerRemoved(ea);
 				}
 			}
 		}
@@ -162,45 +176,43 @@ namespace Neurotec.DeviceManager
 		/// </summary>
 		private static void OnImageScanned(IntPtr hScanner, IntPtr hImage, IntPtr pParam)
 		{
-			lock (FPScannerMan.fpScannerMans)
+			List<KeyValuePair<FPScanner, SynchronizationContext>> targets = GetTargets(hScanner);
+			// The false arguments make this a non-owning view of a handle that the native
+			// library still holds.
+			Neurotec.Images.NGrayscaleImage image = FromHandle<Neurotec.Images.NGrayscaleImage>(hImage, false, false);
+			try
 			{
-				// The false arguments make this a non-owning view of a handle that the native
-				// library still holds.
-				Neurotec.Images.NGrayscaleImage image = FromHandle<Neurotec.Images.NGrayscaleImage>(hImage, false, false);
-				try
+				FPScannerImageScannedEventArgs ea = new FPScannerImageScannedEventArgs(image);
+				foreach (KeyValuePair<FPScanner, SynchronizationContext> target in targets)
 				{
-					FPScannerImageScannedEventArgs ea = new FPScannerImageScannedEventArgs(image);
-					foreach (FPScannerMan fpScannerMan in FPScannerMan.fpScannerMans)
+					FPScanner scanner = target.Key;
+					if (target.Value != null)
 					{
-						FPScanner scanner = fpScannerMan.Scanners[hScanner];
-						if (scanner.owner.SynchronizationContext != null)
+						if (!scanner.isStopping && Monitor.TryEnter(scanner.synInvokeLock))
 						{
-							if (!scanner.isStopping && Monitor.TryEnter(scanner.synInvokeLock))
+							try
 							{
-								try
+								target.Value.Send((state) =>
 								{
-									scanner.owner.SynchronizationContext.Send((state) =>
-									{
-										var pair = (KeyValuePair<EventInvoker<FPScannerImageScannedEventArgs>, FPScannerImageScannedEventArgs>)state;
-										pair.Key(pair.Value);
-									}, new KeyValuePair<EventInvoker<FPScannerImageScannedEventArgs>, FPScannerImageScannedEventArgs>(scanner.OnImageScanned, ea));
-								}
-								finally
-								{
-									Monitor.Exit(scanner.synInvokeLock);
-								}
+									var pair = (KeyValuePair<EventInvoker<FPScannerImageScannedEventArgs>, FPScannerImageScannedEventArgs>)state;
+									pair.Key(pair.Value);
+								}, new KeyValuePair<EventInvoker<FPScannerImageScannedEventArgs>, FPScannerImageScannedEventArgs>(scanner.OnImageScanned, ea));
+							}
+							finally
+							{
+								Monitor.Exit(scanner.synInvokeLock);
 							}
 						}
-						else
-						{
-							scanner.OnImageScanned(ea);
-						}
+					}
+					else
+					{
+						scanner.OnImageScanned(ea);
 					}
 				}
-				finally
-				{
-					if (image != null) image.Dispose();
-				}
+			}
+			finally
+			{
+				if (image != null) image.Dispose();
 			}
 		}
 
