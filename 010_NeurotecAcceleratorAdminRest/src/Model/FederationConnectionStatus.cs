@@ -214,7 +214,7 @@ namespace Neurotec.Accelerator.Admin.Rest.Model
                 // The list adds its own List.GetHashCode, which comes from the list instance and
                 // not from the address items.
                 if (this.Addresses != null)
-                    hashCode = hashCode * 59 + this.Addresses.GetHashCode();
+                    hashCode = hashCode * 59 + this.Addresses.Aggregate(17, (h, a) => h * 59 + (a == null ? 0 : a.GetHashCode()));
                 return hashCode;
             }
         }
