@@ -191,11 +191,14 @@ namespace Neurotec.Biometrics.Standards
 				// NResult.Check throws on a failing result before either out handle is read, so a
 				// failed call never reaches the ToString calls.
 				NResult.Check(ANSubFieldGetItemNameN(_owner.SafeHandle, index, out hName, out hTypeName));
-				typeName = hTypeName.ToString();
-				// The name handle is released only after its text has been copied into a managed
-				// string.
+				// Both handles are released only after their text has been copied into managed
+				// strings.
 				using (hName)
+				using (hTypeName)
+				{
+					typeName = hTypeName.ToString();
 					return hName.ToString();
+				}
 			}
 
 			public void SetName(int index, string name, string typeName)
