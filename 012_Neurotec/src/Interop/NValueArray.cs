@@ -391,7 +391,7 @@ namespace Neurotec.Interop
 					}
 					throw new NotImplementedException();
 				}
-				return _array.GetValue(0);
+				return _array.GetValue(_arrayIndex);
 			}
 			// A boxed default of the native type is pinned so its bytes can be overwritten in
 			// place by the native copy.
