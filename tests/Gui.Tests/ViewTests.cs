@@ -116,6 +116,21 @@ namespace Gui.Tests
 			}
 		}
 
+		// With selection turned off, a pointer tool click on a double core is ignored.
+		[Fact]
+		public void NFViewPointerToolIgnoresClicksWhileSelectionIsOff()
+		{
+			using (NFRecord record = Record())
+			using (MouseNFView view = new MouseNFView { Size = new Size(400, 400), Template = record, AllowSelection = false })
+			{
+				record.DoubleCores.Add(new NFDoubleCore(100, 100));
+				view.ActiveTool = new NFView.PointerTool();
+				view.Mouse("down", 200, 200);
+				view.Mouse("up", 200, 200);
+				Assert.Equal(-1, view.SelectedDoubleCoreIndex);
+			}
+		}
+
 		// U4: the face the engine finds is drawn over its image with its frame; the iris view draws the
 		// iris with the boundaries the engine finds; the voice view shows the level the engine finds.
 		[Fact]
@@ -153,6 +168,9 @@ namespace Gui.Tests
 				{
 					Paint(view).Dispose();
 					Assert.Contains("Voice detected: Yes", view.Controls[0].Controls.OfType<Label>().Select(l => l.Text));
+					view.Voice = null;
+					Paint(view).Dispose();
+					Assert.Contains("Voice detected: No", view.Controls[0].Controls.OfType<Label>().Select(l => l.Text));
 				}
 			}
 		}
