@@ -62,6 +62,21 @@ namespace FaceVerification.Tests
 			}
 		}
 
+		// An open of another database fails while one is open; finalizing the failed object leaves the open one working.
+		[Fact]
+		public void FailedOpenLeavesTheOpenDatabaseWorking()
+		{
+			ShowFace(false);
+			using (var verification = new NFaceVerification(Path.Combine(_dir, "users.db"), "secret"))
+			{
+				Assert.Equal(NFaceVerificationStatus.Success, verification.Enroll("ann", 5000, null));
+				Assert.ThrowsAny<Exception>(() => new NFaceVerification(Path.Combine(_dir, "other.db"), "secret"));
+				GC.Collect();
+				GC.WaitForPendingFinalizers();
+				Assert.Equal(NFaceVerificationStatus.Success, verification.Verify("ann", 5000));
+			}
+		}
+
 		[Fact]
 		public void UnknownUserAndUserBeyondMaxUserCountAreRefused()
 		{
