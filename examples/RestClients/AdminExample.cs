@@ -6,8 +6,8 @@ using Cluster = Neurotec.Cluster.Admin.Rest;
 namespace RestClients
 {
     /// <summary>
-    /// Admin REST clients: the biographic attribute schema through the accelerator client (010),
-    /// then the task list through the cluster client (013).
+    /// Admin REST clients: the biographic attribute schema through the accelerator client,
+    /// then the task list through the cluster client.
     /// </summary>
     public static class AdminExample
     {

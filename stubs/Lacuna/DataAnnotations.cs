@@ -1,5 +1,5 @@
 // Stand-in for the Lacuna.DataAnnotations package (not served by any registry): the two attributes
-// that 015_GrantBioApi uses, written from their uses there.
+// that Grant.Bio.Api uses, written from their uses there.
 using System;
 using System.ComponentModel.DataAnnotations;
 

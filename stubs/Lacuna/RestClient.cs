@@ -1,5 +1,5 @@
 // Stand-in for the Lacuna.RestClient package (not served by any registry): the members that
-// 016_GrantBioClient calls, over HttpClient and Newtonsoft.Json.
+// Grant.Bio.Client calls, over HttpClient and Newtonsoft.Json.
 using System;
 using System.Net.Http;
 using System.Text;

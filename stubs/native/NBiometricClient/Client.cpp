@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NBiometricClient library (libNBiometricClient.so), written from the
- * managed callers in 011_Biometrics/src: the client (NBiometricClient*). A client is an engine
+ * managed callers in Neurotec.Biometrics.Client/src: the client (NBiometricClient*). A client is an engine
  * object: enroll, identify, verify and the rest go to the plain engine stand-in of libNBiometrics.so,
  * which keeps each engine's gallery in its store (list "Gallery.Id" of ids, list "Gallery.Template"
  * of template objects) and fires "GalleryChanged" after each change. With a database connection the

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NBiometricClient library (libNBiometricClient.so), written from the
- * managed callers in 011_Biometrics/src: the internal declarations its hand-written parts share.
+ * managed callers in Neurotec.Biometrics.Client/src: the internal declarations its hand-written parts share.
  * The client is an engine object (the plain engine stand-in of libNBiometrics.so does its work),
  * captures through the device stand-in (libNDevices.so), keeps its database in SQLite (Debian's
  * libsqlite3) or ODBC (unixODBC) and stores its remote connections with their settings. Every export

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NBiometricClient library (libNBiometricClient.so), written from the
- * managed callers in 011_Biometrics/src: what its parts share - the other stand-ins' exports (found
+ * managed callers in Neurotec.Biometrics.Client/src: what its parts share - the other stand-ins' exports (found
  * beside this library), devices of the device stand-in, SQLite files, and a plain fingerprint
  * record computed from an image's pixels (not the product's extractor: one minutia a darker 16 x 16
  * cell, at its darkest pixel, so the same image gives the same record and another image another).

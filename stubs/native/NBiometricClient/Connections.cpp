@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NBiometricClient library (libNBiometricClient.so), written from the
- * managed callers in 011_Biometrics/src: the remote connections. A cluster connection keeps its host,
+ * managed callers in Neurotec.Biometrics.Client/src: the remote connections. A cluster connection keeps its host,
  * ports, retry count and further addresses (NClusterAddress: host, port, admin port) in its store;
  * the client lists its remote connections in its store list "RemoteConnection". Nothing is sent over
  * a network: the work a client is given runs on the plain engine stand-in whatever it lists. The
@@ -12,7 +12,7 @@ using namespace nbc;
 
 namespace {
 
-/* NClusterAddress_ (011_Biometrics/src/Neurotec/Biometrics/Client/Interop/NClusterAddress_.cs). */
+/* NClusterAddress_ (Neurotec.Biometrics.Client/src/Neurotec/Biometrics/Client/Interop/NClusterAddress_.cs). */
 struct Address
 {
 	HNString hHost;

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NBiometricClient library (libNBiometricClient.so), written from the
- * managed callers in 011_Biometrics/src/Neurotec/Biometrics/Ffv: Nffv, the process-wide fingerprint
+ * managed callers in Neurotec.Biometrics.Client/src/Neurotec/Biometrics/Ffv: Nffv, the process-wide fingerprint
  * enroll/verify engine with its user database. Images come from the first fingerprint scanner of the
  * device stand-in (the virtual scanner over the folder NDM_VIRTUAL_DIR names); a user's record is the
  * plain record of Common.cpp, verification scores it against a new scan with the fingerprint matcher

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NBiometricClient library (libNBiometricClient.so), written from the
- * managed callers in 011_Biometrics/src: the ODBC database connection, over the unixODBC driver
+ * managed callers in Neurotec.Biometrics.Client/src: the ODBC database connection, over the unixODBC driver
  * manager (Debian's unixodbc-dev). The client's gallery is read with the connection's
  * SelectAllQuery (rows of id, template) and written back with its ClearQuery and one EnrollQuery a
  * subject (parameters id, template), each as the caller gave it. A query left unset is made from

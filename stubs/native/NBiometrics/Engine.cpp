@@ -4,7 +4,7 @@
  * delete, clear, count, list, detect faces, tasks and their async forms), the subject's template
  * (as a buffer, from standards records and files of one template format, and back), NSubject.Clear,
  * the modality of samples and attributes and the attribute values by id of the attributes it fills,
- * written from the managed callers in 008_NeurotecBiometrics/src and 011_Biometrics/src.
+ * written from the managed callers in Neurotec.Biometrics/src and Neurotec.Biometrics.Client/src.
  * Not the product's algorithms: a plain, deterministic engine. An image is read on a 16 x 16 grid of
  * cells; each cell gives its mean, its gradient orientation and whether it is textured. A template
  * (NTemplate) holds one record per sample (NFRecord for fingers and palms, with a minutia at each
@@ -53,7 +53,7 @@ extern "C"
 
 namespace nbe
 {
-	// NBiometricStatus and NBiometricOperations values (008_NeurotecBiometrics/src).
+	// NBiometricStatus and NBiometricOperations values (Neurotec.Biometrics/src).
 	enum
 	{
 		BsNone = 0, BsOk = 1, BsSourceMissing = 9, BsObjectMissing = 21, BsObjectNotFound = 22, BsBadObject = 40, BsTooFewFeatures = 49,
@@ -205,7 +205,7 @@ namespace nbe
 	}
 
 	HNObject Type(const char *name, const char *base) { return NStubTypeDefine(name, base); }
-	// The settings that NBiometricEngine reads by name (008_NeurotecBiometrics/src/NBiometricEngine.cs), declared on
+	// The settings that NBiometricEngine reads by name (Neurotec.Biometrics/src/NBiometricEngine.cs), declared on
 	// its type by value type, so that a fresh engine reads each as zero, false or null until it is set; enums read
 	// as their zero member.
 	void DeclareSettings(HNObject type)

@@ -20,7 +20,7 @@
 
 namespace
 {
-	// NFMinutia (008_NeurotecBiometrics/src/NFMinutia.cs) as stored in an NFRecord's "Minutia" list.
+	// NFMinutia (Neurotec.Biometrics/src/NFMinutia.cs) as stored in an NFRecord's "Minutia" list.
 	struct Minutia
 	{
 		uint16_t x, y;
@@ -29,7 +29,7 @@ namespace
 	};
 	static_assert(sizeof(Minutia) == 12, "NFMinutia");
 
-	// NfmMatchDetails.MatchDetailsData (008_NeurotecBiometrics/src/NFM.cs).
+	// NfmMatchDetails.MatchDetailsData (Neurotec.Biometrics/src/NFM.cs).
 	struct MatchDetails
 	{
 		NBool isPalm;
@@ -415,7 +415,7 @@ namespace
 		return N_OK;
 	}
 
-	// NemMatchDetails.MatchDetailsData (008_NeurotecBiometrics/src/NemMatchDetails.cs): the score; saved as "NEMD" + score.
+	// NemMatchDetails.MatchDetailsData (Neurotec.Biometrics/src/NemMatchDetails.cs): the score; saved as "NEMD" + score.
 	int32_t *NewNemDetails(int score)
 	{
 		int32_t *d = (int32_t *)malloc(sizeof(int32_t));
@@ -528,7 +528,7 @@ namespace
 {
 	enum Modality { Finger, Iris, Face, Multi };
 
-	// NMMatchDetails.MatchDetailsData (008_NeurotecBiometrics/src/NMMatchDetails.cs): the details of each modality or NULL.
+	// NMMatchDetails.MatchDetailsData (Neurotec.Biometrics/src/NMMatchDetails.cs): the details of each modality or NULL.
 	struct NMDetails { int32_t score; void *fingers, *faces, *irises, *palms; };
 	static_assert(sizeof(NMDetails) == 40, "NMMatchDetails");
 	void FreeNM(NMDetails *d);
@@ -625,7 +625,7 @@ namespace
 		return a.empty() ? 0 : (int)(sum / (long)a.size());
 	}
 
-	// Native layouts (008_NeurotecBiometrics/src: NfsmMatchDetails, NfsmFingerMatchDetails in NFS.cs,
+	// Native layouts (Neurotec.Biometrics/src: NfsmMatchDetails, NfsmFingerMatchDetails in NFS.cs,
 	// NesmMatchDetails, NesmIrisMatchDetails, NlsmMatchDetails, NlsmFaceMatchDetails).
 	struct NfsmDetails { NBool isPalm; int32_t score, count; void *items; };
 	struct NfsmItem { int32_t score, matchedIndex; MatchDetails *nfm; };

@@ -16,7 +16,7 @@
 
 typedef NResult (*StdTypeOfProc)(HNObject *phType);
 
-// Item layouts of the managed structs (008_NeurotecBiometrics/src).
+// Item layouts of the managed structs (Neurotec.Biometrics/src).
 struct StdNFMinutia { uint16_t x, y; int32_t type; uint8_t rawAngle, quality, curvature, g; };      // NFMinutia
 struct StdNFCore { uint16_t x, y; int32_t rawAngle; };                                             // NFCore
 struct StdNFDelta { uint16_t x, y; int32_t rawAngle1, rawAngle2, rawAngle3; };                     // NFDelta

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the product's libNBiometrics.so (hand-written part): ANSI/NIST-ITL transactions
  * (ANTemplate, ANRecord, ANField, ANSubField, the ANType*Record factories) written from the
- * managed callers in 008_NeurotecBiometrics/src/Standards. A template holds its records in the
+ * managed callers in Neurotec.Biometrics/src/Standards. A template holds its records in the
  * list "Record", a Type-1 record first; a record holds its fields in "Field", a field its
  * subfields in "SubField". Which record types a transaction may hold follows the version of the
  * standard that introduced or retired them. Save and load use the NCore save format (not the

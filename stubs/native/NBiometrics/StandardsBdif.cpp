@@ -2,7 +2,7 @@
  * Stand-in for the product's libNBiometrics.so (hand-written part): the ISO/ANSI finger minutiae
  * records (FMRecord with its FmrFingerView items, FMCRecord for cards) and their conversions
  * from and to NFRecord and NSubject, written from the managed callers in
- * 008_NeurotecBiometrics/src/Standards. Minutia angles are in the record's units: 256 a turn
+ * Neurotec.Biometrics/src/Standards. Minutia angles are in the record's units: 256 a turn
  * (ISO, the raw NFRecord angle) or 2 degrees (ANSI). Records are NCore objects: the generated
  * exports give their properties and item lists, save and load go through the NCore save format.
  */

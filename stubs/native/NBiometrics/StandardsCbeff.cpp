@@ -1,7 +1,7 @@
 /*
  * Stand-in for the product's libNBiometrics.so (hand-written part): CBEFF records (CbeffRecord)
  * built from each record kind, and their BER-TLV form, written from the managed callers in
- * 008_NeurotecBiometrics/src/Standards. A record's BDB is the saved source record (NCore save
+ * Neurotec.Biometrics/src/Standards. A record's BDB is the saved source record (NCore save
  * format) and its BDB format the owner/type pair of that kind (CbeffBdbFormatIdentifiers). The
  * BER-TLV export is the biometric information template of the TLV patron format: 7F60 { A1 header
  * { 80 header version, 81 biometric type, 82 subtype, 87 format owner, 88 format type }, 5F2E BDB },

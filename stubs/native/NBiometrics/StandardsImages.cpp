@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's libNBiometrics.so (hand-written part): the images of the standards
- * records, written from the managed callers in 008_NeurotecBiometrics/src/Standards: ANSI/NIST
+ * records, written from the managed callers in Neurotec.Biometrics/src/Standards: ANSI/NIST
  * image records made from an NImage or from encoded image data (AddType*RecordFrom*) and read back
  * (ToNImage), the face images of FCRecord (FcrFaceImage SetImage/ToNImage) and the iris images of
  * IIRecord, and those records made from a subject's face, finger and iris images (NSubjectTo*Record)

@@ -2,7 +2,7 @@
  * Stand-in for the product's libNBiometrics.so (hand-written part): the image tools - the
  * fingerprint segmenter (NFSegmenter), unsegmenter (NFingerUnsegmenter), NFIQ (Nfiq), the finger
  * examiner (NFingerExaminer), the tattoo engine (NTattooEngine) and the image recoverer
- * (NImageRecoverer) - written from their managed callers in 008_NeurotecBiometrics/src. Not the
+ * (NImageRecoverer) - written from their managed callers in Neurotec.Biometrics/src. Not the
  * product's algorithms: each is computed from its input in a plain way. Fingers on a slap image are
  * the runs of columns holding dark pixels; the unsegmenter lays the finger images side by side; NFIQ
  * follows the engine's image quality (share of textured cells, Engine.cpp); the examiner binarizes at

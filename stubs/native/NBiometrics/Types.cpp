@@ -3,7 +3,7 @@
  * NBiometricTypes (finger/palm/eye positions, impression types, statuses, pattern classes, NFIQ,
  * angles, quality), the biometric attribute names of NBiometricAttributes and the text of the value
  * structs (quality blocks, feature points, BDIF blocks), written from the managed enums and structs
- * in 008_NeurotecBiometrics/src and their callers. Everything else of the library
+ * in Neurotec.Biometrics/src and their callers. Everything else of the library
  * comes from the generated exports (stubs/native/Generator).
  */
 #include "NCoreStub.h"
@@ -16,7 +16,7 @@
 
 namespace
 {
-	// NFPosition values (008_NeurotecBiometrics/src/NFPosition.cs).
+	// NFPosition values (Neurotec.Biometrics/src/NFPosition.cs).
 	enum
 	{
 		fpUnknown = 0, fpRightThumb = 1, fpLeftLittle = 10, fpPlainRightThumb = 11, fpPlainLeftThumb = 12,
@@ -81,7 +81,7 @@ namespace
 		return hand;
 	}
 
-	// NFImpressionType values (008_NeurotecBiometrics/src/NFImpressionType.cs).
+	// NFImpressionType values (Neurotec.Biometrics/src/NFImpressionType.cs).
 	bool IsImpressionValid(int v) { return (v >= 0 && v <= 15) || (v >= 20 && v <= 29) || v == 41 || v == 42; }
 	bool IsImpressionPalm(int v) { return v >= 10 && v <= 15; }
 	bool IsImpressionGeneric(int v) { return v == 28 || v == 29; }
@@ -149,7 +149,7 @@ namespace
 		return buf;
 	}
 
-	// NBiometricAttributeId (008_NeurotecBiometrics/src/NBiometricAttributeId.cs).
+	// NBiometricAttributeId (Neurotec.Biometrics/src/NBiometricAttributeId.cs).
 	struct AttributeName { int id; const char *name; };
 	const AttributeName attributeNames[] = {
 	{1, "Quality"}, {2, "DetectionConfidence"}, {3, "Liveness"}, {4, "Occlusion"}, {5, "Resolution"},

@@ -1,5 +1,5 @@
 // Stand-in for the product's NCluster library (libNCluster.so), written from its managed callers in
-// 006_Cluster/src (Communication, ClientPacket, AdminPacket, ClientPacketReceived, AdminPacketReceived).
+// Neurotec.Cluster/src (Communication, ClientPacket, AdminPacket, ClientPacketReceived, AdminPacketReceived).
 // The cluster server and its nodes are not rebuilt: a plain in-process server per host:port keeps the
 // enrolled templates and their ids, the tasks with their progress and results, and the node and server
 // state. A packet handle holds the request its builder wrote; send applies it to the server of the

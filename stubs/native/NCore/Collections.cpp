@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // object parts over the named lists of an owner object - collections (NCollection*), dictionaries
 // (NDictionary*) and array collections (NArrayCollection*) with their change callbacks - and the
 // parts of a type (NObjectPartInfo*).

@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // memory buffers (NBuffer*), streams (memory, file, buffered, custom over the managed callbacks,
 // null), whole-file helpers (NFile*) and the IO enum checks.
 #include "Internal.h"

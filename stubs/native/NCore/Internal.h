@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // the private C++ model shared by the hand-written NCore sources (objects, types, values, store).
 #ifndef NCORE_STUB_INTERNAL_H
 #define NCORE_STUB_INTERNAL_H

@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // platform facts, arrays (NArray*), property bags, expandable objects, modules, the plugin manager
 // whose plugins are the stand-in libraries found beside libNCore.so, async operations, typed
 // parameters (NTypeGet/SetParameterEx), and the ComponentModel/Reflection lookups over the

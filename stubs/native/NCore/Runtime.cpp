@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // allocator, objects and reference counts, strings, the thread-local last error, callbacks,
 // the named property store with its lists and events.
 #include "Internal.h"

@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // immortal types with names, bases, type codes and reflection members (NType*), the NObject
 // exports (type, equality, strings, clone, late-bound properties, invoke, handlers) and the one
 // private save format of every object's stored state.

@@ -1,4 +1,4 @@
-// Stand-in for the product's NCore library, written from the managed callers in 012_Neurotec/src:
+// Stand-in for the product's NCore library, written from the managed callers in Neurotec/src:
 // dynamic values (NValue*), their conversions and text forms, name/value pair structs and the
 // formatting of the value structs (NVersion, NVersionRange, NRational, NURational, NComplex,
 // NIndexPair, NRange).

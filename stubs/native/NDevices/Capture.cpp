@@ -3,7 +3,7 @@
  * Cameras give the images of their files in turn (or the images pushed into an NVirtualCameraSource),
  * microphones the sound of their WAV files, biometric devices put the next image into the biometric
  * and raise their preview events; images and sound are read by the NMedia stand-in. Written from
- * the managed callers in 007_Neurotec.
+ * the managed callers in Neurotec.Devices.
  */
 #include "Devices.h"
 #include "../NMedia/Media.h"

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NDevices library (libNDevices.so), written from the managed callers in
- * 007_Neurotec/src: the internal declarations its hand-written parts share. Devices are virtual:
+ * Neurotec.Devices/src: the internal declarations its hand-written parts share. Devices are virtual:
  * a device plugin module (NdmVirtual) creates them through NdmDeviceCreate, their captures come
  * from image and WAV files (read through the NMedia stand-in) or from images pushed by the caller
  * (NVirtualCameraSource). Events run on the stand-in's own thread (Post). Every export not written

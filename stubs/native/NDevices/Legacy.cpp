@@ -4,7 +4,7 @@
  * internal device manager. Scanning runs on the stand-in's thread: a fingerprint scanner that captures
  * reports FingerPlaced, ImageScanned (an NGrayscaleImage of its next file) and FingerRemoved every
  * 100 ms, an iris camera IrisesAcquired (its next two files). Written from the managed callers in
- * 007_Neurotec/src/DeviceManager.
+ * Neurotec.Devices/src/DeviceManager.
  */
 #include "Devices.h"
 #include "../NMedia/Media.h"

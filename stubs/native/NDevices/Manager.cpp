@@ -1,7 +1,7 @@
 /*
  * Stand-in for the product's NDevices library (libNDevices.so): the device manager, the device
  * registry that device plugin modules fill (NdmDeviceCreate), connect/disconnect through a plugin,
- * the stand-in's event thread and the library info. Written from the managed callers in 007_Neurotec.
+ * the stand-in's event thread and the library info. Written from the managed callers in Neurotec.Devices.
  */
 #include "Devices.h"
 #include <algorithm>

@@ -1,5 +1,5 @@
 // Stand-in for the product's NFaceVerification library (libNFaceVerification.so), written from its managed
-// callers in 005_NeurotecFaceVerification/src (NFaceVerification, its UserCollection, NFaceVerificationUser,
+// callers in Neurotec.FaceVerification/src (NFaceVerification, its UserCollection, NFaceVerificationUser,
 // NFaceVerificationEventInfo). The face engine is not rebuilt: one process-wide engine enrolls and verifies
 // users by id from a virtual camera ("Virtual Camera") whose frames are the image files (read through the NMedia
 // stand-in) of the folder named by NDM_VIRTUAL_DIR, the virtual devices' folder (stubs/native/NdmVirtual),

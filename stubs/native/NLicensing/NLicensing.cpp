@@ -1,5 +1,5 @@
 // Stand-in for the product's NLicensing library (libNLicensing.so), written from its managed callers in
-// 004_Licensing/src (NLicManDongleUpdateTicketInfo). No licence can be had here and none is made up: the
+// Neurotec.Licensing/src (NLicManDongleUpdateTicketInfo). No licence can be had here and none is made up: the
 // licence manager always refuses. Every detail of a dongle update ticket fails with NotActivated (the
 // managed NotActivatedException); only the type exports (generated) answer.
 #include "NCoreStub.h"

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NMedia library (libNMedia.so), written from the managed callers in
- * 009_Neurotec/src: the internal declarations the hand-written NMedia parts share. They sit over
+ * Neurotec.Media/src: the internal declarations the hand-written NMedia parts share. They sit over
  * the NCore stand-in (NCoreStub.h); every export not written here comes from the generated weak
  * defaults.
  */

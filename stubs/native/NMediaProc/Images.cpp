@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NMediaProc library: the grayscale (Ngip) and RGB (Nrgbip) image operations,
- * written from the managed callers in 014_Neurotec/src/Neurotec/Images/Processing. Each operation comes as
+ * written from the managed callers in Neurotec.Media.Processing/src/Neurotec/Images/Processing. Each operation comes as
  * <Op> (a new image of the source's format), <Op>Dst (into an image of the same format and size) and
  * <Op>Same (in place). Values are normalised channel values (see Proc.h); the alpha channel is kept unless
  * an operation names it. The conventions the callers leave open:

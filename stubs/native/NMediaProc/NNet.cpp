@@ -1,7 +1,7 @@
 /*
  * Stand-in for the product's NMediaProc library: the neural-net runtime configuration (NNetRuntime,
  * NNetExecutionProvider, NNetExecutionProviderList) and the library info, written from the managed callers
- * in 014_Neurotec/src/Neurotec/Media. Nothing is run: the objects only store and list settings.
+ * in Neurotec.Media.Processing/src/Neurotec/Media. Nothing is run: the objects only store and list settings.
  * - A provider holds the properties Backend, Device and PerformanceOptimization; a list holds its providers
  *   in its "Item" list (read by the generated GetItem/GetItemCount/GetItems).
  * - Parse reads providers separated by commas, each "Backend[:Device[:PerformanceOptimization]]" (blanks

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NMediaProc library (libNMediaProc.so), written from the managed callers in
- * 014_Neurotec/src: the internal declarations its parts share. Images and sound buffers are the NMedia
+ * Neurotec.Media.Processing/src: the internal declarations its parts share. Images and sound buffers are the NMedia
  * stand-in's objects: an NImage's pixels, format, size and stride are read through NMedia's Media.h,
  * new images and every sound buffer go through NMedia's exports, found in the libNMedia.so beside this
  * library (dlopen; the stand-ins are linked side by side, not against each other).

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NMediaProc library: sound processing (NSoundProc), written from the managed
- * callers in 014_Neurotec/src/Neurotec/Sound/Processing. Sound buffers are the NMedia stand-in's, read and
+ * callers in Neurotec.Media.Processing/src/Neurotec/Sound/Processing. Sound buffers are the NMedia stand-in's, read and
  * made through its exports; samples are taken as normalised values in [-1, 1] (NMedia's conversion to 64F).
  * The sound level is the root mean square of all samples of all channels (0 for silence or no samples).
  * Resampling gives a buffer of the same format at the new rate, round(length * newRate / rate) samples long:

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NMediaProc library: the spectrum operations of Ngip (FFT, IFFT, masks,
- * magnitude, optimal size), written from the managed callers in 014_Neurotec/src/Neurotec/Images/Processing/Ngip.cs.
+ * magnitude, optimal size), written from the managed callers in Neurotec.Media.Processing/src/Neurotec/Images/Processing/Ngip.cs.
  * The spectrum of a W x H grayscale image is two Grayscale64F images of W x H (real and imaginary part) in the
  * plain DFT order (the zero frequency at 0, 0) of the normalised grey values; the forward transform is not
  * scaled and the inverse divides by W H, so IFFT(FFT(image)) gives the image's values back (as Grayscale64F).

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NdmVirtual library (libNdmVirtual.so), the virtual devices plugin module
- * of the NDevices plugin manager, written from its managed caller (002_NeurotecDevicesVirtual) and the
+ * of the NDevices plugin manager, written from its managed caller (Neurotec.Devices.Virtual) and the
  * NDevices stand-in. Plugged, it makes a camera, a fingerprint scanner, an iris scanner and a signature
  * scanner from the image files, and a microphone from the WAV files, of the folder that the environment
  * variable NDM_VIRTUAL_DIR names; each device captures its files in turn (sorted by name). Connecting

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the product's NCore library (libNCore.so), written from the managed callers in
- * 012_Neurotec/src: the internal C API of the stand-in object runtime. The other stand-in
+ * Neurotec/src: the internal C API of the stand-in object runtime. The other stand-in
  * libraries and the generated weak exports are written over these functions.
  *
  * Conventions: every HNObject is a ref-counted object that knows its type; types are immortal

@@ -1,6 +1,6 @@
 // Stand-in for the cluster/accelerator admin REST server that the clients in
-// 010_NeurotecAcceleratorAdminRest (Neurotec.Accelerator.Admin.Rest) and
-// 013_NeurotecClusterAdminRest (Neurotec.Cluster.Admin.Rest) call; the real server cannot be had.
+// Neurotec.Accelerator.Admin.Rest (Neurotec.Accelerator.Admin.Rest) and
+// Neurotec.Cluster.Admin.Rest (Neurotec.Cluster.Admin.Rest) call; the real server cannot be had.
 // An HttpListener on 127.0.0.1 that keeps everything in memory. Start it alone with
 // "AdminServer.exe <port>", or in-process with new AdminServer(port).Start() (port 0: a free one).
 // - settings set by POST are returned by GET (biographic attributes, server, node, network,

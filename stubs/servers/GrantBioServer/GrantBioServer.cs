@@ -1,4 +1,4 @@
-// Stand-in for the Grant Bio service that 016_GrantBioClient calls: an HttpListener on 127.0.0.1
+// Stand-in for the Grant Bio service that Grant.Bio.Client calls: an HttpListener on 127.0.0.1
 // keeping its records in memory, so that each call is answered from what earlier calls did.
 // The capture licence endpoint always refuses. Start it alone with: GrantBioServer.exe <port>
 using System;

@@ -272,7 +272,7 @@ namespace Neurotec.Images
 		/// </summary>
 		public static BitmapSource ToBitmapSource(this NImage image)
 		{
-			// Typed null: the GDI twin WriteTo(this NImage, Bitmap) in 009 also takes a null.
+			// Typed null: the GDI twin WriteTo(this NImage, Bitmap) in Neurotec.Media also takes a null.
 			return image.WriteTo((WriteableBitmap)null);
 		}
 	}
