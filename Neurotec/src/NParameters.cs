@@ -43,8 +43,7 @@ namespace Neurotec
 		private const int TypeString = 100;
 
 		/// <summary>
-		/// Parameter codes for metadata queries. The helpers below pass the same numbers as
-		/// literals, so change both together.
+		/// Parameter codes for metadata queries.
 		/// </summary>
 		private const int PCTypeId = 1;
 		private const int PCIsStatic = 2;
@@ -216,7 +215,7 @@ namespace Neurotec
 		private static Type GetType(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
 			// Code 1 returns the parameter's native type id as an int.
-			return GetType((int)GetValueRaw(nativeType, null, partId, 1, 0, parameterId, typeof(int)));
+			return GetType((int)GetValueRaw(nativeType, null, partId, PCTypeId, 0, parameterId, typeof(int)));
 		}
 
 		private static int GetParameterCount(NType nativeType, UInt16 partId)
@@ -234,12 +233,12 @@ namespace Neurotec
 
 		private static bool IsStatic(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
-			return (bool)GetValueRaw(nativeType, null, partId, 2, 0, parameterId, typeof(bool));
+			return (bool)GetValueRaw(nativeType, null, partId, PCIsStatic, 0, parameterId, typeof(bool));
 		}
 
 		private static bool IsReadOnly(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
-			return (bool)GetValueRaw(nativeType, null, partId, 3, 0, parameterId, typeof(bool));
+			return (bool)GetValueRaw(nativeType, null, partId, PCIsReadOnly, 0, parameterId, typeof(bool));
 		}
 
 		/// <summary>
@@ -248,27 +247,27 @@ namespace Neurotec
 		/// </summary>
 		private static object GetMinValue(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
-			if (!((bool)GetValueRaw(nativeType, null, partId, 10, 0, parameterId, typeof(bool))))
+			if (!((bool)GetValueRaw(nativeType, null, partId, PCHasMinValue, 0, parameterId, typeof(bool))))
 			{
 				return null;
 			}
 
-			return GetValueRaw(nativeType, null, partId, 11, 0, parameterId, GetType(nativeType, partId, parameterId));
+			return GetValueRaw(nativeType, null, partId, PCMinValue, 0, parameterId, GetType(nativeType, partId, parameterId));
 		}
 
 		private static object GetMaxValue(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
-			if (!((bool)GetValueRaw(nativeType, null, partId, 12, 0, parameterId, typeof(bool))))
+			if (!((bool)GetValueRaw(nativeType, null, partId, PCHasMaxValue, 0, parameterId, typeof(bool))))
 			{
 				return null;
 			}
 
-			return GetValueRaw(nativeType, null, partId, 13, 0, parameterId, GetType(nativeType, partId, parameterId));
+			return GetValueRaw(nativeType, null, partId, PCMaxValue, 0, parameterId, GetType(nativeType, partId, parameterId));
 		}
 
 		private static bool HasStdValues(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
-			return (bool)GetValueRaw(nativeType, null, partId, 20, 0, parameterId, typeof(bool));
+			return (bool)GetValueRaw(nativeType, null, partId, PCHasStdValues, 0, parameterId, typeof(bool));
 		}
 
 		private static KeyValuePair<string, object>[] GetStdValues(NType nativeType, UInt16 partId, UInt16 parameterId)
@@ -279,14 +278,14 @@ namespace Neurotec
 				return null;
 			}
 
-			var count = (int)GetValueRaw(nativeType, null, partId, 22, 0, parameterId, typeof(int));
+			var count = (int)GetValueRaw(nativeType, null, partId, PCStdValueCount, 0, parameterId, typeof(int));
 			var type = GetType(nativeType, partId, parameterId);
 			var stdValues = new KeyValuePair<string, object>[count];
 			// Each entry pairs the name from code 24 with the value from code 23 at the same
 			// index. The index is truncated to a byte, so more than 256 entries would repeat.
 			for (int i = 0; i != count; ++i)
 			{
-				stdValues[i] = new KeyValuePair<string, object>((string)GetValueRaw(nativeType, null, partId, 24, (byte)i, parameterId, typeof(string)), GetValueRaw(nativeType, null, partId, 23, (byte)i, parameterId, type));
+				stdValues[i] = new KeyValuePair<string, object>((string)GetValueRaw(nativeType, null, partId, PCStdValueName, (byte)i, parameterId, typeof(string)), GetValueRaw(nativeType, null, partId, PCStdValue, (byte)i, parameterId, type));
 			}
 
 			return stdValues;
@@ -294,7 +293,7 @@ namespace Neurotec
 
 		private static string GetName(NType nativeType, UInt16 partId, UInt16 parameterId)
 		{
-			return (string)GetValueRaw(nativeType, null, partId, 4, 0, parameterId, typeof(string));
+			return (string)GetValueRaw(nativeType, null, partId, PCName, 0, parameterId, typeof(string));
 		}
 
 		/// <summary>
