@@ -77,7 +77,7 @@ namespace Neurotec.IO
 				HNObject hBuffer;
 				// The pointer is offset by arrayIndex so the native buffer starts at that element
 				// rather than at the array start.
-				NResult.Check(NBufferCreateFromPtrWithFree(data == null ? IntPtr.Zero : ((IntPtr)data.handle.AddrOfPinnedObject()) + arrayIndex, (UIntPtr)arrayCount, hFree, out hBuffer));
+				NResult.Check(NBufferCreateFromPtrWithFree(data == null ? IntPtr.Zero : data.handle.AddrOfPinnedObject() + arrayIndex, (UIntPtr)arrayCount, hFree, out hBuffer));
 				return hBuffer;
 			}
 		}
@@ -289,7 +289,7 @@ namespace Neurotec.IO
 			GCHandle handle = GCHandle.Alloc(array, GCHandleType.Pinned);
 			try
 			{
-				NResult.Check(NBufferCopyToPtr(SafeHandle, ((IntPtr)handle.AddrOfPinnedObject()) + arrayIndex, (UIntPtr)size));
+				NResult.Check(NBufferCopyToPtr(SafeHandle, handle.AddrOfPinnedObject() + arrayIndex, (UIntPtr)size));
 			}
 			finally
 			{
@@ -349,7 +349,7 @@ namespace Neurotec.IO
 				{
 					// Both the destination size and the copy size are size, since the destination
 					// region is exactly size bytes from arrayIndex.
-					NResult.Check(NBufferCopyToPtrRange(SafeHandle, (UIntPtr)offset, ((IntPtr)handle.AddrOfPinnedObject()) + arrayIndex, (UIntPtr)size, (UIntPtr)size));
+					NResult.Check(NBufferCopyToPtrRange(SafeHandle, (UIntPtr)offset, handle.AddrOfPinnedObject() + arrayIndex, (UIntPtr)size, (UIntPtr)size));
 				}
 			}
 			finally
@@ -408,7 +408,7 @@ namespace Neurotec.IO
 				GCHandle handle = GCHandle.Alloc(array, GCHandleType.Pinned);
 				try
 				{
-					NResult.Check(NBufferCopyFromPtr(SafeHandle, ((IntPtr)handle.AddrOfPinnedObject()) + arrayIndex, (UIntPtr)arrayCount, (UIntPtr)offset));
+					NResult.Check(NBufferCopyFromPtr(SafeHandle, handle.AddrOfPinnedObject() + arrayIndex, (UIntPtr)arrayCount, (UIntPtr)offset));
 				}
 				finally
 				{

@@ -190,7 +190,7 @@ namespace Neurotec.IO
 				// far.
 				while (bufferSize != 0)
 				{
-					var count = (ulong)System.Math.Min(bufferSize, BufferSize);
+					var count = System.Math.Min(bufferSize, BufferSize);
 					// The cast is safe because count is never more than BufferSize (1024).
 					var icount = (int)count;
 					var currentSizeRead = data.Stream.Read(data.Buffer, 0, icount);
@@ -236,7 +236,7 @@ namespace Neurotec.IO
 				var data = (Data)NTypes.GetObjectFromPointer(pParam);
 				while (bufferSize != 0)
 				{
-					var count = (ulong)System.Math.Min(bufferSize, BufferSize);
+					var count = System.Math.Min(bufferSize, BufferSize);
 					var icount = (int)count;
 					Marshal.Copy(pBuffer, data.Buffer, 0, icount);
 					data.Stream.Write(data.Buffer, 0, icount);

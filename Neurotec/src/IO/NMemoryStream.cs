@@ -185,7 +185,7 @@ namespace Neurotec.IO
 			{
 				// Throws OverflowException when the capacity exceeds int.MaxValue; use
 				// LongCapacity or NativeCapacity for larger values.
-				return checked((int)(uint)(System.UIntPtr)NativeCapacity);
+				return checked((int)(uint)NativeCapacity);
 			}
 			set
 			{
@@ -198,7 +198,7 @@ namespace Neurotec.IO
 		{
 			get
 			{
-				return checked((long)(ulong)(System.UIntPtr)NativeCapacity);
+				return checked((long)(ulong)NativeCapacity);
 			}
 			set
 			{

@@ -168,7 +168,7 @@ namespace Neurotec.IO
 			Neurotec.NResult.Check(NStreamReadN(SafeHandle, buffer.SafeHandle, out countRead));
 			// The native count is pointer-sized; the checked cast throws if it does not fit in an
 			// int.
-			return checked((int)(uint)(System.UIntPtr)countRead);
+			return checked((int)(uint)countRead);
 		}
 
 		public int Read(byte[] buffer, int offset, int count)
@@ -192,8 +192,8 @@ namespace Neurotec.IO
 				System.UIntPtr sizeRead;
 				// The offset is added to the pinned base address, so native code starts at
 				// buffer[offset].
-				Neurotec.NResult.Check(checked(NStreamRead(SafeHandle, (System.IntPtr)(((long)(System.IntPtr)srcPtr.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count, out sizeRead)));
-				return checked((int)(uint)(System.UIntPtr)sizeRead);
+				Neurotec.NResult.Check(checked(NStreamRead(SafeHandle, (System.IntPtr)(((long)srcPtr.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count, out sizeRead)));
+				return checked((int)(uint)sizeRead);
 			}
 			finally
 			{
@@ -223,7 +223,7 @@ namespace Neurotec.IO
 			var srcPtr = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
 			try
 			{
-				Neurotec.NResult.Check(checked(NStreamWrite(SafeHandle, (System.IntPtr)(((long)(System.IntPtr)srcPtr.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count)));
+				Neurotec.NResult.Check(checked(NStreamWrite(SafeHandle, (System.IntPtr)(((long)srcPtr.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count)));
 			}
 			finally
 			{
