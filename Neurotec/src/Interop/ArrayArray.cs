@@ -43,7 +43,7 @@ namespace Neurotec.Interop
 					}
 					System.Runtime.InteropServices.Marshal.WriteIntPtr(ptr, valuePtr);
 					// Moves to the next slot, one pointer width on (4 or 8 bytes).
-					ptr = (System.IntPtr)((long)(System.IntPtr)ptr + System.IntPtr.Size);
+					ptr = (System.IntPtr)((long)ptr + System.IntPtr.Size);
 				}
 			}
 		}
@@ -113,7 +113,7 @@ namespace Neurotec.Interop
 						array.SetValue(Neurotec.NArray.ToArray(value), checked((arrayIndex + i)));
 					}
 				}
-				ptr = (System.IntPtr)((long)(System.IntPtr)ptr + System.IntPtr.Size);
+				ptr = (System.IntPtr)((long)ptr + System.IntPtr.Size);
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace Neurotec.Interop
 						array[checked((arrayIndex + i))] = Neurotec.NArray.ToArray(value);
 					}
 				}
-				ptr = (System.IntPtr)((long)(System.IntPtr)ptr + System.IntPtr.Size);
+				ptr = (System.IntPtr)((long)ptr + System.IntPtr.Size);
 			}
 		}
 
