@@ -64,8 +64,7 @@ namespace Neurotec
 
 		private static IntPtr RetrieveStart()
 		{
-			int size = Marshal.SizeOf(typeof(NLibraryInfoData));
-			return Marshal.AllocHGlobal(size);
+			return Marshal.AllocHGlobal(Marshal.SizeOf(typeof(NLibraryInfoData)));
 		}
 
 		private static NLibraryInfo RetrieveEnd(IntPtr pValue)

@@ -282,8 +282,7 @@ namespace Neurotec
 			{
 				NTypes.CallbackParam param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
 				NObject instance = (NObject)param.GetTarget<NObject>(hObject);
-				EventArgs e = EventArgs.Empty;
-				((EventHandler<EventArgs>)param.Delegate)(instance, e);
+				((EventHandler<EventArgs>)param.Delegate)(instance, EventArgs.Empty);
 
 				return NResult.OK;
 			}
@@ -299,8 +298,7 @@ namespace Neurotec
 			{
 				NTypes.CallbackParam param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
 				NObject instance = (NObject)param.GetTarget<NObject>(hObject);
-				EventArgs e = EventArgs.Empty;
-				((EventHandler)param.Delegate)(instance, e);
+				((EventHandler)param.Delegate)(instance, EventArgs.Empty);
 
 				return NResult.OK;
 			}

@@ -34,8 +34,7 @@ namespace Neurotec.ComponentModel
 			}
 			if ((propertyDescriptor.Attributes & NAttributes.DefaultValue) == NAttributes.DefaultValue)
 			{
-				var defaultValue = propertyDescriptor.DefaultValue;
-				attributes.Add(new DefaultValueAttribute(defaultValue));
+				attributes.Add(new DefaultValueAttribute(propertyDescriptor.DefaultValue));
 			}
 			// A managed property of the same name may supply an editor, and that editor is copied
 			// here.

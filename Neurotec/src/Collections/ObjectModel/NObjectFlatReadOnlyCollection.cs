@@ -133,8 +133,7 @@ namespace Neurotec.Collections.ObjectModel
 					}
 					if (!foundItem)
 					{
-						T item = fromHandle(hItem, owner);
-						items.Add(item);
+						items.Add(fromHandle(hItem, owner));
 					}
 				}
 				GC.KeepAlive(owner);

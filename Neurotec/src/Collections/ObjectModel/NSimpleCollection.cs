@@ -452,8 +452,7 @@ namespace Neurotec.Collections.ObjectModel
 				{
 					var param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
 					var sender = param.GetTarget<NObject>(hObject);
-					var e = new PropertyChangedEventArgs("Count");
-					((PropertyChangedEventHandler)param.Delegate).Invoke(sender, e);
+					((PropertyChangedEventHandler)param.Delegate).Invoke(sender, new PropertyChangedEventArgs("Count"));
 				}
 				return 0;
 			}
