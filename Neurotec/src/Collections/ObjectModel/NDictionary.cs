@@ -314,10 +314,10 @@ namespace Neurotec.Collections.ObjectModel
 				NResult.Check(NDictionaryTryGetN(SafeHandle, NObject.ToHandle(_key), out hValue, out result));
 				try
 				{
-					using (NValue __value = NObject.FromHandle<NValue>(hValue))
+					using (NValue _value = NObject.FromHandle<NValue>(hValue))
 					{
 						hValue = null;
-						value = NValue.ToObject(__value);
+						value = NValue.ToObject(_value);
 						return result;
 					}
 				}

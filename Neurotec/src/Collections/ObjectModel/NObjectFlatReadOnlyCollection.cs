@@ -101,21 +101,21 @@ namespace Neurotec.Collections.ObjectModel
 			}
 			NObject owner = (NObject)plainOwner;
 			IntPtr handle = owner.SafeHandle.DangerousGetHandle();
-			int t;
+			int newCount;
 			// A failing count leaves the list cleared, since this call is outside the try.
-			NResult.Check(getCount(handle, out t));
+			NResult.Check(getCount(handle, out newCount));
 			if (items == null)
 			{
-				items = new List<T>(t);
+				items = new List<T>(newCount);
 		}
 			else
 			{
-				items.Capacity = t;
+				items.Capacity = newCount;
 			}
 			try
 			{
 				IntPtr hItem;
-				for (int i = 0; i != t; i++)
+				for (int i = 0; i != newCount; i++)
 				{
 					bool foundItem = false;
 					NResult.Check(get(handle, i, out hItem));

@@ -168,22 +168,22 @@ namespace Neurotec.Collections.ObjectModel
 			NObject owner = (NObject)plainOwner;
 			try
 			{
-				int t;
+				int newCount;
 				// Capacity is set from this count; a negative count makes the List constructor or
 				// Capacity setter throw.
-				NResult.Check(getCount(out t));
+				NResult.Check(getCount(out newCount));
 				if (items == null)
 				{
-					items = new List<T>(t);
+					items = new List<T>(newCount);
 				}
 				else
 				{
-					items.Capacity = t;
+					items.Capacity = newCount;
 				}
 				try
 				{
 					IntPtr h;
-					for (int i = 0; i != t; i++)
+					for (int i = 0; i != newCount; i++)
 					{
 						bool foundItem = false;
 						NResult.Check(get(i, out h));
