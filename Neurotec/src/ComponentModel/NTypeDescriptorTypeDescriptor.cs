@@ -35,7 +35,7 @@ namespace Neurotec.ComponentModel
 		private PropertyDescriptorCollection GeneratePropertyDescriptors(Attribute[] attributes)
 		{
 			List<PropertyDescriptor> properties = new List<PropertyDescriptor>();
-			NTypeCode nativeType = _nativeType.TypeCode;
+			NTypeCode typeCode = _nativeType.TypeCode;
 
 			if (_propertyDescriptors == null)
 			{
@@ -45,9 +45,9 @@ namespace Neurotec.ComponentModel
 				{
 					// Container and value type codes take every native property and skip the
 					// browsability check against the parent.
-					if (nativeType == NTypeCode.Value || nativeType == NTypeCode.Array
-						|| nativeType == NTypeCode.ObjectPart || nativeType == NTypeCode.Collection
-						|| nativeType == NTypeCode.Dictionary || nativeType == NTypeCode.ArrayCollection)
+					if (typeCode == NTypeCode.Value || typeCode == NTypeCode.Array
+						|| typeCode == NTypeCode.ObjectPart || typeCode == NTypeCode.Collection
+						|| typeCode == NTypeCode.Dictionary || typeCode == NTypeCode.ArrayCollection)
 					{
 						properties.Add(property.AsPropertyDescriptor());
 						continue;
@@ -67,9 +67,9 @@ namespace Neurotec.ComponentModel
 			}
 			// For other type codes, browsable managed properties without a native counterpart are
 			// appended.
-			if (nativeType != NTypeCode.Value && nativeType != NTypeCode.Array && nativeType != NTypeCode.ObjectPart
-				&& nativeType != NTypeCode.Collection && nativeType != NTypeCode.Dictionary
-				&& nativeType != NTypeCode.ArrayCollection)
+			if (typeCode != NTypeCode.Value && typeCode != NTypeCode.Array && typeCode != NTypeCode.ObjectPart
+				&& typeCode != NTypeCode.Collection && typeCode != NTypeCode.Dictionary
+				&& typeCode != NTypeCode.ArrayCollection)
 			{
 				foreach (PropertyDescriptor parentPropertyDescriptor in base.GetProperties(attributes))
 				{
@@ -118,8 +118,8 @@ namespace Neurotec.ComponentModel
 				_eventDescriptors = events.ToArray();
 				events.Clear();
 			}
-			var nativeType = _nativeType.TypeCode;
-			switch (nativeType)
+			var typeCode = _nativeType.TypeCode;
+			switch (typeCode)
 			{
 				// Value and ObjectPart types expose only native events.
 				case NTypeCode.Value:
