@@ -186,18 +186,18 @@ namespace Neurotec.IO
 				return 0;
 			// Pinning keeps the array from being moved by the GC while native code writes into it;
 			// it is released in finally, even if the call throws.
-			var srcPtr = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
+			var bufferHandle = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
 			try
 			{
 				System.UIntPtr sizeRead;
 				// The offset is added to the pinned base address, so native code starts at
 				// buffer[offset].
-				Neurotec.NResult.Check(checked(NStreamRead(SafeHandle, (System.IntPtr)(((long)srcPtr.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count, out sizeRead)));
+				Neurotec.NResult.Check(checked(NStreamRead(SafeHandle, (System.IntPtr)(((long)bufferHandle.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count, out sizeRead)));
 				return checked((int)(uint)sizeRead);
 			}
 			finally
 			{
-				srcPtr.Free();
+				bufferHandle.Free();
 			}
 		}
 
@@ -220,14 +220,14 @@ namespace Neurotec.IO
 				throw new System.ArgumentException("offset plus count is greater than buffer length");
 			if (count == 0)
 				return;
-			var srcPtr = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
+			var bufferHandle = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
 			try
 			{
-				Neurotec.NResult.Check(checked(NStreamWrite(SafeHandle, (System.IntPtr)(((long)srcPtr.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count)));
+				Neurotec.NResult.Check(checked(NStreamWrite(SafeHandle, (System.IntPtr)(((long)bufferHandle.AddrOfPinnedObject()) + offset), (System.UIntPtr)(ulong)count)));
 			}
 			finally
 			{
-				srcPtr.Free();
+				bufferHandle.Free();
 			}
 		}
 
