@@ -24,9 +24,7 @@ namespace Neurotec.Biometrics
 		/// </summary>
 		static NBiometricEngine()
 		{
-			var getTypeOfMethod = new GetObjectPlain(NBiometricEngineTypeOf);
-			var toBase = new FromHandlePlain(h => new NBiometricEngine(h));
-			NTypeMap.Add(getTypeOfMethod, typeof(NBiometricEngine), toBase,
+			NTypeMap.Add(new GetObjectPlain(NBiometricEngineTypeOf), typeof(NBiometricEngine), new FromHandlePlain(h => new NBiometricEngine(h)),
 				typeof(NSubject), typeof(NBiometricTask), typeof(NBiometricEngineTypes));
 		}
 
