@@ -7,7 +7,6 @@ using Neurotec;
 using Neurotec.Interop;
 using Neurotec.DeviceManager.ObjectModel;
 using IntPtr = System.IntPtr;
-using Ncore = Neurotec;
 
 namespace Neurotec.DeviceManager
 {
@@ -589,7 +588,7 @@ namespace Neurotec.DeviceManager
 		}
 
 		public FPScannerMan(string modules, ISynchronizeInvoke synInvoke)
-			: this(modules, synInvoke == null ? null : new Ncore.ComponentModel.SynchronizeInvokeSynchronizationContext(synInvoke))
+			: this(modules, synInvoke == null ? null : new Neurotec.ComponentModel.SynchronizeInvokeSynchronizationContext(synInvoke))
 		{
 		}
 

@@ -1,5 +1,4 @@
 using System;
-using Ncore = Neurotec;
 
 namespace Neurotec.DeviceManager
 {
@@ -13,14 +12,14 @@ namespace Neurotec.DeviceManager
 	{
 		#region Fields
 
-		private Ncore.Images.NGrayscaleImage leftIris;
-		private Ncore.Images.NGrayscaleImage rightIris;
+		private Neurotec.Images.NGrayscaleImage leftIris;
+		private Neurotec.Images.NGrayscaleImage rightIris;
 
 		#endregion
 
 		#region Construction
 
-		public IrisCameraIrisesAcquiredEventArgs(Ncore.Images.NGrayscaleImage leftIris, Ncore.Images.NGrayscaleImage rightIris)
+		public IrisCameraIrisesAcquiredEventArgs(Neurotec.Images.NGrayscaleImage leftIris, Neurotec.Images.NGrayscaleImage rightIris)
 		{
 			this.leftIris = leftIris;
 			this.rightIris = rightIris;
@@ -30,12 +29,12 @@ namespace Neurotec.DeviceManager
 
 		#region Public properties
 
-		public Ncore.Images.NGrayscaleImage LeftIris
+		public Neurotec.Images.NGrayscaleImage LeftIris
 		{
 			get { return leftIris; }
 		}
 
-		public Ncore.Images.NGrayscaleImage RightIris
+		public Neurotec.Images.NGrayscaleImage RightIris
 		{
 			get { return rightIris; }
 		}
