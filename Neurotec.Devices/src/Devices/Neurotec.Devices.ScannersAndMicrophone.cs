@@ -71,8 +71,8 @@ namespace Neurotec.Devices
 			// NResult.SetLastError and its code returned instead of 0.
 			try
 			{
-				var h = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				object target = h.GetTarget<NFScanner>(hDevice);
+				var param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
+				object target = param.GetTarget<NFScanner>(hDevice);
 				// The image and attribute handles belong to the native caller for the duration of
 				// this call, so the wrappers are built without taking ownership and are released
 				// when the callback returns.
@@ -86,7 +86,7 @@ namespace Neurotec.Devices
 					try
 					{
 						var eventArgs = new NFScannerPreviewEventArgs(image, status, attributes);
-						((EventHandler<NFScannerPreviewEventArgs>)(object)h.Delegate)(target, eventArgs);
+						((EventHandler<NFScannerPreviewEventArgs>)(object)param.Delegate)(target, eventArgs);
 						// A handler may change Status; the new value is written back through the
 						// ref parameter so the native side sees it.
 						status = eventArgs.Status;
@@ -253,8 +253,8 @@ namespace Neurotec.Devices
 		{
 			try
 			{
-				var h = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				object target = h.GetTarget<NIrisScanner>(hDevice);
+				var param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
+				object target = param.GetTarget<NIrisScanner>(hDevice);
 				// Handles are wrapped without taking ownership; native code keeps the image and
 				// attribute objects.
 				using (var image = NObject.FromHandle<NImage>(hImage, false, false))
@@ -264,7 +264,7 @@ namespace Neurotec.Devices
 					try
 					{
 						var eventArgs = new NIrisScannerPreviewEventArgs(image, status, attributes);
-						((EventHandler<NIrisScannerPreviewEventArgs>)(object)h.Delegate)(target, eventArgs);
+						((EventHandler<NIrisScannerPreviewEventArgs>)(object)param.Delegate)(target, eventArgs);
 						status = eventArgs.Status;
 					}
 					finally
@@ -528,8 +528,8 @@ namespace Neurotec.Devices
 		{
 			try
 			{
-				var h = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
-				object target = h.GetTarget<NSignatureScanner>(hDevice);
+				var param = (NTypes.CallbackParam)NTypes.GetObjectFromPointer(pParam);
+				object target = param.GetTarget<NSignatureScanner>(hDevice);
 				using (var image = NObject.FromHandle<NImage>(hImage, false, false))
 				using (var array = new NObjectArray<NAAttributes>(0))
 				{
@@ -537,7 +537,7 @@ namespace Neurotec.Devices
 					try
 					{
 						var eventArgs = new NSignatureScannerPreviewEventArgs(image, status, attributes);
-						((EventHandler<NSignatureScannerPreviewEventArgs>)(object)h.Delegate)(target, eventArgs);
+						((EventHandler<NSignatureScannerPreviewEventArgs>)(object)param.Delegate)(target, eventArgs);
 						// Any Status change made by a handler is returned to native code through
 						// the ref parameter.
 						status = eventArgs.Status;

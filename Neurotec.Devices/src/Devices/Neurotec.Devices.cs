@@ -432,18 +432,18 @@ namespace Neurotec.Devices
 
 		public NImage GetFrame(out TimeSpan timeStamp, out TimeSpan duration)
 		{
-			long ts;
-			long d;
+			long timeStampTicks;
+			long durationTicks;
 			HNObject hImage;
 			// Timestamp and duration come back as 100-nanosecond ticks, the unit TimeSpan(long)
 			// expects; 10,000,000 ticks become one second.
-			NResult.Check(NCameraGetFrameEx(SafeHandle, out ts, out d, out hImage));
+			NResult.Check(NCameraGetFrameEx(SafeHandle, out timeStampTicks, out durationTicks, out hImage));
 		 	try
 		 	{
 		 		// Any failure while building the results, including wrapping the image, disposes
 		 		// the handle before rethrowing so it is never leaked.
-		 		timeStamp = new TimeSpan(ts);
-				duration = new TimeSpan(d);
+		 		timeStamp = new TimeSpan(timeStampTicks);
+				duration = new TimeSpan(durationTicks);
 				return FromHandle<NImage>(hImage);
 		 	}
 		 	catch
