@@ -86,7 +86,7 @@ namespace Neurotec.Devices
 					try
 					{
 						var eventArgs = new NFScannerPreviewEventArgs(image, status, attributes);
-						((EventHandler<NFScannerPreviewEventArgs>)(object)param.Delegate)(target, eventArgs);
+						((EventHandler<NFScannerPreviewEventArgs>)param.Delegate)(target, eventArgs);
 						// A handler may change Status; the new value is written back through the
 						// ref parameter so the native side sees it.
 						status = eventArgs.Status;
@@ -264,7 +264,7 @@ namespace Neurotec.Devices
 					try
 					{
 						var eventArgs = new NIrisScannerPreviewEventArgs(image, status, attributes);
-						((EventHandler<NIrisScannerPreviewEventArgs>)(object)param.Delegate)(target, eventArgs);
+						((EventHandler<NIrisScannerPreviewEventArgs>)param.Delegate)(target, eventArgs);
 						status = eventArgs.Status;
 					}
 					finally
@@ -537,7 +537,7 @@ namespace Neurotec.Devices
 					try
 					{
 						var eventArgs = new NSignatureScannerPreviewEventArgs(image, status, attributes);
-						((EventHandler<NSignatureScannerPreviewEventArgs>)(object)param.Delegate)(target, eventArgs);
+						((EventHandler<NSignatureScannerPreviewEventArgs>)param.Delegate)(target, eventArgs);
 						// Any Status change made by a handler is returned to native code through
 						// the ref parameter.
 						status = eventArgs.Status;
