@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Neurotec.Devices
 {
 	/// <summary>
-	/// Marshalling settings of the NDevices imports that Neurotec.Devices.2.cs declares; the other
+	/// Marshalling settings of the NDevices imports that Neurotec.Devices.ScannersAndMicrophone.cs declares; the other
 	/// files of the assembly use the same defaults (Winapi is cdecl off Windows).
 	/// </summary>
 	internal static class Settings
