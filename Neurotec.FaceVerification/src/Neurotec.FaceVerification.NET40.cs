@@ -61,7 +61,7 @@ namespace Neurotec.FaceVerification
 			NTypeMap.Add(new NObject.GetObjectPlain(NFaceVerificationStatusTypeOf), typeof(NFaceVerificationStatus));
 			NTypeMap.Add(new NObject.GetObjectPlain(NFaceVerificationLivenessModeTypeOf), typeof(NFaceVerificationLivenessMode));
 			NTypeMap.Add(new NObject.GetObjectPlain(NFaceVerificationLivenessActionTypeOf), typeof(NFaceVerificationLivenessAction));
-			NTypeMap.Add(new NObject.GetObjectPlain(NFaceVerificationCapturePreviewCallbackTypeOf), typeof(EventHandler<NFaceVerificationCapturePreviewEventArgs>), (Delegate)capturePreviewCallback);
+			NTypeMap.Add(new NObject.GetObjectPlain(NFaceVerificationCapturePreviewCallbackTypeOf), typeof(EventHandler<NFaceVerificationCapturePreviewEventArgs>), capturePreviewCallback);
 		}
 
 		public static NType NativeType 
