@@ -277,34 +277,34 @@ namespace Neurotec.Cluster
             List<IntPtr> unpinnedObjects = new List<IntPtr>();
             try
             {
-                int rCount = values.Length;
-                int aCount = 0;
+                int recordCount = values.Length;
+                int valueCount = 0;
 
-                IntPtr[] v = new IntPtr[rCount];
-                IntPtr[] t = new IntPtr[rCount];
-                IntPtr[] s = new IntPtr[rCount];
+                IntPtr[] valueArrays = new IntPtr[recordCount];
+                IntPtr[] typeArrays = new IntPtr[recordCount];
+                IntPtr[] sizeArrays = new IntPtr[recordCount];
 
-                for (int r = 0; r < rCount; r++)
+                for (int r = 0; r < recordCount; r++)
                 {
                     // A null record throws NullReferenceException when its Length is read.
                     object[] recordValues = values[r];
                     // The first record fixes the value count; for example, records of 3, 3 and 2
                     // values fail on the third.
-                    int newACount = recordValues.Length;
-                    if (r == 0) aCount = newACount;
-                    else if (newACount != aCount)
+                    int recordValueCount = recordValues.Length;
+                    if (r == 0) valueCount = recordValueCount;
+                    else if (recordValueCount != valueCount)
                         throw new ArgumentException("values lengths must be same");
 
-                    IntPtr[] key = new IntPtr[newACount];
-                    UIntPtr[] ptrSizes = new UIntPtr[newACount];
-                    int[] types = new int[newACount];
+                    IntPtr[] valuePointers = new IntPtr[recordValueCount];
+                    UIntPtr[] ptrSizes = new UIntPtr[recordValueCount];
+                    int[] types = new int[recordValueCount];
 
-                    for (int a = 0; a < newACount; a++)
+                    for (int a = 0; a < recordValueCount; a++)
                     {
                         if (recordValues[a] is byte[])
                         {
                             GCHandle handle = GCHandle.Alloc(recordValues[a], GCHandleType.Pinned);
-                            key[a] = handle.AddrOfPinnedObject();
+                            valuePointers[a] = handle.AddrOfPinnedObject();
                             types[a] = 2;
                             // Size is the byte count of the array; for example, a 512-byte
                             // template gives 512.
@@ -327,28 +327,28 @@ namespace Neurotec.Cluster
                                 unpinnedObjects.Add(item);
                                 ptrSizes[a] = (UIntPtr)(ulong)itemStr.Length;
                             }
-                            key[a] = item;
+                            valuePointers[a] = item;
                         }
                     }
 
                     // The per-record size, type and pointer arrays are pinned so their addresses
-                    // in s, t and v stay valid during the native call.
+                    // in sizeArrays, typeArrays and valueArrays stay valid during the native call.
                     GCHandle handleTemp;
                     handleTemp = GCHandle.Alloc(ptrSizes, GCHandleType.Pinned);
-                    s[r] = handleTemp.AddrOfPinnedObject();
+                    sizeArrays[r] = handleTemp.AddrOfPinnedObject();
                     pinnedHandles.Add(handleTemp);
 
                     handleTemp = GCHandle.Alloc(types, GCHandleType.Pinned);
-                    t[r] = handleTemp.AddrOfPinnedObject();
+                    typeArrays[r] = handleTemp.AddrOfPinnedObject();
                     pinnedHandles.Add(handleTemp);
 
-                    handleTemp = GCHandle.Alloc(key, GCHandleType.Pinned);
-                    v[r] = handleTemp.AddrOfPinnedObject();
+                    handleTemp = GCHandle.Alloc(valuePointers, GCHandleType.Pinned);
+                    valueArrays[r] = handleTemp.AddrOfPinnedObject();
                     pinnedHandles.Add(handleTemp);
                 }
 
-                // aCount stays 0 when values is empty, so zero records with zero values are sent.
-                if (cluster_admin_db_insert2(MyData, (uint)rCount, keyIndex, (UIntPtr)(ulong)aCount, t, s, v) != ClusterStatusCode.OK)
+                // valueCount stays 0 when values is empty, so zero records with zero values are sent.
+                if (cluster_admin_db_insert2(MyData, (uint)recordCount, keyIndex, (UIntPtr)(ulong)valueCount, typeArrays, sizeArrays, valueArrays) != ClusterStatusCode.OK)
                     throw new Exception("Failed to create packet");
             }
             finally
@@ -466,15 +466,15 @@ namespace Neurotec.Cluster
 
             // The pointer array itself is pinned, because the native side receives a single
             // address to an array of pointers.
-            GCHandle rh = GCHandle.Alloc(refs, GCHandleType.Pinned);
+            GCHandle refsHandle = GCHandle.Alloc(refs, GCHandleType.Pinned);
             try
             {
                 // The status returned here is not checked, so a native failure does not throw.
-                cluster_admin_change_db_records(MyData, ids.Length, rh.AddrOfPinnedObject());
+                cluster_admin_change_db_records(MyData, ids.Length, refsHandle.AddrOfPinnedObject());
             }
             finally
             {
-                rh.Free();
+                refsHandle.Free();
                 for (int i = 0; i < ids.Length; i++)
                     handles[i].Free();
             }
