@@ -18,31 +18,26 @@ namespace Neurotec.Cluster
 		// Method for adding custom parameters for matching engines, that handle more than one finger/palm/iris/face
 		public void AddParameter(uint part, uint id, byte value)
 		{
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, short value)
 		{
 			// A negative short is sign-extended, so -1 becomes 0xFFFFFFFFFFFFFFFF rather than
 			// 0xFFFF.
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, ushort value)
 		{
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, int value)
 		{
-			ulong longValue = (ulong)value;
 			// Like short, a negative int is sign-extended to 64 bits.
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, uint value)
 		{
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, ulong value)
 		{
@@ -51,8 +46,7 @@ namespace Neurotec.Cluster
 
 		public void AddParameter(uint part, uint id, bool value)
 		{
-			ulong longValue = (ulong)(value ? 1 : 0);
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)(value ? 1 : 0)));
 		}
 
 

@@ -399,8 +399,7 @@ namespace Neurotec.Cluster
 				// query.Length counts UTF-16 chars, while the string itself is marshalled using
 				// the default ANSI charset. A null query throws here, inside the try block, so the
 				// pinned handles are still freed.
-				ClientPacket tempPacket = new ClientPacket(mode, template.Length, templatePtr.AddrOfPinnedObject(), query.Length, query, parameters != null ? paramsBuffer.Length : 0, parameters != null ? parametersPtr.AddrOfPinnedObject() : IntPtr.Zero, resultsLimit);
-				return tempPacket;
+				return new ClientPacket(mode, template.Length, templatePtr.AddrOfPinnedObject(), query.Length, query, parameters != null ? paramsBuffer.Length : 0, parameters != null ? parametersPtr.AddrOfPinnedObject() : IntPtr.Zero, resultsLimit);
 			}
 			finally
 			{
@@ -441,8 +440,7 @@ namespace Neurotec.Cluster
 
 			try
 			{
-				ClientPacket tempPacket = new ClientPacket(mode, template.Length, templatePtr.AddrOfPinnedObject(), templateType, query.Length, query, parameters != null ? paramsBuffer.Length : 0, parameters != null ? parametersPtr.AddrOfPinnedObject() : IntPtr.Zero, resultsLimit);
-				return tempPacket;
+				return new ClientPacket(mode, template.Length, templatePtr.AddrOfPinnedObject(), templateType, query.Length, query, parameters != null ? paramsBuffer.Length : 0, parameters != null ? parametersPtr.AddrOfPinnedObject() : IntPtr.Zero, resultsLimit);
 			}
 			finally
 			{
