@@ -137,13 +137,13 @@ namespace Neurotec.Cluster
 			static uint SwapWords(uint value)
 			{
 				// Fully reverses the four bytes: 0x11223344 becomes 0x44332211.
-				return (uint)(((uint)SwapBytes((ushort)(value >> 16)) & 0x0000FFFF) | (((uint)SwapBytes((ushort)value) << 16) & 0xFFFF0000));
+				return ((uint)SwapBytes((ushort)(value >> 16)) & 0x0000FFFF) | (((uint)SwapBytes((ushort)value) << 16) & 0xFFFF0000);
 			}
 
 			static ulong SwapDWords(ulong value)
 			{
 				// Fully reverses all eight bytes by swapping the two halves and reversing each.
-				return (ulong)(((ulong)SwapWords((uint)(value >> 32)) & 0x00000000FFFFFFFF) | (((ulong)SwapWords((uint)value) << 32) & 0xFFFFFFFF00000000));
+				return ((ulong)SwapWords((uint)(value >> 32)) & 0x00000000FFFFFFFF) | (((ulong)SwapWords((uint)value) << 32) & 0xFFFFFFFF00000000);
 			}
 
 			public MParameter(uint part, uint id, ulong value)
