@@ -96,17 +96,17 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		private static HNObject Create(NClusterAddress address)
 		{
-			NClusterAddress_ h;
-			NClusterAddress_.Create(address, out h);
+			NClusterAddress_ nativeAddress;
+			NClusterAddress_.Create(address, out nativeAddress);
 			try
 			{
-				HNObject v;
-				NResult.Check(NClusterBiometricConnectionCreateWithAddress(ref h, out v));
-				return v;
+				HNObject hConnection;
+				NResult.Check(NClusterBiometricConnectionCreateWithAddress(ref nativeAddress, out hConnection));
+				return hConnection;
 			}
 			finally
 			{
-				NClusterAddress_.Dispose(ref h);
+				NClusterAddress_.Dispose(ref nativeAddress);
 			}
 		}
 
@@ -116,11 +116,11 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		private static HNObject Create(string host, int port, int adminPort)
 		{
-			using (var h = new NStringWrapper(host))
+			using (var hHost = new NStringWrapper(host))
 			{
-				HNObject v;
-				NResult.Check(NClusterBiometricConnectionCreateWithHostN((HNString)h, port, adminPort, out v));
-				return v;
+				HNObject hConnection;
+				NResult.Check(NClusterBiometricConnectionCreateWithHostN((HNString)hHost, port, adminPort, out hConnection));
+				return hConnection;
 			}
 		}
 

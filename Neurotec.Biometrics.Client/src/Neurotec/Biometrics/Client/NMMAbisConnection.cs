@@ -64,13 +64,13 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		private static HNObject Create(string address, string username, string password)
 		{
-			using (var h = new NStringWrapper(address))
-			using (var v = new NStringWrapper(username))
-			using (var aa = new NStringWrapper(password))
+			using (var hAddress = new NStringWrapper(address))
+			using (var hUsername = new NStringWrapper(username))
+			using (var hPassword = new NStringWrapper(password))
 			{
-				HNObject ab;
-				NResult.Check(NMMAbisConnectionCreateN((HNString)h, (HNString)v, (HNString)aa, out ab));
-				return ab;
+				HNObject hConnection;
+				NResult.Check(NMMAbisConnectionCreateN((HNString)hAddress, (HNString)hUsername, (HNString)hPassword, out hConnection));
+				return hConnection;
 			}
 		}
 

@@ -50,11 +50,11 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		private static HNObject Create(string fileName)
 		{
-			using (var h = new NStringWrapper(fileName))
+			using (var hFileName = new NStringWrapper(fileName))
 			{
-				HNObject v;
-				NResult.Check(NSQLiteBiometricConnectionCreateWithFileNameN((HNString)h, out v));
-				return v;
+				HNObject hConnection;
+				NResult.Check(NSQLiteBiometricConnectionCreateWithFileNameN((HNString)hFileName, out hConnection));
+				return hConnection;
 			}
 		}
 
