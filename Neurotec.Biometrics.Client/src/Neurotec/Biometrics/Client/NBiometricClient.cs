@@ -77,8 +77,7 @@ namespace Neurotec.Biometrics.Client
 				using (var hHost = new NStringWrapper(host))
 				{
 					HNObject hValue;
-					var result = NBiometricClientAddRemoteConnectionToClusterN(_owner.SafeHandle, hHost, port, adminPort, out hValue);
-					NResult.Check(result);
+					NResult.Check(NBiometricClientAddRemoteConnectionToClusterN(_owner.SafeHandle, hHost, port, adminPort, out hValue));
 
 					try
 					{
@@ -330,8 +329,7 @@ namespace Neurotec.Biometrics.Client
 		private static HNObject Create()
 		{
 			HNObject handle;
-			var result = NBiometricClientCreate(out handle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientCreate(out handle));
 			return handle;
 		}
 
@@ -383,8 +381,7 @@ namespace Neurotec.Biometrics.Client
 			using (var hFileName = new NStringWrapper(fileName))
 			{
 				HNObject hConnection;
-				var result = NBiometricClientSetDatabaseConnectionToSQLiteN(SafeHandle, hFileName, out hConnection);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetDatabaseConnectionToSQLiteN(SafeHandle, hFileName, out hConnection));
 
 				try
 				{
@@ -410,8 +407,7 @@ namespace Neurotec.Biometrics.Client
 			using (var hTableName = new NStringWrapper(tableName))
 			{
 				HNObject hConnection;
-				var result = NBiometricClientSetDatabaseConnectionToOdbcN(SafeHandle, hConnectionString, hTableName, out hConnection);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetDatabaseConnectionToOdbcN(SafeHandle, hConnectionString, hTableName, out hConnection));
 
 				try
 				{
@@ -451,8 +447,7 @@ namespace Neurotec.Biometrics.Client
 			HNObject asyncHandle;
 			// Returns as soon as the native operation is started; the capture status is read from
 			// the returned operation, not from this call.
-			var result = NBiometricClientCaptureBiometricAsync(SafeHandle, biometric.SafeHandle, out asyncHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientCaptureBiometricAsync(SafeHandle, biometric.SafeHandle, out asyncHandle));
 
 			try
 			{
@@ -481,8 +476,7 @@ namespace Neurotec.Biometrics.Client
 			#endregion
 
 			NBiometricStatus status;
-			var result = NBiometricClientCaptureBiometric(SafeHandle, biometric.SafeHandle, out status);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientCaptureBiometric(SafeHandle, biometric.SafeHandle, out status));
 			return status;
 		}
 
@@ -508,8 +502,7 @@ namespace Neurotec.Biometrics.Client
 			#endregion
 
 			HNObject asyncHandle;
-			var result = NBiometricClientCaptureAsync(SafeHandle, subject.SafeHandle, out asyncHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientCaptureAsync(SafeHandle, subject.SafeHandle, out asyncHandle));
 
 			try
 			{
@@ -536,8 +529,7 @@ namespace Neurotec.Biometrics.Client
 			#endregion
 
 			NBiometricStatus status;
-			var result = NBiometricClientCapture(SafeHandle, subject.SafeHandle, out status);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientCapture(SafeHandle, subject.SafeHandle, out status));
 			return status;
 		}
 		#endregion
@@ -549,8 +541,7 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		public void Cancel()
 		{
-			var result = NBiometricClientCancel(SafeHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientCancel(SafeHandle));
 		}
 
 		/// <summary>
@@ -559,14 +550,12 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		public void ForceStart()
 		{
-			var result = NBiometricClientForceStart(SafeHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientForceStart(SafeHandle));
 		}
 
 		public void Force()
 		{
-			var result = NBiometricClientForce(SafeHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientForce(SafeHandle));
 		}
 
 		/// <summary>
@@ -574,8 +563,7 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		public void Repeat()
 		{
-			var result = NBiometricClientRepeat(SafeHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientRepeat(SafeHandle));
 		}
 
 		/// <summary>
@@ -583,8 +571,7 @@ namespace Neurotec.Biometrics.Client
 		/// </summary>
 		public void Skip()
 		{
-			var result = NBiometricClientSkip(SafeHandle);
-			NResult.Check(result);
+			NResult.Check(NBiometricClientSkip(SafeHandle));
 		}
 
 		#endregion
@@ -598,14 +585,12 @@ namespace Neurotec.Biometrics.Client
 			get
 			{
 				NBiometricType value;
-				var result = NBiometricClientGetBiometricTypes(SafeHandle, out value);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientGetBiometricTypes(SafeHandle, out value));
 				return value;
 			}
 			set
 			{
-				var result = NBiometricClientSetBiometricTypes(SafeHandle, value);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetBiometricTypes(SafeHandle, value));
 			}
 		}
 		#endregion
@@ -617,14 +602,12 @@ namespace Neurotec.Biometrics.Client
 			get
 			{
 				bool value;
-				var result = NBiometricClientGetUseDeviceManager(SafeHandle, out value);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientGetUseDeviceManager(SafeHandle, out value));
 				return value;
 			}
 			set
 			{
-				var result = NBiometricClientSetUseDeviceManager(SafeHandle, value);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetUseDeviceManager(SafeHandle, value));
 			}
 		}
 		#endregion
@@ -636,14 +619,12 @@ namespace Neurotec.Biometrics.Client
 			get
 			{
 				NBiometricOperations value;
-				var result = NBiometricClientGetLocalOperations(SafeHandle, out value);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientGetLocalOperations(SafeHandle, out value));
 				return value;
 			}
 			set
 			{
-				var result = NBiometricClientSetLocalOperations(SafeHandle, value);
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetLocalOperations(SafeHandle, value));
 			}
 		}
 		#endregion
@@ -688,8 +669,7 @@ namespace Neurotec.Biometrics.Client
 			{
 				// ToHandle converts the managed device to its native handle, so a null device is
 				// passed through as an empty handle rather than rejected here.
-				var result = NBiometricClientSetFaceCaptureDevice(SafeHandle, NObject.ToHandle(value));
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetFaceCaptureDevice(SafeHandle, NObject.ToHandle(value)));
 			}
 		}
 		#endregion
@@ -704,8 +684,7 @@ namespace Neurotec.Biometrics.Client
 			}
 			set
 			{
-				var result = NBiometricClientSetFingerScanner(SafeHandle, NObject.ToHandle(value));
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetFingerScanner(SafeHandle, NObject.ToHandle(value)));
 			}
 		}
 		#endregion
@@ -720,8 +699,7 @@ namespace Neurotec.Biometrics.Client
 			}
 			set
 			{
-				var result = NBiometricClientSetIrisScanner(SafeHandle, NObject.ToHandle(value));
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetIrisScanner(SafeHandle, NObject.ToHandle(value)));
 			}
 		}
 		#endregion
@@ -736,8 +714,7 @@ namespace Neurotec.Biometrics.Client
 			}
 			set
 			{
-				var result = NBiometricClientSetPalmScanner(SafeHandle, NObject.ToHandle(value));
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetPalmScanner(SafeHandle, NObject.ToHandle(value)));
 			}
 		}
 		#endregion
@@ -752,8 +729,7 @@ namespace Neurotec.Biometrics.Client
 			}
 			set
 			{
-				var result = NBiometricClientSetVoiceCaptureDevice(SafeHandle, NObject.ToHandle(value));
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetVoiceCaptureDevice(SafeHandle, NObject.ToHandle(value)));
 			}
 		}
 		#endregion
@@ -768,8 +744,7 @@ namespace Neurotec.Biometrics.Client
 			}
 			set
 			{
-				var result = NBiometricClientSetSignatureScanner(SafeHandle, NObject.ToHandle(value));
-				NResult.Check(result);
+				NResult.Check(NBiometricClientSetSignatureScanner(SafeHandle, NObject.ToHandle(value)));
 			}
 		}
 		#endregion
@@ -870,16 +845,14 @@ namespace Neurotec.Biometrics.Client
 				{
 					// The temporary callback wrapper is disposed after registration; the native
 					// side keeps its own reference to the subscription.
-					var result = NBiometricClientAddCurrentBiometricCompleted(SafeHandle, hCallback);
-					NResult.Check(result);
+					NResult.Check(NBiometricClientAddCurrentBiometricCompleted(SafeHandle, hCallback));
 				}
 			}
 			remove
 			{
 				using (var hCallback = NTypes.CreateCallback(callback, this, value))
 				{
-					var result = NBiometricClientRemoveCurrentBiometricCompleted(SafeHandle, hCallback);
-					NResult.Check(result);
+					NResult.Check(NBiometricClientRemoveCurrentBiometricCompleted(SafeHandle, hCallback));
 				}
 			}
 		}
@@ -893,8 +866,7 @@ namespace Neurotec.Biometrics.Client
 			{
 				using (var hCallback = NTypes.CreateCallback(callback, this, value))
 				{
-					var result = NBiometricClientAddCurrentSubjectCompleted(SafeHandle, hCallback);
-					NResult.Check(result);
+					NResult.Check(NBiometricClientAddCurrentSubjectCompleted(SafeHandle, hCallback));
 				}
 			}
 			remove
@@ -903,8 +875,7 @@ namespace Neurotec.Biometrics.Client
 				// callback, this and value, or the native remove will not find the subscription.
 				using (var hCallback = NTypes.CreateCallback(callback, this, value))
 				{
-					var result = NBiometricClientRemoveCurrentSubjectCompleted(SafeHandle, hCallback);
-					NResult.Check(result);
+					NResult.Check(NBiometricClientRemoveCurrentSubjectCompleted(SafeHandle, hCallback));
 				}
 			}
 		}
