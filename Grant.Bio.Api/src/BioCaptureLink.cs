@@ -36,16 +36,16 @@ namespace Grant.Bio.Api {
 
             var endpoint = new Uri(string.Format("{0}://{1}", scheme, uri.Authority));
 
-            int v;
+            int versionNumber;
             // Rejects non-numeric, zero or negative versions before any version dispatch, so only
             // positive integers reach the unsupported-version error.
-            if (!int.TryParse(version, out v) || v < 1) {
+            if (!int.TryParse(version, out versionNumber) || versionNumber < 1) {
                 throw new FormatException("Bad biometric capture link version: " + version);
             }
 
-            if (v == 1) return parseV1(endpoint, arguments);
+            if (versionNumber == 1) return parseV1(endpoint, arguments);
 
-            throw new FormatException(string.Format("Biometric capture link version not supported: {0}", v));
+            throw new FormatException(string.Format("Biometric capture link version not supported: {0}", versionNumber));
         }
 
         /// <summary>
