@@ -51,8 +51,7 @@ namespace Grant.Bio.Client
             // Relative path, resolved against EndpointUri by the rest client.
             const string url = "api/BioData/create";
             HttpResponseMessage httpResponseMessage = await RestClient.PostAsJsonAsync(url, requestModel).ConfigureAwait(false);
-            BioDataResponse result = await httpResponseMessage.Content.ReadAsAsyncP<BioDataResponse>().ConfigureAwait(false);
-            return result;
+            return await httpResponseMessage.Content.ReadAsAsyncP<BioDataResponse>().ConfigureAwait(false);
         }
 
         public async Task<BioDataResponse> GetBioCaptureLinkAsync(Guid id) {
