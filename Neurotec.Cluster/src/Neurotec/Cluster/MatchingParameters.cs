@@ -18,31 +18,26 @@ namespace Neurotec.Cluster
 		// Method for adding custom parameters for matching engines, that handle more than one finger/palm/iris/face
 		public void AddParameter(uint part, uint id, byte value)
 		{
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, short value)
 		{
 			// A negative short is sign-extended, so -1 becomes 0xFFFFFFFFFFFFFFFF rather than
 			// 0xFFFF.
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, ushort value)
 		{
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, int value)
 		{
-			ulong longValue = (ulong)value;
 			// Like short, a negative int is sign-extended to 64 bits.
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, uint value)
 		{
-			ulong longValue = (ulong)value;
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)value));
 		}
 		public void AddParameter(uint part, uint id, ulong value)
 		{
@@ -51,8 +46,7 @@ namespace Neurotec.Cluster
 
 		public void AddParameter(uint part, uint id, bool value)
 		{
-			ulong longValue = (ulong)(value ? 1 : 0);
-			_parameters.Add(new MParameter(part, id, longValue));
+			_parameters.Add(new MParameter(part, id, (ulong)(value ? 1 : 0)));
 		}
 
 
@@ -143,13 +137,13 @@ namespace Neurotec.Cluster
 			static uint SwapWords(uint value)
 			{
 				// Fully reverses the four bytes: 0x11223344 becomes 0x44332211.
-				return (uint)(((uint)SwapBytes((ushort)(value >> 16)) & 0x0000FFFF) | (((uint)SwapBytes((ushort)value) << 16) & 0xFFFF0000));
+				return ((uint)SwapBytes((ushort)(value >> 16)) & 0x0000FFFF) | (((uint)SwapBytes((ushort)value) << 16) & 0xFFFF0000);
 			}
 
 			static ulong SwapDWords(ulong value)
 			{
 				// Fully reverses all eight bytes by swapping the two halves and reversing each.
-				return (ulong)(((ulong)SwapWords((uint)(value >> 32)) & 0x00000000FFFFFFFF) | (((ulong)SwapWords((uint)value) << 32) & 0xFFFFFFFF00000000));
+				return ((ulong)SwapWords((uint)(value >> 32)) & 0x00000000FFFFFFFF) | (((ulong)SwapWords((uint)value) << 32) & 0xFFFFFFFF00000000);
 			}
 
 			public MParameter(uint part, uint id, ulong value)
