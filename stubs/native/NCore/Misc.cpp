@@ -486,7 +486,7 @@ N_API NResult NPluginManagerAddPluginN(HNObject h, HNString hFileName, HNObject 
 	if (f.find('/') == std::string::npos)
 	{
 		const char *dir = NStubGetStr(h, "PluginSearchPath");
-		f = std::string(dir && *dir ? dir : LibraryDir()) + "/" + f;
+		f = (dir && *dir ? dir : LibraryDir()) + "/" + f;
 	}
 	if (access(f.c_str(), F_OK) != 0) return Err(N_E_FILE_NOT_FOUND, "Plugin file '" + f + "' is not found", f.c_str());
 	return OutObj(AddPlugin(h, f, false), ph);
