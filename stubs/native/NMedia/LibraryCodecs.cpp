@@ -82,7 +82,7 @@ struct TiffSilence {
 OPJ_SIZE_T J2kRead(void *buf, OPJ_SIZE_T n, void *data)
 {
 	MemFile *m = (MemFile *)data;
-	size_t count = std::min((size_t)n, m->size - m->pos);
+	size_t count = std::min(n, m->size - m->pos);
 	if (count == 0) return (OPJ_SIZE_T)-1;
 	memcpy(buf, m->in + m->pos, count);
 	m->pos += count;
