@@ -148,7 +148,7 @@ namespace Neurotec.SmartCards.Interop
 			UIntPtr value;
 			NResult.Check(NBufferGetPtr(hBuffer, out ptr));
 			NResult.Check(NBufferGetSize(hBuffer, out value));
-			size = (nuint)value;
+			size = value;
 			return ptr;
 		}
 
@@ -212,7 +212,7 @@ namespace Neurotec.SmartCards.Interop
 		{
 			nuint returned;
 			Check(SCardControl(hCard.DangerousGetHandle(), (nuint)(uint)controlCode, pIn, inSize, pOut, outSize, out returned));
-			size = (UIntPtr)returned;
+			size = returned;
 			return 0;
 		}
 
@@ -431,7 +431,7 @@ namespace Neurotec.SmartCards.Interop
 			IntPtr pSend = GetBuffer(NObject.ToHandle(sendBuffer), out sendSize);
 			IntPtr pRecv = GetBuffer(NObject.ToHandle(recvBuffer), out recvSize);
 			Check(Transmit(hCard, sendPci.Protocol, pSend, sendSize, pRecv, ref recvSize));
-			size = (UIntPtr)recvSize;
+			size = recvSize;
 			return 0;
 		}
 
@@ -539,7 +539,7 @@ namespace Neurotec.SmartCards.Interop
 			IntPtr pAttr = GetBuffer(hAttr, out attrSize);
 			nint result = SCardGetAttrib(hCard.DangerousGetHandle(), (nuint)(uint)tag, pAttr, ref attrSize);
 			if (result != 0 && !(pAttr == IntPtr.Zero && result == unchecked((nint)(uint)ErrorInsufficientBuffer))) Check(result);
-			size = (UIntPtr)attrSize;
+			size = attrSize;
 			return 0;
 		}
 
