@@ -555,7 +555,7 @@ namespace Neurotec.Biometrics.Gui
             float ay = (y * Resolution) / _vertResolution;
             // Squared pick radius: at 500 dpi it is 5*5=25; at 250 dpi 10*10=100, so the area
             // grows in template units as resolution drops.
-            float ru = ((DoubleCoreSelectRadius * 500) / (float)_horzResolution) * ((DoubleCoreSelectRadius * 500) / (float)_vertResolution);
+            float ru = ((DoubleCoreSelectRadius * 500) / _horzResolution) * ((DoubleCoreSelectRadius * 500) / _vertResolution);
 
             IList cores = _template.DoubleCores;
             for (int i = 0, count = cores.Count; i != count; i++)

@@ -227,7 +227,7 @@ namespace Neurotec.Biometrics.Gui
 			// Only a change of the Image property triggers a reload.
 			if (!IsDisposed && e.PropertyName == "Image")
 			{
-				OnImageChanged(_iris.Image != null ? (NImage)_iris.Image : null);
+				OnImageChanged(_iris.Image != null ? _iris.Image : null);
 			}
 		}
 

@@ -219,7 +219,7 @@ namespace Neurotec.Biometrics.Gui
 			// Only a change of the Image property triggers a reload.
 			if (!IsDisposed && e.PropertyName == "Image")
 			{
-				OnImageChanged(_signature.Image != null ? (NImage)_signature.Image : null);
+				OnImageChanged(_signature.Image != null ? _signature.Image : null);
 			}
 		}
 

@@ -390,7 +390,7 @@ namespace Neurotec.Biometrics.Standards.Gui
 				}
 				else if (value is ANImageBinaryRecord)
 				{
-					ANImageBinaryRecord t = (ANImageBinaryRecord)(value as ANImageBinaryRecord);
+					ANImageBinaryRecord t = value as ANImageBinaryRecord;
 					_w = t.HorzLineLength;
 					_h = t.VertLineLength;
 
