@@ -531,8 +531,8 @@ namespace Neurotec.Biometrics.Gui
         protected virtual void DrawDoubleCore(NFDoubleCore core, Pen pen, Graphics g, bool isHovered)
         {
             // Template coordinates are in 500-dpi units; X=100 at 250 dpi draws at 50.
-            float x = (core.X * _horzResolution) / (float)(500);
-            float y = (core.Y * _vertResolution) / (float)(500);
+            float x = (core.X * _horzResolution) / (float)Resolution;
+            float y = (core.Y * _vertResolution) / (float)Resolution;
 
             // Fixed radius of 10; a hovered core gets a second ring of radius 15.
             int r = (int)Math.Round((double)10);
@@ -555,7 +555,7 @@ namespace Neurotec.Biometrics.Gui
             float ay = (y * Resolution) / _vertResolution;
             // Squared pick radius: at 500 dpi it is 5*5=25; at 250 dpi 10*10=100, so the area
             // grows in template units as resolution drops.
-            float ru = ((DoubleCoreSelectRadius * 500) / _horzResolution) * ((DoubleCoreSelectRadius * 500) / _vertResolution);
+            float ru = ((DoubleCoreSelectRadius * Resolution) / _horzResolution) * ((DoubleCoreSelectRadius * Resolution) / _vertResolution);
 
             IList cores = _template.DoubleCores;
             for (int i = 0, count = cores.Count; i != count; i++)

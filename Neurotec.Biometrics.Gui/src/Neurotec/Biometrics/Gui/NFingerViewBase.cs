@@ -1695,8 +1695,8 @@ namespace Neurotec.Biometrics.Gui
 				// canvas is drawn at twice its size.
 				float imageVRes = image.Bitmap.VerticalResolution;
 				float imageHRes = image.Bitmap.HorizontalResolution;
-				if (imageVRes < 99) imageVRes = 500;
-				if (imageHRes < 99) imageHRes = 500;
+				if (imageVRes < 99) imageVRes = Resolution;
+				if (imageHRes < 99) imageHRes = Resolution;
 				g.DrawImage(image.Bitmap, 0, 0, image.Bitmap.Width * _horzResolution / imageHRes,
 					image.Bitmap.Height * _vertResolution / imageVRes);
 			}
