@@ -184,14 +184,14 @@ namespace Neurotec.Biometrics.Standards.Gui
 		/// </summary>
 		protected System.Drawing.Point[] ToSystemPoints(Neurotec.Drawing.Point[] points)
 		{
-			List<System.Drawing.Point> points_t = new List<System.Drawing.Point>();
+			List<System.Drawing.Point> convertedPoints = new List<System.Drawing.Point>();
 			foreach (Neurotec.Drawing.Point point in points)
 			{
 				System.Drawing.Point p = new System.Drawing.Point(point.X, point.Y);
-				points_t.Add(p);
+				convertedPoints.Add(p);
 			}
 
-			return points_t.ToArray();
+			return convertedPoints.ToArray();
 		}
 
 		#endregion
@@ -236,7 +236,7 @@ namespace Neurotec.Biometrics.Standards.Gui
 						// Impression types in this range change which image record types are
 						// paired below. They also keep cores and deltas out of the fallback
 						// extent.
-						bool isAnsi = ((_type9Record.ImpressionType >= BdifFPImpressionType.LiveScanPalm) &&
+						bool isPalm = ((_type9Record.ImpressionType >= BdifFPImpressionType.LiveScanPalm) &&
 							(_type9Record.ImpressionType <= BdifFPImpressionType.LatentPalmLift));
 
 						// The first record with the same IDC and a matching type supplies the
@@ -245,7 +245,7 @@ namespace Neurotec.Biometrics.Standards.Gui
 						{
 							if (record.Idc == _type9Record.Idc)
 							{
-								if (!isAnsi && (record.RecordType.Number >= 3) && (record.RecordType.Number <= 6))
+								if (!isPalm && (record.RecordType.Number >= 3) && (record.RecordType.Number <= 6))
 								{
 									ANFImageBinaryRecord t = (ANFImageBinaryRecord)record;
 									_sx = (float)t.ImageResolution / 100000;
@@ -273,8 +273,8 @@ namespace Neurotec.Biometrics.Standards.Gui
 									break;
 								}
 								else if ((record.RecordType.Number == 13) ||
-									(!isAnsi && (record.RecordType.Number == 14)) ||
-									(isAnsi && (record.RecordType.Number == 15)))
+									(!isPalm && (record.RecordType.Number == 14)) ||
+									(isPalm && (record.RecordType.Number == 15)))
 								{
 									ANFPImageAsciiBinaryRecord t = (ANFPImageAsciiBinaryRecord)record;
 									switch (t.ScaleUnits)
@@ -323,7 +323,7 @@ namespace Neurotec.Biometrics.Standards.Gui
 							uint maxX = 0;
 							uint maxY = 0;
 
-							if (!isAnsi)
+							if (!isPalm)
 							{
 								foreach (ANFCore core in _type9Record.Cores)
 								{
