@@ -1886,7 +1886,7 @@ namespace Neurotec.Biometrics.Gui
 					}
 					// CheckFlag needs every bit of the flag, so a combined enum value counts only
 					// when all its bits are present.
-					bool noLiveness = CheckFlag(liveness, NLivenessAction.KeepRotatingYaw);
+					bool keepRotatingYaw = CheckFlag(liveness, NLivenessAction.KeepRotatingYaw);
 					bool blink = CheckFlag(liveness, NLivenessAction.Blink);
 					bool staticObject = CheckFlag(liveness, NLivenessAction.KeepStill);
 					bool horizontalTurn = CheckFlag(liveness, NLivenessAction.RotateYaw);
@@ -1898,7 +1898,7 @@ namespace Neurotec.Biometrics.Gui
 					bool moveCloser = CheckFlag(liveness, NLivenessAction.MoveCloser);
 					bool moveBack = CheckFlag(liveness, NLivenessAction.MoveBack);
 
-					bool showScore = noLiveness || blink || staticObject || horizontalTurn || lookAtCenter || lookLeft ||
+					bool showScore = keepRotatingYaw || blink || staticObject || horizontalTurn || lookAtCenter || lookLeft ||
 									 lookRight || lookUp || lookDown || moveCloser || moveBack;
 
 					if (liveness != NLivenessAction.None)
@@ -1909,7 +1909,7 @@ namespace Neurotec.Biometrics.Gui
 						// prompt. Blink wins over everything.
 						if (blink)
 							livenessText = GetString(KeyPleaseBlink);
-						else if (noLiveness)
+						else if (keepRotatingYaw)
 							livenessText = GetString(KeyTurnFaceOnTarget);
 						else if (staticObject)
 							livenessText = GetString(KeyKeepStill);
@@ -2104,13 +2104,13 @@ namespace Neurotec.Biometrics.Gui
 								{
 									RectangleF rect = new RectangleF(width * 1.5f, top, width, height);
 									string statusString = GetString(blink ? KeyBlink : KeyTurnHere);
-									SizeF statusvalue = g.MeasureString(statusString, faceInfoFont);
+									SizeF statusSize = g.MeasureString(statusString, faceInfoFont);
 									float leftText = 0;
 									float topText = 0;
 									// The strip is drawn only for the KeepRotatingYaw action. The
 									// arrow points from current yaw toward target yaw and is
 									// flipped when the target is below the current value.
-									if (noLiveness)
+									if (keepRotatingYaw)
 									{
 										PointF arrowCoord = new PointF();
 										g.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
@@ -2135,15 +2135,15 @@ namespace Neurotec.Biometrics.Gui
 										// is not drawn reversed.
 										if (_mirrorHorizontally)
 										{
-											leftText = arrowCoord.X - statusvalue.Width / 2;
-											topText = arrowCoord.Y - statusvalue.Height;
+											leftText = arrowCoord.X - statusSize.Width / 2;
+											topText = arrowCoord.Y - statusSize.Height;
 										}
 										else
 										{
 											g.Transform = MirrorAtCenter(g.Transform, imageRectangle);
 											PointF transformed = MirrorPoint(arrowCoord, imageRectangle);
-											leftText = transformed.X - statusvalue.Width / 2;
-											topText = transformed.Y - statusvalue.Height;
+											leftText = transformed.X - statusSize.Width / 2;
+											topText = transformed.Y - statusSize.Height;
 										}
 										DrawText(g, statusString, faceInfoFont, gBrush, new PointF(leftText, topText));
 									}
