@@ -4114,23 +4114,23 @@ namespace Neurotec.Biometrics.Gui
 			centerTransform.Invert();
 			centerTransform.TransformPoints(pts);
 
-			Matrix mattImageTransform;
+			Matrix imageTransform;
 			if (ShownImage == ShownImage.Original)
 			{
-				mattImageTransform = NViewImage.Transform;
+				imageTransform = NViewImage.Transform;
 			}
 			else if (ShownImage == ShownImage.Result)
 			{
-				mattImageTransform = NViewResultImage.Transform;
+				imageTransform = NViewResultImage.Transform;
 			}
 			else
 			{
-				mattImageTransform = new Matrix();
+				imageTransform = new Matrix();
 			}
 			// With no image shown, an identity matrix is inverted. The point then passes through
 			// unchanged.
-			mattImageTransform.Invert();
-			mattImageTransform.TransformPoints(pts);
+			imageTransform.Invert();
+			imageTransform.TransformPoints(pts);
 
 			return pts[0];
 		}
