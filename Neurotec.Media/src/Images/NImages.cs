@@ -138,8 +138,7 @@ namespace Neurotec.Images
 					{
 						sb.Append('|');
 					}
-					var filter = imageFormat.FileFilter;
-					sb.AppendFormat("{0} Files ({1})|{1}", imageFormat.Name, filter);
+					sb.AppendFormat("{0} Files ({1})|{1}", imageFormat.Name, imageFormat.FileFilter);
 				}
 			}
 			return sb.ToString();
