@@ -393,8 +393,7 @@ namespace Neurotec.Biometrics.Gui
 			List<Point> convertedPoints = new List<Point>();
 			foreach (Neurotec.Drawing.Point point in points)
 			{
-				Point convertedPoint = new Point(point.X, point.Y);
-				convertedPoints.Add(convertedPoint);
+				convertedPoints.Add(new Point(point.X, point.Y));
 			}
 			return convertedPoints.ToArray();
 		}

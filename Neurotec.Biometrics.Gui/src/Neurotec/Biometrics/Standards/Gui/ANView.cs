@@ -187,8 +187,7 @@ namespace Neurotec.Biometrics.Standards.Gui
 			List<System.Drawing.Point> convertedPoints = new List<System.Drawing.Point>();
 			foreach (Neurotec.Drawing.Point point in points)
 			{
-				System.Drawing.Point p = new System.Drawing.Point(point.X, point.Y);
-				convertedPoints.Add(p);
+				convertedPoints.Add(new System.Drawing.Point(point.X, point.Y));
 			}
 
 			return convertedPoints.ToArray();
