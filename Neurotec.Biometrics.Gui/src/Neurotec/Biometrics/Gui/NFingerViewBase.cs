@@ -1695,8 +1695,8 @@ namespace Neurotec.Biometrics.Gui
 				// canvas is drawn at twice its size.
 				float imageVRes = image.Bitmap.VerticalResolution;
 				float imageHRes = image.Bitmap.HorizontalResolution;
-				if (imageVRes < 99) imageVRes = 500;
-				if (imageHRes < 99) imageHRes = 500;
+				if (imageVRes < 99) imageVRes = Resolution;
+				if (imageHRes < 99) imageHRes = Resolution;
 				g.DrawImage(image.Bitmap, 0, 0, image.Bitmap.Width * _horzResolution / imageHRes,
 					image.Bitmap.Height * _vertResolution / imageVRes);
 			}
@@ -4114,23 +4114,23 @@ namespace Neurotec.Biometrics.Gui
 			centerTransform.Invert();
 			centerTransform.TransformPoints(pts);
 
-			Matrix mattImageTransform;
+			Matrix imageTransform;
 			if (ShownImage == ShownImage.Original)
 			{
-				mattImageTransform = NViewImage.Transform;
+				imageTransform = NViewImage.Transform;
 			}
 			else if (ShownImage == ShownImage.Result)
 			{
-				mattImageTransform = NViewResultImage.Transform;
+				imageTransform = NViewResultImage.Transform;
 			}
 			else
 			{
-				mattImageTransform = new Matrix();
+				imageTransform = new Matrix();
 			}
 			// With no image shown, an identity matrix is inverted. The point then passes through
 			// unchanged.
-			mattImageTransform.Invert();
-			mattImageTransform.TransformPoints(pts);
+			imageTransform.Invert();
+			imageTransform.TransformPoints(pts);
 
 			return pts[0];
 		}

@@ -227,7 +227,7 @@ namespace Neurotec.Biometrics.Gui
 			// Only a change of the Image property triggers a reload.
 			if (!IsDisposed && e.PropertyName == "Image")
 			{
-				OnImageChanged(_iris.Image != null ? (NImage)_iris.Image : null);
+				OnImageChanged(_iris.Image != null ? _iris.Image : null);
 			}
 		}
 
@@ -393,8 +393,7 @@ namespace Neurotec.Biometrics.Gui
 			List<Point> convertedPoints = new List<Point>();
 			foreach (Neurotec.Drawing.Point point in points)
 			{
-				Point convertedPoint = new Point(point.X, point.Y);
-				convertedPoints.Add(convertedPoint);
+				convertedPoints.Add(new Point(point.X, point.Y));
 			}
 			return convertedPoints.ToArray();
 		}
