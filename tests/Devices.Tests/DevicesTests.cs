@@ -208,6 +208,7 @@ namespace Devices.Tests
 			{
 				FPScanner scanner = scannerMan.Scanners["NdmVirtual.FingerScanner"];
 				Assert.IsType<NFingerScanner>(scanner.Device);
+				Assert.Same(scanner, scannerMan.GetScannerFromDevice(scanner.Device));
 				var scanned = new ManualResetEventSlim();
 				bool placed = false, same = false;
 				scanner.FingerPlaced += (s, e) => placed = true;

@@ -673,7 +673,7 @@ namespace Neurotec.DeviceManager
 		/// <summary>
 		/// The native result is resolved through this manager's collection by raw handle.
 		/// </summary>
-		public FPScanner GetScannerFromDevice(Neurotec.Devices.NCamera device)
+		public FPScanner GetScannerFromDevice(Neurotec.Devices.NFScanner device)
 		{
 			IntPtr value;
 			NResult.Check(FPScannerManGetScannerFromDevice(NObject.ToHandle(device), out value));
