@@ -133,6 +133,10 @@ namespace Standards.Tests
 				// Type-11 audio with a segment quality block, Type-20 segment vertices, a Type-21 context format.
 				ANType11Record added11 = template.Records.AddType11("SRC", new ANAcquisitionSource(ANAcquisitionSourceType.DigitalAudioRecordingDevice, null, null, "mic"), sound);
 				added11.SegmentQualityBlocks.Add(new ANSegmentQualityBlock(new uint[] { 1, 2 }, 80, 0x0031, 7, "clear"));
+				foreach (ANGeographicCoordinateSystem datum in new[] { ANGeographicCoordinateSystem.SouthAmerican1969, ANGeographicCoordinateSystem.Wgs84 })
+				{
+					added11.SegmentGeographicLocations.Add(new ANSegmentGeographicLocation(new uint[] { 1 }, null, 54, 0, 0, 25, 0, 0, null, datum, null, null, 0, 0, null, null, null));
+				}
 				ANType20Record added20 = template.Records.AddType20();
 				added20.Segments.Add(new ANSegment(1, "part1"));
 				added20.SegmentsVertices.Add(0, new Point(1, 2));
@@ -162,6 +166,7 @@ namespace Standards.Tests
 					ANSegmentQualityBlock block = type11.SegmentQualityBlocks.Single();
 					Assert.Equal(new uint[] { 1, 2 }, block.SegmentIdentifierList);
 					Assert.Equal("clear", block.Comment);
+					Assert.Equal(new[] { "SouthAmerican1969", "Wgs84" }, type11.SegmentGeographicLocations.Select(location => location.GeodeticDatumCode.ToString()));
 					var type20 = (ANType20Record)loaded.Records[3];
 					Assert.Equal("part1", type20.Segments[0].InternalFilePointer);
 					Assert.Equal(new[] { new Point(1, 2), new Point(3, 4), new Point(5, 6) }, type20.SegmentsVertices.ToArray(0));
@@ -333,6 +338,8 @@ namespace Standards.Tests
 					Assert.Equal(fmc.Minutiae.ToArray(), record.Minutiae.ToArray());
 				}
 				Assert.ThrowsAny<FormatException>(() => new CbeffRecord(new NBuffer(bytes.Take(bytes.Length - 3).ToArray()), CbeffRecord.PatronFormatIsoIecJtc1SC37BiometricsTlvEncoded));
+				cbeff.Purpose = CbeffPurpose.Audit;
+				Assert.Equal("Audit", cbeff.Purpose.ToString());
 			}
 		}
 

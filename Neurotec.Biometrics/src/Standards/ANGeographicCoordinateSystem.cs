@@ -1,8 +1,7 @@
 namespace Neurotec.Biometrics.Standards
 {
 	/// <summary>
-	/// Unspecified is 0 and Other is 255. Several names share one value, so converting a value back
-	/// to a name may return any of those names.
+	/// Unspecified is 0 and Other is 255; each datum has a value of its own.
 	/// </summary>
 	[System.Serializable]
 	public enum ANGeographicCoordinateSystem
@@ -27,9 +26,9 @@ namespace Neurotec.Biometrics.Standards
 		ModifiedFischer1960 = 17,
 		SouthAmerican1969 = 18,
 		Wgs60 = 19,
-		Wgs66 = 18,
-		Wgs72 = 19,
-		Wgs84 = 18,
+		Wgs66 = 20,
+		Wgs72 = 21,
+		Wgs84 = 22,
 		Other = 255
 	}
 }

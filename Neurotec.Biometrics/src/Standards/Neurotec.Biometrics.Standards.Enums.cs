@@ -62,11 +62,7 @@ namespace Neurotec.Biometrics.Standards
 		Enroll = 3,
 		EnrollForVerificationOnly = 4,
 		EnrollForIdentificationOnly = 5,
-		/// <summary>
-		/// Audit has the same value as EnrollForIdentificationOnly. Comparisons and casts cannot
-		/// tell the two apart, and Enum.GetName may return either name for 5.
-		/// </summary>
-		Audit = 5,
+		Audit = 6,
 	}
 	[Serializable]
 	public enum EBdifPADCaptureContext
